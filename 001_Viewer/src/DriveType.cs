@@ -1,0 +1,11 @@
+/*
+ * Two drive kinds: DiskDrive is the zero default, NetworkDrive is one.
+ */
+namespace Viewer
+{
+    internal enum DriveType
+    {
+        DiskDrive,
+        NetworkDrive,
+    }
+}

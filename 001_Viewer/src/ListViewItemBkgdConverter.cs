@@ -1,0 +1,65 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace Viewer
+{
+    /// <summary>
+    /// A class that implements IValueConverter for assigning bkgd color to a listview item. 
+    /// *Mainly used for the Event Tab
+    /// </summary>
+    public sealed class ListViewItemBkgdConverter : IValueConverter
+    {
+        /// <summary>
+        /// Converts a value into a bkgdColor based on container index parity
+        /// </summary>
+        /// <param name="value">value from ListViewItem</param>
+        /// <param name="targetType">type of value</param>
+        /// <param name="parameter">parameter</param>
+        /// <param name="culture">cultureInfo</param>
+        /// <returns>bkgdColor</returns>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // The binding must pass the ListViewItem container itself, not its data item, or this
+            // cast throws.
+            ListViewItem lvi = (ListViewItem)value;
+            
+            //find list view parent
+            ListView lv = ItemsControl.ItemsControlFromItemContainer(lvi) as ListView;
+
+            //determine index of item container
+            int itemContainerIndex = lv.ItemContainerGenerator.IndexFromContainer(lvi);
+
+            // fill item with alternate color based on index parity
+            if ((itemContainerIndex + 1) % 2 == 0)
+            {
+                return Application.Current.FindResource("ListViewItemGreyBkgd");
+            }
+            else
+            {
+                return Brushes.White;                               
+            }
+            
+        }
+
+        /// <summary>
+        /// ConvertBack
+        /// </summary>
+        /// <param name="value">value to convert back</param>
+        /// <param name="targetType">type of value</param>
+        /// <param name="parameter">parameter</param>
+        /// <param name="culture">cultureInfo</param> 
+        /// <returns>null</returns>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // One-way converter; nothing is converted back.
+            return null;
+        }
+
+
+        
+    }
+}
