@@ -1,0 +1,33 @@
+#!/usr/bin/env bash
+# Builds everything (stand-ins, VNC viewer, Viewer libraries, Viewer) and runs all the tests.
+# Prints "Viewer build: N errors" and, last, "N passed, N failed".
+set -uo pipefail
+cd "$(dirname "$0")"
+export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 MONO_IOMAP=all
+fail=0
+
+# Native and managed stand-ins and the VNC viewer
+for mk in stubs/*/Makefile; do
+  [ -f "$mk" ] && { make -s -C "$(dirname "$mk")" || fail=1; }
+done
+for proj in stubs/*/*.csproj 002_SelnevelVNCViewer/*.csproj; do
+  [ -f "$proj" ] || continue
+  dotnet build "$proj" -nologo -v q -clp:ErrorsOnly || fail=1
+done
+
+# The Viewer: not yet complete; its error count is reported, not fatal.
+dotnet build 001_Viewer/Viewer.csproj -nologo -v q -clp:ErrorsOnly > /tmp/viewer-build.log 2>&1
+echo "Viewer build: $(grep -oE 'error [A-Z]+[0-9]+' /tmp/viewer-build.log | wc -l) errors"
+
+# Tests
+passed=0; failed=0
+for proj in tests/*/*.csproj; do
+  [ -f "$proj" ] || continue
+  out=$(dotnet test "$proj" -nologo 2>&1); rc=$?
+  echo "$out" | tail -n 30
+  p=$(echo "$out" | grep -oE 'Passed: +[0-9]+' | grep -oE '[0-9]+' | paste -sd+ | bc); f=$(echo "$out" | grep -oE 'Failed: +[0-9]+' | grep -oE '[0-9]+' | paste -sd+ | bc)
+  passed=$((passed + ${p:-0})); failed=$((failed + ${f:-0}))
+  [ $rc -eq 0 ] || { fail=1; [ "${f:-0}" -eq 0 ] && failed=$((failed + 1)); }
+done
+echo "$passed passed, $failed failed"
+exit $fail
