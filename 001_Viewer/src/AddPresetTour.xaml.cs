@@ -10,9 +10,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using VCM = ViewerCommMngr;
-using VVM = ViewerModel;
-using CSM = Viewer.CameraSettingsMngr;
 using System.Collections.ObjectModel;
 
 namespace Viewer

@@ -18,13 +18,7 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Runtime;
 using System.Globalization;
-using VCM = Selnevel.Communication.VCM; 
-using CSM = Viewer.CameraSettingsManager;
-using VVM = Selnevel.Communication.VVM;
 using Viewer.Interfaces;
-using VPM = Viewer.PluginManager;
-using VDM = Viewer.DataModel;
-using VHV = Selnevel.Communication.HostView;
 
 namespace Viewer
 {
@@ -856,7 +850,7 @@ namespace Viewer
             // manager. Audio counts as supported whenever the XPath descendant::AudioInfo finds a
             // node in the returned document, whatever that node holds.
             bool isAudioSupported = false;
-            XmlDocument opaqueDataDoc = CameraSettingsManager.CSM_CameraSettingsMngr.GetInstance().CheckIfCameraSupportedFeature(ssgId, camId, "<vbc:CameraInfo xmlns:vbc=\"http://www.selnevel.com/ns/networkcamera/VBC\"><vbc:AudioInfo/></vbc:CameraInfo>");
+            XmlDocument opaqueDataDoc = CSM.CSM_CameraSettingsMngr.GetInstance().CheckIfCameraSupportedFeature(ssgId, camId, "<vbc:CameraInfo xmlns:vbc=\"http://www.selnevel.com/ns/networkcamera/VBC\"><vbc:AudioInfo/></vbc:CameraInfo>");
             XmlNode audioNode = opaqueDataDoc.SelectSingleNode("descendant::AudioInfo");
             if (null != audioNode)
             {
@@ -1181,7 +1175,7 @@ namespace Viewer
             // from the camera's current state as reported by the video manager.
             if (!m_result)
             {
-                camState = Selnevel.Communication.VVM.VVM_VideoMngr.GetInstance().GetCurrentState(m_ssgId, m_camId);
+                camState = VVM.VVM_VideoMngr.GetInstance().GetCurrentState(m_ssgId, m_camId);
                 m_loadDoc = this.m_camSettingsMngr.TransformToCameraSettingsInfo(m_ssgId, m_camId, camState);
             }
 

@@ -24,7 +24,6 @@ using VVM;
 using VPM;
 using VLM;
 using CSM;
-using ViewerComm;
 using ViewerHostView;
 using IViewerInterface;
 
@@ -85,7 +84,7 @@ namespace Viewer
                 }
 
                 // Get Video settings from plugin to update Advanced Recording Settings Timing Tab
-                CMN.VWResType videoResolution;
+                VVM.VWResolutionType videoResolution;
                 double videoFPS;
                 // Resolution and frame rate come from the same CameraSettingsInfo node that the
                 // dialog will edit, so the timing tab opens with the plugin's current video
@@ -965,7 +964,7 @@ namespace Viewer
                         if (settingsNode != null)
                         {
                             // Get Video settings from plugin to update Advanced Recording Settings Timing Tab
-                            CMN.VWResType videoResolution;
+                            VVM.VWResolutionType videoResolution;
                             double videoFPS;
                             GetVideoSettingsForAdvanceRecordingSettings(settingsNode, out videoResolution, out videoFPS);
 
@@ -1086,7 +1085,7 @@ namespace Viewer
                             {
                                 SSPluginInstance.Initialise(m_camSettDocForInit.InnerXml, pluginDefaultCamSettings);
                             }
-                            SendPermissionCommandToPlugin(pluginTypePluginSubId.Value, pluginTypePluginSubId.Key, VCM_PermissionType.ViewLiveVideo);
+                            SendPermissionCommandToPlugin(pluginTypePluginSubId.Value, pluginTypePluginSubId.Key, VCM_PermissionType.LiveViewing);
                         }
                         else if (pluginTypePluginSubId.Key == SupportedUiPluginTypes.Controls)
                         {
@@ -1107,7 +1106,7 @@ namespace Viewer
                                 System.Xml.XmlDocument cameraCapabilitiesDoc = CSM_CameraSettingsMngr.GetInstance().CheckIfCameraSupportedFeature(m_ssgId, m_camId, "<vbc:CameraInfo xmlns:vbc=\"http://www.selnevel.com/ns/networkcamera/VBC\"><vbc:MotionInfo><vbc:Motion1/><vbc:Motion2/><vbc:Motion3/><vbc:Motion4/></vbc:MotionInfo></vbc:CameraInfo>");
                                 CSPluginInstance.Initialise(cameraCapabilitiesDoc.InnerXml, pluginDefaultCamSettings);
                             }
-                            SendPermissionCommandToPlugin(pluginTypePluginSubId.Value, pluginTypePluginSubId.Key, VCM_PermissionType.ControlCamera);
+                            SendPermissionCommandToPlugin(pluginTypePluginSubId.Value, pluginTypePluginSubId.Key, VCM_PermissionType.Control);
                         }
                     }
                 }
@@ -1180,12 +1179,12 @@ namespace Viewer
             System.Xml.XmlElement viewLiveVideoElement = null;
             switch (permissionType)
             {
-                case VCM_PermissionType.ViewLiveVideo:
+                case VCM_PermissionType.LiveViewing:
                     {
                         viewLiveVideoElement = document.CreateElement("ViewLiveVideo");
                         break;
                     }
-                case VCM_PermissionType.ControlCamera:
+                case VCM_PermissionType.Control:
                     {
                         viewLiveVideoElement = document.CreateElement("ControlCameras");
                         break;

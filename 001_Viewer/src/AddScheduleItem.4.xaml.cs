@@ -12,7 +12,6 @@ using CSM;
 using System;
 using VCM;
 using Viewer.Interfaces;
-using Viewer.Packages;
 
 using System.Runtime.InteropServices;
 using VVM;
@@ -26,7 +25,6 @@ using System.Xml;
 using System.Windows.Forms.Integration;
 using ViewerHostView;
 using VPM;
-using ViewerComm;
 
 namespace Viewer
 {

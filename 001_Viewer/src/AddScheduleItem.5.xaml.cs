@@ -834,7 +834,7 @@ namespace Viewer
             }
 
             // Log the camera connection errors if any
-            VLM_LogMngr.GetInstance().LogIf(connectionFailedErrors.Length > 0, VLM_LogLevel.VLM_LL_ERROR, "Failed to connect multiple cameras: " + connectionFailedErrors);
+            VLM_LogMngr.GetInstance().LogIf(connectionFailedErrors.Length > 0, VLM_LogLevel.Error, "Failed to connect multiple cameras: " + connectionFailedErrors);
 
             // Figure out if any of the cameras support audio
             m_isAudioSupported = IsAudioSupportedForMulti();
@@ -863,7 +863,7 @@ namespace Viewer
             bool result = m_videoMngr.ConnectToCamera(m_ssgId, m_camId, m_cameraCallback);
             // A failed connection is only logged; the window stays open and waits for status
             // callbacks that may then report the problem.
-            VLM_LogMngr.GetInstance().LogIf(!result, VLM_LogLevel.VLM_LL_ERROR, "Failed to connect to camera (" + m_ssgId + ", " + m_camId + ")");
+            VLM_LogMngr.GetInstance().LogIf(!result, VLM_LogLevel.Error, "Failed to connect to camera (" + m_ssgId + ", " + m_camId + ")");
         }
 
         // Gets the Server Id for the camera
@@ -966,7 +966,7 @@ namespace Viewer
                 // permission is missing, so both checks must pass to keep the controls enabled.
                 m_isCamNotErrorUnlicensedDisabled = m_configMngr.CheckCamBasedOnStatusType(camStatus);
                 //Check if permission settings is valid
-                if (!m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.Video))
+                if (!m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.LiveViewing))
                 {
                     // A camera without Video permission is treated like one in a disabled status.
                     m_isCamNotErrorUnlicensedDisabled = false;
@@ -1319,7 +1319,7 @@ namespace Viewer
                     else
                     {
                         //if one of these parameters are null, then return.
-                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LL_ERROR,"The Edit Schedule dialog was closed while populating the aspect ratio or resolution controls. Ssg ID: " + m_ssgId + " Camera ID: " + m_camId);
+                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error,"The Edit Schedule dialog was closed while populating the aspect ratio or resolution controls. Ssg ID: " + m_ssgId + " Camera ID: " + m_camId);
                         // Missing aspect ratio data is treated as fatal: the error is logged with
                         // both ids and the window is closed.
                         Close();

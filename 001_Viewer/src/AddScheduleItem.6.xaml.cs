@@ -18,9 +18,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml;
-using VVM = VideoViewerMngr;
-using VCM = VideoConfigurationMngr;
-using CSM = CameraSettingsMngr;
 using System.ComponentModel;
 using Viewer.Interfaces;
 using ViewerComm.CMN;
@@ -68,9 +65,9 @@ namespace Viewer
             // clearing branch below.
             VCM.VCM_CameraStatusType status = m_configMngr.GetCameraStatus(sszId, camId);
 
-            if (data.State == VVM.State.UP
+            if (data.State == VVM.State.CONNECTED
                 && status != VCM.VCM_CameraStatusType.ERR_CAMERA_STATUS
-                && status != VCM.VCM_CameraStatusType.ERR_AUTHENTICATION
+                && status != VCM.VCM_CameraStatusType.ErrorUnauthorized
                 && status != VCM.VCM_CameraStatusType.ERR_UNLICENSED)
             {
                 // Set m_isCamNotErrorUnlicensedDisabled to true when all the
@@ -94,7 +91,7 @@ namespace Viewer
                 }
             }
             else if (status == VCM.VCM_CameraStatusType.ERR_CAMERA_STATUS
-                    || status == VCM.VCM_CameraStatusType.ERR_AUTHENTICATION
+                    || status == VCM.VCM_CameraStatusType.ErrorUnauthorized
                     || status == VCM.VCM_CameraStatusType.ERR_UNLICENSED)
             {
                 // Clear the dictionary values 
@@ -471,7 +468,7 @@ namespace Viewer
                 XmlNode contCamSettingsInfoNode = m_advancedRecordingSettingsCache.SelectSingleNode("descendant::Continuous");
                 if (contCamSettingsInfoNode != null)
                 {
-                    CMN.VWResType resolution;
+                    VVM.VWResolutionType resolution;
                     double framerate;
                     GetVideoSettingsForAdvanceRecordingSettings(contCamSettingsInfoNode, out resolution, out framerate);
 
@@ -479,7 +476,7 @@ namespace Viewer
                     // clone is kept so that a cancel can restore the node's original inner XML.
                     XmlNode tempContCamSettingsInfoNode = contCamSettingsInfoNode.Clone();
 
-                    AdvancedRecordingSettings advRecSettings = new AdvancedRecordingSettings(m_ssgId, m_camId, VCM.VCM_RecordingMode.VCM_CONTINUOUS_RECORDING_MODE, string.Empty,
+                    AdvancedRecordingSettings advRecSettings = new AdvancedRecordingSettings(m_ssgId, m_camId, VCM.VCM_RecordingMode.Continuous, string.Empty,
                                                                               m_camSettDocForInit, contCamSettingsInfoNode, resolution, framerate, this);
                     advRecSettings.Icon = this.Icon;
                     advRecSettings.controlRadioButtonNotSpecified.Focus();
@@ -885,7 +882,7 @@ namespace Viewer
 
                     if (camValueNode != null && camValueNode.InnerText.Equals("PresetTour"))
                     {
-                        m_camSettingsMngr.SetValue(m_ssgId, m_camId, VCM.VCM_RecordingMode.VCM_CONTINUOUS_RECORDING_MODE,
+                        m_camSettingsMngr.SetValue(m_ssgId, m_camId, VCM.VCM_RecordingMode.Continuous,
                                                    string.Empty, "SetNotSpecified", "Not specified", string.Empty);
                     }
                 }
@@ -1030,10 +1027,10 @@ namespace Viewer
                     // specified. The info is then overwritten with the manager's resulting
                     // CameraSettings node and sent back to the plugin.
                     UpdatePluginAdvancedRecordingSettingsCache(pluginId, camSettInfoNode);
-                    m_camSettingsMngr.SetValue(m_ssgId, m_camId, VCM.VCM_RecordingMode.VCM_PLUGIN_RECORDING_MODE,
+                    m_camSettingsMngr.SetValue(m_ssgId, m_camId, VCM.VCM_RecordingMode.RecMode_Plugin1,
                                                pluginId.ToString(), "SetNotSpecified", "Not specified",
                                                string.Empty);
-                    XmlNode camSettingsNode = m_camSettingsMngr.GetCameraSettingsNode(m_ssgId, m_camId, VCM.VCM_RecordingMode.VCM_PLUGIN_RECORDING_MODE, pluginId.ToString());
+                    XmlNode camSettingsNode = m_camSettingsMngr.GetCameraSettingsNode(m_ssgId, m_camId, VCM.VCM_RecordingMode.RecMode_Plugin1, pluginId.ToString());
                     camSettInfoNode.InnerXml = camSettingsNode.OuterXml;
                     SetSettingsInPlugin(pluginId, node.OuterXml);
                 }

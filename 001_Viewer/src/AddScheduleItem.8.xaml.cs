@@ -19,10 +19,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Xml;
-using IPlugin = Viewer.Interfaces.IPlugin;
 using Viewer.Interfaces;
 using MessageBox = System.Windows.MessageBox;
-using Viewer.Model;
 
 namespace Viewer
 {
@@ -680,7 +678,7 @@ namespace Viewer
                             case "ViewLiveVideo":
                                 // The raw ref text is passed on. UpdateBasedOnPermission compares
                                 // it with the names of VCM_PermissionType.Control and
-                                // VCM_PermissionType.View.
+                                // VCM_PermissionType.LiveViewing.
                                 this.UpdateBasedOnPermission(permissionRefNode.InnerText);
                                 ViewerUIUtilities.CloseAllChildDialogs(this);
                                 if (messageFlag)
@@ -720,7 +718,7 @@ namespace Viewer
                     EnableDisableAdvancedButtonBasedonPermission();
                     // The View permission command is sent to every plugin recording mode, whatever
                     // the new permission is.
-                    SendPermissionCommandToAllPluginRecModes(VCM.VCM_PermissionType.View);
+                    SendPermissionCommandToAllPluginRecModes(VCM.VCM_PermissionType.LiveViewing);
                 }
             }
         }
@@ -739,9 +737,9 @@ namespace Viewer
             {
                 EnableDisableAdvancedButtonBasedonPermission();
             }
-            else if (string.Equals(permission, VCM.VCM_PermissionType.View.ToString()))
+            else if (string.Equals(permission, VCM.VCM_PermissionType.LiveViewing.ToString()))
             {
-                SendPermissionCommandToAllPluginRecModes(VCM.VCM_PermissionType.View);
+                SendPermissionCommandToAllPluginRecModes(VCM.VCM_PermissionType.LiveViewing);
             }
         }
 
@@ -1050,11 +1048,11 @@ private void SetVideoFormatInMotionComboBox(ComboBox videoFormatCbox, RecModeTyp
         /// <param name="frameRate">
         /// Returns the frame rate
         /// </param>
-        private void GetVideoSettingsForAdvanceRecordingSettings(XmlNode recordingModeInfoNode, out CMN.VWResType resolution, out double frameRate)
+        private void GetVideoSettingsForAdvanceRecordingSettings(XmlNode recordingModeInfoNode, out VVM.VWResolutionType resolution, out double frameRate)
         {
             // The defaults, Unknown and 0, are returned whenever VideoFormat is missing or is
             // anything other than MJPEG, because only MJPEG formats are read further.
-            resolution = CMN.VWResType.Unknown;
+            resolution = VVM.VWResolutionType.Unknown;
             frameRate = 0;
 
             // Get the "VideoFormat"
@@ -1077,28 +1075,28 @@ private void SetVideoFormatInMotionComboBox(ComboBox videoFormatCbox, RecModeTyp
                             switch (resVal)
                             {
                                 case "Low":
-                                    resolution = CMN.VWResType.Low;
+                                    resolution = VVM.VWResolutionType.Low;
                                     break;
                                 case "Medium":
-                                    resolution = CMN.VWResType.Medium;
+                                    resolution = VVM.VWResolutionType.Medium;
                                     break;
                                 case "High":
-                                    resolution = CMN.VWResType.High;
+                                    resolution = VVM.VWResolutionType.HIGH;
                                     break;
                                 case "VeryHigh":
-                                    resolution = CMN.VWResType.VeryHigh;
+                                    resolution = VVM.VWResolutionType.VeryHigh;
                                     break;
                                 case "Res480x270":
-                                    resolution = CMN.VWResType.Res480x270;
+                                    resolution = VVM.VWResolutionType.Res480x270;
                                     break;
                                 case "Res960x540":
-                                    resolution = CMN.VWResType.Res960x540;
+                                    resolution = VVM.VWResolutionType.Res960x540;
                                     break;
                                 case "Res1920x1080":
-                                    resolution = CMN.VWResType.Res1920x1080;
+                                    resolution = VVM.VWResolutionType.Res1920x1080;
                                     break;
                                 default:
-                                    resolution = CMN.VWResType.Unknown;
+                                    resolution = VVM.VWResolutionType.Unknown;
                                     break;
                             }
                         }

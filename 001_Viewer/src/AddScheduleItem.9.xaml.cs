@@ -9,15 +9,9 @@ namespace Viewer
     using System.Timers;
     using System.Windows;
     using System.Windows.Controls;
-    using VCM = ViewerComm.ManageServerCommands;
     using Viewer.Interfaces;
     using System.Xml;
     using System.Windows.Forms;
-    using Utils = Viewer.CommLayer;
-    using single_instance;
-    using CommLayer;
-    using ViewerCommLibrary;
-    using Viewer.CommLayer;
 
     /// <summary>
     /// This class determines whether or not data entry is valid for add/edit schedule item.
@@ -53,7 +47,6 @@ namespace Viewer
             Sensor = 3
         }
 
-        private enum PluginAction { DisableEnablePluginControl, RemovePluginHandler};
         private delegate void ProcessSettingsDelegate(int pluginId, string settings, string cmdName);
     }
 }

@@ -32,9 +32,7 @@ namespace Viewer
 {
     using Viewer.Interfaces;
 
-    using VLM = VLM.VLM_LogMngr;
     using VLL = VLM.VLM_LogLevel;
-    using VPM = VPM.VPM_PluginMngr;
 
     public sealed partial class AddScheduleItem
         : Window, IDisposable, IXmlDataInitializable<XmlNode>, IRecModeDataCollector<VCM.VCM_RecordingModes>, IModalProperty
@@ -130,7 +128,7 @@ namespace Viewer
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<Plugin></Plugin>");
 
-            VPM vpmInstance = VPM.GetInstance();
+            VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
             PluginInfo pluginInfo = new PluginInfo();
 
             // The view is looked up by unified id, and only a camera-based settings host produces
@@ -347,7 +345,7 @@ namespace Viewer
                 (!string.IsNullOrEmpty(m_oldestFrame.OriginalImage.Format)))
             {
                 VideoFrame videoFrame = m_oldestFrame.OriginalImage.Clone();
-                VPM vpmInstance = VPM.GetInstance();
+                VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
                 vpmInstance.GetUnifiedId(m_ssgId, m_currentPluginId, true, PluginTypes.MotionDetection);
                 // The view is looked up with m_currentPluginId as a motion detection view, so that
                 // field must identify the plugin being streamed to.
@@ -369,8 +367,8 @@ namespace Viewer
                 {
                     // Exceptions thrown by the plugin are logged with message and stack trace and
                     // are not rethrown, so a failure on one frame does not escape to the caller.
-                    VLM.GetInstance().Log(VLL.Exception, e.Message);
-                    VLM.GetInstance().Log(VLL.Exception, e.StackTrace);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLL.Exception, e.Message);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLL.Exception, e.StackTrace);
                 }
             }
         }
@@ -407,7 +405,7 @@ namespace Viewer
         /// <param name="pluginSettings">The plugin settings.</param>
         private void SetSettingsInPlugin(int pluginId, string pluginSettings)
         {
-            VPM vpmInstance = VPM.GetInstance();
+            VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
             // The plugin id is mapped to a unified id first, because views are keyed by unified
             // id; views that are not camera-based are ignored.
             int unifiedId = vpmInstance.GetUnifiedId(m_ssgId, pluginId, true, PluginTypes.CameraBasedSettings);
@@ -552,7 +550,7 @@ namespace Viewer
         public string GetPluginSettingsForAdvancedRecording(int pluginId)
         {
             string settings = string.Empty;
-            VPM vpmInstance = VPM.GetInstance();
+            VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
             // Uses the same id-to-unified-id lookup as SetSettingsInPlugin; the settings stay
             // empty if the view is missing or is not camera-based.
             int unifiedId = vpmInstance.GetUnifiedId(m_ssgId, pluginId, true, PluginTypes.CameraBasedSettings);
@@ -576,7 +574,7 @@ namespace Viewer
         public string GetPluginSettingsFromAddInHost(int unifiedId, PluginTypes pluginType)
         {
             string settings = string.Empty;
-            VPM vpmInstance = VPM.GetInstance();
+            VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
             ViewerHostView.AddInHost view = null;
 
             // Only two plugin types are handled; any other type returns the empty string without
@@ -858,7 +856,7 @@ namespace Viewer
                 ListBoxItem lstBoxItem = controlListBoxRecordingTypes.Items[i] as ListBoxItem;
                 if (IsListBoxItemChecked(lstBoxItem))
                 {
-                    VPM vpmInstance = VPM.GetInstance();
+                    VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
                     pluginId = GetPluginIdOfDisplayedTab(lstBoxItem);
                     unifiedId = vpmInstance.GetUnifiedId(m_ssgId, pluginId);
                     pluginType = vpmInstance.GetSupportedUiPluginTypes(m_ssgId, unifiedId, pluginId);
@@ -885,7 +883,7 @@ namespace Viewer
         private bool CheckPluginsVideoFormat()
         {
             ListBoxItem item = null;
-            VPM vpmInstance = VPM.GetInstance();
+            VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
             int pluginId = -1;
             int unifiedId = -1;
             string settings = string.Empty;
@@ -982,7 +980,7 @@ namespace Viewer
             }
             else    // plugin tab
             {
-                VPM vpmInstance = VPM.GetInstance();
+                VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
                 ListBoxItem item = controlListBoxRecordingTypes.Items[lstBoxIdx] as ListBoxItem;
                 int pluginId = GetPluginIdOfDisplayedTab(item);
                 int unifiedId = vpmInstance.GetUnifiedId(m_ssgId, pluginId);

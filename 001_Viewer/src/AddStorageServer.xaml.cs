@@ -162,15 +162,15 @@ namespace Viewer
                     // m_server is what Update submits, and m_error is reset so a code left from an
                     // earlier attempt cannot be mistaken for this one's.
                     this.m_server = server;
-                    this.m_error = VCM.VCM_ProtocolError.PROTOCOL_NONE;
+                    this.m_error = VCM.VCM_ProtocolError.VCM_NO_ERROR;
 
                     // Either a false return or any protocol error recorded in m_error counts as
                     // failure; for example, a callback returning true with m_error set to
                     // PROTOCOL_NOT_AUTHORIZED still shows the user-name-or-password message.
                     if (!this.m_configUpdateController.UpdateEventCallback(this, null) ||
-                        VCM.VCM_ProtocolError.PROTOCOL_NONE != this.m_error)
+                        VCM.VCM_ProtocolError.VCM_NO_ERROR != this.m_error)
                     {   // if (!this.m_configUpdateController.UpdateEventCallback(this, null) ||
-                        // VCM.VCM_ProtocolError.PROTOCOL_NONE != this.m_error)
+                        // VCM.VCM_ProtocolError.VCM_NO_ERROR != this.m_error)
                         warningMsg = (string)Application.Current.FindResource("MsgUnexpectedError");
 
                         showMsgAndQuit = true;
@@ -185,7 +185,7 @@ namespace Viewer
                             case VCM.VCM_ProtocolError.PROTOCOL_ALREADY_CONNECTED:
                             case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_CANNOT_CONNECT_SERVER:
                             case VCM.VCM_ProtocolError.PROTOCOL_DEVICE_COUNT_EXCEEDED: warningMsg = string.Format((string)Application.Current.FindResource("MsgCannotEstablishedWhenAddingSS"), this.controlTextBoxHostNameorIP.Text); break;
-                            case VCM.VCM_ProtocolError.PROTOCOL_NOT_AUTHORIZED: warningMsg = string.Format((string)Application.Current.FindResource("MsgIncorrectUserNameOrPassWord"), this.controlTextBoxHostNameorIP.Text); break;
+                            case VCM.VCM_ProtocolError.HttpAuthenticationFailure: warningMsg = string.Format((string)Application.Current.FindResource("MsgIncorrectUserNameOrPassWord"), this.controlTextBoxHostNameorIP.Text); break;
                             case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_DUPLICATE_SERVER: warningMsg = (string)Application.Current.FindResource("MsgStorageServerAlreadyAdded"); break;
                             case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_USED_DIFFERENT_PROFILE: warningMsg = (string)Application.Current.FindResource("MsgStorageServerInAnotherGroup"); break;
                             case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_CANNOT_ADD_SERVER:
@@ -425,7 +425,7 @@ namespace Viewer
         /// <summary>
         /// PROTOCOL_NONE means no error; it is reset before each submission.
         /// </summary>
-        private VCM.VCM_ProtocolError m_error = VCM.VCM_ProtocolError.PROTOCOL_NONE;
+        private VCM.VCM_ProtocolError m_error = VCM.VCM_ProtocolError.VCM_NO_ERROR;
         private Viewer.Interfaces.IConfigUpdateController m_configUpdateController;
         private Viewer.Interfaces.IConfigRootParentWindow m_rootParentWindow;
         private XmlDocument m_docConfig;

@@ -2,9 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using DM = ViewerDM;
-using VVM = ViewerVM;
-using VCM = ViewerCM;
 
 namespace Viewer
 {

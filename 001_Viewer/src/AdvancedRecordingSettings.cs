@@ -16,7 +16,6 @@ using System.Xml;
 using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Input;
-using PanelPresetSettings;
 using System.Collections.Generic;
 using System.Windows.Automation.Peers;
 
@@ -186,7 +185,7 @@ namespace Viewer
         /// <param name="ssgId">ServerSiteGroup Id</param>
         /// <param name="camId">Camera Id</param>
         public AdvancedRecordingSettings(string ssgId, string camId, VCM.VCM_RecordingMode mode, string recModeId,
-            XmlDocument camSettingsInit, XmlNode recordingNode, CMN.VWResType resolution, double frameRate, AddScheduleItem owner)
+            XmlDocument camSettingsInit, XmlNode recordingNode, VVM.VWResolutionType resolution, double frameRate, AddScheduleItem owner)
         {
             // With an empty id the constructor returns before InitializeComponent, leaving the
             // window without its controls.
@@ -405,9 +404,9 @@ namespace Viewer
                 VCM.VCM_ConfigMngr cfgMngr = VCM.VCM_ConfigMngr.GetInstance();
 
                 bool isCameraControlAuthorized = cfgMngr.HasPermissionForCamera(m_ssgId, m_camId,
-                    VCM.VCM_PermissionType.ControlCameras);
+                    VCM.VCM_PermissionType.Control);
                 bool canViewLiveVideo = cfgMngr.HasPermissionForCamera(m_ssgId, m_camId,
-                    VCM.VCM_PermissionType.ViewLiveVideo);
+                    VCM.VCM_PermissionType.LiveViewing);
                 controlGroupBoxCameraAngle.IsEnabled = canViewLiveVideo && isCameraControlAuthorized;
             }
         }
@@ -415,13 +414,13 @@ namespace Viewer
         /// <summary>This method inits a video window</summary>
         /// <param name="resolution">Resolution beign viewed</param>
         /// <param name="frameRate">frameRate is of type double.</param>
-        private void InitVideo(CMN.VWResType resolution, double frameRate)
+        private void InitVideo(VVM.VWResolutionType resolution, double frameRate)
         {
             // A failed connection is only logged. The preview window is still built, so the layout
             // and later code that uses m_vw keep working.
             if (!m_videoMngr.ConnectToCamera(m_ssgId, m_camId, m_cameraCallback))
             {
-                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.ERROR,
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error,
                         "Failed to connect to camera (" + m_ssgId + ", " + m_camId + ")");
             }
 
@@ -433,7 +432,7 @@ namespace Viewer
             {
                 // Check if camera is authorized; if so then take control immediately
                 if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId,
-                        VCM.VCM_PermissionType.ControlCameras))
+                        VCM.VCM_PermissionType.Control))
                 {
                     m_videoMngr.GetCameraControl25(m_ssgId, m_camId);
                     // No position radio button is checked yet at this point, so the slider is not
@@ -1136,7 +1135,7 @@ namespace Viewer
                 // Check if video connection established; if so, take control
                 if (data.State == VVM.State.CONTROL)
                 {
-                    if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.ControlCameras))
+                    if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control))
                     {
                         m_videoMngr.GetCameraControl25(m_ssgId, m_camId);
                     }

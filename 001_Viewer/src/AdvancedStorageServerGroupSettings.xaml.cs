@@ -874,7 +874,7 @@ namespace Viewer
             // Without backup permission the tab is hidden rather than disabled, and Hidden still
             // reserves its header space; nothing here makes it visible again, so it stays hidden
             // after switching to a group that has the permission.
-            if (!m_configMngr.HasPermission(m_ssgId, VCM.VCM_PermissionType.PERMISSION_BACKUP))
+            if (!m_configMngr.HasPermission(m_ssgId, VCM.VCM_PermissionType.BackupSchedules))
             {
                 controlTabItemBackup.Visibility = Visibility.Hidden;
             }
@@ -1292,7 +1292,7 @@ namespace Viewer
                             Collection<string> connectedSsgIds = SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
                             // This permission is checked across all connected group ids, not only
                             // m_ssgId.
-                            if (configMngr.HasPermission(connectedSsgIds, VCM.VCM_PermissionType.PERMISSION_REMOVE_PLUGIN))
+                            if (configMngr.HasPermission(connectedSsgIds, VCM.VCM_PermissionType.AddRemovePlugins))
                             {
                                 controlButtonRemove001.IsEnabled = true;
                                 controlButtonUpdate.IsEnabled = true;
@@ -1810,7 +1810,7 @@ namespace Viewer
                 case VPM.VPM_PluginLoadErr.PLUGIN_LOAD_ERR_INTERNAL_ERROR:
                     message = Application.Current.FindResource("MsgPluginInternalError").ToString();
                     break;
-                case VPM.VPM_PluginLoadErr.PLUGIN_LOAD_ERR_ALREADY_LOADED:
+                case VPM.VPM_PluginLoadErr.ErrPluginAlreadyLoaded:
                     message = Application.Current.FindResource("MsgPluginAlreadyloaded").ToString();
                     break;
                 case VPM.VPM_PluginLoadErr.PLUGIN_LOAD_ERR_MANIFEST_NOTFOUND:
@@ -1864,7 +1864,7 @@ namespace Viewer
             // the install mapping; codes not listed return an empty string.
             switch (err)
             {
-                case VPM.VPM_PluginLoadErr.PLUGIN_LOAD_ERR_ASSEMBLY_INFORMATION_MISMATCH:
+                case VPM.VPM_PluginLoadErr.ErrPluginManifestDoNotMatch:
                     message = Application.Current.FindResource("stringErrorMsgPluginMismatchedAssemblyInformation") as string;
                     break;
                 case VPM.VPM_PluginLoadErr.PLUGIN_LOAD_ERR_MANIFEST_NOTFOUND:
@@ -2176,7 +2176,7 @@ namespace Viewer
                         {
                             VCM.VCM_ConfigMngr configMngr = VCM.VCM_ConfigMngr.GetInstance();
                             Collection<string> connectedSsgIds = SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
-                            if (configMngr.HasPermission(connectedSsgIds, VCM.VCM_PermissionType.PERMISSION_REMOVE_PLUGIN))
+                            if (configMngr.HasPermission(connectedSsgIds, VCM.VCM_PermissionType.AddRemovePlugins))
                             {
                                 controlButtonRemove001.IsEnabled = true;
                                 controlButtonUpdate.IsEnabled = true;

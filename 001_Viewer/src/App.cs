@@ -30,7 +30,6 @@ using VVM;
 
 using System.Threading;
 using ViewerComm.CMN;
-using ViewerModel;
 
 using ViewerAPI;
 
@@ -89,7 +88,7 @@ namespace Viewer
 				}
 				catch (UnauthorizedAccessException UnauthorizedDirEx)
 				{
-					VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_ERROR, "Cannot Create Local Application Data\n" + UnauthorizedDirEx.TargetSite.ToString());
+					VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, "Cannot Create Local Application Data\n" + UnauthorizedDirEx.TargetSite.ToString());
 				}
 			}
 
@@ -150,8 +149,8 @@ namespace Viewer
                     // Each video-manager limit comes from the viewer settings and is applied once
                     // at construction; later setting changes are not picked up here.
                     m_videoMngr.SetLogTimeInterval(m_viewSetDataProvider.GetIndividualSetting(keyWords.INTERVAL_FOR_PERFORMANCE_MEASUREMENT));
-                    m_videoMngr.SetLiveFrameRate(m_viewSetDataProvider.GetIndividualSetting(keyWords.RECEIVING_FRAME_RATE));
-                    m_videoMngr.AutoAdjustEnabled(m_viewSetDataProvider.GetIndividualSetting(keyWords.AUTO_ADJUST_ENABLED));
+                    m_videoMngr.SetLiveFrameRate(m_viewSetDataProvider.GetIndividualSetting(keyWords.CONFIG_VIDEO_FRAMERATE));
+                    m_videoMngr.AutoAdjustEnabled(m_viewSetDataProvider.GetIndividualSetting(keyWords.CONFIG_AUTO_ADJUST_FRAMERATE_RESOLUTION));
                     m_videoMngr.SetMemoryPercentThreshold(m_viewSetDataProvider.GetIndividualSetting(keyWords.VIEWER_MEMORY_USAGE_THRESHOLD));
                     m_videoMngr.SetDecoderWithMemoryLimit(m_viewSetDataProvider.GetIndividualSetting(keyWords.DECODER_OPTIMAL_MEM_USED));
                     m_videoMngr.SetVideoBufferUseThreshold(m_viewSetDataProvider.GetIndividualSetting(keyWords.VIDEO_BUFFER_USE_THRESHOLD));
@@ -175,7 +174,7 @@ namespace Viewer
 		public void LaunchMainWindow()
 		{
 			//Viewer is initialized from NVR, set fullscreen mode
-			if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.FROM_NVR)
+			if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.True)
 			{
 				m_cmdInterpreter.SetCMDOptionFullScreen(true);
 			}
@@ -261,12 +260,12 @@ namespace Viewer
 				}
 				else
 				{
-					m_logMngr.Log(VLM.VLM_LogLevel.LOG_ERROR, "The Viewer API service cannot be started. Another process is currently using the desired port number. Please specify different port number and restart the Viewer application if you wish to use this service. You can still connect to Storage Server Group without this service.");
+					m_logMngr.Log(VLM.VLM_LogLevel.Error, "The Viewer API service cannot be started. Another process is currently using the desired port number. Please specify different port number and restart the Viewer application if you wish to use this service. You can still connect to Storage Server Group without this service.");
 				}
 			}
 			catch
 			{
-				m_logMngr.Log(VLM.VLM_LogLevel.LOG_ERROR, "The Viewer API service cannot be started. Please check the settings and restart the Viewer application if you wish to use this service. You can still connect to Storage Server Group without this service.");
+				m_logMngr.Log(VLM.VLM_LogLevel.Error, "The Viewer API service cannot be started. Please check the settings and restart the Viewer application if you wish to use this service. You can still connect to Storage Server Group without this service.");
 			}
 		}
 
@@ -470,8 +469,8 @@ namespace Viewer
 					}
 					catch (NullReferenceException nreEx)
 					{
-						VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_ERROR, nreEx.Message);
-						VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_ERROR, nreEx.StackTrace);
+						VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, nreEx.Message);
+						VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, nreEx.StackTrace);
 					}
 				} while (retryNumber < 100);
 

@@ -704,7 +704,7 @@ namespace Viewer
                     }
                     else //Playback mode.
                     {
-                        bool hasPerm = HasPermission(vwObjs, VCM_PermissionType.PlaybackAudio);
+                        bool hasPerm = HasPermission(vwObjs, VCM_PermissionType.PlayRecordedAudio);
                         StopListenToAudio();
                         // In playback, permission alone decides whether listening is available.
                         // The microphone stays unavailable because tempAudioRx stays false.

@@ -7,9 +7,8 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using EVT = ViewerModel.Common.EVT;
 using System.Collections.ObjectModel;
-using CMN = ViewerModel.Common;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -491,9 +490,9 @@ namespace Viewer
 
                                 // A State of 1 starts a recording and a State of 0 stops it. Any
                                 // other event type is ignored.
-                                if ((evtCurr.Type == EVT.EventType.RecordingEvent) && (evtCurr.State == 1))
+                                if ((evtCurr.Type == EVT.EventType.Recording) && (evtCurr.State == 1))
                                     AnalyzeRecordingStartedEvent(evtCurr, evtNext);
-                                else if ((evtCurr.Type == EVT.EventType.RecordingEvent) && (evtCurr.State == 0))
+                                else if ((evtCurr.Type == EVT.EventType.Recording) && (evtCurr.State == 0))
                                     AnalyzeRecordingStoppedEvent(evtPrev, evtCurr);
                                 else if (evtCurr.Type == EVT.EventType.RecordingContinueEvent)
                                     AnalyzeRecordingContinueEvent(evtPrev, evtCurr, evtNext);

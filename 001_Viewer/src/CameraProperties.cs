@@ -223,7 +223,7 @@ namespace Viewer
         private double GetPreviewTabFrameRate()
         {
             double frameRate = 0;
-            string frameRateFromSettings = CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.liveVFR);
+            string frameRateFromSettings = CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.CONFIG_VIDEO_FRAMERATE);
             if (!string.IsNullOrEmpty(frameRateFromSettings))
             {
                 // A failed parse leaves frameRate at 0, which the check below turns into the
@@ -533,10 +533,10 @@ namespace Viewer
                     camSvrNode.SelectSingleNode("SSL").InnerText = "false";
                     isSSL = false;
                 }
-                VCM_ProtocolError error = VCM_ProtocolError.VCM_PROTERR_NO_ERROR;
+                VCM_ProtocolError error = VCM_ProtocolError.VCM_NO_ERROR;
                 // Success requires both a true return and no protocol error; either one failing
                 // counts as a failure.
-                if (!(m_configMngr.ModifyConfig(m_ssgId, camSvrNode, ref error) && error == VCM_ProtocolError.VCM_PROTERR_NO_ERROR))
+                if (!(m_configMngr.ModifyConfig(m_ssgId, camSvrNode, ref error) && error == VCM_ProtocolError.VCM_NO_ERROR))
                 {
                     m_isModifyCameraServerNeeded = true;
                     ViewerUIUtilities.DisplayError(error);
@@ -678,7 +678,7 @@ namespace Viewer
                         m_isModifyCameraServerSuccessful = false;
                         m_modifySensorSuccessfulCount = 0;
 
-                        if (type == VCM_UpdateType.VCM_UPDTYPE_REMOVE_CAMERASERVER)
+                        if (type == VCM_UpdateType.CAM_SERVER_REMOVED)
                         {
                             // Only marks the deletion; OnOkClick reports it when the user presses
                             // OK.
@@ -688,7 +688,7 @@ namespace Viewer
                         {
                             switch (type)
                             {
-                                case VCM_UpdateType.VCM_UPDTYPE_MOD_CAMERA_SUCCESS:
+                                case VCM_UpdateType.CameraConfig:
                                     m_isModifyCameraSuccessful = true;
                                     break;
                                 case VCM_UpdateType.VCM_UPDTYPE_DISABLE_CAMERASERVER:
@@ -703,7 +703,7 @@ namespace Viewer
                             {
 
                                 ((App)App.Current).NotifyCameraPropertiesChange();
-                                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LOGLEVEL_TRACE, "Updated camera properties: " + camServerId);
+                                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LL_TRACE, "Updated camera properties: " + camServerId);
                             }
 
                             this.Title = string.Format((string)App.Current.FindResource("stringMsgCameraProperties"), this.controlTextBoxCamName.Text);
@@ -800,8 +800,8 @@ namespace Viewer
             {
                 switch (updateType)
                 {
-                    case VCM_UpdateType.VCM_UPDTYPE_PERMISSION_ADD_TO_GROUP:
-                    case VCM_UpdateType.VCM_UPDTYPE_PERMISSION_REMOVE_FROM_GROUP:
+                    case VCM_UpdateType.AddedToGroup:
+                    case VCM_UpdateType.CAM_GROUP_CONTROL_PERMISSION_REMOVED:
                         // The loop only finds an EditCamera entry and takes no action on it.
                         foreach (XmlNode node in permissionRefNodes)
                         {

@@ -258,7 +258,7 @@ namespace Viewer
             // On strips that are not special, the item keeps whatever enabled state it had.
             if (m_isSpecial) //If CameraSchedule is for Recording Schedule
             {
-                if (!VCM.VCM_ConfigMngr.GetInstance().HasPermission(m_ssgId, VCM_PermissionType.RecordingScheduleManage))
+                if (!VCM.VCM_ConfigMngr.GetInstance().HasPermission(m_ssgId, VCM_PermissionType.VCM_PermissionScheduleItem))
                 {
                     controlMenuItemAddScheduleItem.IsEnabled = false;
                 }

@@ -18,6 +18,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Xml;
 using ST  = System.Threading;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -497,8 +498,8 @@ namespace Viewer
         private void CreateParentPermissions()
         {
             m_parentPermissionsForCameras = new Collection<VCM.VCM_PermissionType>();
-            m_parentPermissionsForCameras.Add(VCM.VCM_PermissionType.VCM_PERM_VR_CAM_USE);
-            m_parentPermissionsForCameras.Add(VCM.VCM_PermissionType.VCM_PERM_VR_CAM_USE_TAG_SEARCH);
+            m_parentPermissionsForCameras.Add(VCM.VCM_PermissionType.LiveViewing);
+            m_parentPermissionsForCameras.Add(VCM.VCM_PermissionType.PlaybackVideo);
         }
 
         /// <summary>
@@ -547,7 +548,7 @@ namespace Viewer
                     retVw.Position = position;
                     retVw.Mode = CMN.VWMode.Normal;
                     retVw.TimeCode = DateTime.Now;
-                    retVw.VideoFormat = CMN.VideoFormatType.MainStream;
+                    retVw.VideoFormat = VVM.VideoFormatType.MainStream;
                     retVw.Resolution = VVM.VWResolutionType.Top;
 
                     string sHost = string.Empty;
@@ -659,7 +660,7 @@ namespace Viewer
 
             LayoutUIMngr layoutUIMngr = ViewerUIUtilities.GetCurMainWindow().LytUIMngr;
             //Refresh the status bar for Total number of cameras in bottom
-            layoutUIMngr.RefreshStatusBarCallback(CMN.StatusBarItem.VWCount);
+            layoutUIMngr.RefreshStatusBarCallback(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
             // Refresh number of selected in cameras bottom toolbar
             layoutUIMngr.RefreshStatusBarCallback(CMN.StatusBarItem.VWSelCount);
 
@@ -959,7 +960,7 @@ namespace Viewer
                 layoutUIMgr.AddToLayoutCamList(lytvw.SsgID + lytvw.CameraID);
 
                 // Refresh the status bar for Total number of cameras in bottom
-                layoutUIMgr.RefreshStatusBarCallback(CMN.StatusBarItem.VWCount);
+                layoutUIMgr.RefreshStatusBarCallback(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
                  
                 // Refresh number of selected in cameras bottom toolbar
                 layoutUIMgr.RefreshStatusBarCallback(CMN.StatusBarItem.VWSelCount);
@@ -2545,7 +2546,7 @@ namespace Viewer
                 string groupId = item.GroupId;
                 if (camId != null && groupId != null
                     && VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(groupId,
-                    camId, VCM.VCM_PermissionType.VCM_PERM_VR_CAM_USE))
+                    camId, VCM.VCM_PermissionType.LiveViewing))
                 {
                     return true;
                 }
@@ -2655,13 +2656,13 @@ namespace Viewer
         {
             if (this.m_camCollection != null && this.m_camCollection.View != null)
             {
-                if (   type == VCM.VCM_UpdateType.VCM_UPDATE_VR_CAM_ADD
-                    || type == VCM.VCM_UpdateType.VCM_UPDATE_VR_CAM_REMOVE
+                if (   type == VCM.VCM_UpdateType.AddCamera
+                    || type == VCM.VCM_UpdateType.DeleteCamera
                     || type == VCM.VCM_UpdateType.VCM_UPDATE_INIT_VR_CAMS
                     || type == VCM.VCM_UpdateType.VCM_UPDATE_VR_CAM
                     || type == VCM.VCM_UpdateType.VCM_UPDATE_VR_CAM_ENABLED
                     || type == VCM.VCM_UpdateType.VCM_UPDATE_VR_CAM_NOT_LICENSED
-                    || type == VCM.VCM_UpdateType.VCM_UPDATE_CAM)
+                    || type == VCM.VCM_UpdateType.CameraConfig)
                 {
                     // Config callbacks can come from another thread, so the refresh is marshalled
                     // to the UI dispatcher.
@@ -2680,13 +2681,13 @@ namespace Viewer
         {
             if (this.m_camCollection != null && this.m_camCollection.View != null)
             {
-                if (camStatus == VCM.VCM_CameraStatusType.VCM_CAM_STATUS_DISABLED
-                    || camStatus == VCM.VCM_CameraStatusType.VCM_CAM_STATUS_RECORDING
-                    || camStatus == VCM.VCM_CameraStatusType.VCM_CAM_STATUS_MONITORING
-                    || camStatus == VCM.VCM_CameraStatusType.VCM_CAM_STATUS_STARTING
-                    || camStatus == VCM.VCM_CameraStatusType.VCM_CAM_STATUS_IDLE
-                    || camStatus == VCM.VCM_CameraStatusType.VCM_CAM_STATUS_ERROR
-                    || camStatus == VCM.VCM_CameraStatusType.VCM_CAM_STATUS_NOT_LICENSED)
+                if (camStatus == VCM.VCM_CameraStatusType.Disabled
+                    || camStatus == VCM.VCM_CameraStatusType.StatusRecording
+                    || camStatus == VCM.VCM_CameraStatusType.StatusMonitoring
+                    || camStatus == VCM.VCM_CameraStatusType.CAMERA_STARTING
+                    || camStatus == VCM.VCM_CameraStatusType.StatusIdle
+                    || camStatus == VCM.VCM_CameraStatusType.ERR_CAMERA_STATUS
+                    || camStatus == VCM.VCM_CameraStatusType.ERR_UNLICENSED)
                 {
                     this.CameraCollectionRefresh();
                 }
@@ -2745,9 +2746,9 @@ namespace Viewer
                     case VCM.VCM_UpdateType.VCM_UPDATE_VR_CAM_USE_TAG_SEARCH:
                         foreach (XmlNode permissionRef in permissionRefNodes)
                         {
-                            if (string.Equals(permissionRef.InnerText, VCM.VCM_PermissionType.VCM_PERM_VR_CAM_PROPERTIES.ToString()))
+                            if (string.Equals(permissionRef.InnerText, VCM.VCM_PermissionType.VCM_PERM_EDITCAMERA.ToString()))
                             {
-                                this.EnableDisableContextMenuItems(VCM.VCM_PermissionType.VCM_PERM_VR_CAM_PROPERTIES);
+                                this.EnableDisableContextMenuItems(VCM.VCM_PermissionType.VCM_PERM_EDITCAMERA);
                             }
                         }
                         break;

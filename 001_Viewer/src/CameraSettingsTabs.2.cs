@@ -1,12 +1,8 @@
 using System;
-using System.CodeDom.Compiler;
-using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Viewer.Resources;
-using ViewerDataTypes;
-using VCDataTypeUtilities;
 using System.Linq;
 
 using System.Collections.Generic;
@@ -324,19 +320,5 @@ namespace Viewer
             return countStatus;
         }
 
-        #region IComponentConnector Members
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (true == _contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            Uri resourceLocater = new Uri("/Viewer;component/config/camerasettingstabs.xaml", UriKind.Relative);
-            Application.LoadComponent(this, resourceLocater);
-        }
-        #endregion
     }
 }

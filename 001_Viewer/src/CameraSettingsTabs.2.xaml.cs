@@ -5,9 +5,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using Viewer.ViewerErrorHandling;
-using Viewer.ViewerModels;
-using vc;
 
 namespace Viewer
 {

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using VVM;
 using CSM;
-using IViewerCtrl;
 
 
 

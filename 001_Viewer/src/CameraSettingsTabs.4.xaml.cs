@@ -534,7 +534,7 @@ namespace Viewer
         private void EnableDisableTabsFromPermission()
         {
             // One PTZ permission gates the image, focus/speed, output and plugin panels together.
-            bool bHasPermission = this.m_configMgr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.VCM_PermissionType_PTZ);
+            bool bHasPermission = this.m_configMgr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control);
 
             controlStackPanelImageAdj.IsEnabled = bHasPermission;
             controlStackPanelFocusAndSpeed.IsEnabled = bHasPermission;
@@ -1013,7 +1013,7 @@ namespace Viewer
             XmlNode recModes = null;
             XmlNode CamSettingsInfoNode = null;
 
-            if (m_recMode == VCM.VCM_RecordingMode.VCM_RecordingMode_Continuous)
+            if (m_recMode == VCM.VCM_RecordingMode.Continuous)
             {
                 // The Continuous branch checks RecordingModesCache for null, but the other branch
                 // uses the cache without that check.
@@ -1051,7 +1051,7 @@ namespace Viewer
             XmlNode recModes = null;
             XmlNode CamSettingsInfoNode = null;
 
-            if (m_recMode == VCM.VCM_RecordingMode.VCM_RecordingMode_Continuous)
+            if (m_recMode == VCM.VCM_RecordingMode.Continuous)
             {
                 recModes = m_camSettingsMngr.RecordingModesCache;
                 if (recModes != null)

@@ -8,26 +8,8 @@ namespace Viewer
     using System.Windows.Input;
     using System.Collections.ObjectModel;
     using System.Xml;
-    using Vcc = Common.Constants.ControlConstants;
-    using Ccuu = CCUI.CCUI_CameraControlUIUtilities.CameraControlUIUtilities;
-    using Ccup = CCUI.CCUI_CameraControlUIParams.CameraControlUIParams;
     using Vcm = VCM.VCM_ConfigMngr;
-    using Vsm = VSM.VSM_ScenarioMngr;
-    using Vpm = VPM.VPM_PresetMngr;
-    using Vtm = VTM.VTM_PresetTourMngr;
-    using Tcc = CCI.CCI_CanvasController;
-    using Csm = CSM.CSM_CameraSettingsMngr;
     using Vvm = VVM.VVM_VideoMngr;
-    using RCUtilityDLL;
-    using SIPDescriptorDLL;
-    using PEF = PEF.PEF;
-    using CCI = CCI.CCI_CanvasController;
-    using SSC = SSC.SSC_SSGCommMngr;
-    using SCC = SCC.SCC_SscMngr;
-    using Common;
-    using PluginManagementInterface;
-    using ViewerPluginInterface;
-    using VAM = VAM.VAM_AudioMngr;
 
     public sealed partial class CameraSettingsTabs : System.Windows.Controls.TabControl
     {
@@ -108,7 +90,7 @@ namespace Viewer
             bool isViewerPlugin = CMD.CMD_Interpreter.GetInstance().CMDOptions.ViewerPlugin;
             if (isViewerPlugin)
             {
-                Collection<string> camConnectedSSg = SSC.GetInstance().GetConnectedSsgIds();
+                Collection<string> camConnectedSSg = SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
                 string ssgId;
                 bool isAdmin = false;
                 // The plugin tab is shown if the user is an Administrator on at least one
@@ -118,7 +100,7 @@ namespace Viewer
                 {
                     ssgId = camConnectedSSg[index];
                     XmlNode ssgConfigNode = Vcm.GetInstance().GetSsgConfigNode(ssgId);
-                    string userName = SSC.GetInstance().GetSSGUser(ssgId);
+                    string userName = SSC.SSC_SSGCommMngr.GetInstance().GetSSGUser(ssgId);
                     // The user name is wrapped in the XPath quote character it does not contain,
                     // so a name with an apostrophe still forms a valid literal. A name containing
                     // both kinds of quote would still break the expression.

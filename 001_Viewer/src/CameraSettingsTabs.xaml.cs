@@ -4,10 +4,6 @@ using System.Xml;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
-using VVM = VideoViewerModel;
-using VCM = VideoViewerComm;
-using CSM = CommServiceManager;
-using VPM = Viewer.ViewerPluginMngr;
 
 namespace Viewer
 {

@@ -41,16 +41,16 @@ namespace Viewer
                 if (String.Compare(cameraStatusText, VCM_CameraStatusType.StatusIdle.ToString()) == 0)
                     cameraStatusText = System.Windows.Application.Current.FindResource(resourceStringStatusIdle).ToString();
 
-                if (String.Compare(cameraStatusText, VCM_CameraStatusType.StatusDisabled.ToString()) == 0)
+                if (String.Compare(cameraStatusText, VCM_CameraStatusType.Disabled.ToString()) == 0)
                     cameraStatusText = System.Windows.Application.Current.FindResource(resourceStringStatusDisabled).ToString();
 
-                if (String.Compare(cameraStatusText, VCM_CameraStatusType.StatusError.ToString()) == 0)
+                if (String.Compare(cameraStatusText, VCM_CameraStatusType.ERR_CAMERA_STATUS.ToString()) == 0)
                     cameraStatusText = System.Windows.Application.Current.FindResource(resourceStringStatusError).ToString();
 
-                if (String.Compare(cameraStatusText, VCM_CameraStatusType.StatusUnlicensed.ToString()) == 0)
+                if (String.Compare(cameraStatusText, VCM_CameraStatusType.ERR_UNLICENSED.ToString()) == 0)
                     cameraStatusText = System.Windows.Application.Current.FindResource(resourceStringStatusUnlicensed).ToString();
 
-                // StatusUpgrading is shown with the same text as StatusError.
+                // StatusUpgrading is shown with the same text as ERR_CAMERA_STATUS.
                 if (String.Compare(cameraStatusText, VCM_CameraStatusType.StatusUpgrading.ToString()) == 0)
                     cameraStatusText = System.Windows.Application.Current.FindResource(resourceStringStatusError).ToString();
 

@@ -1,6 +1,5 @@
 using System; 
 using System.Windows;
-using VVM = VideoViewManager;
 
 namespace Viewer
 {

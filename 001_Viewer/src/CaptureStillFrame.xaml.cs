@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
-using VCM = vc.VCM;
 
 using VLM;
 using Viewer.Interfaces;
@@ -392,7 +391,7 @@ namespace Viewer
                 }
                 else
                 {
-                    VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.eError, __MODULE_NAME__, ex.Message);
+                    VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.Error, __MODULE_NAME__, ex.Message);
                 }
             }
             finally

@@ -12,7 +12,6 @@ using System.Drawing;
 using System.Security.Cryptography;
 using System.Windows.Threading;
 using Viewer;
-using vc;
 
 namespace Viewer
 {

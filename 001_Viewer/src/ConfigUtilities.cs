@@ -59,7 +59,7 @@ namespace Viewer
                 InitializeResolutionStringsMap();
             }
 
-            VWResolutionType retRes = VWResolutionType.VWResolution_NULL;
+            VWResolutionType retRes = VWResolutionType.Unknown;
 
             if (!string.IsNullOrEmpty(idStr))
             {
@@ -105,7 +105,7 @@ namespace Viewer
                 = VWResolutionType.VWResolution_160x120;
 
             m_resolutionStringsMap[Application.Current.FindResource("strMenuItems320x240InVideoWindow").ToString()]
-                = VWResolutionType.VWResolution_320x240;
+                = VWResolutionType.VR_VWR_320x240;
 
             m_resolutionStringsMap[Application.Current.FindResource("strMenuItems640x480InVideoWindow").ToString()]
                 = VWResolutionType.VWResolution_640x480;
@@ -123,13 +123,13 @@ namespace Viewer
                 = VWResolutionType.VWResolution_1280x720;
 
             m_resolutionStringsMap[Application.Current.FindResource("strMenuItems480x270InVideoWindow").ToString()]
-                = VWResolutionType.VWResolution_480x270;
+                = VWResolutionType.Res480x270;
 
             m_resolutionStringsMap[Application.Current.FindResource("strMenuItems960x540InVideoWindow").ToString()]
-                = VWResolutionType.VWResolution_960x540;
+                = VWResolutionType.Res960x540;
 
             m_resolutionStringsMap[Application.Current.FindResource("strMenuItems1920x1080InVideoWindow").ToString()]
-                = VWResolutionType.VWResolution_1920x1080;
+                = VWResolutionType.Res1920x1080;
         }
 
         /// <summary>

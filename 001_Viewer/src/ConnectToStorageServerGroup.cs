@@ -11,7 +11,6 @@ namespace Viewer
 
     using Viewer.Interfaces;
 
-    using ViewerComm;
     using ViewerComm.CMN;
     using ViewerComm.Exceptions;
 
@@ -132,7 +131,7 @@ namespace Viewer
         {
             // With the NVR flag on, only host mode is offered, fixed to localhost, and the mode
             // switch button is disabled.
-            if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.OFF)
+            if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.NonNVRLocalMode)
             {
                 LoadUseGroupDialog();
             }

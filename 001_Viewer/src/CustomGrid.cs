@@ -8,6 +8,7 @@ namespace Viewer
     using Viewer.Interfaces;
     using System.Windows.Automation;
     using LYT;
+    using CMN = ViewerComm.CMN;
 
     /// <summary>
     /// Implementation for CustomGrid.xaml
@@ -103,7 +104,7 @@ namespace Viewer
             {                
                 ViewerUIUtilities.tempCustomGrid = new LYT_Layout();
                 ViewerUIUtilities.tempCustomGrid.Grid.SetGridSize(CMN.GridType.SIXTEEN);
-                ViewerUIUtilities.tempCustomGrid.Grid.Type = CMN.GridType.CUSTOM;
+                ViewerUIUtilities.tempCustomGrid.Grid.Type = CMN.GridType.Custom;
             }
             
             //Set the initial values for eidt boxes according to the CustomGrid Values from the Layout
@@ -113,14 +114,14 @@ namespace Viewer
             // aspect ratio is selected (SelectedIndex stays -1).
             if (layout != null)
             {
-                if (layout.Grid.Type == CMN.GridType.CUSTOM)
+                if (layout.Grid.Type == CMN.GridType.Custom)
                 {
                     controlViewerEditSpinBoxHeight.controlTextBoxValue.Text = layout.Grid.Size.Height.ToString();
                     controlViewerEditSpinBoxWidth.controlTextBoxValue.Text = layout.Grid.Size.Width.ToString();
                     // Setting SelectedIndex here raises OnAspectRatioChanged. That recomputes the
                     // height text from the width text set above and previews it, so the height
                     // read from the layout is replaced by the ratio-derived one.
-                    if (layout.Grid.AspectRatio == CMN.AspectRatioType.FOUR_BY_THREE)
+                    if (layout.Grid.AspectRatio == CMN.AspectRatioType.FourThree)
                     {
                         controlComboBoxAspectRatio.SelectedIndex = 0;
                     }
@@ -133,7 +134,7 @@ namespace Viewer
                 {
                     controlViewerEditSpinBoxHeight.controlTextBoxValue.Text = ViewerUIUtilities.tempCustomGrid.Grid.Size.Height.ToString();
                     controlViewerEditSpinBoxWidth.controlTextBoxValue.Text = ViewerUIUtilities.tempCustomGrid.Grid.Size.Width.ToString();
-                    if (ViewerUIUtilities.tempCustomGrid.Grid.AspectRatio == CMN.AspectRatioType.FOUR_BY_THREE)
+                    if (ViewerUIUtilities.tempCustomGrid.Grid.AspectRatio == CMN.AspectRatioType.FourThree)
                     {
                         controlComboBoxAspectRatio.SelectedIndex = 0;
                     }
@@ -349,14 +350,14 @@ namespace Viewer
             // leave it unchanged, and Cancel closes the dialog without touching it.
             if (controlComboBoxAspectRatio.SelectedIndex == 0)
             {
-                ViewerUIUtilities.tempCustomGrid.Grid.AspectRatio = CMN.AspectRatioType.FOUR_BY_THREE;
+                ViewerUIUtilities.tempCustomGrid.Grid.AspectRatio = CMN.AspectRatioType.FourThree;
             }
             else
             {
-                ViewerUIUtilities.tempCustomGrid.Grid.AspectRatio = CMN.AspectRatioType.SIXTEEN_BY_NINE;
+                ViewerUIUtilities.tempCustomGrid.Grid.AspectRatio = CMN.AspectRatioType.AR16V9;
             }
 
-            ViewerUIUtilities.tempCustomGrid.Grid.Type = CMN.GridType.CUSTOM;
+            ViewerUIUtilities.tempCustomGrid.Grid.Type = CMN.GridType.Custom;
 
             // Re-read after the corrections above, which may have rewritten both boxes.
             int parsedWidthValue = 0;

@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Controls;
 using Screen = System.Windows.Forms.Screen;
 
-using Viewer.Properties;
 using Viewer.Interfaces;
 
 namespace Viewer

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using CMN;
 using LYT;
 using VCM;
 using VIO;
@@ -337,7 +336,7 @@ namespace Viewer
                 // Saving to a non-personal server needs read-write layout permission. Without it
                 // the user gets the Save As dialog, and the in-place save is skipped.
                 if (!String.IsNullOrEmpty(rootName) && !VIO_DirectoryMngr.IsPersonalServer(rootName) &&                        
-                    !VCM_ConfigMngr.GetInstance().HasPermission(rootName, VCM_PermissionType.ReadWriteLayout))
+                    !VCM_ConfigMngr.GetInstance().HasPermission(rootName, VCM_PermissionType.AddEditSharedLayouts))
                 {
                     SaveLayout saveDlg = new SaveLayout();
                     MainWindowUtilities.SetOwner(saveDlg);

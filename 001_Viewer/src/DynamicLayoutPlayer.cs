@@ -8,13 +8,7 @@ using System.Windows.Data;
 using System.Collections.ObjectModel;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
-using CMN = SharedAPI;
-using LYT = ViewerLayout;
-using VVM = ViewerVideo;
-using VLM = ViewerLogMngr;
-using VCM = ViewerCommMngr;
-using SSC = ViewerStorageSvrCommMngr;
-using EVT = EVENT;
+using CMN = ViewerComm.CMN;
 namespace Viewer
 {
     /// <summary>
@@ -171,7 +165,7 @@ namespace Viewer
             {
                 // The match flag is read per rule but never changes inside the loop, so all rules
                 // are judged in one mode.
-                if (m_layout.MatchFlag == CMN.DynamicLytCondType.DYNAMICLYTCOND_ALL)
+                if (m_layout.MatchFlag == CMN.DynamicLytCondType.ALL)
                 {
                     switch (rule.Prop)
                     {
@@ -233,7 +227,7 @@ namespace Viewer
 
             }
             //match all
-            if (m_layout.MatchFlag == CMN.DynamicLytCondType.DYNAMICLYTCOND_ALL)
+            if (m_layout.MatchFlag == CMN.DynamicLytCondType.ALL)
                 return true;
 
             return false;
@@ -265,7 +259,7 @@ namespace Viewer
 
             foreach (CMN.DynamicLytRule rule in m_layout.RuleList)
             {
-                if (m_layout.MatchFlag == CMN.DynamicLytCondType.DYNAMICLYTCOND_ALL)
+                if (m_layout.MatchFlag == CMN.DynamicLytCondType.ALL)
                 {
                     switch (rule.Prop)
                     {
@@ -324,7 +318,7 @@ namespace Viewer
 
             }
             //match all
-            if (m_layout.MatchFlag == CMN.DynamicLytCondType.DYNAMICLYTCOND_ALL)
+            if (m_layout.MatchFlag == CMN.DynamicLytCondType.ALL)
                 e.Accepted = true;
             else
                 e.Accepted = false;
@@ -613,7 +607,7 @@ namespace Viewer
 
                     vw.Mode = CMN.VWMode.VWMODE_NONE;
                     vw.TimeCode = DateTime.Now;
-                    vw.VideoFormat = CMN.VideoFormatType.VIDEOFORMAT_MPEG4;
+                    vw.VideoFormat = VVM.VideoFormatType.MPEG4;
                     vw.Resolution = VVM.VWResolutionType.RESOLUTION_CIF;
                     //Setting the SsgName
                     vw.SsgName = SSC.SSC_SSGCommMngr.GetInstance().GetSSGName(vw.SsgID);
@@ -733,7 +727,7 @@ namespace Viewer
                 case EVT.EventType.BUTTON:
                 case EVT.EventType.IO:
                 case EVT.EventType.DRIBBLE:
-                case EVT.EventType.PLUGIN:
+                case EVT.EventType.EVT_ET_PLUGIN:
                     // Maps the display wording to the name compared with the enum's ToString
                     // below.
                     if(string.Equals(crit, "Operator triggered event"))

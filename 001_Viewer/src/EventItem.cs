@@ -1,9 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using ViewerModel;
-using EVT = ViewerModel.SmartManagementService;
-using SVS = ViewerModel.ResourceManagementService;
 
 namespace Viewer
 {
@@ -220,11 +217,11 @@ namespace Viewer
         {
             get
             {
-                if (Priority == EVT.EventPriority.Critical)
+                if (Priority == EVT.EventPriority.Highest)
                 {
                     return 5;
                 }
-                else if (Priority == EVT.EventPriority.Major)
+                else if (Priority == EVT.EventPriority.High)
                 {
                     return 4;
                 }
@@ -232,11 +229,11 @@ namespace Viewer
                 {
                     return 3;
                 }
-                else if (Priority == EVT.EventPriority.Minor)
+                else if (Priority == EVT.EventPriority.Low)
                 {
                     return 2;
                 }
-                else if (Priority == EVT.EventPriority.Information)
+                else if (Priority == EVT.EventPriority.Lowest)
                 {
                     return 1;
                 }

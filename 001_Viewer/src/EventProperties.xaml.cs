@@ -20,17 +20,17 @@ namespace Viewer
 
 			// check if can extract
 			if (!this.m_item.HasAvailableVideo() ||
-                (! ViewerCommMngr.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(this.m_item.SsgId, this.m_item.CamId, ViewerCommMngr.VCM_PermissionType.VIEW_SINGLE_CAM_RECORDED_VIDEO)))
+                (! VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(this.m_item.SsgId, this.m_item.CamId, VCM.VCM_PermissionType.PlaybackVideo)))
 			{
 				this.controlButtonViewEvent.IsEnabled = false;
 				this.controlButtonExtractVideo.IsEnabled = false;
 			}
-            else if (!ViewerCommMngr.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(this.m_item.SsgId, this.m_item.CamId, ViewerCommMngr.VCM_PermissionType.EXPORT_SINGLE_CAM_RECORDED_VIDEO))
+            else if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(this.m_item.SsgId, this.m_item.CamId, VCM.VCM_PermissionType.ExtractVideo))
             {
                 this.controlButtonExtractVideo.IsEnabled = false;
             }
 
-            this.controlTextBlockCameraValue.Text = ViewerCommMngr.VCM_ConfigMngr.GetInstance().GetCameraName( item.SsgId, item.CamId );
+            this.controlTextBlockCameraValue.Text = VCM.VCM_ConfigMngr.GetInstance().GetCameraName( item.SsgId, item.CamId );
 			this.controlTextBlockEventValue.Text = this.m_item.EventDescription;
 			this.controlTextBlockPriorityValue.Text = this.m_item.Priority.ToString();
 			this.controlTextBlockStartValue.Text = this.m_item.TimeStamp.ToLongTimeString();

@@ -19,16 +19,11 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml;
 
-using ComponentInitializer;
-using XMLConfig;
 
 using CMN = ViewerComm.CMN;
-using EVT = ViewerComm.EVT;
 
 using Ellipse = System.Windows.Shapes.Ellipse;
 using Rectangle = System.Windows.Shapes.Rectangle;
-using SSC = ViewerComm.SSC;
-using VCM = ViewerComm.VCM;
 
 #endregion Using Directives
 
@@ -810,7 +805,7 @@ namespace Viewer
         {
             // Events of a removed site are collected first and removed afterwards, because
             // m_events cannot change while it is being enumerated.
-            if (updateType == VCM.VCM_UpdateType.SiteConnectionRemoved)
+            if (updateType == VCM.VCM_UpdateType.DISCONNECT)
             {
                 RemoveFromSsgCollection(ssgId);
                 UpdateFilterButtonName();
@@ -833,18 +828,18 @@ namespace Viewer
                 }
 
             }
-            else if (updateType == VCM.VCM_UpdateType.SiteConnectionAdded)
+            else if (updateType == VCM.VCM_UpdateType.ADD_SSG)
             {
                 AddOrEditItemInSsgCollection(string.Empty, string.Empty);
                 UpdateFilterButtonName();
             }
-            else if(updateType == VCM.VCM_UpdateType.SsgName)
+            else if(updateType == VCM.VCM_UpdateType.ServerName)
             {
                 string newSsgName = m_configMngr.GetSsgName(ssgId);
                 AddOrEditItemInSsgCollection(ssgId, newSsgName);
                 UpdateFilterButtonName();
             }
-            else if(updateType == VCM.VCM_UpdateType.CamData)
+            else if(updateType == VCM.VCM_UpdateType.CameraConfig)
             {
                 // Camera changes may arrive off the UI thread, so the update is marshalled to the
                 // dispatcher.
@@ -2325,7 +2320,7 @@ namespace Viewer
 
                 if (typeCriteria == EVT.EventType.Motion ||
                     typeCriteria == EVT.EventType.Sensor ||
-                    typeCriteria == EVT.EventType.Operator ||
+                    typeCriteria == EVT.EventType.EVT_ET_OPERATION ||
                     typeCriteria == EVT.EventType.RecordingRateReduced ||
                     typeCriteria == EVT.EventType.CameraError ||
                     typeCriteria == EVT.EventType.StorageServerStartingStopping ||
@@ -2337,7 +2332,7 @@ namespace Viewer
                         return true;
                     }
                 }
-                else if (typeCriteria == EVT.EventType.PluginEvent)
+                else if (typeCriteria == EVT.EventType.EVT_ET_PLUGIN)
                 {
                     if (evtType == typeCriteria)
                     {
@@ -2402,7 +2397,7 @@ namespace Viewer
             }
             else if (m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterOperator")) == 0)
             {
-                typeCriteria = EVT.EventType.Operator;
+                typeCriteria = EVT.EventType.EVT_ET_OPERATION;
             }
             else if (m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterRecordStarted")) == 0)
             {
@@ -2465,7 +2460,7 @@ namespace Viewer
                 {
                     if (pluginCollection[i].Contains(pluginNameForFiltering))
                     {
-                        typeCriteria = EVT.EventType.PluginEvent;
+                        typeCriteria = EVT.EventType.EVT_ET_PLUGIN;
                     }
                 }
             }
@@ -2517,12 +2512,12 @@ namespace Viewer
                 EventItem evtItem = args.Item as EventItem;
                 if (evtItem != null)
                 {
-                    EVT.EventPriority priorityCriteria = EVT.EventPriority.VeryLow;
+                    EVT.EventPriority priorityCriteria = EVT.EventPriority.Lowest;
 
                     if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelVeryHigh"))
                         == 0)
                     {
-                        priorityCriteria = EVT.EventPriority.VeryHigh;
+                        priorityCriteria = EVT.EventPriority.Highest;
                     }
                     else if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelHigh"))
                         == 0)
@@ -2542,7 +2537,7 @@ namespace Viewer
                     else if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelVeryLow"))
                         == 0)
                     {
-                        priorityCriteria = EVT.EventPriority.VeryLow;
+                        priorityCriteria = EVT.EventPriority.Lowest;
                     }
                     if (priorityCriteria == evtItem.Priority)
                     {
@@ -2910,12 +2905,12 @@ namespace Viewer
 
                     // No video or no playback permission disables both view and extract. Playback
                     // without backup permission disables only extract.
-                    if (!eachEvent.HasAvailableVideo() || !m_configMngr.HasPermissionForCamera(eachEvent.SsgId, eachEvent.CamId, VCM.VCM_PermissionType.REMOTE_PLAYBACK))
+                    if (!eachEvent.HasAvailableVideo() || !m_configMngr.HasPermissionForCamera(eachEvent.SsgId, eachEvent.CamId, VCM.VCM_PermissionType.PlaybackVideo))
                     {
                         mnuItem.IsEnabled = false;
                         mnuItemExtractVideo.IsEnabled = false;
                     }
-                    else if (!m_configMngr.HasPermissionForCamera(eachEvent.SsgId, eachEvent.CamId, VCM.VCM_PermissionType.ALLOW_BACKUP))
+                    else if (!m_configMngr.HasPermissionForCamera(eachEvent.SsgId, eachEvent.CamId, VCM.VCM_PermissionType.ExtractVideo))
                     {
                         // If Extract not permitted , disable the extract Menu
                         mnuItemExtractVideo.IsEnabled = false;
@@ -2958,7 +2953,7 @@ namespace Viewer
             EventItem selectedEvent = controlListViewSearchEventsList.SelectedItem as EventItem;
             if (selectedEvent != null)
             {
-                if (selectedEvent.HasAvailableVideo() && m_configMngr.HasPermissionForCamera(selectedEvent.SsgId, selectedEvent.CamId, VCM.VCM_PermissionType.REMOTE_PLAYBACK))
+                if (selectedEvent.HasAvailableVideo() && m_configMngr.HasPermissionForCamera(selectedEvent.SsgId, selectedEvent.CamId, VCM.VCM_PermissionType.PlaybackVideo))
                 {
                     controlButtonViewEvent.IsEnabled = true;
                 }
@@ -3595,12 +3590,12 @@ namespace Viewer
         /// <returns></returns>
         private bool CheckIfDisplayableEvent(EVT.EventInfo info)
         {
-            if(info.Type == EVT.EventType.GroupEventListCleaned)
+            if(info.Type == EVT.EventType.EVT_ET_CC_FILE_DELETED)
             {
                 return false;
             }
 
-            if(info.Type == EVT.EventType.Operator)
+            if(info.Type == EVT.EventType.EVT_ET_OPERATION)
             {
                 char delimiter = '&';
                 // Operator events are kept only when the text after the last '&' parses to 1.
@@ -3647,7 +3642,7 @@ namespace Viewer
         {
             if (controlComboBoxItemPrioritiesVeryHigh.IsSelected)
             {
-                if(eventInfo.Priority == EVT.EventPriority.VeryHigh)
+                if(eventInfo.Priority == EVT.EventPriority.Highest)
                 {
                     return true;
                 }
@@ -3675,7 +3670,7 @@ namespace Viewer
             }
             else if (controlComboBoxItemPrioritiesVeryLow.IsSelected)
             {
-                if (eventInfo.Priority == EVT.EventPriority.VeryLow)
+                if (eventInfo.Priority == EVT.EventPriority.Lowest)
                 {
                     return true;
                 }
@@ -3723,7 +3718,7 @@ namespace Viewer
             string priority = string.Empty;
             switch (eventInfo.Priority)
             {
-                case EVT.EventPriority.VeryHigh:
+                case EVT.EventPriority.Highest:
                     {
                         priority = (string)Application.Current.FindResource("EventsPriorityLabelVeryHigh");
                         break;
@@ -3743,7 +3738,7 @@ namespace Viewer
                         priority = (string)Application.Current.FindResource("EventsPriorityLabelLow");
                         break;
                     }
-                case EVT.EventPriority.VeryLow:
+                case EVT.EventPriority.Lowest:
                     {
                         priority = (string)Application.Current.FindResource("EventsPriorityLabelVeryLow");
                         break;
@@ -3796,7 +3791,7 @@ namespace Viewer
 
             if (typeCriteria == EVT.EventType.Motion ||
                 typeCriteria == EVT.EventType.Sensor ||
-                typeCriteria == EVT.EventType.Operator ||
+                typeCriteria == EVT.EventType.EVT_ET_OPERATION ||
                 typeCriteria == EVT.EventType.RecordingRateReduced ||
                 typeCriteria == EVT.EventType.CameraError ||
                 typeCriteria == EVT.EventType.StorageServerStartingStopping ||
@@ -3808,7 +3803,7 @@ namespace Viewer
                     return true;
                 }
             }
-            else if (typeCriteria == EVT.EventType.PluginEvent)
+            else if (typeCriteria == EVT.EventType.EVT_ET_PLUGIN)
             {
                 if (eventInfo.Type == typeCriteria)
                 {                    
@@ -3890,7 +3885,7 @@ namespace Viewer
             }
             else if (controlComboBoxItemEventTypeManualExternal.IsSelected)
             {
-                typeCriteria = EVT.EventType.Operator;
+                typeCriteria = EVT.EventType.EVT_ET_OPERATION;
             }
             else if (controlComboBoxItemEventTypeUnacknowledged.IsSelected)
             {
@@ -3952,7 +3947,7 @@ namespace Viewer
                      ComboBoxItemEventTypeVolumeDetectionInEventSearch.IsSelected ||
                      ComboBoxItemEventTypeIntelligentFunctionInEventSearch.IsSelected)
             {
-                typeCriteria = EVT.EventType.PluginEvent;
+                typeCriteria = EVT.EventType.EVT_ET_PLUGIN;
             }
         }
 
@@ -4882,17 +4877,17 @@ namespace Viewer
                         break;
                     }
 
-                case EVT.EventType.Operator:
+                case EVT.EventType.EVT_ET_OPERATION:
                     {
-                        if (!m_eventTypeCounts.ContainsKey(EVT.EventType.Operator))
+                        if (!m_eventTypeCounts.ContainsKey(EVT.EventType.EVT_ET_OPERATION))
                         {
-                            m_eventTypeCounts.Add(EVT.EventType.Operator, 0);
+                            m_eventTypeCounts.Add(EVT.EventType.EVT_ET_OPERATION, 0);
                         }
-                        m_eventTypeCounts[EVT.EventType.Operator] += 1;
+                        m_eventTypeCounts[EVT.EventType.EVT_ET_OPERATION] += 1;
                         break;
                     }
 
-                case EVT.EventType.PluginEvent:
+                case EVT.EventType.EVT_ET_PLUGIN:
                     {
                         if (m_PLUGCounts == null)
                         {
@@ -5057,7 +5052,7 @@ namespace Viewer
             {
                 if (item != null)
                 {
-                    if (item.Type == EVT.EventType.PluginEvent && m_PLUGCounts != null)
+                    if (item.Type == EVT.EventType.EVT_ET_PLUGIN && m_PLUGCounts != null)
                     {
                         evtFilterDescription = ViewerUIUtilities.GetEventFilterDescription(item.Type, item.State, item.EventSpecificData);
                         if (m_PLUGCounts.ContainsKey(evtFilterDescription))
@@ -5123,7 +5118,7 @@ namespace Viewer
 
                 if (item != null)
                 {
-                    if(item.Type == EVT.EventType.PluginEvent && m_PLUGCounts != null)
+                    if(item.Type == EVT.EventType.EVT_ET_PLUGIN && m_PLUGCounts != null)
                     {
                         evtSubKeyname = ViewerUIUtilities.GetEventFilterDescription(item.Type, item.State, item.EventSpecificData);
                         if(m_PLUGCounts.ContainsKey(evtSubKeyname) && m_PLUGCounts[evtSubKeyname] > EventsListLimit)

@@ -11,7 +11,6 @@ using System.Windows.Shapes;
 using System.Xml;
 using System.ComponentModel;
 
-using ViewerComm;
 using CMN = ViewerComm.CMN;
 using EVT;
 using VCM;
@@ -434,7 +433,7 @@ namespace Viewer
         {
             EventItem item = null;
 
-            if(type == VCM_UpdateType.VCM_UT_GROUP_ADDED)
+            if(type == VCM_UpdateType.ADD_SSG)
             {
                 if (!string.IsNullOrEmpty(ssgId) && !string.Equals(id, null))
                 {                                       
@@ -456,12 +455,12 @@ namespace Viewer
                     }
                 }
             }
-            else if (type == VCM_UpdateType.VCM_UT_CAMERA_MODIFIED) 
+            else if (type == VCM_UpdateType.CameraConfig) 
             {
                 ModifyCameraDelegate modifyCamDelegate = new ModifyCameraDelegate(ModifyCameraCallback);
                 Dispatcher.BeginInvoke(modifyCamDelegate, new object[] { ssgId, id });                                           
             }
-            else if (type == VCM_UpdateType.VCM_UT_GROUP_REMOVED)
+            else if (type == VCM_UpdateType.DISCONNECT)
             {
                 // Need to lock and synchronize thread access here
                 lock (m_eventsLockObject)
@@ -471,7 +470,7 @@ namespace Viewer
 
                 RemoveSsgFromStreamList(ssgId);
             }            
-            else if(type == VCM_UpdateType.VCM_UT_SSG_NAME_MODIFIED)
+            else if(type == VCM_UpdateType.ServerName)
             {
                 string description = string.Empty;
                 EventType eventType = EventType.EVT_ET_UNKNOWN;
@@ -489,12 +488,12 @@ namespace Viewer
 
                         if (item.SsgId == ssgId && resultIdx != -1)
                         {
-                            if (eventType == EventType.EVT_ET_STORAGE_SERVER_UP_DOWN ||
-                                eventType == EventType.EVT_ET_STORAGE_SERVER_COMM_ERROR ||
-                                eventType == EventType.EVT_ET_RECORDING_SUSPENDED_DISK_LIMIT ||
-                                eventType == EventType.EVT_ET_WARNING_DISK_LIMIT ||
-                                eventType == EventType.EVT_ET_DISK_LIMIT ||
-                                eventType == EventType.EVT_ET_FAULT_DELETE_OLD_FILE)
+                            if (eventType == EventType.StorageServerStartingStopping ||
+                                eventType == EventType.StorageServerError ||
+                                eventType == EventType.RecordingSuspendedDiskLimit ||
+                                eventType == EventType.LowDiskWarning ||
+                                eventType == EventType.RecordingResumedDiskLimit ||
+                                eventType == EventType.DeletionDueToLowDiskSpace)
                             {
                                 description = item.EventDescription.Remove(resultIdx);
                                 item.EventDescription = ViewerUIUtilities.FormatEventDescriptionForDlgDisplay(description, eventType, ssgId);
@@ -505,7 +504,7 @@ namespace Viewer
 
                 this.RefreshView();
             }
-            else if (type == VCM_UpdateType.VCM_UT_CAMERA_REMOVED)
+            else if (type == VCM_UpdateType.DeleteCamera)
             {
                 // Need to lock and synchronize thread access here
                 lock (m_eventsLockObject)
@@ -628,7 +627,7 @@ namespace Viewer
         private void OnSSListUpdate(string ssgId, string ssId, SSC_StorageServerStatusType ssgStatus)
         {
             string key = ssgId + ssId;
-            if (ssgStatus == SSC_StorageServerStatusType.SSC_SST_UP)
+            if (ssgStatus == SSC_StorageServerStatusType.Connected)
             {
                 Thread loadThread = new Thread(new ParameterizedThreadStart(this.GetLastHourEventsDelayed));
                 loadThread.IsBackground = true;
@@ -828,7 +827,7 @@ namespace Viewer
             // For camera removal only
             if (!string.IsNullOrEmpty(ssgId) && 
                 !string.IsNullOrEmpty(csId) && 
-                type == VCM_UpdateType.VCM_UT_CAMERASERVER_REMOVED)
+                type == VCM_UpdateType.CAM_SERVER_REMOVED)
             {
                 // Need to lock and synchronize thread access here
                 lock (m_eventsLockObject)
@@ -894,8 +893,8 @@ namespace Viewer
 
         private bool CheckIfDisplayEvent(EventItem item)
         {
-            if (item.Type.Equals(EventType.EVT_ET_SENSOR) ||
-                item.Type.Equals(EventType.EVT_ET_MOTION) ||
+            if (item.Type.Equals(EventType.Sensor) ||
+                item.Type.Equals(EventType.Motion) ||
                 item.Type.Equals(EventType.EVT_ET_PLUGIN) ||
                 item.Type.Equals(EventType.EVT_ET_OPERATION)
                 )
@@ -1539,10 +1538,10 @@ namespace Viewer
                 this.GetTypeAndStateOfFilterCriteria(ref typeFilterCriteria, ref stateFilterCriteria);
 
                 //This is for types with no state
-                if (typeFilterCriteria == EventType.EVT_ET_MOTION || typeFilterCriteria == EventType.EVT_ET_SENSOR ||
-                    typeFilterCriteria == EventType.EVT_ET_OPERATION || typeFilterCriteria == EventType.EVT_ET_RECORDING_RATE_REDUCED ||
-                    typeFilterCriteria == EventType.EVT_ET_ERROR || typeFilterCriteria == EventType.EVT_ET_STORAGE_SERVER_UP_DOWN || 
-                    typeFilterCriteria == EventType.EVT_ET_STORAGE_SERVER_COMM_ERROR)                
+                if (typeFilterCriteria == EventType.Motion || typeFilterCriteria == EventType.Sensor ||
+                    typeFilterCriteria == EventType.EVT_ET_OPERATION || typeFilterCriteria == EventType.RecordingRateReduced ||
+                    typeFilterCriteria == EventType.CameraError || typeFilterCriteria == EventType.StorageServerStartingStopping || 
+                    typeFilterCriteria == EventType.StorageServerError)                
                 {
                     if (evtType == typeFilterCriteria)
                     {
@@ -1560,16 +1559,16 @@ namespace Viewer
                             return true;
                         }
                     }
-                    else if (typeFilterCriteria == EventType.EVT_ET_RECORDING_SUSPENDED_DISK_LIMIT)
+                    else if (typeFilterCriteria == EventType.RecordingSuspendedDiskLimit)
                     {
-                        if ((evtType == EventType.EVT_ET_DISK_LIMIT) || (evtType == typeFilterCriteria))
+                        if ((evtType == EventType.RecordingResumedDiskLimit) || (evtType == typeFilterCriteria))
                         {
                             return true;
                         }
                     }
-                    else if (typeFilterCriteria == EventType.EVT_ET_CAMERA_FILES_DELETED)
+                    else if (typeFilterCriteria == EventType.CameraFilesDeleted)
                     {
-                        if ((evtType == EventType.EVT_ET_FAULT_DISK_ERROR_LIMIT) || (evtType == typeFilterCriteria))
+                        if ((evtType == EventType.EventListCleaned) || (evtType == typeFilterCriteria))
                         {
                             return true;
                         }
@@ -1589,7 +1588,7 @@ namespace Viewer
         /// </summary>
         private bool CheckIfPlayAudioAlert()
         {
-            string playAudioAlert = CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(CMN.keyWords.KEY_WORDS_ALERT_TO_EVENT);
+            string playAudioAlert = CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(CMN.keyWords.KEYWORD_ALARM_AUDIO);
             if (Boolean.Parse(playAudioAlert)) //If the alert audio setting is enabled
             {
                 return true;
@@ -1622,11 +1621,11 @@ namespace Viewer
         {
             if (m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterMotion")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_MOTION;
+                typeCriteria = EventType.Motion;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterSensor")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_SENSOR;
+                typeCriteria = EventType.Sensor;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterOperator")) == 0)
             {
@@ -1634,49 +1633,49 @@ namespace Viewer
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterRecordStarted")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_RECORDING_ON_OFF;
+                typeCriteria = EventType.Recording;
                 stateCriteria = 1;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterRecordStopped")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_RECORDING_ON_OFF;
+                typeCriteria = EventType.Recording;
                 stateCriteria = 0;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterRecordingRateReduced")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_RECORDING_RATE_REDUCED;
+                typeCriteria = EventType.RecordingRateReduced;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterLowDiskWarning")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_WARNING_DISK_LIMIT;
+                typeCriteria = EventType.LowDiskWarning;
                 stateCriteria = -1;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterLowDiskDelete")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_FAULT_DELETE_OLD_FILE;
+                typeCriteria = EventType.DeletionDueToLowDiskSpace;
                 stateCriteria = -1;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterCameraFilesDeleted")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_CAMERA_FILES_DELETED;
+                typeCriteria = EventType.CameraFilesDeleted;
                 stateCriteria = -1;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterRecordingSuspendedDiskLimit")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_RECORDING_SUSPENDED_DISK_LIMIT;
+                typeCriteria = EventType.RecordingSuspendedDiskLimit;
                 stateCriteria = -1;
             }
             else if(m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterCameraError")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_ERROR;
+                typeCriteria = EventType.CameraError;
             }
             else if (m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterStorageServerStartingStopping")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_STORAGE_SERVER_UP_DOWN;
+                typeCriteria = EventType.StorageServerStartingStopping;
             }
             else if (m_eventCriteria.CompareTo((string)Application.Current.FindResource("EventTypeFilterStorageServerCommunicationError")) == 0)
             {
-                typeCriteria = EventType.EVT_ET_STORAGE_SERVER_COMM_ERROR;
+                typeCriteria = EventType.StorageServerError;
             }
             else
             {
@@ -1731,27 +1730,27 @@ namespace Viewer
 
                 if (item != null)
                 {
-                    EventPriority criteria = EventPriority.EVT_EPR_VERY_LOW;
+                    EventPriority criteria = EventPriority.Lowest;
 
                     if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelVeryHigh")) == 0)
                     {
-                        criteria = EventPriority.EVT_EPR_VERY_HIGH;
+                        criteria = EventPriority.Highest;
                     }
                     else if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelHigh")) == 0)
                     {
-                        criteria = EventPriority.EVT_EPR_HIGH;
+                        criteria = EventPriority.High;
                     }
                     else if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelMedium")) == 0)
                     {
-                        criteria = EventPriority.EVT_EPR_MIDDLE;
+                        criteria = EventPriority.Medium;
                     }
                     else if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelLow")) == 0)
                     {
-                        criteria = EventPriority.EVT_EPR_LOW;
+                        criteria = EventPriority.Low;
                     }
                     else if (m_priorityCriteria.CompareTo((string)Application.Current.FindResource("EventsPriorityLabelVeryLow")) == 0)
                     {
-                        criteria = EventPriority.EVT_EPR_VERY_LOW;
+                        criteria = EventPriority.Lowest;
                     }
 
                     if(criteria == item.Priority)
@@ -2124,12 +2123,12 @@ namespace Viewer
                     menuItemExtractVideo.Click += new RoutedEventHandler(OnContextMenuItemClick);
 
                     // Check permission for extracting video, always do this if event has no available video                                                       
-                    if (!eventItem.HasAvailableVideo() || !VCM_ConfigMngr.GetInstance().HasPermissionForCamera(eventItem.SsgId, eventItem.CamId, VCM_PermissionType.VCM_PRMT_CAN_PLAY_LIVE_VIDEO))
+                    if (!eventItem.HasAvailableVideo() || !VCM_ConfigMngr.GetInstance().HasPermissionForCamera(eventItem.SsgId, eventItem.CamId, VCM_PermissionType.LiveViewing))
                     {
                         menuItemViewEvent.IsEnabled = false;
                         menuItemExtractVideo.IsEnabled = false;
                     }
-                    else if (!VCM_ConfigMngr.GetInstance().HasPermissionForCamera(eventItem.SsgId, eventItem.CamId, VCM_PermissionType.VCM_PRMT_EXPORT_VIDEO))
+                    else if (!VCM_ConfigMngr.GetInstance().HasPermissionForCamera(eventItem.SsgId, eventItem.CamId, VCM_PermissionType.ExtractVideo))
                     {
                         menuItemExtractVideo.IsEnabled = false;
                     }
@@ -2598,7 +2597,7 @@ namespace Viewer
                     lock (m_eventsLockObject)
                     {
                         // Read from settings the flash duration
-                        string flashDuration = CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(CMN.keyWords.KEY_WORDS_FLASH_SETTING_BOLD);
+                        string flashDuration = CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(CMN.keyWords.FlashDuration);
                         for (int idx = 0; idx < events.Count; ++idx)
                         {                           
                             EventInfo info = events[idx];
@@ -2631,13 +2630,13 @@ namespace Viewer
 
                                     switch (info.Type)
                                     {
-                                        case EventType.EVT_ET_MOTION: 
-                                        case EventType.EVT_ET_SENSOR: 
+                                        case EventType.Motion: 
+                                        case EventType.Sensor: 
                                         case EventType.EVT_ET_OPERATION: 
                                         case EventType.EVT_ET_PLUGIN: 
-                                        case EventType.EVT_ET_RECORDING_ON_OFF: 
-                                        case EventType.EVT_ET_RECORDING_RATE_REDUCED: 
-                                        case EventType.EVT_ET_RECORDING_SUSPENDED_DISK_LIMIT: 
+                                        case EventType.Recording: 
+                                        case EventType.RecordingRateReduced: 
+                                        case EventType.RecordingSuspendedDiskLimit: 
                                         case EventType.EVT_ET_CC_FILE_DELETED:
                                             // For these types the audio alert lasts as many
                                             // one-second ticks as the flash setting. Every other
@@ -2874,7 +2873,7 @@ namespace Viewer
 
             switch(eventItem.Type)
             {
-                case EventType.EVT_ET_ERROR:
+                case EventType.CameraError:
                     if (m_COMMCount < EventsListLimit || increment < 1)
                     {
                         this.m_COMMCount += increment;
@@ -2886,7 +2885,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_CAMERA_FILES_DELETED:
+                case EventType.CameraFilesDeleted:
                     if (this.m_CFDLCount < EventsListLimit || increment < 1)
                     {
                         this.m_CFDLCount += increment;
@@ -2898,7 +2897,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_DISK_LIMIT:
+                case EventType.RecordingResumedDiskLimit:
                     if (this.m_DLIMCount < EventsListLimit || increment < 1)
                     {
                         this.m_DLIMCount += increment;
@@ -2910,7 +2909,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_FAULT_DISK_ERROR_LIMIT:
+                case EventType.EventListCleaned:
                     if (this.m_FDELCount < EventsListLimit || increment < 1)
                     {
                         this.m_FDELCount += increment;
@@ -2922,7 +2921,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_FAULT_DELETE_OLD_FILE:
+                case EventType.DeletionDueToLowDiskSpace:
                     if (this.m_LDDLCount < EventsListLimit || increment < 1)
                     {
                         this.m_LDDLCount += increment;
@@ -2934,7 +2933,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_WARNING_DISK_LIMIT:
+                case EventType.LowDiskWarning:
                     if (this.m_LDWNCount < EventsListLimit || increment < 1)
                     {
                         this.m_LDWNCount += increment;
@@ -2946,7 +2945,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_MOTION:
+                case EventType.Motion:
 
                     // Motion, operation and sensor events keep separate on (state 1) and off
                     // (state 0) counters. Any other state goes to RemoveOldestEvent even when
@@ -3026,7 +3025,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_RECORDING_RATE_REDUCED:
+                case EventType.RecordingRateReduced:
                     if (this.m_RFRMCount < EventsListLimit || increment < 1)
                     {
                         this.m_RFRMCount += increment;
@@ -3038,7 +3037,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_RECORDING_ON_OFF:
+                case EventType.Recording:
                     if (this.m_RECDCount < EventsListLimit || increment < 1)
                     {
                         this.m_RECDCount += increment;
@@ -3050,7 +3049,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_RECORDING_SUSPENDED_DISK_LIMIT:
+                case EventType.RecordingSuspendedDiskLimit:
                     if (this.m_RSUSCount < EventsListLimit || increment < 1)
                     {
                         this.m_RSUSCount += increment;
@@ -3062,7 +3061,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_SENSOR:
+                case EventType.Sensor:
 
                     if (eventItem.State == 1 && (m_SENS_ONCount < EventsListLimit || increment < 1))
                     {
@@ -3080,7 +3079,7 @@ namespace Viewer
 
                     break;
 
-                case EventType.EVT_ET_STORAGE_SERVER_COMM_ERROR:
+                case EventType.StorageServerError:
                     if (this.m_SSCECount < EventsListLimit || increment < 1)
                     {
                         this.m_SSCECount += increment;
@@ -3091,7 +3090,7 @@ namespace Viewer
                     }
 
                     break;
-                case EventType.EVT_ET_STORAGE_SERVER_UP_DOWN:
+                case EventType.StorageServerStartingStopping:
                     if (this.m_SSUPCount < EventsListLimit || increment < 1)
                     {
                         this.m_SSUPCount += increment;
@@ -3147,8 +3146,8 @@ namespace Viewer
                         }
                     }
                 }
-                else if (eventItem.Type == EventType.EVT_ET_MOTION || 
-                    eventItem.Type == EventType.EVT_ET_SENSOR ||
+                else if (eventItem.Type == EventType.Motion || 
+                    eventItem.Type == EventType.Sensor ||
                     eventItem.Type == EventType.EVT_ET_OPERATION)
                 {
                     for (int idx = 0; idx < m_events.Count; ++idx)
@@ -3433,7 +3432,7 @@ namespace Viewer
 
                 switch (item.Type)
                 {
-                    case EventType.EVT_ET_ERROR:
+                    case EventType.CameraError:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_DISPLAY_COMM_ERRORS))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_DISPLAY_COMM_ERRORS], true.ToString(), true) != 0)
@@ -3444,8 +3443,8 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_DISK_LIMIT:
-                    case EventType.EVT_ET_RECORDING_SUSPENDED_DISK_LIMIT:
+                    case EventType.RecordingResumedDiskLimit:
+                    case EventType.RecordingSuspendedDiskLimit:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_LOW_DISK_ERROR_RECORDING_SUSPENDED))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_LOW_DISK_ERROR_RECORDING_SUSPENDED], true.ToString(), true) != 0)
@@ -3456,7 +3455,7 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_WARNING_DISK_LIMIT:
+                    case EventType.LowDiskWarning:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_LOW_DISK_WARNING))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_LOW_DISK_WARNING], true.ToString(), true) != 0)
@@ -3467,7 +3466,7 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_FAULT_DELETE_OLD_FILE:// Shows when it auto-deletes video due to low disk
+                    case EventType.DeletionDueToLowDiskSpace:// Shows when it auto-deletes video due to low disk
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_LOW_DISK_ERROR_OLD_VIDEO_AUTO_DELETED))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_LOW_DISK_ERROR_OLD_VIDEO_AUTO_DELETED], true.ToString(), true) != 0)
@@ -3478,8 +3477,8 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_CAMERA_FILES_DELETED:
-                    case EventType.EVT_ET_FAULT_DISK_ERROR_LIMIT:
+                    case EventType.CameraFilesDeleted:
+                    case EventType.EventListCleaned:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_CAMERA_FILES_DELETED))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_CAMERA_FILES_DELETED], true.ToString(), true) != 0)
@@ -3490,7 +3489,7 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_MOTION:
+                    case EventType.Motion:
 
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_MOTION_START_STOP))
                         {
@@ -3576,7 +3575,7 @@ namespace Viewer
 
                         break;
 
-                    case EventType.EVT_ET_RECORDING_RATE_REDUCED:
+                    case EventType.RecordingRateReduced:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_REC_RATE_CHANGED))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_REC_RATE_CHANGED], true.ToString(), true) != 0)
@@ -3587,7 +3586,7 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_RECORDING_ON_OFF:
+                    case EventType.Recording:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_RECORDING_START_STOP))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_RECORDING_START_STOP], true.ToString(), true) != 0)
@@ -3598,7 +3597,7 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_SENSOR:
+                    case EventType.Sensor:
 
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_SENSOR))
                         {
@@ -3614,7 +3613,7 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_STORAGE_SERVER_UP_DOWN:
+                    case EventType.StorageServerStartingStopping:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_STORAGE_SERVER_STATUS))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_STORAGE_SERVER_STATUS], true.ToString(), true) != 0)
@@ -3625,7 +3624,7 @@ namespace Viewer
                         }
                         break;
 
-                    case EventType.EVT_ET_STORAGE_SERVER_COMM_ERROR:
+                    case EventType.StorageServerError:
                         if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_STORAGE_SERVER_COMM_ERROR))
                         {
                             if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_STORAGE_SERVER_COMM_ERROR], true.ToString(), true) != 0)

@@ -165,7 +165,7 @@ namespace Viewer
             m_startTime = ConvertToDateTime(controlFormsDateTimePickerFromDate.Value, dtFromTime);
             m_endTime = ConvertToDateTime(controlFormsDateTimePickerToDate.Value, dtToTime);
 
-            bool enableAudioPermission = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.USE_AUDIO);
+            bool enableAudioPermission = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.PlayRecordedAudio);
             m_willGetAudio = controlCheckBoxIncludeAudio.IsChecked.Value ? enableAudioPermission : false;
 
             TimeSpan validTimeSpan = m_endTime.Subtract(m_startTime);
@@ -401,14 +401,14 @@ namespace Viewer
             ExtractVideoDelegate caller = (ExtractVideoDelegate)result.AsyncState;
             if (caller != null)
             {
-                VKCN_CLI.ProtocolError? retVal = caller.EndInvoke(result);
+                VCM.VCM_ProtocolError? retVal = caller.EndInvoke(result);
                 // A null result is treated as a failure, the same as any code other than
-                // Error_Success. Only a failure re-enables the extract button here.
-                if (retVal == null || retVal != VKCN_CLI.ProtocolError.Error_Success)
+                // VCM_NO_ERROR. Only a failure re-enables the extract button here.
+                if (retVal == null || retVal != VCM.VCM_ProtocolError.VCM_NO_ERROR)
                 {
                     // error
                     m_ExtVideoProgress.IsExtractError = true;
-                    if (retVal == VKCN_CLI.ProtocolError.Error_BusyServer)
+                    if (retVal == VCM.VCM_ProtocolError.Error_BusyServer)
                     {
                         m_ExtVideoProgress.ServerIsBusy();
                     }
@@ -440,7 +440,7 @@ namespace Viewer
         /// <summary>
         ///    Method to call a playback.
         /// </summary>
-        public delegate VKCN_CLI.ProtocolError? ExtractVideoDelegate(string ssgId, string camId, DateTime startDateTime, DateTime endDateTime, string fileFullPath, bool willGetAudio);
+        public delegate VCM.VCM_ProtocolError? ExtractVideoDelegate(string ssgId, string camId, DateTime startDateTime, DateTime endDateTime, string fileFullPath, bool willGetAudio);
         #endregion
 
         #region Member Variable

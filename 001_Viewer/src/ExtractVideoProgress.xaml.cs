@@ -128,7 +128,7 @@ namespace Viewer
                     // The placeholder added in ShowProgressDialog is swapped for a final entry.
                     // The new node goes after the current node and the placeholder is removed, so
                     // the entry keeps its place in the list.
-                    MovFileInfo tempInfo = new MovFileInfo( ExtractVideoManager.LastMovId, ViewerAPI.MovFileStatus.EXTRACT_OK );
+                    MovFileInfo tempInfo = new MovFileInfo( ExtractVideoManager.LastMovId, ViewerAPI.MovFileStatus.DONE );
 
                     // First Add the thumbnail info in the linked list. This has assumption that all the logs are in increasing video timestamps ( here video timestamp means the video in segment along with videox.. extension)
                     ExtractVideoManager.MovFileListNode = ExtractVideoManager.MovFileList.AddAfter( ExtractVideoManager.MovFileListNode, tempInfo );  // adding a new thumbnail info at the end of list. The end of the list has the latest thumbnails available. This is just an optimization.
@@ -278,7 +278,7 @@ namespace Viewer
 
             // Each extraction gets the next id. The RESERVE entry is a placeholder that the close,
             // error or end paths later replace.
-            ExtractVideoManager.MovFileInvo = new MovFileInfo( ExtractVideoManager.LastMovId, ViewerAPI.MovFileStatus.RESERVE );  // Status is Extracting
+            ExtractVideoManager.MovFileInvo = new MovFileInfo( ExtractVideoManager.LastMovId, ViewerAPI.MovFileStatus.Preparing );  // Status is Extracting
 
             // Keep the linked list at a fixed size by dropping the oldest entry.
             try

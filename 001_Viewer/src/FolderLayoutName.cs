@@ -39,7 +39,7 @@ namespace Viewer
                 {
                     // When creating, the selected item is the parent under which the new folder
                     // will go. Passing -1 means no existing sibling is skipped.
-                    if (ViewerUIUtilities.IsDuplicate(SelectedItem, newName, (int)LayoutTreeView.ItemType.FOLDER, -1))
+                    if (ViewerUIUtilities.IsDuplicate(SelectedItem, newName, (int)LayoutDirectoryTreeItemType.LayoutFolder, -1))
                     {
                         string message = String.Format(DuplicateErrorMessage, newName);
                         MessageBox.Show(message,
@@ -57,7 +57,7 @@ namespace Viewer
                     // When renaming, the item's own index is passed so that keeping an unchanged
                     // name is not reported as a duplicate of itself.
                     TreeViewItem parent = (TreeViewItem)SelectedItem.Parent;
-                    if (ViewerUIUtilities.IsDuplicate(parent, newName, (int)LayoutTreeView.ItemType.FOLDER, parent.Items.IndexOf(SelectedItem)))
+                    if (ViewerUIUtilities.IsDuplicate(parent, newName, (int)LayoutDirectoryTreeItemType.LayoutFolder, parent.Items.IndexOf(SelectedItem)))
                     {
                         string message = String.Format(DuplicateErrorMessage, newName);
                         MessageBox.Show(message,
@@ -75,8 +75,8 @@ namespace Viewer
                 TreeViewItem parent = (TreeViewItem)SelectedItem.Parent;
                 // A layout name must differ from both layouts and favorite layouts under the same
                 // parent. Folders are not compared.
-                if (ViewerUIUtilities.IsDuplicate(parent, newName, (int)LayoutTreeView.ItemType.LAYOUT, parent.Items.IndexOf(SelectedItem))
-                    || ViewerUIUtilities.IsDuplicate(parent, newName, (int)LayoutTreeView.ItemType.FAVORITE_LAYOUT, parent.Items.IndexOf(SelectedItem)))
+                if (ViewerUIUtilities.IsDuplicate(parent, newName, (int)LayoutDirectoryTreeItemType.Layout, parent.Items.IndexOf(SelectedItem))
+                    || ViewerUIUtilities.IsDuplicate(parent, newName, (int)LayoutDirectoryTreeItemType.DefaultLayout, parent.Items.IndexOf(SelectedItem)))
                 {
                     string message = String.Format(DuplicateErrorMessage, newName);
                     MessageBox.Show(message,

@@ -27,13 +27,13 @@ namespace Viewer
 			InitializeComponent();
 
 			// 프라이어리티 바 초기화
-			m_currentEventPriority = EVT.EventPriority.None;
+			m_currentEventPriority = EVT.EventPriority.Invalid;
 			EventPriorityBrushConverter converter = new EventPriorityBrushConverter();
-			// The bar starts visible with the brush for EventPriority.None, so the first
+			// The bar starts visible with the brush for EventPriority.Invalid, so the first
 			// FlashEventPriority call hides it.
 			Brush brush = converter.ConvertFrom(null, null, m_currentEventPriority) as System.Windows.Media.Brush;
 			controlRectangleEventPriorityBar.Fill = brush;
-			controlRectangleEventPriorityBar.Opacity = 1; //Just As Regular, EventPriority.None
+			controlRectangleEventPriorityBar.Opacity = 1; //Just As Regular, EventPriority.Invalid
 			m_isPriorityBarVisible = true;
 			// Bounds of the screen holding point (0,0), read once here; a later resolution change
 			// is not picked up.

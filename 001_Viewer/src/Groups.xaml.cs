@@ -316,9 +316,9 @@ namespace Viewer
             switch (parentType)
             {
                 case VCM_PermissionType.LiveViewing:
-                    if (IsPermissionTypeChecked(VCM_PermissionType.ControlCameras) == true)
+                    if (IsPermissionTypeChecked(VCM_PermissionType.Control) == true)
                     {
-                        permissions.Add(VCM_PermissionType.ControlCameras);
+                        permissions.Add(VCM_PermissionType.Control);
                     }
                     if (IsPermissionTypeChecked(VCM_PermissionType.SendReceiveAudio) == true)
                     {
@@ -340,9 +340,9 @@ namespace Viewer
                     }
                     break;
                 case VCM_PermissionType.ViewRecordingSchedule:
-                    if (IsPermissionTypeChecked(VCM_PermissionType.AddEditRecordingSchedule))
+                    if (IsPermissionTypeChecked(VCM_PermissionType.VCM_PermissionScheduleItem))
                     {
-                        permissions.Add(VCM_PermissionType.AddEditRecordingSchedule);
+                        permissions.Add(VCM_PermissionType.VCM_PermissionScheduleItem);
                     }
                     break;
             }
@@ -383,17 +383,17 @@ namespace Viewer
             switch (permissionType)
             {
                 case VCM_PermissionType.LiveViewing: return this.controlCheckBoxLiveViewing.IsChecked.Value;
-                case VCM_PermissionType.ControlCameras: return this.controlCheckBoxControlCameras.IsChecked.Value;
+                case VCM_PermissionType.Control: return this.controlCheckBoxControlCameras.IsChecked.Value;
                 case VCM_PermissionType.SendReceiveAudio: return this.controlCheckBoxSendRecvAudio.IsChecked.Value;
                 case VCM_PermissionType.RecordNow: return this.controlCheckBoxRecordNow.IsChecked.Value;
-                case VCM_PermissionType.EditCamProperties: return this.controlCheckBoxEditCamProperties.IsChecked.Value;
+                case VCM_PermissionType.VCM_PERM_EDITCAMERA: return this.controlCheckBoxEditCamProperties.IsChecked.Value;
                 case VCM_PermissionType.PlaybackVideo: return this.controlCheckBoxPlaybackVideo.IsChecked.Value;
                 case VCM_PermissionType.ExtractVideo: return this.controlCheckBoxExtractVideo.IsChecked.Value;
                 case VCM_PermissionType.PlayRecordedAudio: return this.controlCheckBoxPlayRecordedAudio.IsChecked.Value;
                 case VCM_PermissionType.ViewSharedLayouts: return this.controlCheckBoxViewSharedLayouts.IsChecked.Value;
                 case VCM_PermissionType.AddEditSharedLayouts: return this.controlCheckBoxAddEditSharedLayouts.IsChecked.Value;
                 case VCM_PermissionType.ViewRecordingSchedule: return this.controlCheckBoxViewRecSched.IsChecked.Value;
-                case VCM_PermissionType.AddEditRecordingSchedule: return this.controlCheckBoxAddEditRecSched.IsChecked.Value;
+                case VCM_PermissionType.VCM_PermissionScheduleItem: return this.controlCheckBoxAddEditRecSched.IsChecked.Value;
 
                 case VCM_PermissionType.ViewViewerSettings: return this.controlCheckBoxViewViewerSettings.IsChecked.Value;
                 case VCM_PermissionType.EditViewerSettings: return this.controlCheckBoxEditViewerSettings.IsChecked.Value;
@@ -1114,7 +1114,7 @@ namespace Viewer
                 }
 
                 this.controlCheckBoxLiveViewing.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.LiveViewing);
-                this.controlCheckBoxControlCameras.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.ControlCameras);
+                this.controlCheckBoxControlCameras.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.Control);
                 this.controlCheckBoxSendRecvAudio.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.SendReceiveAudio);
                 this.controlCheckBoxRecordNow.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.RecordNow);
 
@@ -1138,7 +1138,7 @@ namespace Viewer
                 this.controlCheckBoxAddEditSharedLayouts.IsEnabled = this.controlCheckBoxViewSharedLayouts.IsChecked.Value;
 
                 this.controlCheckBoxViewRecSched.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.ViewRecordingSchedule);
-                this.controlCheckBoxAddEditRecSched.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.AddEditRecordingSchedule);
+                this.controlCheckBoxAddEditRecSched.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.VCM_PermissionScheduleItem);
                 this.controlCheckBoxAddEditRecSched.IsEnabled = this.controlCheckBoxViewRecSched.IsChecked.Value;
 
                 this.controlCheckBoxViewViewerSettings.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.ViewViewerSettings);
@@ -1150,7 +1150,7 @@ namespace Viewer
                 this.controlCheckBoxViewSSGSettings.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.ViewSSGSettings);
                 this.controlCheckBoxEditSSGSettings.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.EditSSGSettings);
 
-                this.controlCheckBoxEditCamProperties.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.EditCamProperties);
+                this.controlCheckBoxEditCamProperties.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.VCM_PERM_EDITCAMERA);
                 this.controlCheckBoxAddRemovePlugins.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.AddRemovePlugins);
                 this.controlCheckBoxBackupSchedules.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.BackupSchedules);
                 this.controlCheckBoxUsersAndGroups.IsChecked = m_configMngr.HasPermissionForGroup(m_ssgId, groupId, VCM_PermissionType.EditUsersAndGroups);
@@ -1321,7 +1321,7 @@ namespace Viewer
             switch (permissionType)
             {
                 case VCM_PermissionType.LiveViewing: return true;
-                case VCM_PermissionType.ControlCameras: return true;
+                case VCM_PermissionType.Control: return true;
                 case VCM_PermissionType.SendReceiveAudio: return true;
                 case VCM_PermissionType.RecordNow: return true;
 
@@ -1330,7 +1330,7 @@ namespace Viewer
                 case VCM_PermissionType.PlayRecordedAudio: return true;
 
                 case VCM_PermissionType.ViewRecordingSchedule: return true;
-                case VCM_PermissionType.AddEditRecordingSchedule: return true;
+                case VCM_PermissionType.VCM_PermissionScheduleItem: return true;
 
                 default:
                     return false;
@@ -1369,7 +1369,7 @@ namespace Viewer
             switch (permissionType)
             {
                 case VCM_PermissionType.LiveViewing:
-                case VCM_PermissionType.ControlCameras:
+                case VCM_PermissionType.Control:
                 case VCM_PermissionType.SendReceiveAudio:
                 case VCM_PermissionType.RecordNow:
                     if (string.Compare(this.controlTextBlockAllCameras001.Text, Application.Current.FindResource("stringConstantAllCameras").ToString()) != 0)
@@ -1386,7 +1386,7 @@ namespace Viewer
                     }
                     break;
                 case VCM_PermissionType.ViewRecordingSchedule:
-                case VCM_PermissionType.AddEditRecordingSchedule:
+                case VCM_PermissionType.VCM_PermissionScheduleItem:
                     if (string.Compare(this.controlTextBlockAllCameras003.Text, Application.Current.FindResource("stringConstantAllCameras").ToString()) != 0)
                     {
                         keywords = this.controlTextBlockAllCameras003.Text.Split(",".ToCharArray());
@@ -1579,7 +1579,7 @@ namespace Viewer
             }
             else if (checkbox == controlCheckBoxControlCameras)
             {
-                return VCM_PermissionType.ControlCameras;
+                return VCM_PermissionType.Control;
             }
             else if (checkbox == controlCheckBoxSendRecvAudio)
             {
@@ -1591,7 +1591,7 @@ namespace Viewer
             }
             else if (checkbox == controlCheckBoxEditCamProperties)
             {
-                return VCM_PermissionType.EditCamProperties;
+                return VCM_PermissionType.VCM_PERM_EDITCAMERA;
             }
             else if (checkbox == controlCheckBoxPlaybackVideo)
             {
@@ -1619,7 +1619,7 @@ namespace Viewer
             }
             else if (checkbox == controlCheckBoxAddEditRecSched)
             {
-                return VCM_PermissionType.AddEditRecordingSchedule;
+                return VCM_PermissionType.VCM_PermissionScheduleItem;
             }
             else if (checkbox == controlCheckBoxViewViewerSettings)
             {

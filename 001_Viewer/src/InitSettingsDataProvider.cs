@@ -1,7 +1,5 @@
 #region Using directives
 
-using ViewerModel;
-using ViewerComm;
 using ViewerComm.CMN;
 
 using System;
@@ -132,7 +130,7 @@ namespace Viewer
 
                         // When NVR is enabled, the default layout hides the toolbar and timeline.
                         // The status bar is hidden in either case.
-                        if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.Enabled)
+                        if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.True)
                         {
                             toolBarFlag = false;
                             timelineFlag = false;
@@ -287,7 +285,7 @@ namespace Viewer
                 rootNode.AppendChild(cameraSelectorDialog);
                 bool visibility = true;
                 // Update the template with NVR info.
-                if ((CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.Enabled))
+                if ((CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.True))
                 {
                     visibility = false;
                 }
@@ -1167,11 +1165,11 @@ namespace Viewer
             catch
             {
                 // Log.
-                VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.LogError, __MODULE_NAME__, "Failed to set search items for " + groupType + " Node");
+                VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.Error, __MODULE_NAME__, "Failed to set search items for " + groupType + " Node");
             }
 
             // Log.
-            VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.LogError, __MODULE_NAME__, "Search items are not set for " + groupType + " Node");
+            VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.Error, __MODULE_NAME__, "Search items are not set for " + groupType + " Node");
             return false;
         }
 
@@ -1224,13 +1222,13 @@ namespace Viewer
                     }
                 }
                 // Log.
-                VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.LogError, __MODULE_NAME__, "Search items are not deleted for " + node + " Node");
+                VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.Error, __MODULE_NAME__, "Search items are not deleted for " + node + " Node");
                 return null;
             }
             catch
             {
                 //Log.
-                VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.LogError, __MODULE_NAME__, "Failed to delete " + node + " Node");
+                VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.Error, __MODULE_NAME__, "Failed to delete " + node + " Node");
                 return false;
             }
         }

@@ -6,15 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 
-using ViewerAPI = VideoOS.Recorder.Client.ViewerApi;
-using VCM = ViewerComm.VCM;
-using CMN = ViewerModel.Common;
-using LYT = ViewerModel.Layout;
-using ZENBEVIA_CLI = ZenbeviaClientUtilities;
-using VLM = LoggingUtilities.LoggingManager;
-using SSC = ViewerModel.StorageServerCommunication;
-using VVM = ViewerModel.Video;
-using VSM = VideoOS.Security.Shared;
+using ViewerAPI;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -177,17 +170,17 @@ namespace Viewer
             videoWindowId = -1;
             if (width < 96 || height < 72 || 2560 < width || 1920 < height)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             if (x < 0 || y < 0)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             string cameraId = String.Empty;
             string ssgId = GetStorageServerGroupId(storageServerGroupName);
             if (String.IsNullOrEmpty(ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             if (!String.IsNullOrEmpty(cameraHost) && !String.IsNullOrEmpty(cameraPort))
             {
@@ -205,12 +198,12 @@ namespace Viewer
                 }
                 if (!isCameraExisted)
                 {
-                    return (int)VideoOS.Recorder.Client.ErrorCode.FailNotAvailableInfo;
+                    return (int)ViewerAPI.ErrorCode.FailNotAvailableInfo;
                 }
             }
             else
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailNotAvailableInfo;
+                return (int)ViewerAPI.ErrorCode.FailNotAvailableInfo;
             }
 
             MainWindow mainWindow = null;
@@ -236,7 +229,7 @@ namespace Viewer
             // Check OperationNotAllowedDueToModalDialog.
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
 
             // Activate target tab.
@@ -245,20 +238,20 @@ namespace Viewer
             // Check dynamic LayoutError.
             if (m_ErrorHandler.DynamicLayoutErrorChecker(lytUIMngr))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.NotSupportedInDynamicLayout;
+                return (int)ViewerAPI.ErrorCode.NotSupportedInDynamicLayout;
             }
 
             // Check FailVideoWindowLicense.
             if (m_ErrorHandler.HasVideoWindowLicenseError(lytUIMngr.GetVWCount()))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailVideoWindowLicense;
+                return (int)ViewerAPI.ErrorCode.FailVideoWindowLicense;
             }
 
             // Add a video window by internal technique.
             VideoWindowFrameworkElement videoWindowFrameworkElement = AddSingleVW(lytUIMngr, ssgId, cameraId, x, y, width, height);
             if (videoWindowFrameworkElement == null)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
             videoWindowId = videoWindowFrameworkElement.VideoWindowId;
 
@@ -266,18 +259,18 @@ namespace Viewer
 
             if (!SelectVideoWindow(mainWindow, videoWindowId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
 
             #endregion
             #region [Step2]
             // Check PermissionDenied.
-            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, cameraId, VCM.VCM_PermissionType.LiveAllInOptions))
+            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, cameraId, VCM.VCM_PermissionType.LiveViewing))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailPermissionDenied;
+                return (int)ViewerAPI.ErrorCode.FailPermissionDenied;
             }
             #endregion
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }
 
         /// <summary>
@@ -336,14 +329,14 @@ namespace Viewer
             VideoWindowFrameworkElement targetVWFrameworkElement = GetVideoWindowFrameworkElement(lytUIMngr, tabId, videoWindowId);
             if (targetVWFrameworkElement == null)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.TargetVideoWindowNotFound;
+                return (int)ViewerAPI.ErrorCode.TargetVideoWindowNotFound;
             }
 
             #region [Step1]
             // Checks OperationNotAllowedDueToModalDialog
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
             ActivateTargetTab(ref mainWindow, tabId);
 
@@ -351,7 +344,7 @@ namespace Viewer
             // Checks dynamic LayoutError.
             if (m_ErrorHandler.DynamicLayoutErrorChecker(lytUIMngr))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.NotSupportedInDynamicLayout;
+                return (int)ViewerAPI.ErrorCode.NotSupportedInDynamicLayout;
             }
             #endregion
 
@@ -361,7 +354,7 @@ namespace Viewer
             // Checks SelectVideoWindow
             if (!SelectVideoWindow(mainWindow, videoWindowId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
             #endregion
 
@@ -371,7 +364,7 @@ namespace Viewer
             {
                 lytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.Default);
             }
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }
 
         /// <summary>
@@ -391,13 +384,13 @@ namespace Viewer
             // Checks InvalidCommand
             if (String.IsNullOrEmpty(layoutName) || String.IsNullOrEmpty(layoutLogicalPath))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
 
             string ssgId = GetStorageServerGroupId(storageServerGroupName);
             if (String.IsNullOrEmpty(ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
 
             MainWindow mainWindow = null;
@@ -426,7 +419,7 @@ namespace Viewer
             }
 
             // Checks PermissionDenied.
-            if (m_ErrorHandler.HasPermissionError(ssgId, VCM.VCM_PermissionType.View, layoutLogicalPath))
+            if (m_ErrorHandler.HasPermissionError(ssgId, VCM.VCM_PermissionType.ViewSharedLayouts, layoutLogicalPath))
             {
                 return (int)ErrorCode.FailPermissionDenied;
             }
@@ -962,9 +955,9 @@ namespace Viewer
             ExtractVideo.ExtractVideoDelegate caller = (ExtractVideo.ExtractVideoDelegate)result.AsyncState;
             if (caller != null)
             {
-                ZENBEVIA_CLI.ProtocolError? error = caller.EndInvoke(result);
+                VCM.VCM_ProtocolError? error = caller.EndInvoke(result);
 
-                if (!error.HasValue || error.Value != ZENBEVIA_CLI.ProtocolError.Success)
+                if (!error.HasValue || error.Value != VCM.VCM_ProtocolError.VCM_NO_ERROR)
                 {
                     ExtractVideo.Self.ExtVideoProgress.IsExtractError = true;
                     ExtractVideoError();
@@ -975,7 +968,7 @@ namespace Viewer
 
         public void ExtractVideoError()
         {
-            VVM.MovFileInfo errorMovFileInfo = new VVM.MovFileInfo(VVM.ExtractVideoManager.LastMovId, ViewerAPI.MovFileStatus.Error);
+            VVM.MovFileInfo errorMovFileInfo = new VVM.MovFileInfo(VVM.ExtractVideoManager.LastMovId, ViewerAPI.MovFileStatus.NOK);
             VVM.ExtractVideoManager.MovFileListNode = VVM.ExtractVideoManager.MovFileList.AddAfter(VVM.ExtractVideoManager.MovFileListNode, errorMovFileInfo);
             VVM.ExtractVideoManager.MovFileList.Remove(VVM.ExtractVideoManager.MovFileInvo);
             VVM.ExtractVideoManager.MovFileInvo = errorMovFileInfo;
@@ -1131,11 +1124,11 @@ namespace Viewer
             InitializeErrorHandlers();
             if (width < 96 || height < 72 || 2560 < width || 1920 < height)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             if (x < 0 || y < 0)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
 
             MainWindow mainWindow = null;
@@ -1160,14 +1153,14 @@ namespace Viewer
             VideoWindowFrameworkElement videoWindowFrameworkElement = GetVideoWindowFrameworkElement(lytUIMngr, tabId, videoWindowId);
             if (videoWindowFrameworkElement == null)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.TargetVideoWindowNotFound;
+                return (int)ViewerAPI.ErrorCode.TargetVideoWindowNotFound;
             }
 
             #region [Step1]
             // Checks OperationNotAllowedDueToModalDialog.
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
 
             // Activates the target tab.
@@ -1192,14 +1185,14 @@ namespace Viewer
             // Check the TargetVideoWindowNotFound.
             if (!SelectVideoWindow(mainWindow, videoWindowId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
             #endregion
 
             lytUIMngr.SrcCurView.BringVWToFront(videoWindowFrameworkElement);
             lytUIMngr.AutoAdjustLayoutGridSize();      
             
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }
 
         /// <summary>
@@ -1217,7 +1210,7 @@ namespace Viewer
             string ssgId = GetStorageServerGroupId(storageServerGroupName);
             if (String.IsNullOrEmpty(ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
 
             MainWindow mainWindow = null;
@@ -1242,27 +1235,27 @@ namespace Viewer
             VideoWindowFrameworkElement targetVWFrameworkElement = GetVideoWindowFrameworkElement(lytUIMngr, tabId, videoWindowId);
             if (targetVWFrameworkElement == null)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.TargetVideoWindowNotFound;
+                return (int)ViewerAPI.ErrorCode.TargetVideoWindowNotFound;
             }
 
             if (!String.Equals(targetVWFrameworkElement.SsgId, ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
 
             #region [Step1]
             // Checks OperationNotAllowedDueToModalDialog
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
             #endregion
 
             #region [Step2]
             // Checks PermissionDenied
-            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, targetVWFrameworkElement.CamId, VCM.VCM_PermissionType.PlaybackAllInOptions))
+            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, targetVWFrameworkElement.CamId, VCM.VCM_PermissionType.PlaybackVideo))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailPermissionDenied;
+                return (int)ViewerAPI.ErrorCode.FailPermissionDenied;
             }
 
             // Activates the target:tab.
@@ -1280,7 +1273,7 @@ namespace Viewer
             // Checks that the video window is playing back
             if (!targetVWFrameworkElement.IsPlaying)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
             #endregion
 
@@ -1290,7 +1283,7 @@ namespace Viewer
             //Checks TargetVideoWindowNotFound
             if (!SelectVideoWindow(mainWindow, videoWindowId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
             #endregion
 
@@ -1298,14 +1291,14 @@ namespace Viewer
             // Checks whether the timeline ignores responses
             if (mainWindow.TimelineUI.IsIgnoreResponse)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
             #endregion
             mainWindow.TimelineUI.ShowPlayButton();
             mainWindow.TimelineUI.SetPlaybackEvent("Pause", false);
             lytUIMngr.SrcCurView.BringVWToFront(targetVWFrameworkElement);
 
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }
 
         /// <summary>
@@ -1341,14 +1334,14 @@ namespace Viewer
             // Checks OperationNotAllowedDueToModalDialog
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
             #endregion
             #region [Step2]
             //Checks the requested tab has a layout sequence or not
             if (lytUIMngr.ActiveLytList[tabId].Type != CMN.LayoutItemType.Sequence)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.NotSupportedInALayoutMode;
+                return (int)ViewerAPI.ErrorCode.NotSupportedInALayoutMode;
             }
 
             //if current layout is modified, set the layout status to not modified.
@@ -1367,7 +1360,7 @@ namespace Viewer
             lytUIMngr.ResumeCurrentLytSeq();
             #endregion
 
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }
 
         /// <summary>
@@ -1385,7 +1378,7 @@ namespace Viewer
             string ssgId = GetStorageServerGroupId(storageServerGroupName);
             if (String.IsNullOrEmpty(ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
 
             MainWindow mainWindow = null;
@@ -1410,19 +1403,19 @@ namespace Viewer
             VideoWindowFrameworkElement targetVWFrameworkElement = GetVideoWindowFrameworkElement(lytUIMngr, tabId, videoWindowId);
             if (targetVWFrameworkElement == null)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.TargetVideoWindowNotFound;
+                return (int)ViewerAPI.ErrorCode.TargetVideoWindowNotFound;
             }
 
             //Check whether the given video window is from the same ssg
             if (!String.Equals(targetVWFrameworkElement.SsgId, ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             #region [Step1]
             // Check OperationNotAllowedDueToModalDialog
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
             #endregion
             #region [Step2]
@@ -1440,20 +1433,20 @@ namespace Viewer
             //Check whether the main window has the given video window or not
             if (!SelectVideoWindow(mainWindow, videoWindowId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
 
             mainWindow.TimelineUI.SetPlayheadToLive();
             lytUIMngr.SrcCurView.BringVWToFront(targetVWFrameworkElement);
 
-            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, targetVWFrameworkElement.CamId, VCM.VCM_PermissionType.LiveAllInOptions))
+            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, targetVWFrameworkElement.CamId, VCM.VCM_PermissionType.LiveViewing))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailPermissionDenied;
+                return (int)ViewerAPI.ErrorCode.FailPermissionDenied;
             }
 
             #endregion
 
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }        
 
         /// <summary>
@@ -1481,19 +1474,19 @@ namespace Viewer
 
             if (String.IsNullOrEmpty(fileName))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             //Checking for same time, start time later than end time
             if (startTime > endTime)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             // if connected with EX/EC, timespan is compared with 1 hour. No limit on time span in case of SSL
             if (!SSC.SSC_Utilities.IsConnectedWithSSLite())
             {                                        
                 if (timeSpan > maxTimeSpan)
                 { 
-                    return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand; 
+                    return (int)ViewerAPI.ErrorCode.InvalidCommand; 
                 }            
             }
 
@@ -1501,7 +1494,7 @@ namespace Viewer
             string ssgId = GetStorageServerGroupId(storageServerGroupName);
             if (String.IsNullOrEmpty(ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             if (!String.IsNullOrEmpty(cameraHost) && !String.IsNullOrEmpty(cameraPort))
             {
@@ -1519,12 +1512,12 @@ namespace Viewer
                 }
                 if (!isCameraExisted)
                 {
-                    return (int)VideoOS.Recorder.Client.ErrorCode.FailNotAvailableInfo;
+                    return (int)ViewerAPI.ErrorCode.FailNotAvailableInfo;
                 }
             }
             else
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailNotAvailableInfo;
+                return (int)ViewerAPI.ErrorCode.FailNotAvailableInfo;
             }
 
             MainWindow mainWindow = null;
@@ -1535,13 +1528,13 @@ namespace Viewer
             // Checks OperationNotAllowedDueToModalDialog
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
 
             // Checks PermissionDeniedSaveVideo
-            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, cameraId, VCM.VCM_PermissionType.SaveRecordedVideo))
+            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, cameraId, VCM.VCM_PermissionType.ExtractVideo))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailPermissionDenied;
+                return (int)ViewerAPI.ErrorCode.FailPermissionDenied;
             }
 
             // Checks if there is a sequence layout
@@ -1554,7 +1547,7 @@ namespace Viewer
             lytUIMngr.DeselectAllVW(lytUIMngr.SrcCurView);
 
             bool como = true; // flag for csaving with audio
-            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, cameraId, VCM.VCM_PermissionType.PlaybackAudio))
+            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, cameraId, VCM.VCM_PermissionType.PlayRecordedAudio))
             {
                 como = false;
             }
@@ -1567,7 +1560,7 @@ namespace Viewer
             //Checking for ExtractVideo in progress.
             if (!IsVideoDataExtracted(ssgId, cameraId, includeAudio, como, startTime, endTime, mainWindow, fileName, zeroTimeSpan))
             { 
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal; 
+                return (int)ViewerAPI.ErrorCode.FailInternal; 
             }
             if (zeroTimeSpan)
             {
@@ -1577,7 +1570,7 @@ namespace Viewer
             {
                 movId = VVM.ExtractVideoManager.LastMovId + 1;
             }
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }
 
         /// <summary>
@@ -1686,16 +1679,16 @@ namespace Viewer
             switch (speed)
             {
                 case ViewerAPI.PlaybackSpeed.Backward10:
-                    PlayRate = VVM.PlaybackRate.Rewind_10;
+                    PlayRate = VVM.PlaybackRate.PlaybackRate_Neg10;
                     break;
                 case ViewerAPI.PlaybackSpeed.Backward5:
-                    PlayRate = VVM.PlaybackRate.Rewind_5;
+                    PlayRate = VVM.PlaybackRate.PlaybackRate_Neg5;
                     break;
                 case ViewerAPI.PlaybackSpeed.Backward2:
-                    PlayRate = VVM.PlaybackRate.Rewind_2;
+                    PlayRate = VVM.PlaybackRate.PlaybackRate_Neg2;
                     break;
                 case ViewerAPI.PlaybackSpeed.Backward1:
-                    PlayRate = VVM.PlaybackRate.Rewind_1;
+                    PlayRate = VVM.PlaybackRate.PlaybackRate_Neg1;
                     break;
                 case ViewerAPI.PlaybackSpeed.Normal:
                     PlayRate = VVM.PlaybackRate.Normal;
@@ -1704,13 +1697,13 @@ namespace Viewer
                     PlayRate = VVM.PlaybackRate.Normal;
                     break;
                 case ViewerAPI.PlaybackSpeed.Forward2:
-                    PlayRate = VVM.PlaybackRate.Forward_2;
+                    PlayRate = VVM.PlaybackRate.PlaybackRate_2;
                     break;
                 case ViewerAPI.PlaybackSpeed.Forward5:
-                    PlayRate = VVM.PlaybackRate.Forward_5;
+                    PlayRate = VVM.PlaybackRate.PlaybackRate_5;
                     break;
                 case ViewerAPI.PlaybackSpeed.Forward10:
-                    PlayRate = VVM.PlaybackRate.Forward_10;
+                    PlayRate = VVM.PlaybackRate.PlaybackRate_10;
                     break;
                 default:
                     PlayRate = VVM.PlaybackRate.Normal;
@@ -1741,7 +1734,7 @@ namespace Viewer
                     lytVideoWindow.Position = mainWindowPos;
                     lytVideoWindow.Mode = CMN.VWMode.Playback;
                     lytVideoWindow.TimeCode = DateTime.Now;
-                    lytVideoWindow.VideoFormat = CMN.VideoFormatType.MPEG4;
+                    lytVideoWindow.VideoFormat = VVM.VideoFormatType.MPEG4;
                     lytVideoWindow.Resolution = VVM.VWResolutionType.SQCIF;
                     string hostName = string.Empty;
                     int port = SSC.SSC_Config.DefaultPortNumber;
@@ -1795,7 +1788,7 @@ namespace Viewer
             string ssgId = GetStorageServerGroupId(storageServerGroupName);
             if (String.IsNullOrEmpty(ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
 
             MainWindow mainWindow = null;
@@ -1820,19 +1813,19 @@ namespace Viewer
             VideoWindowFrameworkElement targetVWFrameworkElement = GetVideoWindowFrameworkElement(lytUIMngr, tabId, videoWindowId);
             if (targetVWFrameworkElement == null)
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.TargetVideoWindowNotFound;
+                return (int)ViewerAPI.ErrorCode.TargetVideoWindowNotFound;
             }
 
             //Check if the given video window is from the same ssg.
             if (!String.Equals(targetVWFrameworkElement.SsgId, ssgId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.InvalidCommand;
+                return (int)ViewerAPI.ErrorCode.InvalidCommand;
             }
             #region [Step1]
             // Check OperationNotAllowedDueToModalDialog
             if (m_ErrorHandler.HasModalDialogError())
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.OperationNotAllowedDueToModalDialog;
+                return (int)ViewerAPI.ErrorCode.OperationNotAllowedDueToModalDialog;
             }
             #endregion
             #region [Step2]
@@ -1851,17 +1844,17 @@ namespace Viewer
             #region [Step4]
             if (!SelectVideoWindow(mainWindow, videoWindowId))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailInternal;
+                return (int)ViewerAPI.ErrorCode.FailInternal;
             }
 
             StartPlayback(mainWindow, videoWindowId, jumpToTime, speed);
             lytUIMngr.SrcCurView.BringVWToFront(targetVWFrameworkElement);
             #endregion
-            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, targetVWFrameworkElement.CamId, VCM.VCM_PermissionType.PlaybackAllInOptions))
+            if (m_ErrorHandler.HasPermissionErrorForCamera(ssgId, targetVWFrameworkElement.CamId, VCM.VCM_PermissionType.PlaybackVideo))
             {
-                return (int)VideoOS.Recorder.Client.ErrorCode.FailPermissionDenied;
+                return (int)ViewerAPI.ErrorCode.FailPermissionDenied;
             }
-            return (int)VideoOS.Recorder.Client.ErrorCode.NoError;
+            return (int)ViewerAPI.ErrorCode.NoError;
         }
         #endregion
     }

@@ -3,8 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using LYT = LayoutModule;
-using CMN = Dravirio.GraphicsDevice.Drivers.Sa9.Narrow.SystemBase;
+using CMN = ViewerComm.CMN;
 using System.Collections.ObjectModel;
 
 namespace Viewer

@@ -3,10 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using CMN = ViewerComm.CMN;
-using LYT = ViewerModel.LYT;
-using EventIds = vc.EventIds;
-using Audit = ViewerAudio.Audit;
-using Exceptions = vc.Exceptions;
 using ViewerComm.CMN;
 
 namespace Viewer

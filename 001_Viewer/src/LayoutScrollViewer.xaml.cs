@@ -11,24 +11,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Linq;
 
-using DateTimeUtility   = Core.DateTimeUtility;
-using CoreUtility       = Core.CoreUtility;
-using StringUtility     = Core.StringUtility;
-using MessageMngr       = Core.MessageManager;
 
-using CMN               = Core.Common;
-using COM               = Core.Command_Mngr;
-using CSM               = Core.CameraSettings_Mngr;
-using EVT               = Core.EventTypes;
-using RND               = Core.Render_Mngr;
-using LYT               = Core.Layout;
-using SPR               = Core.SSC_SiteProperties;
-using SSC               = Core.SSC_Mngr;
-using VDD               = Core.VideoDef;
-using VLM               = Core.LogMngr;
-using VCM               = Core.ViewerConfig_Mngr;
-using VVM               = Core.VVM_Mngr;
-using VLS               = Core.VLS_Mngr;
+using CMN               = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -164,13 +148,13 @@ namespace Viewer
         {
             MenuItemNoneInLayoutScrollViewer.Tag = CMN.GridType.GridType_None;
             MenuItemAlignmentInLayoutScrollViewer.Tag = CMN.GridType.GridType_Alignment;
-            MenuItemSmallInLayoutScrollViewer.Tag = CMN.GridType.GridType_Small;
-            MenuItemMediumInLayoutScrollViewer.Tag = CMN.GridType.GridType_Medium;
-            MenuItemLargeInLayoutScrollViewer.Tag = CMN.GridType.GridType_Large;
-            MenuItemSmall16x9InLayoutScrollViewer.Tag = CMN.GridType.GridType_Small16x9;
-            MenuItemMedium16x9InLayoutScrollViewer.Tag = CMN.GridType.GridType_Medium16x9;
-            MenuItemLarge16x9InLayoutScrollViewer.Tag = CMN.GridType.GridType_Large16x9;
-            MenuItemCustomInLayoutScrollViewer.Tag = CMN.GridType.GridType_Custom;
+            MenuItemSmallInLayoutScrollViewer.Tag = CMN.GridType.GRID_SMALL;
+            MenuItemMediumInLayoutScrollViewer.Tag = CMN.GridType.GRID_MEDIUM;
+            MenuItemLargeInLayoutScrollViewer.Tag = CMN.GridType.GRID_LARGE;
+            MenuItemSmall16x9InLayoutScrollViewer.Tag = CMN.GridType.GRID_16X9_SMALL;
+            MenuItemMedium16x9InLayoutScrollViewer.Tag = CMN.GridType.GRID_16X9_MEDIUM;
+            MenuItemLarge16x9InLayoutScrollViewer.Tag = CMN.GridType.GRID_16X9_LARGE;
+            MenuItemCustomInLayoutScrollViewer.Tag = CMN.GridType.Custom;
         }
         #endregion Initialization
 
@@ -366,7 +350,7 @@ namespace Viewer
                             videoWindow.Position = newPos;
                             
                             curStaticLyt.AddVW(videoWindow);
-                            curLytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.LayoutStatus_NotSaved);
+                            curLytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
 
                             VideoWindowFrameworkElement vw = new VideoWindowFrameworkElement(videoWindow.SsgID, videoWindow.CameraID, 320.0, 240.0, true, false, false);
 
@@ -732,17 +716,17 @@ namespace Viewer
                             curLytUIMngr.OnGridTypeSelection(gridType);
                         }
                         break;
-                    case CMN.GridType.GridType_Custom: // Custom
+                    case CMN.GridType.Custom: // Custom
                         {
                             ProcessGridTypeCustom();
                         }
                         break;
-                    case CMN.GridType.GridType_Small: // Small
-                    case CMN.GridType.GridType_Medium: // Medium
-                    case CMN.GridType.GridType_Large: // Large
-                    case CMN.GridType.GridType_Small16x9: // Small 16:9
-                    case CMN.GridType.GridType_Medium16x9: // Medium 16:9
-                    case CMN.GridType.GridType_Large16x9: // Large 16:9
+                    case CMN.GridType.GRID_SMALL: // Small
+                    case CMN.GridType.GRID_MEDIUM: // Medium
+                    case CMN.GridType.GRID_LARGE: // Large
+                    case CMN.GridType.GRID_16X9_SMALL: // Small 16:9
+                    case CMN.GridType.GRID_16X9_MEDIUM: // Medium 16:9
+                    case CMN.GridType.GRID_16X9_LARGE: // Large 16:9
                         {
                             AdjustGridSize(gridType);
                         }
@@ -951,7 +935,7 @@ namespace Viewer
             if (curLytUIMngr != null)
             {
                 curLytUIMngr.ArrangeVideoWindows(false);
-                curLytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.LayoutStatus_NotSaved);
+                curLytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
                 curLytUIMngr.AutoAdjustLayoutGridSize();
             }
         }
@@ -1136,7 +1120,7 @@ namespace Viewer
                 }
                 else
                 {
-                    if ((VVM.VVM_VideoMngr.GetInstance().GetCameraState(ssgId, camId) == VVM.State.PlayLive)
+                    if ((VVM.VVM_VideoMngr.GetInstance().GetCameraState(ssgId, camId) == VVM.State.Live)
                         && (VVM.VVM_VideoMngr.GetInstance().HasCameraControl(ssgId, camId))
                         )
                     {

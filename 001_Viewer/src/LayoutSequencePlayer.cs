@@ -3,10 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Threading;
 using System.Timers;
-using CMN = ViewerComm.CMN;
-using EventIds = vc.EventIds;
-using LYT = ViewerModel.LYT;
-using VLM = ViewerModel.CFG;
 using ViewerComm.CMN;
 
 namespace Viewer

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Threading;
 using System.Windows.Input;
 using VVM;
-using CMN;
 using SSC;
 using VCM;
 using ViewerComm.CMN;
@@ -412,8 +411,8 @@ namespace Viewer
                 // Camera control also needs a camera that is not an Axis model, remote operation
                 // permission and live video in the selected pane.
                 curMainWindow.controlButtonGetCameraControl.IsEnabled = !(VVM_VideoMngr.GetInstance().IsAxisCameraModel(selSsgId, selId)) &&
-                                                                  VCM_ConfigMngr.GetInstance().HasPermissionForCamera(vwSet[0].SsgId, vwSet[0].CamId, VCM_PermissionType.Permission_Camera_RemoteOperation) && vwSet[0].IsLiveVideoStarted;
-                curMainWindow.controlButtonStartRecording.IsEnabled    = VCM_ConfigMngr.GetInstance().HasPermissionForCamera(vwSet[0].SsgId, vwSet[0].CamId, VCM_PermissionType.Permission_Camera_Recording) && vwSet[0].IsLiveVideoStarted;
+                                                                  VCM_ConfigMngr.GetInstance().HasPermissionForCamera(vwSet[0].SsgId, vwSet[0].CamId, VCM_PermissionType.Control) && vwSet[0].IsLiveVideoStarted;
+                curMainWindow.controlButtonStartRecording.IsEnabled    = VCM_ConfigMngr.GetInstance().HasPermissionForCamera(vwSet[0].SsgId, vwSet[0].CamId, VCM_PermissionType.RecordNow) && vwSet[0].IsLiveVideoStarted;
                 curMainWindow.controlButtonCaptureStillFrame.IsEnabled = true;
                 // It should prevent sending command her for ss lite.
                 if (SSC_Utilities.IsConnectedWithSSLite())

@@ -1,12 +1,13 @@
 namespace Viewer
 {
-    using CMN;
+    using ViewerComm.CMN;
     using VVM;
     using System;
     using System.Collections.ObjectModel;
     using System.Windows;
     using System.Windows.Media.Animation;
     using System.Windows.Threading;
+    using CMN = ViewerComm.CMN;
 
     public sealed partial class LayoutUIMngr : DependencyObject, IDisposable
     {

@@ -11,22 +11,7 @@ using System.Windows.Media.Imaging;
 using System.ServiceModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using CIT.Core;
-using VCW = ViewerComm.CMN;
 using CMN = ViewerComm.CMN;
-using VAL = ViewerAppLib;
-using SS = showList;
-using VCM = ViewerComm.VCM.Attributes;
-using SSC = showListControl;
-using VVW = ViewerView;
-using VVM = ViewerModel.VVM;
-using VLM = ViewerModel.VLM;
-using LYT = ViewerModel.LYT.Attributes;
-using ViewerModel.Parser;
-using ViewerModel.Parser.CMN;
-using UI = ViewerModel.VUI.Attributes;
-using VIO = ViewerModel.VIO;
-using RM = ViewerResource;
 using System.Windows.Threading;
 
 namespace Viewer
@@ -277,7 +262,7 @@ namespace Viewer
             //1. Event is not assigned or
             //2. Event is assigned and the match flag is Any
             if (!dynLayoutPlayer.HasEventRule ||
-                (dynLayoutPlayer.HasEventRule && dynLayoutPlayer.Layout.MatchFlag == CMN.DynamicLytCondType.ANY_COND))
+                (dynLayoutPlayer.HasEventRule && dynLayoutPlayer.Layout.MatchFlag == CMN.DynamicLytCondType.SINGLE))
             {
                 if (layout.RuleList.Count != 0)
                 {
@@ -298,7 +283,7 @@ namespace Viewer
                         {
                             //If there is any error in adding a new video window, we should make sure that we don't add more video windows and
                             //break the loop if somehow we aren't able to display a new video window and warn the user about it.
-                            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_ERROR,
+                            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error,
                                                 String.Format((String)Application.Current.FindResource("MsgSomeVideosCannotDisplay"), 25)
                                                 );
                             break;
@@ -551,7 +536,7 @@ namespace Viewer
                     m_tabControl = m_tabLytCntrl;
 
                     // Specific properties to Count event - bug 89: need to remove handler when each tab is closed
-                    m_tabControl.AddHandler(Selector.SelectionChangedEvent, ad);
+                    m_tabControl.AddHandler(Selector.SelectionChangedEvent, TabSelChangeHandler);
 
                     SetCloseButtonHandler(m_tabLytCntrl.controlViewerLayoutTabItem.controlButtonCloseTab);
                     SetAutomationId(m_tabCurTabItem);
@@ -677,7 +662,7 @@ namespace Viewer
                                 }
                             case MessageBoxResult.Yes:
                                 {
-                                    ae(null, null);
+                                    SaveLayoutHandler(null, null);
 
                                     // if user cancels the filedialog. 
                                     MainWindow owner = ViewerUIUtilities.GetCurMainWindow();
@@ -830,7 +815,7 @@ namespace Viewer
                 }
             }
 
-            if (ab != null)
+            if (OnCloseButtonClick != null)
             {
                 // When only one tab is left, its scroll viewer is taken out of the tab. This is so
                 // the handler can show it without the tab control.
@@ -842,7 +827,7 @@ namespace Viewer
                     SetMainTitle(GetActiveTabCtrlText());
                 }
 
-                ab(m_tabControl, null);
+                OnCloseButtonClick(m_tabControl, null);
                 m_srcCurView.UpdateLayout();
                 AutoAdjustLayoutGridSize();
             }

@@ -5,12 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using EVT;
-using CMN;
 using LYT;
 using SSC;
 using VVM;
 using System.Windows.Interop;
 using ViewerComm.CMN;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -337,12 +337,12 @@ namespace Viewer
 
 		private void SetCloseButtonHandler(Button btnClose)
 		{
-			btnClose.AddHandler(Button.ClickEvent, ac); 
+			btnClose.AddHandler(Button.ClickEvent, CloseTabHandler); 
 		}
 
 		public void SetCloseTabHandler(RoutedEventHandler e)
 		{
-			ab = new RoutedEventHandler(e);
+			OnCloseButtonClick = new RoutedEventHandler(e);
 		}
 
 		public void SetMainTitleHandler(SetMainTitleDelegate target)
@@ -352,7 +352,7 @@ namespace Viewer
 
 		public void SetSaveLayoutHandler(RoutedEventHandler e)
 		{
-			ae = e;
+			SaveLayoutHandler = e;
 		}
 		#endregion // Event Handlers
 		
@@ -588,7 +588,7 @@ namespace Viewer
                     // does not reuse its source's Id.
                     vw.Id = layout.GetUniqueId();
                     layout.AddVW(vw);
-                    SetCurrentLytStatus(true, LayoutStatus.Unsaved);
+                    SetCurrentLytStatus(true, LayoutStatus.MODIFIED);
                     
                     videoWin = new VideoWindowFrameworkElement(vw.SsgID,
                         vw.CameraID, vw.VideoSize.Width, vw.VideoSize.Height, true, false, false);
@@ -838,7 +838,7 @@ namespace Viewer
 					}
 				}
 
-                string settingStr = CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(keyWords.WARNING_SAVE_MOD_LYT);
+                string settingStr = CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(keyWords.SET_SAVE_LAYOUT_NOTIFICATION);
                 // Boolean.Parse throws if the setting is null or is not "True" or "False".
                 bool bRet = Boolean.Parse(settingStr);
 
@@ -852,9 +852,9 @@ namespace Viewer
 						// shown and the sequence stays paused.
 						if (this.SrcCurView.VideoWindows.Count <= 32)
 						{
-							// ae is the save handler set by SetSaveLayoutHandler, and it is called
+							// SaveLayoutHandler is the save handler set by SetSaveLayoutHandler, and it is called
 							// with a null sender and args.
-							ae(null, null);
+							SaveLayoutHandler(null, null);
 						}
 						else 
 						{
@@ -881,7 +881,7 @@ namespace Viewer
 							lytMngr.SaveLayout(lyt.SavedName, managedLyt.LogicalPath, managedLyt);
                         }
 					}
-					this.SetCurrentLytStatus(false, LayoutStatus.Unsaved);
+					this.SetCurrentLytStatus(false, LayoutStatus.MODIFIED);
 				}
 				// The current layout is cleared before play resumes.
 				this.SetCurrentLayout(null);

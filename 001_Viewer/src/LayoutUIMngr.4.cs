@@ -11,6 +11,7 @@ namespace Viewer
     using System.Linq;
     using System.Windows.Automation.Peers;
     using System.Windows.Shapes;
+    using CMN = ViewerComm.CMN;
     #endregion
 
     /// <summary>
@@ -38,13 +39,13 @@ namespace Viewer
 
                 // Only the three 16x9 grid types use 16:9; all others, including GridOff and
                 // Alignment, set 4:3.
-                if ((gridType == CMN.GridType.Small16x9) || (gridType == CMN.GridType.Medium16x9) || (gridType == CMN.GridType.Large16x9))
+                if ((gridType == CMN.GridType.GRID_16X9_SMALL) || (gridType == CMN.GridType.GRID_16X9_MEDIUM) || (gridType == CMN.GridType.GRID_16X9_LARGE))
                 {
-                    layout.Grid.AspectRatio = CMN.AspectRatioType._16v9;
+                    layout.Grid.AspectRatio = CMN.AspectRatioType.AR16V9;
                 }
                 else
                 {
-                    layout.Grid.AspectRatio = CMN.AspectRatioType._4v3;
+                    layout.Grid.AspectRatio = CMN.AspectRatioType.FourThree;
                 }
 
                 // Callout info is cleared before the new grid is shown; DeleteAllCalloutInfo does
@@ -140,7 +141,7 @@ namespace Viewer
                     DateTime referenceTimeUTC = default(DateTime);
                     bool isReferenceVWPlaying = false;
                     bool canCheckSelectedVW = false;
-                    VVM.PlaybackRate playbackRate = VVM.PlaybackRate.PLAYBACK_RATE_1x;
+                    VVM.PlaybackRate playbackRate = VVM.PlaybackRate.Normal;
 
                     Collection<VideoWindowFrameworkElement> selectedVWList = new Collection<VideoWindowFrameworkElement>();
 
@@ -308,7 +309,7 @@ namespace Viewer
                     DateTime referenceTimeUTC = default(DateTime);
                     bool isReferenceVWPlaying = false;
                     bool canCheckSelectedVW = false;
-                    VVM.PlaybackRate playbackRate = VVM.PlaybackRate.PLAYBACK_RATE_1x;
+                    VVM.PlaybackRate playbackRate = VVM.PlaybackRate.Normal;
 
                     Collection<VideoWindowFrameworkElement> multiPlaybackVideoWindowList = new Collection<VideoWindowFrameworkElement>();
 
@@ -952,49 +953,49 @@ namespace Viewer
 
             // Each grid type caps the background rectangle size and picks a brush resource; an
             // unknown type leaves the rectangle unchanged.
-            if (grid == CMN.GridType.GridOff)
+            if (grid == CMN.GridType.GridType_None)
             {
                 rectangle.MaxHeight = 2000;
                 rectangle.MaxWidth = 2600;
                 rectangle.Fill = Brushes.Transparent;
             }
-            else if (grid == CMN.GridType.Alignment)
+            else if (grid == CMN.GridType.GridType_Alignment)
             {
                 rectangle.MaxHeight = 2000;
                 rectangle.MaxWidth = 2600;
                 rectangle.Fill = (System.Windows.Media.Brush)App.Current.FindResource("AlignmentGrid");
             }
-            else if (grid == CMN.GridType.Small4x3)
+            else if (grid == CMN.GridType.GRID_SMALL)
             {
                 rectangle.MaxHeight = 1920;
                 rectangle.MaxWidth = 2560;
                 rectangle.Fill = (System.Windows.Media.Brush)App.Current.FindResource("SmallGrid");
             }
-            else if (grid == CMN.GridType.Medium4x3)
+            else if (grid == CMN.GridType.GRID_MEDIUM)
             {
                 rectangle.MaxHeight = 1920;
                 rectangle.MaxWidth = 2560;
                 rectangle.Fill = (System.Windows.Media.Brush)App.Current.FindResource("MediumGrid");
             }
-            else if (grid == CMN.GridType.Large4x3)
+            else if (grid == CMN.GridType.GRID_LARGE)
             {
                 rectangle.MaxHeight = 1920;
                 rectangle.MaxWidth = 2560;
                 rectangle.Fill = (System.Windows.Media.Brush)App.Current.FindResource("LargeGrid");
             }
-            else if (grid == CMN.GridType.Small16x9)
+            else if (grid == CMN.GridType.GRID_16X9_SMALL)
             {
                 rectangle.MaxHeight = 1980;
                 rectangle.MaxWidth = 2560;
                 rectangle.Fill = (System.Windows.Media.Brush)App.Current.FindResource("Small16x9");
             }
-            else if (grid == CMN.GridType.Medium16x9)
+            else if (grid == CMN.GridType.GRID_16X9_MEDIUM)
             {
                 rectangle.MaxHeight = 1980;
                 rectangle.MaxWidth = 2560;
                 rectangle.Fill = (System.Windows.Media.Brush)App.Current.FindResource("Medium16x9");
             }
-            else if (grid == CMN.GridType.Large16x9)
+            else if (grid == CMN.GridType.GRID_16X9_LARGE)
             {
                 rectangle.MaxHeight = 1800;
                 rectangle.MaxWidth = 2560;
@@ -1008,7 +1009,7 @@ namespace Viewer
         public void DeleteAllCalloutInfo(CMN.GridType grid)
         {
             // Check if changed grid type is neither grid off nor alignment
-            if (grid != CMN.GridType.GridOff && grid != CMN.GridType.Alignment)
+            if (grid != CMN.GridType.GridType_None && grid != CMN.GridType.GridType_Alignment)
             {
                 for (int i = 0; i < m_srcCurView.VideoWindows.Count; i++)
                 {

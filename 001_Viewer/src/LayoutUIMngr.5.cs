@@ -18,6 +18,7 @@ namespace Viewer
     using System.Windows.Media.TextFormatting;
     using System.Windows.Shapes;
     using System.Windows.Threading;
+    using CMN = ViewerComm.CMN;
 
     public sealed partial class LayoutUIMngr : DependencyObject, IDisposable
     {
@@ -704,7 +705,7 @@ namespace Viewer
         public void RemoveAllVW(LayoutScrollViewer layout, bool shouldDisconnectCamera)
         {
             int hashCode = this.GetHashCode();
-            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.DEBUG, "RemoveAllVW(" + hashCode + ") {Remove all Video window started.}");
+            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_DEBUG, "RemoveAllVW(" + hashCode + ") {Remove all Video window started.}");
             Collection<EVT.GroupCameraIds> collection = new Collection<EVT.GroupCameraIds>();
             for (int i = 0; i < layout.VideoWindows.Count; i++)
             {
@@ -743,7 +744,7 @@ namespace Viewer
             this.DeleteCameraEvents(collection);
             this.RefreshStatusBar(CMN.StatusBarItem.PTZ);
             this.AutoAdjustLayoutGridSize();
-            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.DEBUG, "RemoveAllVW(" + hashCode + ") {Remove all Video window ended.}");
+            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_DEBUG, "RemoveAllVW(" + hashCode + ") {Remove all Video window ended.}");
         }
 
         public void RemoveDynamicPlayerInList(DynamicLayoutPlayer dlPlayer)

@@ -15,24 +15,7 @@ using System.Timers;
 using System.Xml;
 using Timer = System.Timers.Timer;
 
-using CMN = ViewerCommon.CMN;
-using CAM = BasicCAM.CAM;
-using COM = ViewerComm.CMN;
-using CUI = ViewerUIHost.CUI;
-using EVT = ViewerEvents.EVT;
-using IF = IViewerInterface.IF;
-using LYT = ViewerLayout.LYT;
-using MAIN = IViewerInterface.MAIN;
-using Playbar = ViewerHost.Playbar;
-using REQ = ViewerRequests.REQ;
-using SET = ViewerSettings.SET;
-using STS = ViewerSettings.STS;
-using UI = ViewerUIHost.UI;
-using VCM = ViewerModel.VCM;
-using VIO = ViewerIO.VIO;
-using VLM = ViewerLogVB.VLM;
-using VREC = ViewerRecorderWrap.VREC;
-using VVM = ViewerModel.VVM;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {

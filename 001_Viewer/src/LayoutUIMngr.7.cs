@@ -4,17 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
-using CMN = ViewerModel.ViewerCommon;
-using VVM = ViewerModel.VideoViewerModel;
-using IVIEWER = ViewerUIInterface;
-using LYT = ViewerModel.Layout;
-using VCM = ViewerModel.ConfigMngrModel;
-using EVT = ViewerModel.EventMetadataModel;
-using SGT = ViewerModel.SiteGraphicModel;
-using SSC = ViewerCommunication.SsgCommMngr;
-using VC = ViewerCommunication;
-using VLM = ViewerModel.VLogMngrModel;
-using VIO = ViewerModel.ViewerIOModel;
+using CMN = ViewerComm.CMN;
 using System.ComponentModel;
 using System;
 
@@ -128,7 +118,7 @@ namespace Viewer
         {
             DataObject d = new DataObject(typeof(EventItem), item);
 
-            if ((item.HasAvailableVideo()) && VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(item.SsgId, item.CamId, VCM.VCM_PermissionType.VCM_PT_PlaybackVideo))
+            if ((item.HasAvailableVideo()) && VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(item.SsgId, item.CamId, VCM.VCM_PermissionType.PlaybackVideo))
             {
                 // m_dragevent is reset before the blocking DoDragDrop and set after it, so
                 // CheckDragAction waits until the drag ends; m_dragging marks the same span.
@@ -274,7 +264,7 @@ namespace Viewer
             if (vwCount > 32)
             {
                 string pVWCE = string.Format("There are already {0} video windows.", vwCount);
-                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.VLM_LL_WARN, __MODULE_NAME__, pVWCE);
+                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.WARNING, __MODULE_NAME__, pVWCE);
             }
 
             if (vwFrmEle != null)
@@ -367,7 +357,7 @@ namespace Viewer
                         {
                             MessageDisplayer.ExceededMaximumVideoWindows(ViewerUIUtilities.GetCurMainWindow());
                             string pVWCE = string.Format("Cannot display any more video windows because there are already {0} displayed.", 32);
-                            VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.VLM_LL_WARN, __MODULE_NAME__, pVWCE);
+                            VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.WARNING, __MODULE_NAME__, pVWCE);
                             return;
                         }
 
@@ -386,7 +376,7 @@ namespace Viewer
                                         ", CamId = " + item.CamId + 
                                         ", Event Description = " +
                                         item.EventDescription + ".";
-                            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LL_ERROR, strError);
+                            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, strError);
                             return;
                         }
 
@@ -418,7 +408,7 @@ namespace Viewer
                             ", CamId = " + item.CamId +
                             ", Event Description = " +
                             item.EventDescription + ".";
-                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LL_ERROR, strError);
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, strError);
             }
 
         }
@@ -451,7 +441,7 @@ namespace Viewer
                 lyMgr.AddVW(videoWindow);
 
                 // set the status of the layout to unsaved
-                SetCurrentLytStatus(true, CMN.LayoutStatus.VR_LYT_UNSAVED);
+                SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
 
                 // New windows are always 320x240 on a static layout; the placement search assumes
                 // the same size.
@@ -645,11 +635,11 @@ namespace Viewer
                     video.Position = p;
 
                     //  set mode to live
-                    video.Mode = CMN.VWMode.VR_VW_MODE_LIVE;
+                    video.Mode = CMN.VWMode.Live;
 
                     //  set timestamp, videoformat, resolution
                     video.TimeCode = System.DateTime.Now;
-                    video.VideoFormat = CMN.VideoFormatType.VR_VFT_MPEG4;
+                    video.VideoFormat = VVM.VideoFormatType.MPEG4;
                     video.Resolution = VVM.VWResolutionType.VR_VWR_320x240;
                     video.SsgName = SSC.SSC_SSGCommMngr.GetInstance().GetSSGName(video.SsgID);
                     string hostName = string.Empty;
@@ -758,7 +748,7 @@ namespace Viewer
                             dlyt.LogicalPath.AppendPathPart(new LYT.LYT_InvariantLogicalPathPart(tagBasedLayoutName));
                             dlyt.Grid.Type = CMN.GridType.VR_GT_3x3;
                             dlyt.Grid.SetGridSize(dlyt.Grid.Type);
-                            dlyt.MatchFlag = CMN.DynamicLytCondType.VR_DLC_ALL;
+                            dlyt.MatchFlag = CMN.DynamicLytCondType.ALL;
                             dlyt.TimeoutFlag = true;
                             dlyt.Duration = 30;
 
@@ -790,7 +780,7 @@ namespace Viewer
                                 dlyt.LogicalPath.AppendPathPart(new LYT.LYT_InvariantLogicalPathPart(allCameraLayoutName));
                                 dlyt.Grid.Type = CMN.GridType.VR_GT_3x3;
                                 dlyt.Grid.SetGridSize(dlyt.Grid.Type);
-                                dlyt.MatchFlag = CMN.DynamicLytCondType.VR_DLC_ALL;
+                                dlyt.MatchFlag = CMN.DynamicLytCondType.ALL;
                                 dlyt.TimeoutFlag = true;
                                 dlyt.Duration = 30;
 
@@ -817,7 +807,7 @@ namespace Viewer
                         recordingDLyt.LogicalPath.AppendPathPart(new LYT.LYT_InvariantLogicalPathPart(recordingCameraLayoutName));
                         recordingDLyt.Grid.Type = CMN.GridType.VR_GT_3x3;
                         recordingDLyt.Grid.SetGridSize(recordingDLyt.Grid.Type);
-                        recordingDLyt.MatchFlag = CMN.DynamicLytCondType.VR_DLC_ALL;
+                        recordingDLyt.MatchFlag = CMN.DynamicLytCondType.ALL;
                         recordingDLyt.TimeoutFlag = true;
                         recordingDLyt.Duration = 30;
                         {
@@ -919,7 +909,7 @@ namespace Viewer
                             dlyt.LogicalPath = logicalPath;
                             dlyt.Grid.Type = CMN.GridType.VR_GT_3x3;
                             dlyt.Grid.SetGridSize(dlyt.Grid.Type);
-                            dlyt.MatchFlag = CMN.DynamicLytCondType.VR_DLC_ALL;
+                            dlyt.MatchFlag = CMN.DynamicLytCondType.ALL;
                             dlyt.TimeoutFlag = true;
                             dlyt.Duration = 30;
 

@@ -12,27 +12,14 @@ using System.Windows.Interop;
 using System.Threading;
 using System.Drawing;
 
-using CMN;
-using FND;
+using ViewerComm.CMN;
 using SSC;
 using VCM;
-using MSC;
-using ICA;
 using LYT;
 using VVM;
-using PrjLMT;
 using UI;
-using TUC;
 using VLM;
-using RQM;
-using OPA;
-using APP;
-using TIM;
-using ACL;
-using AUD;
 using EVT;
-using CameraEvents;
-using SysConfig;
 
 
 namespace Viewer
@@ -46,7 +33,7 @@ namespace Viewer
                 // Reads the persist-events flag and the viewer alarm level from the individual
                 // settings; only the first character of the alarm level is parsed, and a failed
                 // parse leaves the level at 0.
-                string resultPersistEvents = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.KEYWORD_PERSIST_EVENTS); string resultViewerAlarmLevel = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.KEYWORD_VIEWER_ALARM_LEVEL); int priorityNumber = 0; int.TryParse(resultViewerAlarmLevel.Substring(0, 1), out priorityNumber);
+                string resultPersistEvents = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.CONFIG_FLASHEVENT_INDICATOR); string resultViewerAlarmLevel = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.KEY_WORDS_NOTIFY_OPERATOR_MAX_EVENT_PRIORITY); int priorityNumber = 0; int.TryParse(resultViewerAlarmLevel.Substring(0, 1), out priorityNumber);
                 // Indicators are shown only when persisted events are on and the event's priority
                 // value is not above the configured level, so a lower number passes more easily;
                 // for level 3, priorities 1 to 3 are shown and 4 is not.
@@ -88,7 +75,7 @@ namespace Viewer
                             // Record-status events whose description equals the localised "record
                             // on" or "record off" text are muted, so turning recording on or off
                             // makes no sound.
-                            if (eventItem.Type == EventType.RECORD_STATUS)
+                            if (eventItem.Type == EventType.Recording)
                             {
                                 if (String.Compare(eventItem.EventDescription, Application.Current.FindResource("EventTypeDescriptionRecordOn").ToString()) == 0 ||
                                     String.Compare(eventItem.EventDescription, Application.Current.FindResource("EventTypeDescriptionRecordOff").ToString()) == 0)
@@ -118,7 +105,7 @@ namespace Viewer
 
             // Starts as Play and is overwritten by each recorded-mode window in turn, so with
             // several windows the last one's rate is used for the shared start.
-            curPlaybackRate = PlaybackRate.Play;
+            curPlaybackRate = PlaybackRate.Normal;
 
             if (Audio.HasInstance() == true)
             {
@@ -239,7 +226,7 @@ namespace Viewer
                 case "Previous Event":
                 case "Next Event":
                 case "Play":
-                    playbackRate = PlaybackRate.Play;
+                    playbackRate = PlaybackRate.Normal;
                     break;
 
                 case "Rewind":
@@ -248,25 +235,25 @@ namespace Viewer
                         // back to Reverse. Any rate of zero or more, meaning forward or normal
                         // play, starts again at Reverse. This relies on reverse rates having
                         // negative enum values.
-                        if (vw.PlayBackRate == PlaybackRate.ReverseX10 || vw.PlayBackRate >= 0)
+                        if (vw.PlayBackRate == PlaybackRate.PlaybackRate_Neg10 || vw.PlayBackRate >= 0)
                         {
                             // at normal or forward playback
-                            playbackRate = PlaybackRate.Reverse;
+                            playbackRate = PlaybackRate.PlaybackRate_Neg1;
                         }
-                        else if (vw.PlayBackRate == PlaybackRate.ReverseX5)
+                        else if (vw.PlayBackRate == PlaybackRate.PlaybackRate_Neg5)
                         {
-                            playbackRate = PlaybackRate.ReverseX10;
+                            playbackRate = PlaybackRate.PlaybackRate_Neg10;
                         }
 
-                        else if (vw.PlayBackRate == PlaybackRate.ReverseX2)
+                        else if (vw.PlayBackRate == PlaybackRate.PlaybackRate_Neg2)
                         {
-                            playbackRate = PlaybackRate.ReverseX5;
+                            playbackRate = PlaybackRate.PlaybackRate_Neg5;
                         }
 
                         else
                         {
                             // Reached from Reverse, which steps to ReverseX2.
-                            playbackRate = PlaybackRate.ReverseX2;
+                            playbackRate = PlaybackRate.PlaybackRate_Neg2;
                         }
 
                         break;
@@ -276,21 +263,21 @@ namespace Viewer
                     {
                         // Fast Forward steps through X2, X5 and X10, then back to X2. Reverse and
                         // normal rates, which compare below X2, restart at X2.
-                        if (vw.PlayBackRate == PlaybackRate.X10 || vw.PlayBackRate < PlaybackRate.X2)
+                        if (vw.PlayBackRate == PlaybackRate.PlaybackRate_10 || vw.PlayBackRate < PlaybackRate.PlaybackRate_2)
                         {
                             // at normal or reverse playback
-                            playbackRate = PlaybackRate.X2;
+                            playbackRate = PlaybackRate.PlaybackRate_2;
                         }
 
-                        else if (vw.PlayBackRate == PlaybackRate.X5)
+                        else if (vw.PlayBackRate == PlaybackRate.PlaybackRate_5)
                         {
-                            playbackRate = PlaybackRate.X10;
+                            playbackRate = PlaybackRate.PlaybackRate_10;
                         }
 
                         else
                         {
                             // Reached only from X2, which steps to X5.
-                            playbackRate = PlaybackRate.X5;
+                            playbackRate = PlaybackRate.PlaybackRate_5;
                         }
 
                         break;
@@ -647,7 +634,7 @@ namespace Viewer
                 // Only add cameras that still belong to their SSG
                 if (ssgObject == null || configMngr.IsCamInSsg(videoWindowInfo.SsgID, videoWindowInfo.CameraID))
                 {
-                    if (staticLayout.PlaybackOption == PlaybackType.Saved)
+                    if (staticLayout.PlaybackOption == PlaybackType.Playhead)
                     {
                         if (videoWindowInfo.Mode == VWMode.Live)
                         {
@@ -658,7 +645,7 @@ namespace Viewer
                             AddVideoWindow(m_srcCurView, videoWindowInfo, videoWindowInfo.TimeCode);
                         }
                     }
-                    else if (staticLayout.PlaybackOption == PlaybackType.SpecificTime)
+                    else if (staticLayout.PlaybackOption == PlaybackType.StartAtTime)
                     {
                         // start at the given time of day, yesterday if that time is still to come
                         TimeSpan oneDay = new TimeSpan(24, 0, 0);
@@ -676,7 +663,7 @@ namespace Viewer
 
                         AddVideoWindow(m_srcCurView, videoWindowInfo, startTime);
                     }
-                    else if (staticLayout.PlaybackOption == PlaybackType.TimeAgo)
+                    else if (staticLayout.PlaybackOption == PlaybackType.StartAtOffset)
                     {
                         // start the given amount of time before now
                         TimeSpan timeAgo = new TimeSpan(staticLayout.StartTimeForVideoWindows.Hour, staticLayout.StartTimeForVideoWindows.Minute, staticLayout.StartTimeForVideoWindows.Second);
@@ -695,7 +682,7 @@ namespace Viewer
                 PerformPostLoadLayoutActivities(layout, isLytSeqElement);
             }
 
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Debug, "Loaded video window for static layout: " + staticLayout.LogicalPath + staticLayout.Name);
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_DEBUG, "Loaded video window for static layout: " + staticLayout.LogicalPath + staticLayout.Name);
         }
 
         private void LoadVideoWindowsInLayout(LYT_StaticLayout staticLayout, bool isLytSeqElement)
@@ -1015,7 +1002,7 @@ namespace Viewer
                 //
                 // For the height, we need to account for the top border and title bar
 
-                if (ViewerComm.CMN.CMN_NVRInfo.NVRFlag() == ViewerComm.CMN.CMN_NVRInfo.NVRFlagValue.NVR)
+                if (ViewerComm.CMN.CMN_NVRInfo.NVRFlag() == ViewerComm.CMN.CMN_NVRInfo.NVRFlagValue.True)
                 {
 
                     // With NVR, a maximised borderless window is sized from the physical screen,

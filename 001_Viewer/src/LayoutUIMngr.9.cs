@@ -10,36 +10,20 @@ using System.Threading;
 using System.Reflection;
 using System.Collections.ObjectModel;
 
-using COMMON.Log;
-using COMMON.Settings;
-using CMN;
+using ViewerComm.CMN;
 using EVT;
-using FPD;
 using LYT;
-using PSB;
 using VIO;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 
-using VideoStreamDI;
-using WS;
 using System.IO.IsolatedStorage;
 
-using VCEvtLib;
-using DOD;
-using Viewer.Analytics;
 using System.Windows.Automation.Provider;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
 
-using VCGAEvtQuery;
-using VCGlobals;
-using Viewer.UIAutomationPeer;
-using Viewer.UIAutomationPeerProvider;
-using SSM.Common;
-using vc.taborder.Provider;
-using vc.taborder.Assistance;
 
 namespace Viewer
 {
@@ -203,7 +187,7 @@ namespace Viewer
                                     info.VW.Width, info.VW.Height, 
                                     info.Pointer.Margin.Left + info.Pointer.Width / 2,
                                     info.Pointer.Margin.Top + info.Pointer.Height / 4);
-                                this.SetCurrentLytStatus(true, LayoutStatus.Modified);
+                                this.SetCurrentLytStatus(true, LayoutStatus.MODIFIED);
                             }
 
                             ViewerUIUtilities.DeletePointerRubberband(this.m_srcCurView.controlGridTabLayout, 
@@ -387,7 +371,7 @@ namespace Viewer
                 {
                     if (shouldUpdateLayoutStatus == true)
                     {
-                        this.SetCurrentLytStatus(true, LayoutStatus.Modified);
+                        this.SetCurrentLytStatus(true, LayoutStatus.MODIFIED);
                     }
                 }
             }

@@ -15,26 +15,17 @@ using System.Windows.Data;
 using System.ComponentModel;
 using System.Windows.Automation;
 using LYT;
-using ViewerComm;
 using SSC;
 using VCM;
-using CMN;
+using ViewerComm.CMN;
 using VVM;
-using CLB;
 using VLM;
-using ConfigAccess;
-using VRScan;
 using UI;
-using VSA;
 using IViewerInterface;
 using System.Threading;
-using Logging;
 using System.Drawing;
 using System.Windows.Forms;
-using ViewerProperties;
-using RM_Utility;
-using ResourceManager;
-using NVPDLL;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -399,7 +390,7 @@ namespace Viewer
 						{
 							string settingValue;
 							bool revertLytSeq = true;
-							settingValue = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.SHOW_WARNING_REVERT_LAYOUT);
+							settingValue = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.SET_SAVE_LAYOUT_NOTIFICATION);
 							// bool.Parse throws unless the stored setting is "True" or "False" in
 							// any letter case.
 							revertLytSeq = bool.Parse(settingValue);
@@ -693,7 +684,7 @@ namespace Viewer
 
 			if (objLayout != null)
 			{
-				if (objLayout.Grid.Type == GridType.GRID_CUSTOM)
+				if (objLayout.Grid.Type == GridType.Custom)
 				{
 					DisplayCustomGrid(objLayout.Grid.Size.Width, objLayout.Grid.Size.Height);
 				}

@@ -6,13 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml;
-using CMN = Common;
-using CAM = Common.Audio;
-using LYT = Layout;
-using SSC = SSConnect;
-using VCM = Viewer.ConfigMngr;
-using VLM = Viewer.LogMngr;
-using VVM = Viewer.ViewerModel;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -234,12 +228,12 @@ namespace Viewer
             // logical path, so calling this again never overwrites a saved layout.
             if ((Application.Current as App).LytMngr.IsLayoutAvailable(layoutName, logicalPath))
             {
-                VLM.LogMngr.GetInstance().Log(VLM.LogLevel.DEBUG, "Already exist NVR Layout");
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_DEBUG, "Already exist NVR Layout");
                 return false;
             }
 
-            VCM.ConfigMngr cmgr = VCM.ConfigMngr.GetInstance();
-            SSC.SSGCommMngr ssgComm = SSC.SSGCommMngr.GetInstance();
+            VCM.VCM_ConfigMngr cmgr = VCM.VCM_ConfigMngr.GetInstance();
+            SSC.SSC_SSGCommMngr ssgComm = SSC.SSC_SSGCommMngr.GetInstance();
 
             LYT.LYT_StaticLayout layout = InitializeNVRLayout(logicalPath, layoutName);
             Collection<string> cameraIds = cmgr.GetCameraIds(ssgId);
@@ -301,7 +295,7 @@ namespace Viewer
             // Returns false when saving fails; the layout built above is not kept anywhere else.
             if (!(Application.Current as App).LytMngr.SaveLayout(layout))
             {
-                VLM.LogMngr.GetInstance().Log(VLM.LogLevel.ERROR, "Failed in save NVR Layout");
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, "Failed in save NVR Layout");
                 return false;
             }
 
@@ -367,7 +361,7 @@ namespace Viewer
             layout.Background.PhysicalPath = string.Empty;
             layout.Background.IsSaved = false;
 
-            layout.PlaybackOption = CMN.PlaybackType.LIVE;
+            layout.PlaybackOption = CMN.PlaybackType.ShowLive;
             // Start time is midnight of the current local day.
             layout.StartTimeForVideoWindows = new DateTime(DateTime.Today.Year, DateTime.Today.Month,
                                                            DateTime.Today.Day, 0, 0, 0, 0);
@@ -412,7 +406,7 @@ namespace Viewer
             else						// 4v3
             {
                 minLength = 4.0 / 3.0;
-                ratioType = CMN.AspectRatioType.AR4V3;
+                ratioType = CMN.AspectRatioType.FourThree;
                 aspectRateX = 4;
                 aspectRateY = 3;
             }
@@ -468,9 +462,9 @@ namespace Viewer
                     vw.SsgID = ssgId;
                     vw.Position = pos;
                     vw.VideoSize = size;
-                    vw.Mode = CMN.VWMode.LIVE;
+                    vw.Mode = CMN.VWMode.Live;
                     vw.TimeCode = DateTime.Now;
-                    vw.VideoFormat = CMN.VideoFormatType.NONE;
+                    vw.VideoFormat = VVM.VideoFormatType.None;
                     vw.Resolution = VVM.VWResolutionType.HIGH;
                     vw.SsgName = ssgName;
                     vw.HostName = hostName;

@@ -54,7 +54,7 @@ namespace Viewer
 		/// shows a message for it only when the save callback returns false and this value is no
 		/// longer VCM_NO_PROTOCOL_ERROR.
 		/// </summary>
-		private VCM_ProtocolError m_protocolError = VCM_ProtocolError.VCM_NO_PROTOCOL_ERROR;
+		private VCM_ProtocolError m_protocolError = VCM_ProtocolError.VCM_NO_ERROR;
 		/// <summary>
 		/// Result of the last Update call: cleared at its start and set true only after
 		/// ModifyConfig succeeds.
@@ -272,7 +272,7 @@ namespace Viewer
                                 // An error is shown only when the controller exists, its callback
                                 // reports failure and a protocol error was recorded; a false
                                 // result with VCM_NO_PROTOCOL_ERROR shows nothing.
-                                if ((m_configUpdateController != null) && !m_configUpdateController.UpdateEventCallback(this, null) && (m_protocolError != VCM_ProtocolError.VCM_NO_PROTOCOL_ERROR))
+                                if ((m_configUpdateController != null) && !m_configUpdateController.UpdateEventCallback(this, null) && (m_protocolError != VCM_ProtocolError.VCM_NO_ERROR))
                                 {
                                     ViewerUIUtilities.DisplayError(m_protocolError);
                                 }
@@ -706,7 +706,7 @@ namespace Viewer
         public bool Update()
         {
             m_statusUpdate = false;
-            m_protocolError = VCM_ProtocolError.VCM_NO_PROTOCOL_ERROR;
+            m_protocolError = VCM_ProtocolError.VCM_NO_ERROR;
 
             VCM_ConfigMngr configManager = VCM_ConfigMngr.GetInstance();
             if (configManager.ModifyConfig(m_ssgId, m_modifiedSettings, ref m_protocolError))

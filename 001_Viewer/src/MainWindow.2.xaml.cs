@@ -10,25 +10,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using CMN = ViewerComm.CMN;
-using UI = ViewerComm.UI;
-using AUD = ViewerAudio.AUD;
-using CMD = ViewerComm.CMD;
-using VCM = ViewerModel.VCM;
-using CSM = ViewerComm.CSM;
-using SSC = ViewerComm.SSC;
-using CPS = ViewerComm.CPS;
-using LYT = ViewerComm.LYT;
-using OPQ = ViewerComm.OPQ;
-using PerformaceInfrastructure;
-using VLM = Viewer.CommonUtilities.VLM;
 using System.ServiceModel;
 using ViewerComm.CMN;
-using Viewer.ViewerInterface.ControlInterface;
-using Viewer.ViewerInterface.SharedInterop;
-using Viewer.ViewerInterface.ViewPresenter;
-using Viewer.ViewerInterface.ControlInterface.Interfaces;
-using VVM = Viewer.ViewerInterface.VideoViewModel;
-using ViewerComm.EventGrid;
 
 
 namespace Viewer
@@ -827,10 +810,10 @@ namespace Viewer
             }
 
             // raise the event
-            if (Application_StateChanged != null)
+            if (m_eventHandler2 != null)
             {
                 // Listeners are notified after this window has done its own first-start handling.
-                Application_StateChanged(sender, e);
+                m_eventHandler2(sender, e);
             }
         }
         #endregion StateChanged
@@ -873,8 +856,6 @@ namespace Viewer
             //Save Background Path before exiting
             ((App)Application.Current).BkgdMngr.SaveBkgdListXml();
 
-            GetMainWindowsCount = null;
-            GetMainWindowDetails = null;
             GetMainWindowCountHandler = null;
 
             // Permission and camera-not-found registrations and the joystick instance are shared,
@@ -894,8 +875,8 @@ namespace Viewer
             Thread thread = new Thread(ShutdownThreadProc);
             thread.Start();
 
-            // Application_Closed is raised last, after this window's own cleanup is done.
-            Application_Closed(this, e);
+            // m_eventHandler3 is raised last, after this window's own cleanup is done.
+            m_eventHandler3(this, e);
         }
         /// <summary>
         /// Window loaded event handler
@@ -947,9 +928,9 @@ namespace Viewer
             m_keyUpHandler = new KeyEventHandler(OnMainKeyUp);
 
 
-            CloseTabDelegate= new RoutedEventHandler(CloseTab);
-            MainWindowLayoutMenuItemSelectedHandler = new RoutedEventHandler(LayoutMenuItemSelected);
-            LayoutSeqMenuItemSelectedHandler = new RoutedEventHandler(LayoutSeqMenuItemSelected);
+            m_routedEventHandler1 = new RoutedEventHandler(CloseTab);
+            m_routedEventHandler3 = new RoutedEventHandler(LayoutMenuItemSelected);
+            m_routedEventHandler4 = new RoutedEventHandler(LayoutSeqMenuItemSelected);
 
             // timer 
             dispatcherTimer.Tick +=
@@ -995,7 +976,7 @@ namespace Viewer
 
             // Register with CMN_ViewerSettingsDataProvider for view preferences.
             Collection<CMN.keyWords> keys = new Collection<CMN.keyWords>();
-            keys.Add(CMN.keyWords.Autoadjust_FPS);
+            keys.Add(CMN.keyWords.CONFIG_AUTO_ADJUST_FRAMERATE_RESOLUTION);
             CMN.CMN_ViewerSettingsDataProvider.GetInstance().RegisterClient(
                 keys, SetAutoAdjustFramerate);
 

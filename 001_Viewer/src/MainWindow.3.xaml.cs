@@ -15,22 +15,8 @@ using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
-using ACM = IViewerInterface.ACM;
-using ACS = IViewerInterface.ACS;
-using CMD = IViewerInterface.CMD;
-using CML = IViewerInterface.CML;
-using PTZI = IViewerInterface.PTZ;
-using UTL = IViewerInterface.UTL;
 using CMN = ViewerComm.CMN;
-using CMNCONST = ViewerComm.CMN.Constants;
-using EVT = ViewerModel.EVT;
-using LYT = ViewerModel.LYT;
-using SSC = ViewerComm.SSC;
-using SSGC = ViewerComm.Constants;
-using SYNC = ViewerModel.SYNC;
 using UIAutoProvider = System.Windows.Automation.Provider;
-using VCM = ViewerComm.VCM;
-using VLM = ViewerComm.VLM;
 
 namespace Viewer
 {
@@ -38,7 +24,6 @@ namespace Viewer
     {
         #region Delegates
 
-        public delegate void GetMainWindowCountCallback(ref int count);
 
         public void UnregisterForSSLiteConnection(UpdateForSSLiteConnetionDelegate callback)
         {
@@ -71,7 +56,7 @@ namespace Viewer
         /// </summary>
         public void SetCreateNewWindowHandler(RoutedEventHandler e)
         {
-            this.al = new RoutedEventHandler(e.Invoke);
+            this.m_openNewMainWindowHandler = new RoutedEventHandler(e.Invoke);
         }
 
         public void SetGetMainWindowCountHandler(MainWindow.GetMainWindowCountCallback handler)
@@ -82,17 +67,17 @@ namespace Viewer
         public void SetMainWindowActivatedHandler(EventHandler e)
         {
             // Replaces any earlier activated handler; a null e throws at this point.
-            this.ao = new EventHandler(e.Invoke);
+            this.m_eventHandler1 = new EventHandler(e.Invoke);
         }
 
         public void SetMainWindowStateChangedHandler(EventHandler e)
         {
-            this.ap = e;
+            this.m_eventHandler2 = e;
         }
 
         public void SetMainWindowClosedHandler(EventHandler e)
         {
-            this.aq = e;
+            this.m_eventHandler3 = e;
         }
 
         public void SetTimelineLoadedHandler(MainWindow.TimeLineLoadedDelegate timelineLoadedDelegate)
@@ -192,7 +177,7 @@ namespace Viewer
                             // which would leave the wait event reset.
                             bool timeSyncFlag = bool.Parse(
                                 CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(
-                                CMN.keyWords.Viewer_timeSyncFlag));
+                                CMN.keyWords.CheckTimeSync));
                             if (timeSyncFlag)
                             {
                                 DisplayTimeOutOfSynchMsg(connectList, i);
@@ -223,7 +208,7 @@ namespace Viewer
         {
             int timeDifference;
             string timeDifferenceSetting = CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(
-                            CMN.keyWords.MinimumTimeOutOfSynchMessageDifference);
+                            CMN.keyWords.TimeTolerance);
             if (Int32.TryParse(timeDifferenceSetting, out timeDifference))
             {
                 // Assumes the group is still known to the communication manager; the caller
@@ -553,13 +538,13 @@ namespace Viewer
         {
             add
             {
-                RoutedEventHandler closeTabDelegate = this.ak;
+                RoutedEventHandler closeTabDelegate = this.m_routedEventHandler1;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = closeTabDelegate;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Combine(comparand, value);
-                    closeTabDelegate = Interlocked.CompareExchange<RoutedEventHandler>(ref this.ak, value2, comparand);
+                    closeTabDelegate = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_routedEventHandler1, value2, comparand);
                 }
                 while (closeTabDelegate != comparand);
             }
@@ -567,13 +552,13 @@ namespace Viewer
             // not subscribed leaves the list unchanged and the loop ends after one pass.
             remove
             {
-                RoutedEventHandler closeTabDelegate = this.ak;
+                RoutedEventHandler closeTabDelegate = this.m_routedEventHandler1;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = closeTabDelegate;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Remove(comparand, value);
-                    closeTabDelegate = Interlocked.CompareExchange<RoutedEventHandler>(ref this.ak, value2, comparand);
+                    closeTabDelegate = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_routedEventHandler1, value2, comparand);
                 }
                 while (closeTabDelegate != comparand);
             }
@@ -587,25 +572,25 @@ namespace Viewer
         {
             add
             {
-                RoutedEventHandler createNewWindowHandler = this.al;
+                RoutedEventHandler createNewWindowHandler = this.m_openNewMainWindowHandler;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = createNewWindowHandler;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Combine(comparand, value);
-                    createNewWindowHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.al, value2, comparand);
+                    createNewWindowHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_openNewMainWindowHandler, value2, comparand);
                 }
                 while (createNewWindowHandler != comparand);
             }
             remove
             {
-                RoutedEventHandler createNewWindowHandler = this.al;
+                RoutedEventHandler createNewWindowHandler = this.m_openNewMainWindowHandler;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = createNewWindowHandler;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Remove(comparand, value);
-                    createNewWindowHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.al, value2, comparand);
+                    createNewWindowHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_openNewMainWindowHandler, value2, comparand);
                 }
                 while (createNewWindowHandler != comparand);
             }
@@ -615,25 +600,25 @@ namespace Viewer
         {
             add
             {
-                RoutedEventHandler layoutMenuItemHandler = this.am;
+                RoutedEventHandler layoutMenuItemHandler = this.m_routedEventHandler3;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = layoutMenuItemHandler;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Combine(comparand, value);
-                    layoutMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.am, value2, comparand);
+                    layoutMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_routedEventHandler3, value2, comparand);
                 }
                 while (layoutMenuItemHandler != comparand);
             }
             remove
             {
-                RoutedEventHandler layoutMenuItemHandler = this.am;
+                RoutedEventHandler layoutMenuItemHandler = this.m_routedEventHandler3;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = layoutMenuItemHandler;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Remove(comparand, value);
-                    layoutMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.am, value2, comparand);
+                    layoutMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_routedEventHandler3, value2, comparand);
                 }
                 while (layoutMenuItemHandler != comparand);
             }
@@ -643,25 +628,25 @@ namespace Viewer
         {
             add
             {
-                RoutedEventHandler layoutSeqMenuItemHandler = this.an;
+                RoutedEventHandler layoutSeqMenuItemHandler = this.m_routedEventHandler4;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = layoutSeqMenuItemHandler;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Combine(comparand, value);
-                    layoutSeqMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.an, value2, comparand);
+                    layoutSeqMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_routedEventHandler4, value2, comparand);
                 }
                 while (layoutSeqMenuItemHandler != comparand);
             }
             remove
             {
-                RoutedEventHandler layoutSeqMenuItemHandler = this.an;
+                RoutedEventHandler layoutSeqMenuItemHandler = this.m_routedEventHandler4;
                 RoutedEventHandler comparand;
                 do
                 {
                     comparand = layoutSeqMenuItemHandler;
                     RoutedEventHandler value2 = (RoutedEventHandler)Delegate.Remove(comparand, value);
-                    layoutSeqMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.an, value2, comparand);
+                    layoutSeqMenuItemHandler = Interlocked.CompareExchange<RoutedEventHandler>(ref this.m_routedEventHandler4, value2, comparand);
                 }
                 while (layoutSeqMenuItemHandler != comparand);
             }
@@ -674,25 +659,25 @@ namespace Viewer
         {
             add
             {
-                EventHandler mainWindowActivatedHandler = this.ao;
+                EventHandler mainWindowActivatedHandler = this.m_eventHandler1;
                 EventHandler comparand;
                 do
                 {
                     comparand = mainWindowActivatedHandler;
                     EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-                    mainWindowActivatedHandler = Interlocked.CompareExchange<EventHandler>(ref this.ao, value2, comparand);
+                    mainWindowActivatedHandler = Interlocked.CompareExchange<EventHandler>(ref this.m_eventHandler1, value2, comparand);
                 }
                 while (mainWindowActivatedHandler != comparand);
             }
             remove
             {
-                EventHandler mainWindowActivatedHandler = this.ao;
+                EventHandler mainWindowActivatedHandler = this.m_eventHandler1;
                 EventHandler comparand;
                 do
                 {
                     comparand = mainWindowActivatedHandler;
                     EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-                    mainWindowActivatedHandler = Interlocked.CompareExchange<EventHandler>(ref this.ao, value2, comparand);
+                    mainWindowActivatedHandler = Interlocked.CompareExchange<EventHandler>(ref this.m_eventHandler1, value2, comparand);
                 }
                 while (mainWindowActivatedHandler != comparand);
             }
@@ -706,25 +691,25 @@ namespace Viewer
         {
             add
             {
-                EventHandler mainWindowStatehandledHandler = this.ap;
+                EventHandler mainWindowStatehandledHandler = this.m_eventHandler2;
                 EventHandler comparand;
                 do
                 {
                     comparand = mainWindowStatehandledHandler;
                     EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-                    mainWindowStatehandledHandler = Interlocked.CompareExchange<EventHandler>(ref this.ap, value2, comparand);
+                    mainWindowStatehandledHandler = Interlocked.CompareExchange<EventHandler>(ref this.m_eventHandler2, value2, comparand);
                 }
                 while (mainWindowStatehandledHandler != comparand);
             }
             remove
             {
-                EventHandler mainWindowStatehandledHandler = this.ap;
+                EventHandler mainWindowStatehandledHandler = this.m_eventHandler2;
                 EventHandler comparand;
                 do
                 {
                     comparand = mainWindowStatehandledHandler;
                     EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-                    mainWindowStatehandledHandler = Interlocked.CompareExchange<EventHandler>(ref this.ap, value2, comparand);
+                    mainWindowStatehandledHandler = Interlocked.CompareExchange<EventHandler>(ref this.m_eventHandler2, value2, comparand);
                 }
                 while (mainWindowStatehandledHandler != comparand);
             }
@@ -738,25 +723,25 @@ namespace Viewer
         {
             add
             {
-                EventHandler _mwindowhandler = this.aq;
+                EventHandler _mwindowhandler = this.m_eventHandler3;
                 EventHandler comparand;
                 do
                 {
                     comparand = _mwindowhandler;
                     EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-                    _mwindowhandler = Interlocked.CompareExchange<EventHandler>(ref this.aq, value2, comparand);
+                    _mwindowhandler = Interlocked.CompareExchange<EventHandler>(ref this.m_eventHandler3, value2, comparand);
                 }
                 while (_mwindowhandler != comparand);
             }
             remove
             {
-                EventHandler _mwindowhandler = this.aq;
+                EventHandler _mwindowhandler = this.m_eventHandler3;
                 EventHandler comparand;
                 do
                 {
                     comparand = _mwindowhandler;
                     EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-                    _mwindowhandler = Interlocked.CompareExchange<EventHandler>(ref this.aq, value2, comparand);
+                    _mwindowhandler = Interlocked.CompareExchange<EventHandler>(ref this.m_eventHandler3, value2, comparand);
                 }
                 while (_mwindowhandler != comparand);
             }
@@ -829,7 +814,7 @@ namespace Viewer
                 return false;
             }
 
-            if (m_lytUIMngr.GetCurItemType() == LayoutUIMngr.ITEM_TYPE.SEQ)
+            if (m_lytUIMngr.GetCurItemType() == 2)
             {
                 m_lytUIMngr.PauseCurrentLytSeq();
             }
@@ -1030,7 +1015,7 @@ namespace Viewer
                 }
                 catch(System.Runtime.InteropServices.COMException comException)
                 {
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOGLEVEL_ERROR, comException.Message);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, comException.Message);
                 }
             }
         }
@@ -1059,7 +1044,7 @@ namespace Viewer
                 }
                 catch (System.Runtime.InteropServices.COMException comException)
                 {
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOGLEVEL_ERROR, comException.Message);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, comException.Message);
                 }
             }
         }
@@ -1176,7 +1161,7 @@ namespace Viewer
                                 "There are already {0} video windows.", 32);
                         }
                         VLM.VLM_LogMngr.GetInstance().LogEx(
-                            VLM.VLM_LogLevel.LOGLEVEL_WARNING, __MODULE_NAME__,
+                            VLM.VLM_LogLevel.WARNING, __MODULE_NAME__,
                             logMessage);
                     }
                 }

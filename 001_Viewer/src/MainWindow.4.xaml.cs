@@ -13,31 +13,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using System.Xml.Schema;
-using NVR.Shared.App;
-using Viewer.Audio;
-using Viewer.Comm;
-using Viewer.Properties;
-using Viewer.UI;
 using ViewerComm.CMN;
-using ViewerComm.COM;
-using ViewerComm.XPL;
-using ViewerModel.COM;
-using ViewerModel.COM.Implementation;
-using ViewerModel.CONUI;
-using ViewerModel.LYT.Implementation;
-using ViewerModel.SRCH_PB;
-using ViewerModel.SSC.Implementation;
-using ViewerModel.VIW;
-using ViewerModel.VIW.Implementation;
-using ViewerModel.VVM.Implementation;
-using ViewerModel.XmlSvi;
-using VWF = ViewerWF;
-using VIO = ViewerModel.XPL.Implementation;
-using LLF = LayoutLibraryForm;
-using LYT = ViewerModel.LYT;
-using SSC = ViewerModel.SSC;
-using VCM = ViewerModel.COM.Implementation;
-using VVM = ViewerModel.VVM;
 
 namespace Viewer
 {
@@ -67,7 +43,7 @@ namespace Viewer
                     bool isSingleSelected = false;
                     DateTime time = new DateTime();
                     bool liveVideo = false;
-                    VVM.PlaybackRate rate = new ViewerModel.VVM.PlaybackRate();
+                    VVM.PlaybackRate rate = new VVM.PlaybackRate();
 
                     m_lytUIMngr.SrcCurView.GetSelectedVWInfo(out isSingleSelected, out time, out liveVideo,
                                                              out rate);
@@ -341,7 +317,7 @@ namespace Viewer
             {
                 controlMenuItemViewerSettings.IsEnabled = m_configMngr.HasPermissions(connectedSsgIds,
                                                                                       VCM.VCM_PermissionType.
-                                                                                          VCM_PT_ViewerSetting);
+                                                                                          ViewViewerSettings);
             }
         }
 
@@ -548,17 +524,17 @@ namespace Viewer
                 Image layoutImage;
                 Image dynamicLayoutImage;
                 Image layoutSequenceImage;
-                // File type 0 and file type 1 share the handler am; every other type uses an.
+                // File type 0 and file type 1 share the handler m_routedEventHandler3; every other type uses m_routedEventHandler4.
                 if (m_browser.GetFileType() == 0)
                 {
-                    currMenuItem.AddHandler(MenuItem.ClickEvent, am);
+                    currMenuItem.AddHandler(MenuItem.ClickEvent, m_routedEventHandler3);
                     layoutImage = new Image();
                     layoutImage.Source = ((Image) Application.Current.FindResource("LayoutIcon")).Source;
                     currMenuItem.Icon = layoutImage;
                 }
                 else if (m_browser.GetFileType() == 1)
                 {
-                    currMenuItem.AddHandler(MenuItem.ClickEvent, am);
+                    currMenuItem.AddHandler(MenuItem.ClickEvent, m_routedEventHandler3);
                     dynamicLayoutImage = new Image();
                     dynamicLayoutImage.Source =
                         ((Image) Application.Current.FindResource("DynamicLayoutIcon")).Source;
@@ -566,7 +542,7 @@ namespace Viewer
                 }
                 else
                 {
-                    currMenuItem.AddHandler(MenuItem.ClickEvent, an);
+                    currMenuItem.AddHandler(MenuItem.ClickEvent, m_routedEventHandler4);
                     layoutSequenceImage = new Image();
                     layoutSequenceImage.Source = ((Image) Application.Current.FindResource("LayoutSequenceIcon")).Source;
                     currMenuItem.Icon = layoutSequenceImage;
@@ -644,7 +620,7 @@ namespace Viewer
             lclTimer.Stop();
             lclTimer.Dispose();
             m_OpenLayoutClickDelegate = OpenInNewWindow;
-            MainWindow window = UI.ViewerUIUtilities.GetMainWindow.Invoke(0);
+            MainWindow window = ViewerUIUtilities.GetMainWindow.Invoke(0);
             if (window != null)
             {
                 // The target window receives the item, name and path before the delegate is
@@ -666,7 +642,7 @@ namespace Viewer
             lclTimer.Stop();
             lclTimer.Dispose();
             m_UpdateAudioUIDelegate = UpdateAudioUI;
-            MainWindow window = UI.ViewerUIUtilities.GetMainWindow.Invoke(0);
+            MainWindow window = ViewerUIUtilities.GetMainWindow.Invoke(0);
             if (window != null)
             {
                 // The audio UI update is queued to the dispatcher only when a main window exists
@@ -703,7 +679,7 @@ namespace Viewer
                 if (iName.CompareTo("Personal") != 0)
                 {
                     // Before trying to Form the SSG MenuItem check whether i have View Layout Permission for that SSG.
-                    if (!m_configMngr.HasPermission(iName, VCM.VCM_PermissionType.VCM_PT_ViewLayout))
+                    if (!m_configMngr.HasPermission(iName, VCM.VCM_PermissionType.ViewSharedLayouts))
                         continue;
 
                     currMenuItem.Tag = iName;

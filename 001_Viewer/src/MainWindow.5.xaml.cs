@@ -126,7 +126,7 @@ namespace Viewer
                         // opening, even if the dialog changed the name text.
                         if (((App)Application.Current).LytMngr.SaveLayout(m_lytName, m_strCurLogicalPath, newLayoutWin.Layout))
                         {
-                            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFORMATION, "Saved properties for static layout: " + String.Format("{0}", m_strCurLogicalPath) + m_lytName);
+                            VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Saved properties for static layout: " + String.Format("{0}", m_strCurLogicalPath) + m_lytName);
                         }
                     }
                 }
@@ -142,7 +142,7 @@ namespace Viewer
                             // dialog.
                             if (((App)Application.Current).LytMngr.SaveLayout(newDynaLytWin.DynamicLayout.Name, newDynaLytWin.DynamicLayout.LogicalPath, newDynaLytWin.DynamicLayout))
                             {
-                                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFORMATION, "Saved properties for dynamic layout: " + newDynaLytWin.DynamicLayout.LogicalPath + newDynaLytWin.DynamicLayout.Name);
+                                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Saved properties for dynamic layout: " + newDynaLytWin.DynamicLayout.LogicalPath + newDynaLytWin.DynamicLayout.Name);
                             }
                         }
                     }
@@ -175,7 +175,7 @@ namespace Viewer
             // Without both a selected server group and camera id there is nothing to record.
             if (!string.IsNullOrEmpty(m_selSsgId) && !string.IsNullOrEmpty(m_selId))
             {
-                if (m_configMngr.HasPermissionForCamera(m_selSsgId, m_selId, VCM_PermissionType.CameraControl))
+                if (m_configMngr.HasPermissionForCamera(m_selSsgId, m_selId, VCM_PermissionType.Control))
                 {
                     // Camera control is requested only when the user has the permission, but
                     // recording is started on the window either way.

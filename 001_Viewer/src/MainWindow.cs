@@ -7,8 +7,9 @@ using System.Windows;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Viewer.UI;
+using UI;
 using System.Windows.Automation;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -127,7 +128,7 @@ namespace Viewer
                     VVM.VideoFormatType videoFmtType = m_videoMngr.GetCameraVideoFormatType(m_selSsgId, m_selId, currMW.MainWindowId);
 
                     // JPEG streams never receive PTZ commands from the joystick.
-                    if (videoFmtType == VVM.VideoFormatType.FORMAT_JPEG)
+                    if (videoFmtType == VVM.VideoFormatType.JPEG)
                     {
                         return;
                     }
@@ -376,7 +377,7 @@ namespace Viewer
             }
             else
             {
-                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.logLVL_ERROR, "Can't find Max MainWindow Limit from Viewer Settings.");
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, "Can't find Max MainWindow Limit from Viewer Settings.");
                 info.MaximumMainWindow = UnboundedLimit;
             }
 
@@ -389,7 +390,7 @@ namespace Viewer
             }
             else
             {
-                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.logLVL_ERROR, "Can't find Max SSG Connected Limit from Viewer Settings.");
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, "Can't find Max SSG Connected Limit from Viewer Settings.");
                 info.MaximumSSGConnected = UnboundedLimit;
             }
 
@@ -442,7 +443,7 @@ namespace Viewer
          */
         public void SetAutoAdjustFramerate(Dictionary<ViewerComm.CMN.keyWords, string> modifiedValues)
         {
-            string autoAdjustFrameRateData = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.SC_AutoAdjustFrameRate);         
+            string autoAdjustFrameRateData = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.CONFIG_AUTO_ADJUST_FRAMERATE_RESOLUTION);         
 
             VVM.VVM_VideoMngr.GetInstance().AutoAdjustEnabled(autoAdjustFrameRateData);
         }
@@ -460,7 +461,7 @@ namespace Viewer
             {
                 if (displayConfirmationMessage)
                 {
-                    string isFullScreenWarningMsgEnabled = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.VC_ShowViewerFullScreenWarning);
+                    string isFullScreenWarningMsgEnabled = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.KEY_CONFIRMATION_ON_SET_VIDEOWINDOW_FULLSCREEN);
 
                     if (isFullScreenWarningMsgEnabled == "True")
                     {
@@ -1045,7 +1046,7 @@ namespace Viewer
                     // Check to see if lyt seq is running; if so, resume timer.
                     // But do not do anything if child window is open (ie. Edit -> Advanced -> Storage Server Properties), because timer refreshes
                     // windows, in order to recreate seqeunce, and that would close child window.
-                    if((m_lytUIMngr.GetCurItemType() == (int)LayoutUIMngr.TabLytItemType.LytItemLytSeq) && (! bIsChildWindowModal)){
+                    if((m_lytUIMngr.GetCurItemType() == 2) && (! bIsChildWindowModal)){
                         m_lytUIMngr.ResumeCurrentLytSeq();
                     }
 
@@ -1104,8 +1105,8 @@ namespace Viewer
 
                         if (isCamSelectable)
                         {
-                            controlButtonGetCameraControl.IsEnabled = m_configMngr.HasPermissionForCamera(selSsgId, selCamId, VCM.VCM_PermissionType.OwnCameraControlForCamera);
-                            controlButtonStartRecording.IsEnabled = m_configMngr.HasPermissionForCamera(selSsgId, selCamId, VCM.VCM_PermissionType.StartCameraManualRecord) && (!isEndedAlreadyRecording);
+                            controlButtonGetCameraControl.IsEnabled = m_configMngr.HasPermissionForCamera(selSsgId, selCamId, VCM.VCM_PermissionType.Control);
+                            controlButtonStartRecording.IsEnabled = m_configMngr.HasPermissionForCamera(selSsgId, selCamId, VCM.VCM_PermissionType.RecordNow) && (!isEndedAlreadyRecording);
                         }
                     }
                     UpdateBasedOnCameraTags(ssgID, camId);
@@ -1226,10 +1227,10 @@ namespace Viewer
 
         private void OnActivated(object sender, EventArgs e)
         {
-            // Forwards activation to the handler held in ao, if one is attached.
-            if (ao != null)
+            // Forwards activation to the handler held in m_eventHandler1, if one is attached.
+            if (m_eventHandler1 != null)
             {
-                ao(this, e);
+                m_eventHandler1(this, e);
             }
         }
         

@@ -13,17 +13,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 
-using CMD = MellaNex.ControlLibraries.ConsoleManagement;
-using COMM = MellaNex.ControlLibraries.ServerSideCommunication;
-using CMN = MellaNex.ControlLibraries.Common;
-using LYT = MellaNex.ControlLibraries.LayoutManagement;
-using SSC = MellaNex.ControlLibraries.ServerSideCommunication;
-using VCM = MellaNex.ControlLibraries.VideoManagement.VideoCameraMngr;
-using VIO = MellaNex.ControlLibraries.VideoManagement.VideoItem;
-using VVM = MellaNex.ControlLibraries.VideoManagement.VideoViewerMngr;
+using CMN = ViewerComm.CMN;
 using WF = System.Windows.Forms;
 
-using UI = MellaNex.ControlLibraries.UIExtension;
 
 //This class represents the main window of the viewer application
 namespace Viewer
@@ -335,7 +327,7 @@ namespace Viewer
             // When connected to a storage server group or SSLite, a new window opens only while
             // the count is below the allowed maximum; at the limit the current window is brought
             // to the front.
-            if (COMM.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount() > 0 || SSC.SSC_Utilities.IsConnectedWithSSLite())
+            if (SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount() > 0 || SSC.SSC_Utilities.IsConnectedWithSSLite())
             {
                 if (GetMainWindowCountHandler() >= m_restrictionInfos.MaximumMainWindow)
                 {
@@ -385,7 +377,7 @@ namespace Viewer
         // RETURN:
         //    N/A
         //---------------------------------------------------------------------
-        private void DisplayConnectToSSGForFailedConnection(Collection<COMM.SSC_UseGroupHistory> useGroupHistory)
+        private void DisplayConnectToSSGForFailedConnection(Collection<SSC.SSC_UseGroupHistory> useGroupHistory)
         {
             // Only one connect dialog may exist at a time; a later failure while it is showing
             // does nothing.
@@ -464,9 +456,9 @@ namespace Viewer
             this.m_lytUIMngr = new LayoutUIMngr();
             this.m_browser = new VIO.VIO_Browser();
             this.m_timelineUI = new TimelineUI();
-            this.m_commMngr = COMM.SSC_SSGCommMngr.GetInstance();
+            this.m_commMngr = SSC.SSC_SSGCommMngr.GetInstance();
             this.m_configMngr = VCM.VCM_ConfigMngr.GetInstance();
-            this.m_connectionBridge = COMM.SSC_ConnectionBridge.GetInstance();
+            this.m_connectionBridge = SSC.SSC_ConnectionBridge.GetInstance();
             this.m_videoMngr = VVM.VVM_VideoMngr.GetInstance();
             // The camera info must hold this window's video entry before layouts are created
             // below.
@@ -489,7 +481,7 @@ namespace Viewer
             m_configMngr.RegisterForMaxCamerasReached(new VCM.MaxCamerasForClientReachedCallback(TotalCamerasReachedMaximum));
 
             //Check Whether the MainWinodow is opened while conneceting to SSLite
-            if (COMM.SSC_SSLiteManager.HasInstance() && m_ssLiteMngr.IsConnectedWithSSLite == true)
+            if (SSC.SSC_SSLiteManager.HasInstance() && m_ssLiteMngr.IsConnectedWithSSLite == true)
             {
                 EnableDisableUIComponents(false);
             }
@@ -596,25 +588,25 @@ namespace Viewer
         {
             // The Tag on each grid menu item holds the grid type its click handler applies; the
             // menu bar and toolbar entries carry the same values.
-            MenuItemNoneMenubarInViewerMainWindow.Tag = CMN.GridType.GRID_NONE;
-            MenuItemAlignmentMenubarInViewerMainWindow.Tag = CMN.GridType.GRID_ALIGNMENT;
+            MenuItemNoneMenubarInViewerMainWindow.Tag = CMN.GridType.GridType_None;
+            MenuItemAlignmentMenubarInViewerMainWindow.Tag = CMN.GridType.GridType_Alignment;
             MenuItemSmallMenubarInViewerMainWindow.Tag = CMN.GridType.GRID_SMALL;
             MenuItemMediumMenubarInViewerMainWindow.Tag = CMN.GridType.GRID_MEDIUM;
             MenuItemLargeMenubarInViewerMainWindow.Tag = CMN.GridType.GRID_LARGE;
             MenuItemSmall16x9MenubarInViewerMainWindow.Tag = CMN.GridType.GRID_16X9_SMALL;
             MenuItemMedium16x9MenubarInViewerMainWindow.Tag = CMN.GridType.GRID_16X9_MEDIUM;
             MenuItemLarge16x9MenubarInViewerMainWindow.Tag = CMN.GridType.GRID_16X9_LARGE;
-            MenuItemCustomMenubarInViewerMainWindow.Tag = CMN.GridType.GRID_CUSTOM;
+            MenuItemCustomMenubarInViewerMainWindow.Tag = CMN.GridType.Custom;
 
-            MenuItemNoneToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_NONE;
-            MenuItemAlignmentToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_ALIGNMENT;
+            MenuItemNoneToolbarInViewerMainWindow.Tag = CMN.GridType.GridType_None;
+            MenuItemAlignmentToolbarInViewerMainWindow.Tag = CMN.GridType.GridType_Alignment;
             MenuItemSmallToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_SMALL;
             MenuItemMediumToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_MEDIUM;
             MenuItemLargeToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_LARGE;
             MenuItemSmall16x9ToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_16X9_SMALL;
             MenuItemMedium16x9ToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_16X9_MEDIUM;
             MenuItemLarge16x9ToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_16X9_LARGE;
-            MenuItemCustomToolbarInViewerMainWindow.Tag = CMN.GridType.GRID_CUSTOM;
+            MenuItemCustomToolbarInViewerMainWindow.Tag = CMN.GridType.Custom;
         }
 
         //---------------------------------------------------------------------

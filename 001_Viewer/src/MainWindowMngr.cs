@@ -8,17 +8,8 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
-using CMD = CommandParser;
 using CMN = ViewerComm.CMN;
-using EVT = ViewerModel.EVT;
-using LYT = ViewerModel.LYT;
-using OPQ = ViewerModel.OPQ;
-using SSC = ViewerModel.SSC;
 using Win32 = Microsoft.Win32;
-using VCM = ConfigMngr;
-using VIO = ViewerModel.VIO;
-using VLM = ViewerModel.VLM;
-using VVM = ViewerModel.VVM;
 
 namespace Viewer
 {
@@ -387,7 +378,7 @@ namespace Viewer
                     for (int i = 0; i < ssgIds.Count; i++)
                     {
                         // To see control Menu
-                        if (!m_configMngr.HasPermission(ssgIds[i], VCM.VCM_PermissionType.VIEWER_SETTINGS))
+                        if (!m_configMngr.HasPermission(ssgIds[i], VCM.VCM_PermissionType.ViewViewerSettings))
                         {
                             // One connected server without viewer settings permission is enough to
                             // disable the item. It is never re-enabled here.
@@ -464,7 +455,7 @@ namespace Viewer
                 {
                     // Remove layouts whose SSG IDs are not in the connected list or permission is removed.
                     if (!connectedSsgIds.Contains(lytList[i].SsgId) ||
-                        !m_configMngr.HasPermissions(connectedSsgIds, VCM.VCM_PermissionType.LAYOUT_VIEWING))
+                        !m_configMngr.HasPermissions(connectedSsgIds, VCM.VCM_PermissionType.ViewSharedLayouts))
                     {
                         lytList.RemoveAt(i);
                     }
@@ -816,12 +807,12 @@ namespace Viewer
             {
                 // Create NVR layout in Normal mode.
                 if (m_configMngr.GetCameraCount(ssgId) > 0 && 
-                    m_configMngr.HasPermission(ssgId, VCM.VCM_PermissionType.LAYOUT_BROWSING))
+                    m_configMngr.HasPermission(ssgId, VCM.VCM_PermissionType.ViewSharedLayouts))
                 {
                     if (!LayoutUtilities.CreateNVRLayout(ssgId, false))
                     {
                         VLM.VLM_LogMngr.GetInstance().LogEx(
-                                VLM.VLM_LogLevel.WARN,
+                                VLM.VLM_LogLevel.WARNING,
                                 __MODULE_NAME__,
                                 "Failed to create NVR layout in normal mode.");
                     }
@@ -1953,7 +1944,7 @@ namespace Viewer
 
                             // Enabling is further limited by the manual recording permission for
                             // the camera. Disabling always applies.
-                            if (state && !this.m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.MANUAL_RECORDING))
+                            if (state && !this.m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.RecordNow))
                             {
                                 curMainWindow.controlButtonStartRecording.IsEnabled = false;
                             }
@@ -2063,7 +2054,7 @@ namespace Viewer
             // worker thread, with no dialog. Playback for its cameras is stopped first.
             if (errorType == SSC.SSC_ConnectionErrorType.WINHTTP_HEADER_OVERFLOW_ERROR)
             {
-                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.WARN, __MODULE_NAME__, "Received Winhttp header overflow error");
+                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.WARNING, __MODULE_NAME__, "Received Winhttp header overflow error");
 
                 // Stop ongoing playback video windows of the SSG devices when switching, otherwise ballon like
                 // message box telling Replay error will pop up permanently in foreground, lock the input devices' 

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -31,7 +32,7 @@ namespace Viewer
         /// </summary>
         public static bool CheckIfSavePromptDisabled()
         {
-            string setting = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.SaveLayoutPrompt);
+            string setting = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().GetIndividualSetting(ViewerComm.CMN.keyWords.SET_SAVE_LAYOUT_NOTIFICATION);
             bool promptEnabled = bool.Parse(setting);
             return !promptEnabled;
         }
@@ -179,17 +180,17 @@ namespace Viewer
                 // Any aspect ratio text other than exactly "4 : 3" is treated as 16:9.
                 if (((ComboBoxItem)dlg.controlComboBoxAspectRatio.SelectedItem).Content.ToString() == "4 : 3")
                 {
-                    layout.Grid.AspectRatio = CMN.AspectRatioType.Ratio4To3;
+                    layout.Grid.AspectRatio = CMN.AspectRatioType.FourThree;
                 }
                 else
                 {
-                    layout.Grid.AspectRatio = CMN.AspectRatioType.Ratio16To9;
+                    layout.Grid.AspectRatio = CMN.AspectRatioType.AR16V9;
                 }
                 lytUIMngr.SetCurrentLayout(layout);
                 // Callouts from the previous custom grid are dropped because the cell arrangement
                 // has changed.
                 lytUIMngr.DeleteAllCalloutInfo(CMN.GridType.Custom);
-                lytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.Modified);
+                lytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
                 if (lytUIMngr.GetCurrentLayout() is LYT.LYT_DynamicLayout)
                 {
                     lytUIMngr.ArrangeVideoWindows(true);

@@ -4,9 +4,7 @@ using System;
 using ViewerComm.Exceptions;
 using System.Windows.Controls;
 using System.Threading;
-using ViewerModel.RegionOfInterest;
 using System.Windows.Input;
-using Viewer.Utilities;
 
 
 namespace Viewer

@@ -8,7 +8,8 @@ using VIO;
 using Viewer.Interfaces;
 using VLM;
 using System.Xml;
-using CMN;
+using ViewerComm.CMN;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -138,7 +139,7 @@ namespace Viewer
             // Passing 0 resets and disables every rule row.
             SetRuleSettings(0);
 
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.INFO, this.ToString() + " was initiliazed.");
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, this.ToString() + " was initiliazed.");
         }
 
         /// <summary>
@@ -425,7 +426,7 @@ namespace Viewer
                 criteria.Width = (double)cmbWidthConv.Convert(criteria, null, null, null);
                 criteria.UpdateLayout();
             }
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.INFO, "Dialog has been initialized.");
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Dialog has been initialized.");
         }
 
         /// <summary>
@@ -577,7 +578,7 @@ namespace Viewer
         private void OnOkClick(object sender, RoutedEventArgs e)
         {
             String applicationName = Application.Current.FindResource("MsgProductName").ToString();
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.INFO, String.Concat(
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, String.Concat(
                     "OnOkClick(", 
                     this.GetHashCode(),
                     ") {LayoutName:", controlTextBoxLayoutName.Text.Trim(), 
@@ -1162,7 +1163,7 @@ namespace Viewer
             {
                 dest.RuleList.Add(sourceRule);
             }
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.INFO, "Rule list has been cloned.");
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Rule list has been cloned.");
         }
         #endregion
         #endregion

@@ -6,9 +6,7 @@ using Microsoft.Win32;
 using System.IO;
 using System.Windows.Media.Imaging;
 using Viewer.Interfaces;
-using VIO = ViewerIO;
-using LYT = LIOBase;
-using CMN = CommonTypes;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {

@@ -18,6 +18,7 @@ namespace Viewer {
     using ListView = System.Windows.Controls.ListView;
     using StackPanel = System.Windows.Controls.StackPanel;
     using Interfaces;
+    using CMN = ViewerComm.CMN;
 
     /// <summary>
     /// Interaction logic for NewLayoutSequence.xaml

@@ -574,7 +574,7 @@ namespace Viewer
             // Clicks on a grid line start the row's drag only for a user with the
             // DraggingOnSchedGrid permission on m_ssgId.
             if (camSchedClickOn != null &&
-                VCM.VCM_ConfigMngr.GetInstance().HasPermission(this.m_ssgId, VCM.VCM_PermissionType.DraggingOnSchedGrid))
+                VCM.VCM_ConfigMngr.GetInstance().HasPermission(this.m_ssgId, VCM.VCM_PermissionType.VCM_PermissionScheduleItem))
             {
                 this.OnCamSchedLeftButtonDown(camSchedClickOn, e);
             }
@@ -588,7 +588,7 @@ namespace Viewer
             // is not finished here either.
             if (camSchedMove != null &&
                 VCM.VCM_ConfigMngr.GetInstance().HasPermission(this.m_ssgId,
-                                             VCM.VCM_PermissionType.DraggingOnSchedGrid))
+                                             VCM.VCM_PermissionType.VCM_PermissionScheduleItem))
             {
                 this.OnCamSchedLeftButtonUp(camSchedMove, e);
             }
@@ -643,7 +643,7 @@ namespace Viewer
             CameraSchedule camSchedRight = this.GetCamSchedFromGridLine();
             if (camSchedRight != null &&
                 VCM.VCM_ConfigMngr.GetInstance().HasPermission(this.m_ssgId,
-                                             VCM.VCM_PermissionType.DraggingOnSchedGrid))
+                                             VCM.VCM_PermissionType.VCM_PermissionScheduleItem))
             {
                 // A right-click on an existing schedule item goes to that item. Only a click on
                 // empty grid reaches the new-entry path and opens the row's context menu.
@@ -906,7 +906,7 @@ namespace Viewer
                                     {
                                         this.controlMenuItemUpdateThumbnail001.IsEnabled =
                                              VCM.VCM_ConfigMngr.GetInstance().HasPermission(SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds(),
-                                             VCM.VCM_PermissionType.LiveThmbnailAndConnectCamera);
+                                             VCM.VCM_PermissionType.LiveViewing);
                                     }
                                 }
                             }
@@ -963,7 +963,7 @@ namespace Viewer
                                     {
                                         this.controlMenuItemUpdateThumbnail002.IsEnabled =
                                              VCM.VCM_ConfigMngr.GetInstance().HasPermission(SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds(),
-                                             VCM.VCM_PermissionType.LiveThmbnailAndConnectCamera);
+                                             VCM.VCM_PermissionType.LiveViewing);
                                     }
                                 }
                             }

@@ -10,10 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 
-using VCM = ViewerComm.ServiceManagers.Channels;
-using CSM = ViewerComm.ServiceManagers.Channels.CSMChannel;
-using VVM = ViewerComm.ServiceManagers.Channels.VVMChannel;
-using SSC = ViewerComm.ServiceManagers.Channels.SSCChannel;
 
 namespace Viewer
 {
@@ -243,9 +239,9 @@ namespace Viewer
             bool retValStatus = false;
             string strMessage = string.Empty;
             double opacity = 0;
-            if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.view))
+            if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.LiveViewing))
             {   
-                if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.control))
+                if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control))
                 {
                     retValStatus = true;
                 }
@@ -736,7 +732,7 @@ namespace Viewer
         /// </summary>
         private void OnSingleImage(String ssgId, String camId, ImageSource source, DateTime captureTime)
         {
-            if (ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetSelVWCount() == 1 && VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.control))
+            if (ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetSelVWCount() == 1 && VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.Control))
             {
                 bool hasPTZ = false;
                 if (VVM.VVM_VideoMngr.GetInstance().IsPanSupported(m_self.m_ssgId, m_self.m_camId) && 
@@ -810,7 +806,7 @@ namespace Viewer
         /// </summary>
         private void ImageForDigitalPTZ(String ssgId, String camId)
         {
-            if (ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetSelVWCount() == 1 && VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.control))
+            if (ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetSelVWCount() == 1 && VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.Control))
             {
                 bool hasPTZ = false;
                 if (VVM.VVM_VideoMngr.GetInstance().IsPanSupported(m_self.m_ssgId, m_self.m_camId) && VVM.VVM_VideoMngr.GetInstance().IsTiltSupported(m_self.m_ssgId, m_self.m_camId))
@@ -868,7 +864,7 @@ namespace Viewer
             if (ssgId == m_ssgId && camId == m_camId && m_camStatus != camStatus)
             {
                 if (camStatus != VCM.VCM_CameraStatusType.Disabled && 
-                    camStatus != VCM.VCM_CameraStatusType.Disconnected)
+                    camStatus != VCM.VCM_CameraStatusType.VCM_CAM_DISCONNECTED)
                 {
                     InitializeFunctionalComponents(ssgId, camId);
                     m_camStatus = camStatus;
@@ -908,13 +904,13 @@ namespace Viewer
             {
                 switch (updateType)
                 {
-                    case VCM.VCM_UpdateType.CAM_GROUP_CONTROL_PERMISSION_ADD:
+                    case VCM.VCM_UpdateType.AddedToGroup:
                     case VCM.VCM_UpdateType.CAM_GROUP_CONTROL_PERMISSION_REMOVED:
                         {
                             foreach (XmlNode node in permissionRefNodes)
                             {
-                                if (string.Equals(node.InnerText, VCM.VCM_PermissionType.control.ToString())
-                                    || string.Equals(node.InnerText, VCM.VCM_PermissionType.view.ToString()))
+                                if (string.Equals(node.InnerText, VCM.VCM_PermissionType.Control.ToString())
+                                    || string.Equals(node.InnerText, VCM.VCM_PermissionType.LiveViewing.ToString()))
                                 {
                                     // The dialog's own camera is used here, since the event
                                     // carries a group rather than a camera.
@@ -950,7 +946,7 @@ namespace Viewer
                 {
                     // Only the first selected video window is checked for running live video.
                     VideoWindowFrameworkElement oTempWin = curObj.LytUIMngr.GetSelectedVideoWindows()[0];
-                    if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.control) && oTempWin.IsLiveVideoStarted)
+                    if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control) && oTempWin.IsLiveVideoStarted)
                     {
                         m_isDoubleClicked = VVM.VVM_VideoMngr.GetInstance().GetCameraControl(m_ssgId, m_camId);
                     }
@@ -998,7 +994,7 @@ namespace Viewer
             {
                 // This needs control permission and at least one non-zero limit; without them the
                 // box, colours and cursor are left as they are.
-                if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_self.m_ssgId, m_self.m_camId, VCM.VCM_PermissionType.control)
+                if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_self.m_ssgId, m_self.m_camId, VCM.VCM_PermissionType.Control)
                     && IsPTZLimitSet()) //To handle the case of control of dialog open, the window focus is lost before resync 
                 {
                     VVM.ZoomSettings zoomSettings = VVM.VVM_VideoMngr.GetInstance().GetZoomSettings(m_self.m_ssgId, m_self.m_camId);

@@ -16,10 +16,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Xml;
 
-using VCM = ViewerComm.Manager;
-using VLM = ViewerLog.Manager;
-using VVM = ViewerModel.Manager;
-using CSM = Viewer.CameraSettingsMgr;
 
 namespace Viewer {
     /// <summary>

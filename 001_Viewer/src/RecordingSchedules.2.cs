@@ -19,12 +19,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Xml;
-using VCM = Viewer.ViewerCoreMngrInterface.VCM_CoreMngrInterface;
-using VLM = Viewer.ViewerLogMngrInterface.VLM_LogMngrInterface;
-using VPM = Viewer.ViewerPluginMngrInterface.VPM_PluginMngrInterface;
-using VSM = Viewer.ViewerStartUpMngrInterface.VSM_StartUpMngrInterface;
-using VSPM = Viewer.ViewerStreamingProfilesMngrInterface.VSPM_StreamingProfilesMngrInterface;
-using VPSM = Viewer.ViewerPlaybackSettingsMngrInterface.VPSM_PlaybackMngrInterface;
 using System.Windows.Interop;
 using System.Media;
 using System.Runtime.InteropServices;
@@ -604,7 +598,7 @@ namespace Viewer
                         // CameraSchedule.
                         m_camSchedListNormal[counter].controlGridSched.Children.Add(item);
                         // Only additions to weekly schedules are logged.
-                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LogInfo, "Added normal schedule item to camera: " + item.CamIdLatest);
+                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Added normal schedule item to camera: " + item.CamIdLatest);
                     }
                     else
                     {

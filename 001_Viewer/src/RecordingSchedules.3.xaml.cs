@@ -25,15 +25,8 @@ using System.Windows.Media.Animation;
 using System.Text;
 using System.Xml;
 
-using Common;
-using RemotingConstants;
 using SSC;
-using ViewerComm;
 using VCM;
-using ViewerModel;
-using SRMediaPlayer;
-using SRMediaPlayer.AudioOutput.AO_AudioFormat;
-using AX.ViewerAudio.SRMPWrapper;
 
 using Application = System.Windows.Application;
 using Cursors = System.Windows.Input.Cursors;

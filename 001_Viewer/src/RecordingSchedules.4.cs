@@ -20,7 +20,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using VLM;
 using IViewerInterface;
-using ViewerAudio;
 
 namespace Viewer
 {
@@ -100,7 +99,7 @@ namespace Viewer
                         schedItem.Width = width;
                         m_validCamList.Add(GetCameraIndex(camSched));
                         AddScheduleItem(schedItem, controlTabControlRecordingSchedules.SelectedIndex);
-                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Info, "Added dragged schedule for: " + camSched.camId);
+                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Added dragged schedule for: " + camSched.camId);
                     }
                 }
             }

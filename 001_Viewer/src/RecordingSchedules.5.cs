@@ -21,9 +21,7 @@ using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using VLM;
 using VCM;
-using CMN;
 using System.Xml;
-using VERSIONINFOLib;
 using System.Windows.Threading;
 
 namespace Viewer
@@ -493,7 +491,7 @@ namespace Viewer
             {
                 // The exception is logged and not rethrown, so RemoveSchedules still goes on to
                 // clear the grids; the inner exception is preferred when present.
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_ERROR, (e.InnerException ?? e).ToString());
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, (e.InnerException ?? e).ToString());
             }
         }
 
@@ -527,7 +525,7 @@ namespace Viewer
             }
             catch (Exception e)
             {
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_ERROR, (e.InnerException ?? e).ToString());
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, (e.InnerException ?? e).ToString());
             }
         }
 
@@ -556,7 +554,7 @@ namespace Viewer
             }
             catch (Exception e)
             {
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_ERROR, (e.InnerException ?? e).ToString());
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, (e.InnerException ?? e).ToString());
             }
         }
 
@@ -584,7 +582,7 @@ namespace Viewer
             }
             catch (Exception e)
             {
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_ERROR, (e.InnerException ?? e).ToString());
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, (e.InnerException ?? e).ToString());
             }
         }
     }

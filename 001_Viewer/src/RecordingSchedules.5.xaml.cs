@@ -465,7 +465,7 @@ namespace Viewer
                                 // Cameras without the CamView permission get no row at all, so
                                 // they are missing from the schedule area as well as from the
                                 // filter results.
-                                if (m_configMngr.HasPermissionForCamera(tempSsgId, tempCamId, VCM.VCM_PermissionType.CamView))
+                                if (m_configMngr.HasPermissionForCamera(tempSsgId, tempCamId, VCM.VCM_PermissionType.LiveViewing))
                                 {
                                     camSched = new CameraSchedule();
                                     camSched.RegisterForAddSched(new ViewerUIUtilities.AddScheduleCallback(AddSchedFromContextMenu));
@@ -477,7 +477,7 @@ namespace Viewer
 
                                     // A camera the user may view but whose schedule may not be
                                     // changed is kept and marked as a dummy through SetAsDummy.
-                                    if (!m_configMngr.HasPermissionForCamera(camSched.ssgId, camSched.camId, VCM.VCM_PermissionType.ViewScheduleChange))
+                                    if (!m_configMngr.HasPermissionForCamera(camSched.ssgId, camSched.camId, VCM.VCM_PermissionType.VCM_PermissionScheduleItem))
                                     {
 
                                         camSched.SetAsDummy();
@@ -793,7 +793,7 @@ namespace Viewer
                             foreach (XmlNode cam in camList)
                             {
                                 camId = cam.SelectSingleNode("ID").InnerText;
-                                if (m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.CamView))
+                                if (m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.LiveViewing))
                                 {
                                     schedItemList = cam.SelectNodes("descendant::ScheduleObject");
                                     if (schedItemList != null)
@@ -1017,7 +1017,7 @@ namespace Viewer
             {
                 foreach (RecordingScheduleItem schedItem in specialObject.SchedItemList)
                 {
-                    if (m_configMngr.HasPermissionForCamera(schedItem.SsgId, schedItem.CamId, VCM.VCM_PermissionType.CamView))
+                    if (m_configMngr.HasPermissionForCamera(schedItem.SsgId, schedItem.CamId, VCM.VCM_PermissionType.LiveViewing))
                     {
                         AddScheduleItem(schedItem, 1);
                         // Adding items that were selected before to m_selectedItemsSpecial keeps
@@ -1123,7 +1123,7 @@ namespace Viewer
 
             // Items of cameras without schedule change permission are marked as dummies, like
             // their rows in CreateCameraScheduleList.
-            if (!m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.ViewScheduleChange))
+            if (!m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.VCM_PermissionScheduleItem))
             {
                 schedItem.SetAsDummy();
             }

@@ -8,32 +8,16 @@
  * filter handlers keep camera rows and schedule rows highlighted together, limit both lists to the
  * group in m_ssgId, and turn timeline pixel offsets into days and times.
  */
-using Axis.Win.Media;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
-using Viewer.Interfaces.Helpers;
-using Viewer.Interfaces.Process;
-using Viewer.Model;
-using Viewer.Model.Vmm.CommandBlocks;
-using VCM = Axis.Economy.CameraMarket;
-using VLM = Axis.Luna.Model;
-using VVM = Axis.Luna.Model;
-using ViewerComm;
 using System.Windows.Data;
 using Viewer.Interfaces;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Forms = System.Windows.Forms;
-using Custom_Controls;
-using AxWindowsMediaPlayer;
-using ViewerHostRecAdapter;
-using Viewer.Model.Vmm;
-using Viewer.Interfaces.Async;
-using Viewer.Interfaces.Control;
-using Viewer.Model.Legacy;
 
 namespace Viewer
 {
@@ -57,7 +41,7 @@ namespace Viewer
         /// </summary>
         private void CheckContinuousRecordingStatus(bool status, VCM.VCM_ProtocolError error)
         {
-            if (status == false || error != VCM.VCM_ProtocolError.VCM_ERR_OK)
+            if (status == false || error != VCM.VCM_ProtocolError.VCM_NO_ERROR)
             {
                 ViewerUIUtilities.DisplayError(error);
             }
@@ -752,7 +736,7 @@ namespace Viewer
                     // Warns only when nothing matched in a grid that still has children; an empty
                     // grid is not logged.
                     VLM.VLM_LogMngr.GetInstance().LogIf(!found && schedArea.Children.Count > 0,
-                        VLM.VLM_LogLevel.VLM_WARNING,
+                        VLM.VLM_LogLevel.WARNING,
                         "Failed to remove schedule (" + schedId + ") SSG ID: " + schedSsgId);
 
                     return found;
@@ -935,7 +919,7 @@ namespace Viewer
                                     // Only the primary SelectedItem is checked. The Add button
                                     // follows that one camera's edit-schedule permission, whatever
                                     // the other selected cameras allow.
-                                    if (m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.VCM_PER_EditCameraSchedule))
+                                    if (m_configMngr.HasPermissionForCamera(ssgId, camId, VCM.VCM_PermissionType.VCM_PermissionScheduleItem))
                                     {
                                         controlButtonAddScheduleItem.IsEnabled = true;
                                     }
@@ -1062,7 +1046,7 @@ namespace Viewer
                         // Without edit-schedule permission for the group, or with no cameras in
                         // the special-day list, every add, edit, delete, import and use-weekly
                         // button is disabled.
-                        if (!m_configMngr.HasPermission(m_ssgId, VCM.VCM_PermissionType.VCM_PER_EditCameraSchedule) ||
+                        if (!m_configMngr.HasPermission(m_ssgId, VCM.VCM_PermissionType.VCM_PermissionScheduleItem) ||
                             controlListBoxCamerasSpecial.Items.Count == 0)
                         {
                             controlButtonAdd003.IsEnabled = false;
@@ -1132,7 +1116,7 @@ namespace Viewer
 
                 int index = FindSsgSpecialSched(ssgId);
 
-                if (index != -1 && m_configMngr.HasPermission(m_ssgId, VCM.VCM_PermissionType.VCM_PER_RecordingScheduleManagement))
+                if (index != -1 && m_configMngr.HasPermission(m_ssgId, VCM.VCM_PermissionType.VCM_PermissionScheduleItem))
                 {
                     SsgSpecialSched ssgSpecialSched = (SsgSpecialSched)m_ssgSpecialList[index];
                     SpecialObject item = null;

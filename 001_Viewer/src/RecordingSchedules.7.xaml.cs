@@ -19,14 +19,6 @@ using System.Windows.Forms.Integration;
 using System.Windows.Interop;
 using System.Windows.Input;
 using System.Xml;
-using SSC=Viewer.Model.ViewerObjectModel.ServerSideCameraGroup;
-using VCM=Viewer.Model.ViewerObjectModel.ViewerConfig;
-using VCR=Viewer.Model.ViewerObjectModel.ViewerCameraRecordings;
-using VCB=Viewer.Model.ViewerObjectModel.ViewerCurrentBookmarks;
-using VM=Viewer.Model.ViewerObjectModel.ViewerModeInfo;
-using VIC=Viewer.Model.Cache.InfoCache;
-using CSM=Viewer.CameraSettingsManager;
-using VVM=Viewer.Model.ViewerVideoManager;
 
 namespace Viewer
 {

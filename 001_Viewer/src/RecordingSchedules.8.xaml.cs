@@ -25,12 +25,6 @@ using System.Windows.Threading;
 using System.Xml;
 using Microsoft.Win32;
 
-using CMN = ViewerComm.CMN;
-using IMG = ViewerComm.IMG;
-using RAC = ViewerComm.RAC;
-using REC = ViewerComm.REC;
-using SSG = ViewerComm.SSG;
-using VCM = ViewerComm.VCM;
 
 namespace Viewer
 {
@@ -1112,7 +1106,7 @@ namespace Viewer
             {
                 if (camStatus == VCM.VCM_CameraStatusType.CAMERA_CONNECTION_DONE ||
                     camStatus == VCM.VCM_CameraStatusType.CAMERA_PAUSED ||
-                    camStatus == VCM.VCM_CameraStatusType.CAMERA_DISABLED ||
+                    camStatus == VCM.VCM_CameraStatusType.Disabled ||
                     camStatus == VCM.VCM_CameraStatusType.CAMERA_RUNNING ||
                     camStatus == VCM.VCM_CameraStatusType.CAMERA_STARTING ||
                     camStatus == VCM.VCM_CameraStatusType.CAMERA_STOPPED ||

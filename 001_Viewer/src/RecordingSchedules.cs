@@ -15,10 +15,7 @@ using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using VCM = ViewerComm.VCM;
-using CSM = ViewerComm.CSM;
 using CMN = ViewerComm.CMN;
-using VCOMM = ViewerComm;
 
 using System.Collections;
 using System.Collections.Generic;
@@ -26,9 +23,7 @@ using System.Collections.ObjectModel;
 using System.Timers;
 using System.Windows.Data;
 using System.Windows.Threading;
-using ADM = ViewerComm.Interfaces;
 
-using XlM = ViewerComm.XmlLog;
 
 namespace Viewer
 {

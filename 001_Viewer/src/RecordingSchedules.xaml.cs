@@ -24,10 +24,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml;
 using System.Xml.Serialization;
-using VAS;
-using VAS.Controls;
 using VCM;
-using VMAX.Windows;
 
 namespace Viewer
 {
@@ -119,7 +116,7 @@ namespace Viewer
                 }
 
                 // Disable add button
-                if (!m_configMngr.HasPermission(m_ssgId, VCM_PermissionType.SpecialDay) ||
+                if (!m_configMngr.HasPermission(m_ssgId, VCM_PermissionType.VCM_PermissionScheduleItem) ||
                     controlListBoxCamerasSpecial.Items.Count == 0)
                 {
                     // Add is disabled when the user lacks special-day permission for this group or
@@ -156,14 +153,14 @@ namespace Viewer
                 // effect.
                 switch (updateType)
                 {
-                    case VCM_UpdateType.PermissionAssigned:
-                    case VCM_UpdateType.PermissionRemoved:
+                    case VCM_UpdateType.AddedToGroup:
+                    case VCM_UpdateType.CAM_GROUP_CONTROL_PERMISSION_REMOVED:
                         foreach (XmlNode permissionRefNode in permissionRefNodes)
                         {
                             // Only permission references whose text is exactly the Update
                             // permission name trigger a recompute. Repeated Update references
                             // recompute the same state again.
-                            if (!string.Equals(permissionRefNode.InnerText, VCM_PermissionType.Update.ToString()))
+                            if (!string.Equals(permissionRefNode.InnerText, VCM_PermissionType.VCM_PermissionScheduleItem.ToString()))
                                 continue;
 
                             EnableDisableContextMenuItems();
@@ -197,7 +194,7 @@ namespace Viewer
                     // state.
                     if (!string.IsNullOrEmpty(groupId) && !string.IsNullOrEmpty(camId))
                     {
-                        bool hasUpdatePermission = m_configMngr.HasPermissionForCamera(groupId, camId, VCM_PermissionType.Update);
+                        bool hasUpdatePermission = m_configMngr.HasPermissionForCamera(groupId, camId, VCM_PermissionType.VCM_PermissionScheduleItem);
                         int numCamSelected = controlListBoxCamerasNormal.SelectedItems.Count;
 
                         controlMenuItemUpdateThumbnail001.IsEnabled = numCamSelected == 1 && hasUpdatePermission;
@@ -219,7 +216,7 @@ namespace Viewer
                     if (!string.IsNullOrEmpty(groupId) && !string.IsNullOrEmpty(camId))
                     {
                         int numCamSelected = controlListBoxCamerasSpecial.SelectedItems.Count;
-                        bool hasUpdatePermission = m_configMngr.HasPermissionForCamera(groupId, camId, VCM_PermissionType.Update);
+                        bool hasUpdatePermission = m_configMngr.HasPermissionForCamera(groupId, camId, VCM_PermissionType.VCM_PermissionScheduleItem);
 
                         controlMenuItemUpdateThumbnail002.IsEnabled = numCamSelected == 1 && hasUpdatePermission;
                         controlMenuItemProperties002.IsEnabled = numCamSelected == 1 && hasUpdatePermission;
@@ -423,7 +420,7 @@ namespace Viewer
                     // Note if you need to hide the camera in the list if the you do not 
                     // have permissions. You need to add the condition hasPermission  
                     return VCM_ConfigMngr.GetInstance().HasPermissionForCamera(
-                        groupId, camId, VCM_PermissionType.Schedule);
+                        groupId, camId, VCM_PermissionType.ViewRecordingSchedule);
                 }
             }
 
@@ -877,7 +874,7 @@ namespace Viewer
         void RefreshSchedItems(string ssgId, string camId, string schedId)
         {
             // Nothing is refreshed without Schedule permission for the camera.
-            if (m_configMngr.HasPermissionForCamera(ssgId, camId, VCM_PermissionType.Schedule))
+            if (m_configMngr.HasPermissionForCamera(ssgId, camId, VCM_PermissionType.ViewRecordingSchedule))
             {
                 // The group is found by ID, and the schedule is then searched under that group's
                 // parent configuration node.

@@ -20,8 +20,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using System.Xml;
-using VCM = ViewerComm.VwrCommMngr;
-using CSM = ViewerComm.ConfigSwitchingMngr;
 
 namespace Viewer
 {

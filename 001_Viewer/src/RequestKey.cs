@@ -1,4 +1,4 @@
-using CMN = CommonData;
+using CMN = ViewerComm.CMN;
 using System.Collections.ObjectModel;
 
 namespace Viewer

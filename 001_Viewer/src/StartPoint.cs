@@ -206,7 +206,7 @@ namespace Viewer
             {
                 CMD.CMD_Interpreter interpreter = CMD.CMD_Interpreter.GetInstance();
                 string logName = "viewer";
-                VLM.VLM_LogLevel logLevel = VLM.VLM_LogLevel.Info;
+                VLM.VLM_LogLevel logLevel = VLM.VLM_LogLevel.LOG_INFO;
                 int loggerThreshold = 1000;
                 int loggerFlushInterval = 1;
                 bool showSrcLog = false;
@@ -268,7 +268,7 @@ namespace Viewer
                     VLM.VLM_LogMngr.GetInstance(true);
                     try
                     {
-                        VLM.VLM_LogMngr.GetInstance().logEtwEntry(VLM.VLM_LogLevel.Info, "viewer already in used.");
+                        VLM.VLM_LogMngr.GetInstance().logEtwEntry(VLM.VLM_LogLevel.LOG_INFO, "viewer already in used.");
                         IpcChannel channel = new IpcChannel();
                         ChannelServices.RegisterChannel(channel, true);
                         // Asks the running copy to open a new window through its IPC endpoint and
@@ -278,7 +278,7 @@ namespace Viewer
                     }
                     catch (RemotingException ex)
                     {
-                        VLM.VLM_LogMngr.GetInstance().logEtwEntry(VLM.VLM_LogLevel.Info, ex.Message.ToString());
+                        VLM.VLM_LogMngr.GetInstance().logEtwEntry(VLM.VLM_LogLevel.LOG_INFO, ex.Message.ToString());
                     }
                 }
                 else
@@ -290,8 +290,8 @@ namespace Viewer
                     {
                         m_isGuest = true;
                     }
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Info, string.Concat(new object[] { "Environment Information: Main{NoOfCPUs: ", Environment.ProcessorCount, "<>OsVersion: ", Environment.OSVersion.VersionString, "<>Runtime Version: ", Environment.Version, "}" }));
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Info, "User Information: Main{UserDomainName: " + Environment.UserDomainName + "<>UserName: " + Environment.UserName + "}");
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, string.Concat(new object[] { "Environment Information: Main{NoOfCPUs: ", Environment.ProcessorCount, "<>OsVersion: ", Environment.OSVersion.VersionString, "<>Runtime Version: ", Environment.Version, "}" }));
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "User Information: Main{UserDomainName: " + Environment.UserDomainName + "<>UserName: " + Environment.UserName + "}");
                     if (!SSC.SSC_SSGCommMngr.Initialize())
                     {
                         return;

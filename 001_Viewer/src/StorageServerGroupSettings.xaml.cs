@@ -367,7 +367,7 @@ namespace Viewer
         /// </summary>
         private void EnableDisableCamerasTab()
         {
-            bool hasEditSSGSettings = m_configMngr.HasPermission(m_currentSsgId, VCM_PermissionType.PermType_ViewEdit_CameraProperties);
+            bool hasEditSSGSettings = m_configMngr.HasPermission(m_currentSsgId, VCM_PermissionType.VCM_PERM_EDITCAMERA);
             bool enableDisableSelectedItems = false;
           
             // determine if any items are selected
@@ -395,7 +395,7 @@ namespace Viewer
         /// </summary>
         private void EnableDisableServersTab()
         {
-            bool hasEditSSGSettings = m_configMngr.HasPermission(m_currentSsgId, VCM_PermissionType.PermType_ViewEdit_StorageServerSettings);
+            bool hasEditSSGSettings = m_configMngr.HasPermission(m_currentSsgId, VCM_PermissionType.EditSSGSettings);
             bool enableDisableSelectedItems = false;
 
             // determine if any items are selected
@@ -425,7 +425,7 @@ namespace Viewer
         /// </summary>
         private void EnableDisableUsersTab()
         {
-            bool hasEditUsersGroupSettings = m_configMngr.HasPermission(m_currentSsgId, VCM_PermissionType.PermType_ViewEdit_UsersGroupsSettings);
+            bool hasEditUsersGroupSettings = m_configMngr.HasPermission(m_currentSsgId, VCM_PermissionType.EditUsersAndGroups);
             bool enableDisableSelectedItems = false;
 
             //determine if any items are selected
@@ -479,7 +479,7 @@ namespace Viewer
                     controlButtonAdd002.IsEnabled = false;
                     return;
                 }
-                if (m_configMngr.HasPermission(strSsgId, VCM_PermissionType.PermType_ViewEdit_StorageServerSettings))
+                if (m_configMngr.HasPermission(strSsgId, VCM_PermissionType.EditSSGSettings))
                 {
                     controlButtonAdd002.IsEnabled = true;
                 }
@@ -499,7 +499,7 @@ namespace Viewer
                 // Handles scenario where the viewer is registered to 2 different SSGs A+B
                 // UserAccountSettings changes the viewer connection from A to B 
                 // This only unlocks the UserTab for user A and not B
-                if ((m_currentSsgId != null) && (!VCM_ConfigMngr.GetInstance().HasPermission(m_currentSsgId, VCM_PermissionType.PermType_ViewEdit_UsersGroupsSettings)))
+                if ((m_currentSsgId != null) && (!VCM_ConfigMngr.GetInstance().HasPermission(m_currentSsgId, VCM_PermissionType.EditUsersAndGroups)))
                 {
                     usersTab.Visibility = System.Windows.Visibility.Hidden;
 
@@ -574,7 +574,7 @@ namespace Viewer
                     break;
                 // A renamed group rebinds the combo box, then selects the first row of every
                 // non-empty list.
-                case VCM_UpdateType.UpdateType_SSGNameChanged:
+                case VCM_UpdateType.ServerName:
                     // When we modify SSG, we can reuse the existing storage server xml provider here
                     PopulateSSGComboBox();
                     SelectFirstItem();
@@ -806,7 +806,7 @@ namespace Viewer
             EnableDisableSettingsTabs();
 
             // check if user can still view ssg settings
-            if ((m_currentSsgId != null) && !VCM_ConfigMngr.GetInstance().HasPermission(m_currentSsgId, VCM_PermissionType.PermType_ViewEdit_StorageServerGroupSettings))
+            if ((m_currentSsgId != null) && !VCM_ConfigMngr.GetInstance().HasPermission(m_currentSsgId, VCM_PermissionType.EditSSGSettings))
             {
                 // Close raises Closing, so OnClosing can still cancel it, for example when the
                 // maximum duration box does not hold an integer or the user declines a shorter
@@ -931,7 +931,7 @@ namespace Viewer
             }
             else
             {
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Warning, "Cameras tab was not sorted.");
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.WARNING, "Cameras tab was not sorted.");
             }
 
             if (m_srcViewStorageServers != null)
@@ -946,7 +946,7 @@ namespace Viewer
             }
             else
             {
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Warning, "Storage Servers tab was not sorted.");
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.WARNING, "Storage Servers tab was not sorted.");
             }
 
             if (m_srcViewUsers != null)
@@ -961,7 +961,7 @@ namespace Viewer
             }
             else
             {
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Warning, "Users tab was not sorted.");
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.WARNING, "Users tab was not sorted.");
             }
         }       
         /// <summary>
@@ -1141,7 +1141,7 @@ namespace Viewer
                     string strSsgId = component.SelectSingleNode("ID").InnerText;
                     if (!string.IsNullOrEmpty(strSsgId))
                     {
-                        if (!ViewerUIUtilities.VcmConfigMngr.HasPermission(strSsgId, VCM_PermissionType.PermType_ViewEdit_UsersGroupsSettings))
+                        if (!ViewerUIUtilities.VcmConfigMngr.HasPermission(strSsgId, VCM_PermissionType.EditUsersAndGroups))
                         {
                             controlTabItemUsers.Visibility = Visibility.Hidden;
                         }
@@ -1566,8 +1566,8 @@ namespace Viewer
                     }
                     catch (NullReferenceException excp)
                     {
-                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Error, excp.Message);
-                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Error, excp.StackTrace);
+                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, excp.Message);
+                        VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, excp.StackTrace);
                     }
                 }
                 while (iCounter < 100);
@@ -1654,7 +1654,7 @@ namespace Viewer
                             }
                             else
                             {
-                                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Warning, "Cameras tab was not sorted.");
+                                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.WARNING, "Cameras tab was not sorted.");
                             }
                         }
                         else if (controlTabItemStorageServers.IsSelected)
@@ -1665,7 +1665,7 @@ namespace Viewer
                             }
                             else
                             {
-                                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Warning, "Storage Servers tab was not sorted.");
+                                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.WARNING, "Storage Servers tab was not sorted.");
                             }
                         }
                         else if (controlTabItemUsers.IsSelected)
@@ -1676,7 +1676,7 @@ namespace Viewer
                             }
                             else
                             {
-                                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Warning, "Users tab was not sorted.");
+                                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.WARNING, "Users tab was not sorted.");
                             }
                         }
                     }
@@ -1968,8 +1968,8 @@ namespace Viewer
                         }
                         catch (NullReferenceException excp)
                         {
-                            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Error, excp.Message);
-                            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LogLevel_Error, excp.StackTrace);
+                            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, excp.Message);
+                            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, excp.StackTrace);
                         }
                     }
                     while (iCounter < 100);
@@ -2568,7 +2568,7 @@ namespace Viewer
                                 if (camera != null)
                                 {
                                     VCM_ConfigMngr vcmCfgMngr = VCM_ConfigMngr.GetInstance();
-                                    bool hasEditSSGSettings = vcmCfgMngr.HasPermission(m_currentSsgId, VCM_PermissionType.PermType_ViewEdit_CameraProperties);
+                                    bool hasEditSSGSettings = vcmCfgMngr.HasPermission(m_currentSsgId, VCM_PermissionType.VCM_PERM_EDITCAMERA);
                                     if ((listView.SelectedIndex != -1) && (hasEditSSGSettings == true))
                                     {
                                         if (camera == "false")
@@ -2605,7 +2605,7 @@ namespace Viewer
                 {
                     // Determine whether or not to enable/disable edit/remove buttons
                     VCM_ConfigMngr vcmCfgMngr = VCM_ConfigMngr.GetInstance();
-                    bool hasEditSSGSettings = vcmCfgMngr.HasPermission(m_currentSsgId, VCM_PermissionType.PermType_ViewEdit_StorageServerSettings);
+                    bool hasEditSSGSettings = vcmCfgMngr.HasPermission(m_currentSsgId, VCM_PermissionType.EditSSGSettings);
                     // Example: with the permission, one listed server enables Edit and disables
                     // Remove, and two enable both.
                     if ((listView.SelectedIndex != -1) && (hasEditSSGSettings == true))

@@ -927,7 +927,7 @@ namespace Viewer
                         m_srcViewDrive.View.Refresh();
                     }
 
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LogLevel_INFO, "Network drive (" + networkPath + ") is removed.");
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Network drive (" + networkPath + ") is removed.");
                 }
             }
         }

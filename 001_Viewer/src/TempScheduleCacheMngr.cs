@@ -620,7 +620,7 @@ namespace Viewer
                     AddSsgToTemp(ssgId, tempCache, configClone);
                     break;
 
-                case VCM.VCM_UpdateType.REMOVE_SSG:
+                case VCM.VCM_UpdateType.DISCONNECT:
                     RemoveSsgFromTemp(ssgId, tempCache);
                     break;
 

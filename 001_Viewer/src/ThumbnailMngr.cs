@@ -8,13 +8,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Threading;
 using System.Xml;
-using VCM = VideoConfigManager;
-using ViewerComm; 
-using VLM = VideoLogManager;
 using System.IO;
-using VVM = VideoViewManager;
-using TNH = TimeoutHandler;
-using OPQ = OpaqueData;
 
 namespace Viewer
 {
@@ -281,7 +275,7 @@ namespace Viewer
             }
             catch (Exception e)
             {
-                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.VLM_LOG_LEVEL_ERROR, __MODULE_NAME__, "ViewThumbnailCallback[" + groupId + ", " + camId + "]:Failed " + e.Message + " " + e.StackTrace);
+                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error, __MODULE_NAME__, "ViewThumbnailCallback[" + groupId + ", " + camId + "]:Failed " + e.Message + " " + e.StackTrace);
             }
         }
         #endregion
@@ -297,7 +291,7 @@ namespace Viewer
             {
                 switch (type)
                 {
-                    case VCM.VCM_UpdateType.VCM_UPDATE_TYPE_CAMERA_STATE_CHANGED:
+                    case VCM.VCM_UpdateType.StatusChange:
                         OPQ.IdNamePair[] opaques = null;
                         OPQ.OPQ_OpaqueDataMngr.GetInstance().ListOpaqueData(groupId, OPQ.OpqDataType.OPQ_DATA_TYPE_THUMBNAIL, ref opaques);
 
@@ -336,10 +330,10 @@ namespace Viewer
                                 GetThumbnail(groupId, string.Empty, newCamList, isCameraAdded);
                         }
                         break;
-                    case VCM.VCM_UpdateType.VCM_UPDATE_TYPE_PROPERTY_CHANGED:
+                    case VCM.VCM_UpdateType.CameraConfig:
                         GetThumbnail(groupId, string.Empty, camIdList, isCameraAdded);
                         break;
-                    case VCM.VCM_UpdateType.VCM_UPDATE_TYPE_CAMERA_REMOVED:
+                    case VCM.VCM_UpdateType.DeleteCamera:
                         for (int j = 0; j < camIdList.Count; j++)
                         {
                             RemoveThumbnail(groupId, camIdList[j]);

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using VW.Media;
-using VW.Common;
 using System.Globalization;
 
 namespace Viewer

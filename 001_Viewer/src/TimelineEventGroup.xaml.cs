@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using EVT = VW.Event;
 
 namespace Viewer
 {

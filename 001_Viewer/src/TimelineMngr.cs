@@ -5,7 +5,7 @@ using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml;
-using ViewerComm;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -876,7 +876,7 @@ namespace Viewer
             bool isTimeDisplayed = false;
             DateTime whatTimeIsDisp = new DateTime();
             bool isRealTime = false;
-            VVM.PlaybackRate playbackRate = VVM.PlaybackRate.k1X;
+            VVM.PlaybackRate playbackRate = VVM.PlaybackRate.Normal;
             MainWindow mainWin = ViewerUIUtilities.GetTimelineMainWindow(m_getTimelineUI());
             if (mainWin != null)
             {
@@ -898,7 +898,7 @@ namespace Viewer
             bool isTimeDisplayed = false;
             DateTime whatTimeIsDisp = new DateTime();
             bool isRealTime = false;
-            VVM.PlaybackRate playbackRate = VVM.PlaybackRate.k1X;
+            VVM.PlaybackRate playbackRate = VVM.PlaybackRate.Normal;
             MainWindow mainWin = ViewerUIUtilities.GetTimelineMainWindow(m_getTimelineUI());
             if (mainWin != null)
             {

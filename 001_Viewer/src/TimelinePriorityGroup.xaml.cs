@@ -3,8 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using CMN = VW.Common;
-using EVT = VW.Event;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {

@@ -5,7 +5,6 @@ namespace Viewer
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Shapes;
-    using ViewerModel;
 
     /// <summary>
     /// An ancillary tickband for the timeline.

@@ -14,16 +14,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Diagnostics;
 using CMN = ViewerComm.CMN;
-using EVT = ViewerComm.EVT;
-using IMAGE = ViewerComm.IMAGE;
-using LYT = ViewerModel.LYT;
-using SSC = ViewerComm.SSC;
-using VCM = ViewerModel.VCM;
-using VDM = ViewerModel.VDM;
-using VLM = ViewerModel.VLM;
-using VRM = ViewerModel.VRM;
-using VVM = ViewerModel.VVM;
-using vc=ViewerComm.VIEWER_COMPONENT;
 
 
 namespace Viewer
@@ -1823,12 +1813,12 @@ namespace Viewer
 
             // With no available video, or no playback permission, both items are disabled. Export
             // permission is checked only once playback is allowed.
-            if (!hasAvailableVideo || !VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_selectedEvent.SsgId, m_selectedEvent.CamId, VCM.VCM_PermissionType.PBPlay))
+            if (!hasAvailableVideo || !VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_selectedEvent.SsgId, m_selectedEvent.CamId, VCM.VCM_PermissionType.PlaybackVideo))
             {
                 menuViewEvent.IsEnabled = false;
                 menuExtractVideo.IsEnabled = false;
             }
-            else if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_selectedEvent.SsgId, m_selectedEvent.CamId, VCM.VCM_PermissionType.Export))
+            else if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_selectedEvent.SsgId, m_selectedEvent.CamId, VCM.VCM_PermissionType.ExtractVideo))
             {
                 menuExtractVideo.IsEnabled = false;
             }
@@ -4301,9 +4291,9 @@ namespace Viewer
                     {
                         VCM.VCM_ConfigMngr configMgr = VCM.VCM_ConfigMngr.GetInstance();
 
-                        if (configMgr.HasPermissionForCamera(m_selCameraList[0].GroupId, m_selCameraList[0].CameraId, VCM.VCM_PermissionType.PBPlay))
+                        if (configMgr.HasPermissionForCamera(m_selCameraList[0].GroupId, m_selCameraList[0].CameraId, VCM.VCM_PermissionType.PlaybackVideo))
                         {
-                            if (configMgr.HasPermissionForCamera(m_selCameraList[0].GroupId, m_selCameraList[0].CameraId, VCM.VCM_PermissionType.Export))
+                            if (configMgr.HasPermissionForCamera(m_selCameraList[0].GroupId, m_selCameraList[0].CameraId, VCM.VCM_PermissionType.ExtractVideo))
                             {
                                 controlButtonExtractVideo.IsEnabled = true;
                             }
@@ -4340,7 +4330,7 @@ namespace Viewer
                 // Count must also be 1, meaning the camera appears once in the selection.
                 if (gcc.Count == 1)
                 {
-                    isEnabled = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(gcc.GroupId, gcc.CameraId, VCM.VCM_PermissionType.Export);
+                    isEnabled = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(gcc.GroupId, gcc.CameraId, VCM.VCM_PermissionType.ExtractVideo);
                 }
             }
 

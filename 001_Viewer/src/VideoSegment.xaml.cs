@@ -6,8 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
 
-using ViewerAudio;
-using Viewer.Helper;
 
 namespace Viewer
 {

@@ -10,15 +10,12 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using CMN;
-using CMNUI;
+using ViewerComm.CMN;
 using CSM;
-using VAM;
-using vc;
 using VCM;
-using VEM;
 using VLM;
 using VVM;
+using CMN = ViewerComm.CMN;
 
 namespace Viewer
 {
@@ -44,7 +41,7 @@ namespace Viewer
         private delegate void OnDisplayMessageToVWDelegate(string message);
         private delegate void EnableVFSubmenuOption(VVM.VideoFormatType videoFormat);        
 
-        private static string m_logFilePathFPS = Path.Combine(VLM.VLM_Constants.CommonAppDirPath, "Log");
+        private static string m_logFilePathFPS = System.IO.Path.Combine(VLM.VLM_Constants.CommonAppDirPath, "Log");
 
         enum TypeOfCamMovementZ { None, Wide, Tele }
         enum TypeOfCamMovementPT { None, Pan, Tilt }
@@ -171,7 +168,7 @@ namespace Viewer
             // back to the same geometry leaves the saved state untouched.
             if (objVW.Width != dWidth || objVW.Height != dHeight || objVW.Margin.Top != thick.Top || objVW.Margin.Left != thick.Left)
             {
-                objLayout.SetCurrentLytStatus(true, CMN.LayoutStatus.Changed);
+                objLayout.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
             }            
             
             //Set the margin regardless of the min width or height
@@ -187,7 +184,7 @@ namespace Viewer
 
         private void EnableMenuItems()
         {
-            if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.PTZ) && IsLiveVideoStarted == true)
+            if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control) && IsLiveVideoStarted == true)
             {
                 controlMenuItemGetCameraControl.IsEnabled = true;
             }
@@ -416,6 +413,19 @@ namespace Viewer
                 }
             }
         }
+
+        // Named elements of the context menu that InitializeComponent builds (no XAML declares them).
+        internal VideoWindowFrameworkElement controlFrameworkElementVideoWindow;
+        internal ContextMenu controlContextMenuVW;
+        internal MenuItem controlMenuItemReleaseCameraControl, controlMenuItemGetCameraControl, controlMenuItemPresetCameraAngles, controlMenuItemAudioPanel;
+        internal MenuItem controlMenuItemVideoDisplaySize, controlMenuItemSmall001, controlMenuItemMedium001, controlMenuItemLarge001;
+        internal MenuItem MenuItemSmall16x9InVideoWindow, MenuItemMedium16x9InVideoWindow, MenuItemLarge16x9InVideoWindow, controlMenuItemRawNative, controlMenuItemFullScreen;
+        internal MenuItem controlMenuItemVideoFormat, controlMenuItemMJPEG, controlMenuItemMPEG4, controlMenuItemH264, MenuItemH264TwoInVideoWindow, MenuItemDigitalPTZInVideoWindow;
+        internal MenuItem controlMenuItemVideoReceiveSize, SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement001, SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement002;
+        internal MenuItem SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement003, SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement004, controlMenuItemDefault;
+        internal MenuItem controlMenuItemProperties, MenuItemCalloutModeInVideoWindow, controlMenuItemCloseWindow;
+        internal Separator controlSeparator001, controlSeparator002, controlSeparator003, controlSeparator004, controlSeparator005;
+        private bool _contentLoaded;
 
         /// <summary>
         /// Builds the context menu of the video window and hooks up its event handlers.

@@ -8,7 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using CSM;
-using ViewerCommImport = ViewerComm.CMN;
+using CMN = ViewerComm.CMN;
 
 
 namespace Viewer
@@ -567,7 +567,7 @@ namespace Viewer
                     aspectRatio4x3ImageHeight = 480;
                     // A 16:9 layout compares against 16:9 sizes instead: 160x90, ImageWidth320 x
                     // ImageHeight180 and 640x360.
-                    if(layout.Grid.AspectRatio == CMN.AspectRatioType.Ratio16x9)
+                    if(layout.Grid.AspectRatio == CMN.AspectRatioType.AR16V9)
                     {
                         sourceImagePauseStopWidth = 160;
                         sourceImagePauseStopHeight = 90;
@@ -705,7 +705,7 @@ namespace Viewer
                 case VVM.VideoFormatType.H264:
                     m_formatIndex = 2;
                     break;
-                case VVM.VideoFormatType.H264TwoInVideoWindows:
+                case VVM.VideoFormatType.VF_H264_2:
                     m_formatIndex = 3;
                     break;
                 case VVM.VideoFormatType.None:                  
@@ -916,7 +916,7 @@ namespace Viewer
                 this.controlMenuItemMPEG4.IsEnabled = false;
                 // 3000 ms holds the item disabled for 3 seconds. The elapsed handler enables it
                 // again.
-                m_changeVideoFormatTimer = new ViewerCommImport.ViewerTimer(3000);
+                m_changeVideoFormatTimer = new CMN.ViewerTimer(3000);
                 m_changeVideoFormatTimer.SetElapsedEventHandler(OnEnableMPEG4TimerElapsed);
                 m_changeVideoFormatTimer.Start();
             }
@@ -924,7 +924,7 @@ namespace Viewer
             if (this.controlMenuItemH264.IsEnabled == true)
             {
                 this.controlMenuItemH264.IsEnabled = false;
-                m_changeH264FormatTimer = new ViewerCommImport.ViewerTimer(3000);
+                m_changeH264FormatTimer = new CMN.ViewerTimer(3000);
                 m_changeH264FormatTimer.SetElapsedEventHandler(OnEnableH264TimerElapsed);
                 m_changeH264FormatTimer.Start();
             }
@@ -932,7 +932,7 @@ namespace Viewer
             if (this.MenuItemH264TwoInVideoWindow.IsEnabled == true)
             {
                 this.MenuItemH264TwoInVideoWindow.IsEnabled = false;
-                m_changeH264_2FormatTimer = new ViewerCommImport.ViewerTimer(3000);
+                m_changeH264_2FormatTimer = new CMN.ViewerTimer(3000);
                 m_changeH264_2FormatTimer.SetElapsedEventHandler(OnEnableH264TwoTimerElapsed);
                 m_changeH264_2FormatTimer.Start();
             }
@@ -940,7 +940,7 @@ namespace Viewer
             if (this.MenuItemDigitalPTZInVideoWindow.IsEnabled == true)
             {
                 this.MenuItemDigitalPTZInVideoWindow.IsEnabled = false;
-                m_changeDigitalPTZVideoFormatTimer = new ViewerCommImport.ViewerTimer(3000);
+                m_changeDigitalPTZVideoFormatTimer = new CMN.ViewerTimer(3000);
                 m_changeDigitalPTZVideoFormatTimer.SetElapsedEventHandler(OnEnableDigitalPTZTimerElapsed);
                 m_changeDigitalPTZVideoFormatTimer.Start();
             }
@@ -1015,7 +1015,7 @@ namespace Viewer
             {
                 this.controlMenuItemMJPEG.IsEnabled = false;
                 // MJPEG stays disabled for 3 seconds after this switch.
-                m_changeVideoFormatTimer = new ViewerCommImport.ViewerTimer(3000);
+                m_changeVideoFormatTimer = new CMN.ViewerTimer(3000);
                 m_changeVideoFormatTimer.SetElapsedEventHandler(OnEnableMJPEGTimerElapsed);
                 m_changeVideoFormatTimer.Start();
             }
@@ -1023,7 +1023,7 @@ namespace Viewer
             if (this.MenuItemDigitalPTZInVideoWindow.IsEnabled == true)
             {
                 this.MenuItemDigitalPTZInVideoWindow.IsEnabled = false;
-                m_changeDigitalPTZVideoFormatTimer = new ViewerCommImport.ViewerTimer(3000);
+                m_changeDigitalPTZVideoFormatTimer = new CMN.ViewerTimer(3000);
                 m_changeDigitalPTZVideoFormatTimer.SetElapsedEventHandler(OnEnableDigitalPTZTimerElapsed);
                 m_changeDigitalPTZVideoFormatTimer.Start();            
             }

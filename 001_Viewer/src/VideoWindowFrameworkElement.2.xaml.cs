@@ -7,14 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.TextFormatting;
-using CMN = Common;
-using LAY = Layout;
-using LYT = Layout;
-using MSG = GalteNex;
-using OBJ = Object;
-using VVM = ViewerModel;
-using VCM = ViewerCommManager;
-using VDC = ViewerDataCarrier;
+using CMN = ViewerComm.CMN;
 
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
@@ -517,7 +510,7 @@ namespace Viewer
                     Boolean bPlaybackMode = false;
                     DateTime refTime = new DateTime();
                     bool isPaused = false;
-                    VVM.PlaybackRate playRate = VVM.PlaybackRate.Rate1X;
+                    VVM.PlaybackRate playRate = VVM.PlaybackRate.Normal;
 
 
                     if (VWTabContainer != null)
@@ -610,7 +603,7 @@ namespace Viewer
             // running, the camera is connected and enabled, the user has PTZ permission, control
             // is not already held, and exactly one window is selected.
             if (!m_videoMngr.HasCameraControl(m_ssgId, m_camId) &&
-                VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.LIVE_PTZCONTROL) &&
+                VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control) &&
                 VCM.VCM_ConfigMngr.GetInstance().IsCamServerEnabled(m_ssgId, m_camId) &&
                 m_videoMngr.IsConnected(m_ssgId, m_camId) && m_isLive &&
                 ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetSelVWCount() == 1 &&

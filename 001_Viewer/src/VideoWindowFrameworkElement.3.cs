@@ -22,232 +22,9 @@ namespace Viewer
 #pragma warning disable 0649
     public sealed partial class VideoWindowFrameworkElement : FrameworkElement,
                                     IDisposable,
-                                    IPluginController, VVM.IAVSynchronizable, // Implicitly implements IComponentConnector also
-                                    IComponentConnector
+                                    IPluginController, VVM.IAVSynchronizable
 #pragma warning restore
     {
-        /// <summary>
-        /// live flash duration time
-        /// </summary>
-        private const int FlashDuration = 500;
-        /// <summary>
-        /// Delegate that shows the manual recording message
-        /// </summary>
-        private ShowManualRecordingMessageDelegate m_showMessageDelegate;
-        // Cached Delegates so we don't have to new every time
-        /// <summary>
-        /// Delegate that forwards the image
-        /// </summary>
-        private ForwardImageDelegate m_forwardImageDelegate;
-        /// <summary>
-        /// A callback provided by the video manager which gets invoked
-        /// with status and stream parameters
-        /// </summary>
-        private VVM.VVM_CameraCallback m_callback;
-        /// <summary>
-        /// Delegate for removing self by background color
-        /// </summary>
-        private RemoveSelfDelegate m_removeselfCallback;
-        /// <summary>
-        /// Delegate for Enabling or Disabling VF SelfZoom Submenu option 
-        /// </summary>
-        private EnableVFSubmenuOption m_enableVFSubmenuOption;
-        /// <summary>
-        /// Indicates if this VideoWindow is disconnected from the SSG
-        /// </summary>
-        private bool m_isDisconnectedFromSsg;
-        /// <summary>
-        /// Keep track of whether the ssUpdate callback has been registered for this Video Window Element
-        /// </summary>
-        private bool m_isSsUpdateCbRegistered;
-
-        /// <summary>
-        /// The camera id 
-        /// </summary>
-        private string m_camId;
-
-        /// <summary>
-        /// The main window ID
-        /// </summary>
-        private string m_mainWindowId;
-
-        /// <summary>
-        /// Whether we have permission to view video
-        /// </summary>
-        private bool m_hasPlaybackVideoPermission;
-
-        /// <summary>
-        /// Whether frames are being received
-        /// </summary>
-        private bool m_receiveFrames;
-
-        /// <summary>
-        /// This window's image parameters
-        /// </summary>
-        private VVM.VWResolutionType m_resolution;
-
-        /// <summary>
-        /// The ssg id
-        /// </summary>
-        private string m_ssgId;
-
-        /// <summary>
-        /// current video playback timestamp
-        /// </summary>
-        private DateTime m_curDateTime;
-
-        /// <summary>
-        /// The Message
-        /// </summary>
-        private string m_message;
-
-        /// <summary>
-        /// Timer used for intermittent alerts (will be disposed on stop)
-        /// </summary>
-        private ViewerComm.CMN.ViewerTimer m_timer;
-
-        /// <summary>
-        /// The configuration manager
-        /// </summary>
-        private VCM.VCM_ConfigMngr m_configMngr;
-
-        /// <summary>
-        /// The video manager
-        /// </summary>
-        private VVM.VVM_VideoMngr m_videoMngr;
-
-        /// <summary>
-        /// The viewer settings provider
-        /// </summary>
-        private CMN.CMN_ViewerSettingsDataProvider m_viewerSettingsDP;
-
-        /// <summary>
-        /// Whether or not this video window is a video window (as opposed to a health window)
-        /// </summary>
-        private bool m_isVideoWindow;
-
-        /// <summary>
-        /// Whether or not this video RenderWindow is live
-        /// </summary>
-        private bool m_isLive;
-
-        /// <summary>
-        /// whether or not video window is viewer ptz
-        /// </summary>
-        private bool m_isViewerPTZ;
-
-        /// <summary>
-        /// whether or not this video window is manual recording 
-        /// </summary>
-        private bool m_isManualRecording;
-
-        /// <summary>
-        /// Whether or not the video is being played back
-        /// </summary>
-        private bool m_isPlaying;
-
-        /// <summary>
-        /// Whether or not the camera is ready to process video from playback mode to live mode
-        /// </summary>
-        private bool m_isReadyToProcess;
-
-        /// <summary>
-        /// Represents if the VW is selected or not. 
-        /// </summary>
-        private bool m_isSelected;
-
-        /// <summary>
-        /// When slideshow lost camera control, it won't draw acquiring camera control message
-        /// </summary>
-        private bool m_shouldNotBeDrawn;
-
-        /// <summary>
-        /// Whether or not to play live the live stream.
-        /// </summary>
-        private bool m_startLiveVideo;
-
-        /// <summary>
-        /// Camera state
-        /// </summary>
-        private VVM.State m_cameraState;
-
-        /// <summary>
-        /// True if this object has been disposed already, false otherwise. If some method is called after this object has been disposed, an exception is thrown.
-        /// </summary>
-        private bool m_isDisposed = false;
-
-        /// <summary>
-        /// The message drawing visual for Manual Recording
-        /// </summary>
-        private DrawingVisual m_visMessage;
-        /// <summary>
-        /// The message shadow drawing visual
-        /// </summary>
-        private DrawingVisual m_visMessageShadow;
-        /// <summary>
-        /// The formatted text for Manual Recording
-        /// </summary>
-        private FormattedText m_textManualRecording;
-        /// <summary>
-        /// The formatted text for the video info display
-        /// </summary>
-        private FormattedText m_textVideoDisplayMessage;
-        /// <summary>
-        /// The image source of the image to make it readily available. Can also be blank frame if the frame set to be blank is enabled in this video window.
-        /// </summary>
-        private BitmapSource m_imgSource;        
-        /// <summary>
-        /// Indicates the title bar height
-        /// </summary>
-        private double m_titlebarTextHeight;
-        /// <summary>
-        /// Has the call to Draw() method been invoked by the camera control timer?
-        /// </summary>
-        private int m_drawInvoked;
-        // Whether zoom marker should be updated
-        private bool m_needUpdateZoomMarker;
-        // Image parameters
-        private XmlDocument m_cameraSettingsNode;
-        // indicates if a message is visible
-        private Boolean m_isMessageVisible;
-        // For updating message during resizing (since resizing takes more than 500ms)
-        private int m_lastTimeUpdate;
-        /// <summary>
-        /// A callback to <see cref="ViewerUIUtilities.ApplyPlugins"/>
-        /// </summary>
-        private ApplyPluginsDelegate m_applyPluginsCaller;
-        /// <summary>
-        /// current playback rate
-        /// </summary>
-        private VVM.PlaybackRate m_playbackRate;
-        /// <summary>
-        /// Checks whether the previous frame button is clicked.
-        /// </summary>
-        private bool m_isPrevFrame;
-        /// <summary>
-        /// Checks whether the next frame button is clicked.
-        /// </summary>
-        private bool m_isNextFrame;
-        /// <summary>
-        /// Keeps track of the client ID so that it can use it to stop playback later.
-        /// </summary>
-        private string m_clientId;
-        /// <summary>
-        /// keeps track of the currently paused time during playback
-        /// </summary>
-        private DateTime m_pauseTime;
-        /// <summary>
-        /// Store the Formatted Date time value
-        /// </summary>
-        private DateTime m_formattedDateTime;
-        /// <summary>
-        /// The formatted text for Playback mode
-        /// </summary>
-        private FormattedText m_textPlaybackMode;
-        /// <summary>
-        /// The short formatted text for Playback mode
-        /// </summary>
-        private FormattedText m_textPlaybackModeShort;
         #region properties
 
         /// <summary>
@@ -389,7 +166,7 @@ namespace Viewer
                 // IsLiveVideoStarted checks all see the new state.
                 m_cameraState = data.State;
 
-                if (data.State == VVM.State.Connected)
+                if (data.State == VVM.State.CONNECTED)
                 {
                     SetBlankVideoImageToOpaque(false);
                     ArrangeUiOnConnectedCameraState(data);
@@ -411,7 +188,7 @@ namespace Viewer
 
                 // Only enable the camera control if it is connected, otherwise it is disabled
 
-                bool isConnected = data.State == VVM.State.Connected;
+                bool isConnected = data.State == VVM.State.CONNECTED;
                 if (CameraControl.HasInstance())
                 {
                     // Camera control UI follows this window only when it is the single selected
@@ -430,7 +207,7 @@ namespace Viewer
                     Audio.GetInstance().UpdateAudioUI();
                 }
             }
-            else if (data.Type == VVM.StatusType.Command)
+            else if (data.Type == VVM.StatusType.CAM_CONTROL)
             {
                 if (ViewerUIUtilities.GetCurMainWindow() != null)
                 {
@@ -535,13 +312,13 @@ namespace Viewer
         public void UnregisterCallbacks()
         {
             Collection<CMN.keyWords> viewerSettingClient = new Collection<CMN.keyWords>();
-            viewerSettingClient.Add(CMN.keyWords.ManualRecordingDurationMin);
-            viewerSettingClient.Add(CMN.keyWords.ManualRecordingDurationSec);
+            viewerSettingClient.Add(CMN.keyWords.CONFIG_DURATION);
+            viewerSettingClient.Add(CMN.keyWords.CONFIG_DURATION);
             // Each registration is undone with a new delegate built over the same method. Delegate
             // equality compares target and method, so the matching registration is removed.
             m_viewerSettingsDP.UnregisterClient(viewerSettingClient, new CMN.CMN_ViewerSettingsDataProvider.NotifCallBack(ViewerSettingsNotifCallback));
             viewerSettingClient.Clear();
-            viewerSettingClient.Add(CMN.keyWords.ManualRecordSec);
+            viewerSettingClient.Add(CMN.keyWords.CONFIG_DURATION);
             m_viewerSettingsDP.UnregisterClient(viewerSettingClient, new CMN.CMN_ViewerSettingsDataProvider.NotifCallBack(UpdateManualRecordingDuration));
             // Unregister camera callback for camera status update (Added for Disable/Enable cameras)
             m_configMngr.UnregisterForCamStatus(new VCM.CameraStatusUpdateCallback(UpdateCameraStatus));
@@ -724,7 +501,7 @@ namespace Viewer
             // a camera connection failure
             if (m_configMngr.CheckCameraServerSSL(m_ssgId, m_camId))
             {
-                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOGL_WRN, String.Format("(SSL Encryption) Could not connect to camera {0}.", m_camId));
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.WARNING, String.Format("(SSL Encryption) Could not connect to camera {0}.", m_camId));
             }
 
             MainWindow mainWindow = ViewerUIUtilities.GetMainWindow(GetMainWindowIdx());
@@ -811,7 +588,7 @@ namespace Viewer
                 SetBlankVideoImageToOpaque(true);
                 DrawMessage(System.Windows.Application.Current.FindResource("VWSSGDisconnected") as string);
             }
-            else if (type == VCM.VCM_UpdateType.CONNECT)
+            else if (type == VCM.VCM_UpdateType.ADD_SSG)
             {
                 m_isDisconnectedFromSsg = false;
                 SSC.SSC_SSGObject ssgObject = SSC.SSC_SSGCommMngr.GetInstance().GetSSGObject(ssgId);
@@ -823,7 +600,7 @@ namespace Viewer
                     ssgObject.RegisterForDataConnectionRecovery(new SSC.OnDataConnectionRecoveryDelegate(OnDataConnectionRecovery));
                 }
             }
-            else if (!string.IsNullOrEmpty(id) && string.Equals(id, videoWindowCamId) && type == VCM.VCM_UpdateType.TAGS)
+            else if (!string.IsNullOrEmpty(id) && string.Equals(id, videoWindowCamId) && type == VCM.VCM_UpdateType.CameraKeywords)
             {
                 Collection<String> permittedTags = new Collection<String>();
                 permittedTags = m_configMngr.GetPermittedTags(ssgId);
@@ -836,7 +613,7 @@ namespace Viewer
 
                 if (this.IsLive)
                 {
-                    if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, this.CamId, VCM.VCM_PermissionType.View))
+                    if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, this.CamId, VCM.VCM_PermissionType.LiveViewing))
                     {
                         // Live video is torn down only if it had actually started. Camera control
                         // is released, and its windows are closed, before the stream stops.
@@ -890,7 +667,7 @@ namespace Viewer
                 else
                 {
                     bool previousPermissionState = m_hasPlaybackVideoPermission;
-                    m_hasPlaybackVideoPermission = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, this.CamId, VCM.VCM_PermissionType.Search);
+                    m_hasPlaybackVideoPermission = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, this.CamId, VCM.VCM_PermissionType.PlaybackVideo);
 
                     if (!m_hasPlaybackVideoPermission)
                     {
@@ -907,7 +684,7 @@ namespace Viewer
                             DateTime tempCurDateTime = new DateTime();
                             tempCurDateTime = m_curDateTime;
 
-                            StartPlaybackVideo(tempCurDateTime, VVM.PlaybackRate.One);
+                            StartPlaybackVideo(tempCurDateTime, VVM.PlaybackRate.Normal);
                         }
                     }
                 }
@@ -1034,14 +811,14 @@ namespace Viewer
                 ShowMessageDelegate delDrawMessage = new ShowMessageDelegate(DrawMessage);
 
                 VCM.VCM_CameraStatusType status = m_configMngr.GetCameraStatus(m_ssgId, m_camId);
-                if (((Enum)status).Equals(VCM.VCM_CameraStatusType.CAMERA_STATUS_DISABLED))
+                if (((Enum)status).Equals(VCM.VCM_CameraStatusType.Disabled))
                 {
                     string message = System.Windows.Application.Current.FindResource("VWDisabledCamera") as string;
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, delDrawMessage, message);
 
                 }
 
-                else if (!(VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.View)))
+                else if (!(VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.LiveViewing)))
                 {
                     string permissionError = System.Windows.Application.Current.FindResource("VWViewLiveVideoNoPermission") as string;
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, delDrawMessage, permissionError);

@@ -16,13 +16,7 @@ namespace Viewer
     using System.Windows.Threading;
     using System.Windows.Markup;
     using CMN = ViewerComm.CMN;
-    using EVT = ViewerComm.EVT;
     using IViewerInterface;
-    using PARAM = VCM.VCM_Parameters;
-    using VATTRIB = VCM.VCM_Attributes;
-    using VCM = VCM;
-    using VCV = VCM.VCM_ConfigValidator;
-    using VCP = VCM.VCM_RuleLimits;
 
     public sealed partial class VideoWindowFrameworkElement : FrameworkElement, IDisposable, IPluginController, VVM.IAVSynchronizable
     {
@@ -47,7 +41,7 @@ namespace Viewer
                         {
                             // If the view live video permission is no longer enabled, don't start live.
                             if (updateType == VCM.VCM_UpdateType.DataModelUpdated ||
-							    VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.ViewLiveVideo) == false)
+							    VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.LiveViewing) == false)
                             {
                                 // Live video is stopped and the message is drawn before the
                                 // buttons are disabled, so the window never shows frames without
@@ -81,7 +75,7 @@ namespace Viewer
                             OnVideoDisplaySizeSubMenuOpened(null, null);
 
                             // check StartOperatorRecordingVideo permission for an active operator manual recording to end
-                            if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.StartOperatorRecording) == false)
+                            if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.RecordNow) == false)
                             {
                                 if (m_isSelected) { ViewerUIUtilities.UpdateRecordButton(GetMainWindowIdx(), false, this.m_ssgId, m_camId); }
                             }
@@ -96,7 +90,7 @@ namespace Viewer
                         // The previous value is kept so playback restarts only on a real change
                         // from denied to granted, not on repeated grants.
                         bool tempViewPlaybackPerm = m_hasPlaybackVideoPermission;
-                        m_hasPlaybackVideoPermission = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(SsgId, CamId, VCM.VCM_PermissionType.PlaybackRecordedVideo);
+                        m_hasPlaybackVideoPermission = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(SsgId, CamId, VCM.VCM_PermissionType.PlaybackVideo);
 
                         if (!IsLive)
                         {
@@ -118,7 +112,7 @@ namespace Viewer
                                 {
                                     DateTime tempStartTime = new DateTime();
                                     tempStartTime = m_curDateTime;
-                                    StartPlaybackVideo(tempStartTime, VVM.PlaybackRate.PlaybackRate1X);
+                                    StartPlaybackVideo(tempStartTime, VVM.PlaybackRate.Normal);
                                     // Shared playback controls are refreshed only when some window
                                     // in the layout is selected.
                                     int numViewerWnd = currWnd.LytUIMngr.GetSelVWCount();
@@ -133,7 +127,7 @@ namespace Viewer
 
                     case "StartOperatorRecording":
                         if (updateType == VCM.VCM_UpdateType.DataModelUpdated ||
-						    VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.StartOperatorRecording) == false)
+						    VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.RecordNow) == false)
                         {
                             if (m_isSelected)
                             {
@@ -153,7 +147,7 @@ namespace Viewer
                     // even if this window is not selected.
                     case "ControlCameras":
                         if (updateType == VCM.VCM_UpdateType.DataModelUpdated ||
-						    VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.ControlCameras) == false)
+						    VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, CamId, VCM.VCM_PermissionType.Control) == false)
                         {
                             ReleaseCameraControlDispatched();
                             ShowZoomSlider(false);
@@ -296,7 +290,7 @@ namespace Viewer
 
             // While paused, the stored playback time is frozen, so pause and resume positions do
             // not drift with any frames that still arrive.
-            if (m_playbackRate != VVM.PlaybackRate.PlaybackRatePause)
+            if (m_playbackRate != VVM.PlaybackRate.PlaybackRate_0)
             {
                 m_curDateTime = timestamp.ToLocalTime();
             }
@@ -818,7 +812,7 @@ namespace Viewer
             {
                 // The rate is restored only during 1x playback that is not stopping. The sync
                 // speed is updated only when the server accepts the change.
-                if(IsLive == false && m_playbackRate == VVM.PlaybackRate.PlaybackRate1X && m_stopping == false)
+                if(IsLive == false && m_playbackRate == VVM.PlaybackRate.Normal && m_stopping == false)
 				{
 					VLM.VLM_LogMngr.GetInstance().DebugWriteLine(
 						"[Log_AVSync] Restoring playback rate to 1x",
@@ -878,7 +872,7 @@ namespace Viewer
                 return VVM.VideoFormatType.MPEG4;
             }
 
-            return VVM.VideoFormatType.NONE;
+            return VVM.VideoFormatType.None;
         }
 
         private void UpdatePlaybackControls(VVM.StreamData streamData)
@@ -894,7 +888,7 @@ namespace Viewer
                 m_lastFrameIsH264 = true;
                 m_lastFrameIsMpeg4 = false;
             }
-            else if (streamData.VideoFormat == VVM.VideoFormatType.NONE)
+            else if (streamData.VideoFormat == VVM.VideoFormatType.None)
             {
                 m_lastFrameIsMpeg4 = false;
                 m_lastFrameIsH264 = false;
@@ -924,7 +918,7 @@ namespace Viewer
 
             // Only fast-forward rates can catch up with live. 1x, pause and rewind never return to
             // live here.
-            if (m_playbackRate == VVM.PlaybackRate.PlaybackRate2X || m_playbackRate == VVM.PlaybackRate.PlaybackRate5X || m_playbackRate == VVM.PlaybackRate.PlaybackRate10X)
+            if (m_playbackRate == VVM.PlaybackRate.PlaybackRate_2 || m_playbackRate == VVM.PlaybackRate.PlaybackRate_5 || m_playbackRate == VVM.PlaybackRate.PlaybackRate_10)
             {
                 if (liveTime <= currStreamTime)
                 {

@@ -601,9 +601,9 @@ namespace Viewer
                     return;
                 }
 
-                if (m_playbackRate != VVM.PlaybackRate.Play)
+                if (m_playbackRate != VVM.PlaybackRate.Normal)
                 {
-                    if ((m_playbackRate != VVM.PlaybackRate.None) && (m_playbackRate != VVM.PlaybackRate.Paused))
+                    if ((m_playbackRate != VVM.PlaybackRate.None) && (m_playbackRate != VVM.PlaybackRate.PlaybackRate_0))
                     {
                         #region Show speed, if speed is not play/pause/none
 
@@ -637,7 +637,7 @@ namespace Viewer
                     {
                         PathGeometry geometry = new PathGeometry();
 
-                        if (m_playbackRate == VVM.PlaybackRate.Paused)
+                        if (m_playbackRate == VVM.PlaybackRate.PlaybackRate_0)
                         {
                             DrawPause(geometry);
                         }

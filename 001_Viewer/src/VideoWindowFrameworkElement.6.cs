@@ -13,7 +13,6 @@ using System.Windows.Threading;
 using System.Xml;
 using Microsoft.Win32;
 
-using ViewerComm;
 
 namespace Viewer
 {
@@ -241,7 +240,7 @@ namespace Viewer
         {            
             // Without the permission to view live video the only outcome is the no-permission
             // message and a false return.
-            if (m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.ViewLiveVideo))
+            if (m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.LiveViewing))
             {
                 XmlNode ssgNode = null;
                 int i = 0;
@@ -268,8 +267,8 @@ namespace Viewer
                     }
                     catch (System.NullReferenceException ex)
                     {
-                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.ERR, ex.Message);
-                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.ERR, ex.StackTrace);
+                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, ex.Message);
+                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, ex.StackTrace);
                     }
                 }
                 while (i < FadeDecrementInterval);
@@ -339,7 +338,7 @@ namespace Viewer
                     if(VLM.VLM_LogMngr.GetInstance().LayoutSequenceLoggingIsEnabled()&&
                        VLM.VLM_LogMngr.GetInstance().LayoutSequenceWriteLogIsEnabled())
                     {
-                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "(lytseqlog) Could not connect to camera");
+                        VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "(lytseqlog) Could not connect to camera");
                     }
 
                     if (m_configMngr.CheckCameraServerSSL(m_ssgId, m_camId))
@@ -503,25 +502,25 @@ namespace Viewer
                      m_shouldLoadVW &&
                      !m_shouldUseLayoutCamSettings))
                 {
-                    if (videoFormat.Equals(VVM.VideoFormatType.VF_MPEG4))
+                    if (videoFormat.Equals(VVM.VideoFormatType.MPEG4))
                     {
-                        videoFormat = VVM.VideoFormatType.VF_MPEG4;
+                        videoFormat = VVM.VideoFormatType.MPEG4;
                     }
-                    else if (videoFormat.Equals(VVM.VideoFormatType.VF_POSTPROCESSING_PTZ))
+                    else if (videoFormat.Equals(VVM.VideoFormatType.DigitalPTZ))
                     {
-                        videoFormat = VVM.VideoFormatType.VF_POSTPROCESSING_PTZ;
+                        videoFormat = VVM.VideoFormatType.DigitalPTZ;
                     }
                     else if (videoFormat.Equals(VVM.VideoFormatType.VF_H264_2))
                     {
                         videoFormat = VVM.VideoFormatType.VF_H264_2;
                     }
-                    else if (videoFormat.Equals(VVM.VideoFormatType.VF_H264))
+                    else if (videoFormat.Equals(VVM.VideoFormatType.H264))
                     {
-                        videoFormat = VVM.VideoFormatType.VF_H264;
+                        videoFormat = VVM.VideoFormatType.H264;
                     }
                     else
                     {
-                        videoFormat = VVM.VideoFormatType.VF_MJPEG;
+                        videoFormat = VVM.VideoFormatType.MJPEG;
                     }
                 }
 
@@ -529,13 +528,13 @@ namespace Viewer
                 // camera.
                 lyt.AddToFormatList(m_ssgId + m_camId, videoFormat);
             }
-            else if (m_isDigitalPTZ && CSM.CSM_CameraSettingsMngr.GetInstance().HasVideoFormatSupport(this.m_ssgId, this.m_camId, VVM.VideoFormatType.VF_POSTPROCESSING_PTZ))
+            else if (m_isDigitalPTZ && CSM.CSM_CameraSettingsMngr.GetInstance().HasVideoFormatSupport(this.m_ssgId, this.m_camId, VVM.VideoFormatType.DigitalPTZ))
             {
-                videoFormat = VVM.VideoFormatType.VF_POSTPROCESSING_PTZ;
+                videoFormat = VVM.VideoFormatType.DigitalPTZ;
             }
             else
             {
-                videoFormat = VVM.VideoFormatType.VF_MJPEG;
+                videoFormat = VVM.VideoFormatType.MJPEG;
             }
                
             // The pending-load flag is cleared here so that the format rule above applies only to
@@ -568,7 +567,7 @@ namespace Viewer
             if(m_isSelected){
                 VCM.VCM_CameraStatusType status = m_configMngr.GetCameraStatus(this.m_ssgId, this.m_camId);
                 bool cameraStatus = m_configMngr.CheckCamBasedOnStatusType(status);
-                if(status == VCM.VCM_CameraStatusType.UNLICENSED){
+                if(status == VCM.VCM_CameraStatusType.ERR_UNLICENSED){
                     //for unlicensed cameras, they will always be connected without motion and hardware events configured
                     //so we should always show the record button as enabled
                     cameraStatus = false;
@@ -577,7 +576,7 @@ namespace Viewer
                 // unlicensed cameras always get the button enabled.
                 ViewerUIUtilities.UpdateRecordButton(GetMainWindowIdx(), cameraStatus, m_ssgId, m_camId);
             }
-            VLM.VLM_LogMngr.GetInstance().LogIf(result == false, VLM.VLM_LogLevel.ERR, "Failed to start live video for camera: " + m_camId);           
+            VLM.VLM_LogMngr.GetInstance().LogIf(result == false, VLM.VLM_LogLevel.Error, "Failed to start live video for camera: " + m_camId);           
         }
         /////////////////////////////////////////////////////////////////////////
         /// <summary>
@@ -661,11 +660,11 @@ namespace Viewer
                 Brushes.Black);
 
             m_manualRecordingDurationString = ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().
-                GetIndividualSetting(ViewerComm.CMN.keyWords.RequestedDurationMillisec);
+                GetIndividualSetting(ViewerComm.CMN.keyWords.CONFIG_DURATION);
 
             //$CArryOver_UpdateDurationOnIncrDecr
             ViewerComm.CMN.CMN_ViewerSettingsDataProvider.GetInstance().RegisterClient(
-                new Collection<ViewerComm.CMN.keyWords>() { ViewerComm.CMN.keyWords.RequestedDurationMillisec },
+                new Collection<ViewerComm.CMN.keyWords>() { ViewerComm.CMN.keyWords.CONFIG_DURATION },
                 new ViewerComm.CMN.CMN_ViewerSettingsDataProvider.NotifCallBack(UpdateManualRecordingDuration));
 
         }
@@ -839,7 +838,7 @@ namespace Viewer
 
                 if (!ptm.ConvertPixelsToDeg())
                 {
-                    VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.ERR, this.__MODULE_NAME__,
+                    VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error, this.__MODULE_NAME__,
                         "ConvertPixelsToDeg failed.");
                     return;
                 }
@@ -854,7 +853,7 @@ namespace Viewer
             }
             catch (Exception exc)
             {
-                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.ERR, this.__MODULE_NAME__,
+                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error, this.__MODULE_NAME__,
                     "ProcessPTZControlCenter Error \n"+exc.ToString());
             }
         }
@@ -952,7 +951,7 @@ namespace Viewer
             m_changeVideoFormatTimer.Stop();
             // The timer fires off the UI thread, so enabling the menu item is posted through the
             // dispatcher.
-            this.Dispatcher.BeginInvoke(m_enableVFSubmenuOption, new object[] { VVM.VideoFormatType.VF_MJPEG });
+            this.Dispatcher.BeginInvoke(m_enableVFSubmenuOption, new object[] { VVM.VideoFormatType.MJPEG });
         }
         /////////////////////////////////////////////////////////////////////////
         /// <summary>
@@ -963,7 +962,7 @@ namespace Viewer
         {
             //Stop the timer until next time it is necessary. 
             m_changeVideoFormatTimer.Stop();
-            this.Dispatcher.BeginInvoke(m_enableVFSubmenuOption, new object[] { VVM.VideoFormatType.VF_MPEG4 });
+            this.Dispatcher.BeginInvoke(m_enableVFSubmenuOption, new object[] { VVM.VideoFormatType.MPEG4 });
         }
 
         /////////////////////////////////////////////////////////////////////////
@@ -975,7 +974,7 @@ namespace Viewer
         {
             //Stop the timer until next time it is necessary. 
             m_changeH264FormatTimer.Stop();
-            this.Dispatcher.BeginInvoke(m_enableVFSubmenuOption, new object[] { VVM.VideoFormatType.VF_H264 });
+            this.Dispatcher.BeginInvoke(m_enableVFSubmenuOption, new object[] { VVM.VideoFormatType.H264 });
         }
 
         /////////////////////////////////////////////////////////////////////////
@@ -1046,19 +1045,19 @@ namespace Viewer
         {
             switch (videoFormat)
             {
-                case VVM.VideoFormatType.VF_MJPEG:
+                case VVM.VideoFormatType.MJPEG:
                     this.controlMenuItemMJPEG.IsEnabled = true;
                     break;
-                case VVM.VideoFormatType.VF_MPEG4:
+                case VVM.VideoFormatType.MPEG4:
                     this.controlMenuItemMPEG4.IsEnabled = true;
                     break;
-                case VVM.VideoFormatType.VF_H264:
+                case VVM.VideoFormatType.H264:
                     this.controlMenuItemH264.IsEnabled = true;
                     break;
                 case VVM.VideoFormatType.VF_H264_2:
                     MenuItemH264TwoInVideoWindow.IsEnabled = true;
                     break;
-                case VVM.VideoFormatType.VF_POSTPROCESSING_PTZ:
+                case VVM.VideoFormatType.DigitalPTZ:
                     MenuItemDigitalPTZInVideoWindow.IsEnabled = true;
                     break;
                 default:
@@ -1108,7 +1107,7 @@ namespace Viewer
         public void PausePlaybackVideo(DateTime dateTime)
         {
             m_isPlaying = false;
-            m_playbackRate = VVM.PlaybackRate.PLAYBACK_RATE_0X;
+            m_playbackRate = VVM.PlaybackRate.PlaybackRate_0;
             DrawPlaybackIndicator();
 
             //$BugFix_15363
@@ -1126,7 +1125,7 @@ namespace Viewer
         {
             m_isPlaying = false;
 
-            m_playbackRate = VVM.PlaybackRate.PLAYBACK_RATE_0X;
+            m_playbackRate = VVM.PlaybackRate.PlaybackRate_0;
             DrawPlaybackIndicator();
 
             //$BugFix_15363
@@ -1260,7 +1259,7 @@ namespace Viewer
 
             this.SetToStartPlayback(dateTime, m_playbackRate);
             // A playback rate of 0X counts as paused.
-            m_isPlaying = (m_playbackRate != VVM.PlaybackRate.PLAYBACK_RATE_0X);
+            m_isPlaying = (m_playbackRate != VVM.PlaybackRate.PlaybackRate_0);
             m_isDataConnectionRecoveryNotified = false;
 
             //$CARRYOVER_TO35_ASYNC_OPERATIONS

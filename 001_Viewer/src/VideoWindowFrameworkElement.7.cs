@@ -7,11 +7,9 @@ namespace Viewer
     using System.Windows.Media;
     using System.Windows.Threading;
 
-    using StandardFramework;
     using VLM;
     using VVM;
     using VSM;
-    using CMN;
     using ViewerComm.CMN;
     using CSM;
     using VCM;    
@@ -124,7 +122,7 @@ namespace Viewer
                 m_lastFrameIsMpeg4 = false;
                 m_lastFrameIsH264 = false;
                 StopTimer();
-                bool permitScreen = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.VCM_PermissionType_WatchRecordedVideo);
+                bool permitScreen = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.PlaybackVideo);
                 if (permitScreen) 
                 {
                     m_clientId = GetClientId();
@@ -149,7 +147,7 @@ namespace Viewer
                         LayoutUtilities.HidePlaybackIndicator(ref m_visPlaybackIcon, ref m_visPlaybackText);
                     }
 
-                    m_playbackRate = PlaybackRate.PlaybackRate_1;
+                    m_playbackRate = PlaybackRate.Normal;
                 }
                 m_isLive = false;
                 m_isPlaying = (playbackRate != PlaybackRate.PlaybackRate_0);
@@ -221,7 +219,7 @@ namespace Viewer
             HideMessage();
 
             LayoutUtilities.HidePlaybackIndicator(ref m_visPlaybackIcon, ref m_visPlaybackText);
-            m_playbackRate = PlaybackRate.PlaybackRate_1;
+            m_playbackRate = PlaybackRate.Normal;
 
             m_stopping = true;
             // If the stop request fails, playing is cleared only when there is no playback
@@ -275,7 +273,7 @@ namespace Viewer
                     m_isPrevFrame = false;
                     m_isNextFrame = false;
                     PauseNow = false;
-                    m_playbackRate = PlaybackRate.PlaybackRate_1;
+                    m_playbackRate = PlaybackRate.Normal;
                     ViewerUIUtilities.GetCurMainWindow().TimelineUI.GetTimelineUI().ShowPauseButton();
                     
                     if (startPlayback)
@@ -414,7 +412,7 @@ namespace Viewer
                 VCM_CameraStatusType status = m_configMngr.GetCameraStatus(m_ssgId, m_camId);
                 isCamConnected = m_configMngr.CheckCamBasedOnStatusType(status); 
 
-                hasControlPermission = m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.VCM_ControlCamera);
+                hasControlPermission = m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.Control);
                 hasCameraControl = m_videoMngr.HasCameraControl(m_ssgId, m_camId);
             }
         }
@@ -459,7 +457,7 @@ namespace Viewer
 
             if (hasControlPermission)
             {
-                if (isCamConnected && this.IsLive && m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.VCM_PermissionType_ManualRecording))
+                if (isCamConnected && this.IsLive && m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.RecordNow))
                 {
                     // Recording takes camera control first if needed. A manual recording needs
                     // both the control permission and the recording permission.
@@ -656,7 +654,7 @@ namespace Viewer
                     if (!ptOnScreen.ConvertPixelsToDeg())
                     {
                         VLM.VLM_LogMngr.GetInstance().LogEx(
-                            VLM.VLM_LogLevel.VLM_LogError, __MODULE_NAME__,
+                            VLM.VLM_LogLevel.Error, __MODULE_NAME__,
                             "ConvertPixelsToDeg failed.");
                         return;
                     }
@@ -700,7 +698,7 @@ namespace Viewer
                 }
                 catch (Exception ex)
                 {
-                    VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.VLM_LogError,
+                    VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error,
                         __MODULE_NAME__, "PTZControlAreaZoom Error \n" + ex.ToString());
                 }
             }
@@ -1079,7 +1077,7 @@ namespace Viewer
             // thread.
             m_changeDigitalPTZVideoFormatTimer.Stop();
 
-            Dispatcher.BeginInvoke(m_enableVFSubmenuOption, VVM.VideoFormatType.DigitalPanTiltZoom);
+            Dispatcher.BeginInvoke(m_enableVFSubmenuOption, VVM.VideoFormatType.DigitalPTZ);
         }
 
         /// <summary>

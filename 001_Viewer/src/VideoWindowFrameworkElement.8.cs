@@ -14,27 +14,18 @@ using System.Runtime.InteropServices;
 
 using System.Timers;
 using ViewerComm.CMN;
-using Common;
-using VMH;
 using VVM;
 using CSM;
 using VCM;
-using StorageNamespace;
-using VEC;
 
-using Utilities = VVM.Utilities;
 using Matrix = System.Windows.Media.Matrix;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
 using System.Windows.Threading;
-using ViewerComm.IEX;
 
 namespace Viewer
 {
     public sealed partial class VideoWindowFrameworkElement : FrameworkElement, IDisposable, IPluginController, IAVSynchronizable
     {
-        public delegate void ShowMessageDelegate(string message, bool isRightMouseDrag);
-        public delegate void SetBlankImageToOpaqueDelegate(bool isOpaque);
-        public delegate void HideMessageDelegate();
 
         public void StopTimerForPTSpeedJoystick()
         {
@@ -581,7 +572,7 @@ namespace Viewer
             for (int i = 0; i < data.Extra.Count; i++)
             {
                 ExtraInfo info = data.Extra[i];
-                if (info.Type == ExtraInfoType.ControlCamera)
+                if (info.Type == ExtraInfoType.CAM_CONTROL)
                 {
                     if (info.State)
                     {
@@ -629,7 +620,7 @@ namespace Viewer
                         }
                         else
                         {
-                            if (m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.LiveAccess))
+                            if (m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM_PermissionType.LiveViewing))
                             {
                                 CancelPTZControl();
                                 DrawMessage((string)Application.Current.FindResource("VWCameraControlLost"));

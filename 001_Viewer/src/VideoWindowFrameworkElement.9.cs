@@ -7,16 +7,9 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Timers;
 
-using VCM = ViewerComm.VCM;
 using TIMER = ViewerComm.CMN.ViewerTimer;
-using EVT = ViewerComm.VCM.Event;
 using CMN = ViewerComm.CMN;
-using CMNMSG = ViewerComm.CMN.MessageDataProvider;
 using CMNSetDP = ViewerComm.CMN.CMN_ViewerSettingsDataProvider;
-using MsgCode = ViewerComm.CMN.CMN_MessageCode;
-using LYT = ViewerComm.CMN.CMN_Layout;
-using VVM = VvmWrapper.VVM;
-using TtsPlugin;
 
 namespace Viewer
 {
@@ -325,8 +318,8 @@ namespace Viewer
 
             switch (gridType)
             {
-                case CMN.GridType.NONE:
-                case CMN.GridType.SMALL:
+                case CMN.GridType.GridType_None:
+                case CMN.GridType.GRID_SMALL:
                     // For unpaged NONE/SMALL grids the layout's aspect setting is replaced by the
                     // tile's own aspect. Only an exact 0.75 counts as 4:3; any other value is
                     // treated as 16:9.
@@ -336,7 +329,7 @@ namespace Viewer
                     }
                     else
                     {
-                        layoutAspectRatio = CMN.AspectRatioType.SixteenNine;
+                        layoutAspectRatio = CMN.AspectRatioType.AR16V9;
                     }
                     isModified = IsSizeModForNoneAlignSmallGT(desiredSize, layoutAspectRatio, ref videoDisplaySize);
                     break;
@@ -344,11 +337,11 @@ namespace Viewer
                 case CMN.GridType.SMALL_PAGED:
                     isModified = IsSizeModForNoneAlignSmallGT(desiredSize, layoutAspectRatio, ref videoDisplaySize);
                     break;
-                case CMN.GridType.MEDIUM:
+                case CMN.GridType.GRID_MEDIUM:
                 case CMN.GridType.MEDIUM_PAGED:
                     isModified = IsSizeModForMediumGT(desiredSize, layoutAspectRatio, ref videoDisplaySize);
                     break;
-                case CMN.GridType.LARGE:
+                case CMN.GridType.GRID_LARGE:
                 case CMN.GridType.LARGE_PAGED:
                     isModified = IsSizeModForLargeGT(desiredSize, layoutAspectRatio, ref videoDisplaySize);
                     break;
@@ -693,9 +686,9 @@ namespace Viewer
                 if (isCamBasedOnCamStatus)
                 {
                     vmw.controlButtonStartRecording.IsEnabled = m_configMngr.HasPermissionForCamera(
-                                                                vwObj.SsgID, vwObj.CameraID, VCM.VCM_PermissionType.Record);
+                                                                vwObj.SsgID, vwObj.CameraID, VCM.VCM_PermissionType.RecordNow);
                     vmw.controlButtonGetCameraControl.IsEnabled = !m_videoMngr.IsAxisCameraModel(vwObj.SsgID, vwObj.CameraID) &&
-                                                                m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.OpenPtzWindow);
+                                                                m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control);
                 }
                 else if (IsSelected)
                 {
@@ -849,7 +842,7 @@ namespace Viewer
 
                     vmw.controlButtonGetCameraControl.IsEnabled = isCamBasedOnCamStatus &&
                                                                     !m_videoMngr.IsAxisCameraModel(m_ssgId, m_camId) &&
-                                                                    m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.OpenPtzWindow) &&
+                                                                    m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control) &&
                                                                     IsLiveVideoStarted;
 
                     if (Panorama.IsDialogVisible() == true && IsLiveVideoStarted)
@@ -892,7 +885,7 @@ namespace Viewer
                     // Recording needs permission, a usable camera status, started live video and
                     // no outside manual recording in progress.
                     vmw.controlButtonStartRecording.IsEnabled = m_configMngr.HasPermissionForCamera(
-                                                                m_ssgId, m_camId, VCM.VCM_PermissionType.Record) &&
+                                                                m_ssgId, m_camId, VCM.VCM_PermissionType.RecordNow) &&
                                                                 m_configMngr.CheckCamBasedOnStatusType(camStatus) &&
                                                                 camStatus != VCM.VCM_CameraStatusType.ErrorUnauthorized &&
                                                                 !isVideoWindowManuallyRecording && IsLiveVideoStarted;
@@ -971,7 +964,7 @@ namespace Viewer
         /// </summary>
         public void ShowEventPriorityIndicator(EVT.EventPriority priority)
         {
-            if (m_curFlashEventPriority == EVT.EventPriority.Ignored ||
+            if (m_curFlashEventPriority == EVT.EventPriority.Invalid ||
                 priority <= m_curFlashEventPriority)
             {
                 // The old timer is stopped and unhooked before a new one is made, so a timeout

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VVM = VideoViewerManager;
-using VCM = ViewerConfigManager;
-using CSM = ViewerCameraSettingsManager;
 using System.Collections.ObjectModel;
 using System.Xml;
 using System.Globalization;
@@ -15,20 +12,8 @@ using System.Windows.Resources;
 using System.Windows.Documents;
 using System.Windows.Input;
 using CMN = ViewerComm.CMN;
-using EVT = ViewerComm.EVT;
-using CI = ViewerComm.CI;
-using VT = ViewerComm.VT;
-using SR = Viewer.Properties.Resources;
 using System.Timers;
-using VR = Viewer;
 using System.Windows.Threading;
-using VLM = ViewerLogManager;
-using VPM = ViewerPluginManager;
-using VPW = Viewer.VideoFramePlugins;
-using Viewer.UI;
-using UI = Viewer.UI;
-using VPM_ResourceParserVD = ViewerPluginManager.VPM_ResourceParserVideoDetection;
-using ProductType = ViewerComm.CMN.CMN_COMM_SETTINGS.ProductType;
 
 namespace Viewer
 {
@@ -365,7 +350,7 @@ namespace Viewer
             m_viewerPluginMngr = VPM.VPM_ViewerPluginMngr.GetInstance();
             m_hasPlaybackVideoPermission = VCM.VCM_ConfigMngr.GetInstance().
                 HasPermissionForCamera(ssgId, camId,
-                                       VCM.VCM_PermissionType.RETRIEVE_VIDEO);
+                                       VCM.VCM_PermissionType.PlaybackVideo);
             m_isVideoWindow = isVideoWindow;
             m_isViewerPTZ = isViewerPTZ;
             m_isDigitalPTZ = isDigitalPTZ;
@@ -561,7 +546,7 @@ namespace Viewer
             // The window's current Cursor is stored here. Dispose later releases this same object.
             m_handCursor = Cursor;
             m_rect = new Rect(0, 0, width, height);
-            m_curFlashEventPriority = EVT.EventPriority.PRIORITY_ERROR;
+            m_curFlashEventPriority = EVT.EventPriority.Invalid;
             // These resources are cast straight to int. A resource of any other type throws here.
             m_messageTextHeight = (int)FindResource("MessageTextHeight");
             m_messagePointX = (int)FindResource("MessagePointX");
@@ -586,7 +571,7 @@ namespace Viewer
             m_isPlaying = false;
             m_isSetMessageTimer = true;
             m_isReadyToProcess = true;
-            m_playbackRate = VVM.PlaybackRate.RATE_ONE;
+            m_playbackRate = VVM.PlaybackRate.Normal;
             m_displaySizeIndex = 1;
             // The receive size starts at the index of the default menu item, not at a fixed
             // number.
@@ -637,28 +622,28 @@ namespace Viewer
             // Viewer settings data
             m_viewerSettingsDP = CMN.CMN_ViewerSettingsDataProvider.GetInstance();
             Collection<CMN.keyWords> keyCol = new Collection<CMN.keyWords>();
-            string strAutoAdjust = m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.AutoAdjust);
+            string strAutoAdjust = m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.CONFIG_AUTO_ADJUST_FRAMERATE_RESOLUTION);
             // If the setting is missing or not an integer, TryParse leaves m_timeOut at 0.
             Int32.TryParse(m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.Duration), out m_timeOut);
 
             // The frame rate interval is parsed with invariant culture, so a dot decimal separator
             // works whatever the user's locale. On failure it stays 0.
-            Double.TryParse(m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.FrameRateMeasureInterval), NumberStyles.Number, NumberFormatInfo.InvariantInfo, out m_framerate);
+            Double.TryParse(m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.CONFIG_VIDEO_FRAMERATE), NumberStyles.Number, NumberFormatInfo.InvariantInfo, out m_framerate);
            
-            String valUseLargeFonts = m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.UseLargeFonts);
+            String valUseLargeFonts = m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.CONFIG_USE_LARGE_FONTS);
             // A missing or invalid value leaves these flags false.
             Boolean.TryParse(valUseLargeFonts, out m_isUseLargeFonts);
             Boolean.TryParse(strAutoAdjust, out m_autoAdjust);
 
-            string strEventIndicatorFlash = m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.FlashEventIndicatorDuringPlayback);
+            string strEventIndicatorFlash = m_viewerSettingsDP.GetIndividualSetting(CMN.keyWords.CONFIG_FLASHEVENT_INDICATOR);
             Boolean.TryParse(strEventIndicatorFlash, out m_flashEventIndicatorOnPlayback);
 
             // This must run after m_isUseLargeFonts is parsed, because the title bar sizes depend
             // on it.
             SetTitlebarSizeInfo(m_isUseLargeFonts);
 
-            keyCol.Add(CMN.keyWords.DisplayFrameRate);
-            keyCol.Add(CMN.keyWords.FlashEventIndicatorDuringPlayback);
+            keyCol.Add(CMN.keyWords.CONFIG_VIDEO_FRAMERATE);
+            keyCol.Add(CMN.keyWords.CONFIG_FLASHEVENT_INDICATOR);
             // Only changes to display frame rate and event indicator flashing are pushed back
             // through the callback. The other settings are read once, here.
             m_viewerSettingsDP.RegisterClient(keyCol, ViewerSettingsNotifCallback);            

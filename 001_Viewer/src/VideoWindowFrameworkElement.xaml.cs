@@ -13,44 +13,7 @@ using System.Windows.Threading;
 using System.Timers;
 using System.Xml;
 
-using AMC = ViewerComm.AlarmMessageComponent;
-using BBI = ViewerComm.BlackBarInfoComponent;
-using CBM = ViewerComm.ConfigBuilderMngr;
-using CFG = ViewerComm.ConfigurationMngr;
 using CMN = ViewerComm.CMN;
-using CoreUIObj = ViewerComm.CoreUIObject;
-using CSM = ViewerComm.CSM;
-using EHC = ViewerComm.EventHistoryComponent;
-using EMX = ViewerComm.EMapMngrXPCom;
-using EMC = ViewerComm.EMapComponent;
-using EMO = ViewerComm.EMapObject;
-using ERC = ViewerComm.EventRuleComponent;
-using ESC = ViewerComm.EventStatusComponent;
-using EVT = ViewerComm.EventRuleObject;
-using IAV = VVM.IAVSynchronizable;
-using LOG = ViewerComm.LogObject;
-using LYT = ViewerComm.LayoutComponent;
-using MWC = ViewerComm.MainWindowComponent;
-using PRH = Viewer.PanoramaHandler;
-using PTA = VVM.PTZAreaZoom;
-using PTC = VVM.PTZControlCenter;
-using PTD = VVM.PTZDragMove;
-using PURE = ViewerComm.PURE;
-using RGX = ViewerComm.RegExFilterMngr;
-using RSP = VVM.RS_AC_PathParams;
-using RTC = ViewerComm.RealtimeAlarmComponent;
-using SBM = ViewerComm.StatusBarMngr;
-using SPT = ViewerComm.CMN.Speak;
-using SRC = ViewerComm.SoundRepeatController;
-using SSC = ViewerComm.SSC;
-using SSG = ViewerComm.SSG;
-using UI = ViewerComm.UICommonComponent;
-using VCM = ViewerComm.VCM;
-using VLM = ViewerComm.VLM;
-using VPM = ViewerComm.VPM;
-using VR = VVM.VVM_VideoRetrieverMngr;
-using VZM = ViewerComm.VZMComponent;
-using WTP = ViewerComm.WMTimestampParser;
 
 namespace Viewer
 {
@@ -141,7 +104,7 @@ namespace Viewer
                         // Drag-to-move is never active for H.264 2 video, so for that format the
                         // drag-to-move stop is skipped. Area zoom has no such format check.
                         if (layoutUIMngr.ControlMode == LayoutUIMngr.PTZControlMode.DragtoMove
-                            && formatType != VVM.VideoFormatType.VIDEO_FORMAT_TYPE_H264TWO)
+                            && formatType != VVM.VideoFormatType.VF_H264_2)
                         {
                             StopDragToMoveControl();
                         }
@@ -196,12 +159,12 @@ namespace Viewer
                     // falls through to moving or resizing the selected tiles.
                     if (e.RightButton != MouseButtonState.Pressed && m_videoMngr.HasCameraControl(m_ssgId, m_camId) &&
                         Cursor == System.Windows.Input.Cursors.Cross && m_configMngr.HasPermissionForCamera
-                        (m_ssgId, m_camId, VCM.VCM_PermissionType.VCM_PERMISSION_PTZCONTROL))
+                        (m_ssgId, m_camId, VCM.VCM_PermissionType.Control))
                     {
                         VVM.VideoFormatType formatType =
                             m_videoMngr.GetCameraVideoFormatType(m_ssgId, m_camId, m_mainWindowId);
 
-                        if (layoutUIMngr.ControlMode == LayoutUIMngr.PTZControlMode.DragtoMove && formatType != VVM.VideoFormatType.VIDEO_FORMAT_TYPE_H264TWO)
+                        if (layoutUIMngr.ControlMode == LayoutUIMngr.PTZControlMode.DragtoMove && formatType != VVM.VideoFormatType.VF_H264_2)
                         {
                             ProcessDragToMoveMode();
                             return;
@@ -259,9 +222,9 @@ namespace Viewer
                     // A camera that supports H.264 2 but is not currently showing it keeps the
                     // arrow cursor, so pan/tilt is offered only when the stream is H.264 2 or the
                     // camera has no H.264 2 support.
-                    if (formatType != VVM.VideoFormatType.VIDEO_FORMAT_TYPE_H264TWO &&
+                    if (formatType != VVM.VideoFormatType.VF_H264_2 &&
                         CSM.CSM_CameraSettingsMngr.GetInstance().
-                                HasVideoFormatSupport(m_ssgId, m_camId, VVM.VideoFormatType.VIDEO_FORMAT_TYPE_H264TWO))
+                                HasVideoFormatSupport(m_ssgId, m_camId, VVM.VideoFormatType.VF_H264_2))
                     {
                         Cursor = System.Windows.Input.Cursors.Arrow; // Should not pan/tilt H.264 2.
                     }
@@ -556,7 +519,7 @@ namespace Viewer
             SyncStartDelegate syncAVStart = delegate(int timeDiff)
                                     {
                                         // only adjust playback rate if there is difference and no resize/zoom happening
-                                        if (!IsLive && m_playbackRate == VVM.PlaybackRate.PLAYBACKRATE_NORMAL && !m_stopping)
+                                        if (!IsLive && m_playbackRate == VVM.PlaybackRate.Normal && !m_stopping)
                                         {
                                             double temprate = 0.0;
                                             int absDiff = Math.Abs(timeDiff);
@@ -686,7 +649,7 @@ namespace Viewer
             m_videoMngr = VVM.VVM_VideoMngr.GetInstance();
             m_receiveFrames = true;
             m_hasPlaybackVideoPermission = VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera
-                (ssgId, camId, VCM.VCM_PermissionType.VCM_PERMISSION_PLAYBACKVIDEO);
+                (ssgId, camId, VCM.VCM_PermissionType.PlaybackVideo);
 
             InitializeVideoWindow(ssgId, camId, width, height);
 

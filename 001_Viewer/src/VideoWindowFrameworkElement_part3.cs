@@ -11,16 +11,7 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using Microsoft.Win32;
-using VCM = ViewerConfigMngr;
 using CMN = ViewerComm.CMN;
-using VLM = ViewerLogMngr;
-using RLM = ViewerRolesMngr;
-using VVM = VvFramework;
-using CSM = CSM_CameraSettingsMngr;
-using PTT = VvFramework.PTT;
-using MsgBox = ViewerMessageBox;
-using ConfigUtilities = ViewerConfigUtilities;
-using ViewerComm;
 
 namespace Viewer
 {
@@ -50,7 +41,7 @@ namespace Viewer
                 if (menuId > -1)
                 {
                     m_formatIndex = menuId;
-                    UpdateCurLayoutInfo(VVM.VideoFormatType.VideoFormatTypeH264);
+                    UpdateCurLayoutInfo(VVM.VideoFormatType.H264);
                 }
             }
             // stop previous timer if any
@@ -112,7 +103,7 @@ namespace Viewer
             // The frame rate is scaled by 1000 and truncated to an int; for example 2.5 becomes
             // 2500 and 0.0015 becomes 1. The same scaling is used by every frame rate and
             // resolution call in this file.
-            m_videoMngr.SwitchVideoFormat(m_ssgId, m_camId, ViewerUIUtilities.GetCurMainWindow().MainWindowId, VVM.VideoFormatType.VideoFormatTypeH264
+            m_videoMngr.SwitchVideoFormat(m_ssgId, m_camId, ViewerUIUtilities.GetCurMainWindow().MainWindowId, VVM.VideoFormatType.H264
                                 , (int)(m_framerate * 1000), (int)m_resolution, m_callback);
             // Every window showing this camera is updated, not just this tile. They all share the
             // one stream whose format just changed.
@@ -155,7 +146,7 @@ namespace Viewer
                 if (menuId > -1)
                 {
                     m_formatIndex = menuId;
-                    UpdateCurLayoutInfo(VVM.VideoFormatType.VideoFormatTypeH264_2);
+                    UpdateCurLayoutInfo(VVM.VideoFormatType.VF_H264_2);
                 }
             }
 
@@ -213,7 +204,7 @@ namespace Viewer
                 m_changeDigitalPTZVideoFormatTimer.Start();
             }
 
-            m_videoMngr.SwitchVideoFormat(m_ssgId, m_camId, ViewerUIUtilities.GetCurMainWindow().MainWindowId, VVM.VideoFormatType.VideoFormatTypeH264_2
+            m_videoMngr.SwitchVideoFormat(m_ssgId, m_camId, ViewerUIUtilities.GetCurMainWindow().MainWindowId, VVM.VideoFormatType.VF_H264_2
                                 , (int)(m_framerate * 1000), (int)m_resolution, m_callback);
             Collection<VideoWindowFrameworkElement> allWnds = ViewerUIUtilities.GetAllVideoWindows(m_ssgId, m_camId);
             // assuming all the video window would return as viable
@@ -251,7 +242,7 @@ namespace Viewer
                 if (menuId > -1)
                 {
                     m_formatIndex = menuId;
-                    UpdateCurLayoutInfo(VVM.VideoFormatType.VideoFormatTypeDigitalPTZ);
+                    UpdateCurLayoutInfo(VVM.VideoFormatType.DigitalPTZ);
                 }
             }
             // stop previous timer if any
@@ -317,7 +308,7 @@ namespace Viewer
             }
 
 
-            m_videoMngr.SwitchVideoFormat(m_ssgId, m_camId, ViewerUIUtilities.GetCurMainWindow().MainWindowId, VVM.VideoFormatType.VideoFormatTypeDigitalPTZ
+            m_videoMngr.SwitchVideoFormat(m_ssgId, m_camId, ViewerUIUtilities.GetCurMainWindow().MainWindowId, VVM.VideoFormatType.DigitalPTZ
                                 , (int)(m_framerate * 1000), (int)m_resolution, m_callback);
             Collection<VideoWindowFrameworkElement> allWnds = ViewerUIUtilities.GetAllVideoWindows(m_ssgId, m_camId);
             // assuming all the video window would return as viable
@@ -535,7 +526,7 @@ namespace Viewer
             // wanted.
             bool isSucceeded = m_videoMngr.ChangeLiveVideoFrameRateOrResolution(m_ssgId, m_camId, GetMainWindowId(), (int)(m_framerate * 1000), (int)m_resolution);
             // A failed change is only logged. The menu index and layout are still updated below.
-            VLM.VLM_LogMngr.GetInstance().LogIf(!isSucceeded, VLM.VLM_LogLevel.ErrorLevel, "Failed to change camera(" + m_camId + ") live video frame rate: " + m_framerate + " resolution: " + m_resolution);
+            VLM.VLM_LogMngr.GetInstance().LogIf(!isSucceeded, VLM.VLM_LogLevel.Error, "Failed to change camera(" + m_camId + ") live video frame rate: " + m_framerate + " resolution: " + m_resolution);
 
             MenuItem tempMenuItem = sender as MenuItem;
             if (null != tempMenuItem)
@@ -558,9 +549,9 @@ namespace Viewer
         {
             // Resolution is set to Default before the request, so the request and the layout both
             // record Default.
-            m_resolution = VVM.VWResolutionType.VWResolutionDefault;
+            m_resolution = VVM.VWResolutionType.USE_DEFAULT;
             bool isSucceeded = m_videoMngr.ChangeLiveVideoFrameRateOrResolution(m_ssgId, m_camId, GetMainWindowId(), (int)(m_framerate * 1000), (int)m_resolution);
-            VLM.VLM_LogMngr.GetInstance().LogIf(!isSucceeded, VLM.VLM_LogLevel.ErrorLevel, "Failed to change camera(" + m_camId + ") live video frame rate: " + m_framerate + " resolution: " + m_resolution);
+            VLM.VLM_LogMngr.GetInstance().LogIf(!isSucceeded, VLM.VLM_LogLevel.Error, "Failed to change camera(" + m_camId + ") live video frame rate: " + m_framerate + " resolution: " + m_resolution);
 
             MenuItem tempMenuItem = sender as MenuItem;
             if (null != tempMenuItem)
@@ -591,7 +582,7 @@ namespace Viewer
                 // GetVWResolutionString. The two conversions must stay inverse to each other.
                 m_resolution = ConfigUtilities.GetVWResolutionType(tempString);
                 bool isSucceeded = m_videoMngr.ChangeLiveVideoFrameRateOrResolution(m_ssgId, m_camId, GetMainWindowId(), (int)(m_framerate * 1000), (int)m_resolution);
-                VLM.VLM_LogMngr.GetInstance().LogIf(!isSucceeded, VLM.VLM_LogLevel.ErrorLevel, "Failed to change camera(" + m_camId + ") live video frame rate: " + m_framerate + " resolution: " + m_resolution);
+                VLM.VLM_LogMngr.GetInstance().LogIf(!isSucceeded, VLM.VLM_LogLevel.Error, "Failed to change camera(" + m_camId + ") live video frame rate: " + m_framerate + " resolution: " + m_resolution);
 
                 int tempIndex = LayoutUtilities.GetMenuItemIndex(outValue);
                 if (tempIndex > -1)
@@ -764,18 +755,18 @@ namespace Viewer
         private void EnableDisableContextMenuItems(bool isEnabled, bool isPresetAvailable)
         {
             // 03-6 Get Camera Control
-            controlMenuItemGetCameraControl.IsEnabled = isEnabled && !m_videoMngr.IsAxisCameraModel(this.m_ssgId, this.m_camId) && m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.AUTH_CONTROL) && this.IsLiveVideoStarted;
+            controlMenuItemGetCameraControl.IsEnabled = isEnabled && !m_videoMngr.IsAxisCameraModel(this.m_ssgId, this.m_camId) && m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.Control) && this.IsLiveVideoStarted;
 
             //For some camera models: PTZ not enable if there is no PTZ profile. And Digital PTZ requires that the corresponding Preset is registered.
             //So, when Digital PTZ is currently shown, disable only if the PTZ profile has not been set at all(No matter whether it is registered or not).
             bool isPresetWithoutPTZSupported = m_videoMngr.IsPresetWithoutPTZSupported(this.m_ssgId, this.m_camId);
-            bool isDigitalPTZSupported = CSM.CSM_CameraSettingsMngr.GetInstance().HasVideoFormatSupport(this.m_ssgId, this.m_camId, VVM.VideoFormatType.VideoFormatTypeDigitalPTZ);
+            bool isDigitalPTZSupported = CSM.CSM_CameraSettingsMngr.GetInstance().HasVideoFormatSupport(this.m_ssgId, this.m_camId, VVM.VideoFormatType.DigitalPTZ);
             VVM.VideoFormatType vFormatType = m_videoMngr.GetCameraVideoFormatType(m_ssgId,m_camId,ViewerUIUtilities.GetCurMainWindow().MainWindowId);
             // Preset angles are forced off only when all three hold: the current format is not
             // DigitalPTZ, presets are not usable without PTZ, and the camera does support
             // DigitalPTZ. In every other case the normal permission and control checks below
             // decide.
-            if ((vFormatType !=VVM.VideoFormatType.VideoFormatTypeDigitalPTZ) && (!isPresetWithoutPTZSupported) && (isDigitalPTZSupported != false))
+            if ((vFormatType !=VVM.VideoFormatType.DigitalPTZ) && (!isPresetWithoutPTZSupported) && (isDigitalPTZSupported != false))
             {
                 controlMenuItemPresetCameraAngles.IsEnabled = false;
             }
@@ -803,7 +794,7 @@ namespace Viewer
             VCM.VCM_CameraStatusType cameraStatus = m_configMngr.GetCameraStatus(this.m_ssgId, this.m_camId);
 
             // disable when the video permission is lacking, or camera is IN_UNUSE/NO_CAMERA/ACCESS_DENY/LIVE_USER_REACH_MAXIMUM_CONNECTIONS
-            if (!m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.AUTH_VIDEO)
+            if (!m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.LiveViewing)
                     || cameraStatus == VCM.VCM_CameraStatusType.IN_UNUSE
                     || cameraStatus == VCM.VCM_CameraStatusType.NO_CAMERA
                     || cameraStatus == VCM.VCM_CameraStatusType.ACCESS_DENY
@@ -880,7 +871,7 @@ namespace Viewer
             CMN.AspectRatioType gridType = ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetCurrentLayout().Grid.AspectRatio;
             // Fixed pixel sizes are applied only on a 4:3 or unknown grid. On other grids the tile
             // keeps its current size until the margin fitting below.
-            if ((gridType == CMN.AspectRatioType.AspectRatio_4_3) || (gridType == CMN.AspectRatioType.AspectRatio_UnKnown))
+            if ((gridType == CMN.AspectRatioType.FourThree) || (gridType == CMN.AspectRatioType.AspectRatio_UnKnown))
             {
                 switch (flagSize)
                 {
@@ -906,7 +897,7 @@ namespace Viewer
                 }
             }
             // On a user-defined grid, the size set above is kept as it is, with no margin fitting.
-            if (CMN.GridType.UserDefined == ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetCurrentLayout().Grid.Type)
+            if (CMN.GridType.Custom == ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetCurrentLayout().Grid.Type)
             {
                 this.Width = Width;
                 this.Height = Height;
@@ -946,7 +937,7 @@ namespace Viewer
         {
             // Without audio permission the panel is always disabled. With permission it is still
             // disabled for Axis cameras.
-            if (m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.AUTH_AUDIO))
+            if (m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.SendReceiveAudio))
             {
                 //disable audio panel menu item for Axis cameras
                 controlMenuItemAudioPanel.IsEnabled = !m_videoMngr.IsAxisCameraModel(m_ssgId, m_camId);
@@ -999,13 +990,13 @@ namespace Viewer
             {
                 switch (vFormatType)
                 {
-                    case VVM.VideoFormatType.VideoFormatTypeMJPEG:
+                    case VVM.VideoFormatType.MJPEG:
                         {
                             Collection<VVM.VideoSize> videoSizeList = m_videoMngr.GetVideoSizeList(this.m_ssgId, this.m_camId);
                             // The submenu is disabled if any of these fails: video permission,
                             // live mode, live video started, or a non-null size list. An empty
                             // list still enables the submenu but leaves the items unchanged.
-                            if (false == m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.AUTH_VIDEO) || false == m_isLive || false == IsLiveVideoStarted || null == videoSizeList)
+                            if (false == m_configMngr.HasPermissionForCamera(this.m_ssgId, this.m_camId, VCM.VCM_PermissionType.LiveViewing) || false == m_isLive || false == IsLiveVideoStarted || null == videoSizeList)
                             {
                                 controlMenuItemVideoReceiveSize.IsEnabled = false;
                             }
@@ -1050,10 +1041,10 @@ namespace Viewer
                         break;
                     // For every stream format other than MJPEG, the receive-size submenu is off.
                     // Formats not listed leave it as it was.
-                    case VVM.VideoFormatType.VideoFormatTypeMPEG4:
-                    case VVM.VideoFormatType.VideoFormatTypeH264:
-                    case VVM.VideoFormatType.VideoFormatTypeH264_2:
-                    case VVM.VideoFormatType.VideoFormatTypeDigitalPTZ:
+                    case VVM.VideoFormatType.MPEG4:
+                    case VVM.VideoFormatType.H264:
+                    case VVM.VideoFormatType.VF_H264_2:
+                    case VVM.VideoFormatType.DigitalPTZ:
                         {
                             controlMenuItemVideoReceiveSize.IsEnabled = false;
                         }

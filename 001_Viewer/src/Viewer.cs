@@ -159,7 +159,7 @@ namespace Viewer
                         // item it yields null, and the exception is caught below, which disables
                         // OK.
                         LayoutFolderTreeViewItem item = m_itemToSave as LayoutFolderTreeViewItem;
-                        if (item.LayoutType == VsWrapper.VwClassDef.T_ATTRIB_LAYTYPE.ALTYP_FOLDER)
+                        if (item.LayoutType == (int)LayoutDirectoryTreeItemType.LayoutFolder)
                         {
                             depth = ViewerUIUtilities.CountItemLevels((TreeViewItem)m_itemToSave, 1);
                         }
@@ -169,7 +169,7 @@ namespace Viewer
                         // be dropped into the folder it already sits in, and the target depth plus
                         // the folder's own levels must stay at or below 5. For example, a folder
                         // two levels deep moved under a node at depth 4 gives 6 and is refused.
-                        if ((indexNewParentLogPath == 0 || m_selLogicalPath == oldLogPath) && m_itemToSaveType == VsWrapper.VwClassDef.T_ATTRIB_LAYTYPE.ALTYP_FOLDER ||
+                        if ((indexNewParentLogPath == 0 || m_selLogicalPath == oldLogPath) && m_itemToSaveType == (int)LayoutDirectoryTreeItemType.LayoutFolder ||
                             (m_selLogicalPath == oldParentLogPath || /** move to the parent folder itself */                             
                              ViewerUIUtilities.CountDepth(selItem)+depth > 5 /** trying to move too deep **/ ))
                         {
@@ -183,7 +183,7 @@ namespace Viewer
             catch (Exception ex)
             {
                 this.controlButtonOk.IsEnabled = false;
-                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.VLM_LL_WARN, __MODULE_NAME__, ex.Message);
+                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.WARNING, __MODULE_NAME__, ex.Message);
             }
         }
 
@@ -255,7 +255,7 @@ namespace Viewer
                 {
                     // Duplicate folders are always refused. Only layouts and sequences get an
                     // overwrite prompt.
-                    if (m_itemToSaveType == VsWrapper.VwClassDef.T_ATTRIB_LAYTYPE.ALTYP_FOLDER)
+                    if (m_itemToSaveType == (int)LayoutDirectoryTreeItemType.LayoutFolder)
                     {
                         System.Windows.MessageBox.Show((string)Application.Current.FindResource("MsgErrDuplicateFolder"),
                             (string)Application.Current.FindResource("MsgProductName"), MessageBoxButton.OK, MessageBoxImage.Error);
@@ -316,7 +316,7 @@ namespace Viewer
                         if (null != lytInfo)
                         {
                             ((Viewer.App)Application.Current).DirMngr.DeleteFromDir(lytInfo.Name, lytInfo.LogicalPath,
-                                VsWrapper.VwClassDef.T_ATTRIB_LAYTYPE.ALTYP_LAYOUT, false);
+                                (int)LayoutDirectoryTreeItemType.Layout, false);
                         }
                         // delete the layout sequence from the directory manager
                         if (null != lytSeqInfo)
@@ -324,7 +324,7 @@ namespace Viewer
                             if (null != treeViewItem) // implies a move
                             {
                                 ((Viewer.App)Application.Current).DirMngr.DeleteFromDir(lytSeqInfo.Name, lytSeqInfo.LogicalPath,
-                                    VsWrapper.VwClassDef.T_ATTRIB_LAYTYPE.ALTYP_LAYOUT, false);
+                                    (int)LayoutDirectoryTreeItemType.Layout, false);
                             }
 
                             // save the updated information into the current properties

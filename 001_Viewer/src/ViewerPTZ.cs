@@ -463,7 +463,7 @@ namespace Viewer
                }
                catch (Exception ex)
                {
-                   VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_LEVEL_ERROR, "Failed to initialize tooltip or tooltip timer " + ex.Message);
+                   VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, "Failed to initialize tooltip or tooltip timer " + ex.Message);
                }
                m_isZoomboxVisible = false;
                m_canShowTooltip = true;
@@ -946,7 +946,7 @@ namespace Viewer
                 }
                 catch (Exception ex)
                 {
-                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_LEVEL_ERROR, "Failed to initialize tooltip " + ex.Message);
+                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, "Failed to initialize tooltip " + ex.Message);
                 }
             }
             
@@ -977,7 +977,7 @@ namespace Viewer
             }
             catch (Exception ex)
             {
-                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_LEVEL_ERROR, "Failed to dispatch delegate to UI thread " + ex.Message);
+                VLM_LogMngr.GetInstance().Log(VLM_LogLevel.Error, "Failed to dispatch delegate to UI thread " + ex.Message);
             }
         }
 

@@ -16,7 +16,6 @@ using Viewer.Interfaces;
 using VCM;
 using SSC;
 using VLM;
-using ViewerComm;
 using ViewerComm.CMN;
 using VPM;
 using CMD;
@@ -150,7 +149,7 @@ namespace Viewer
             ConnectedSsgIds connectedSsg = SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
             // Adding and removing plugins needs ModifyViewerSettings. The other tabs are gated
             // separately, on ChangeViewerSettings, in EnableDisableTabs.
-            if (!vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.ModifyViewerSettings))
+            if (!vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.EditViewerSettings))
             {
                 this.controlButtonAdd.IsEnabled = false;
                 this.controlButtonRemove001.IsEnabled = false;
@@ -177,7 +176,7 @@ namespace Viewer
         {
             VCM_ConfigMngr vcm_ConfigManager = ViewerUIUtilities.VcmConfigMngr;
             ConnectedSsgIds connectedSsg = SSC_SSGCommMngr.GetInstance().GetConnectedSsgIdsWithoutOngoingDisconnection();
-            bool bHasPermissionToChangeSettings = vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.ChangeViewerSettings);
+            bool bHasPermissionToChangeSettings = vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.EditViewerSettings);
             this.controlStackPanel001.IsEnabled = bHasPermissionToChangeSettings;
             this.controlStackPanel003.IsEnabled = bHasPermissionToChangeSettings;
             this.controlStackPanel004.IsEnabled = bHasPermissionToChangeSettings;
@@ -734,7 +733,7 @@ namespace Viewer
             // sees the file dialog before being refused.
             if (dialog.ShowDialog() == true)
             {
-                VPM_PluginLoadErr err = VPM_PluginLoadErr.ErrNone;
+                VPM_PluginLoadErr err = VPM_PluginLoadErr.PLUGIN_LOAD_ERR_NONE;
                 // This needs both Windows administrator rights and ModifyViewerSettings; see
                 // HasPermissionToAddRemovePlugin.
                 if (!HasPermissionToAddRemovePlugin())
@@ -762,13 +761,13 @@ namespace Viewer
                     // back to the generic unknown-error text.
                     switch (err)
                     {
-                        case VPM_PluginLoadErr.ErrPluginManifestNotFound:
+                        case VPM_PluginLoadErr.PLUGIN_LOAD_ERR_MANIFEST_NOTFOUND:
                             strErrorMsg = Application.Current.FindResource("MsgPluginManifestNotFound").ToString();
                             break;
                         case VPM_PluginLoadErr.ErrPluginAlreadyLoaded:
                             strErrorMsg = Application.Current.FindResource("MsgPluginAlreadyloaded").ToString();
                             break;
-                        case VPM_PluginLoadErr.ErrInvalidPlugin:
+                        case VPM_PluginLoadErr.PLUGIN_LOAD_ERR_INVALID_PLUGIN:
                             strErrorMsg = Application.Current.FindResource("MsgPluginInvalidPlugin").ToString();
                             break;
                         case VPM_PluginLoadErr.ErrPluginCopyFailed:
@@ -851,7 +850,7 @@ namespace Viewer
             // false.
             VCM_ConfigMngr vcm_ConfigManager = VCM_ConfigMngr.GetInstance();
             ConnectedSsgIds connectedSsg = SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
-            bool bUserRight = vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.ModifyViewerSettings);
+            bool bUserRight = vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.EditViewerSettings);
 
             System.Security.Principal.WindowsIdentity identity = System.Security.Principal.WindowsIdentity.GetCurrent();
             System.Security.Principal.WindowsPrincipal principal = new System.Security.Principal.WindowsPrincipal(identity);
@@ -936,7 +935,7 @@ namespace Viewer
                         {
                             VCM_ConfigMngr vcm_ConfigManager = VCM_ConfigMngr.GetInstance();
                             ConnectedSsgIds connectedSsg = SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
-                            if (vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.ModifyViewerSettings))
+                            if (vcm_ConfigManager.HasPermissions(connectedSsg, VCM_PermissionType.EditViewerSettings))
                             {
                                 this.controlButtonRemove001.IsEnabled = true;
                             }
@@ -1109,7 +1108,7 @@ namespace Viewer
                 object[] psobject = obj as object[];
                 string sPluginFileName = psobject[1] as string;
                 int interfaceType = -1;
-                VPM_PluginLoadErr err = VPM_PluginLoadErr.ErrNone;
+                VPM_PluginLoadErr err = VPM_PluginLoadErr.PLUGIN_LOAD_ERR_NONE;
                 // Locking on the manager makes the plugin worker threads run their install and
                 // save steps one at a time, without interleaving.
                 lock (m_ViewerPluginMngr)

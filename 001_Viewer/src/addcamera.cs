@@ -263,7 +263,7 @@ namespace Viewer
         {           
             // On a connected update the busy state is cleared and the first group is selected.
             // With three groups, index 0 is chosen, replacing any earlier preselection.
-            if (type.Equals(VCM_UpdateType.UpdateConnectedToSSG))
+            if (type.Equals(VCM_UpdateType.ADD_SSG))
             {
                 this.SetAddCameraUIBusy(false);
 				m_isConnectedToSSG = true;
@@ -273,7 +273,7 @@ namespace Viewer
                     controlComboBoxSSG.SelectedIndex = 0;
                 }
             }
-            else if (type.Equals(VCM_UpdateType.UpdateDisconnectedFromSSG))
+            else if (type.Equals(VCM_UpdateType.DISCONNECT))
             {
 				// Only the flag changes here. The busy state is cleared separately by
 				// OnDisconnectedFromSSG.
@@ -793,7 +793,7 @@ namespace Viewer
 
             // Treated as a failure when the status is false or when any protocol error is
             // reported.
-            if (!status || error != VCM_ProtocolError.Success)
+            if (!status || error != VCM_ProtocolError.VCM_NO_ERROR)
             {
                 SetAddCameraUIBusy(false);
 
@@ -808,7 +808,7 @@ namespace Viewer
                 {					
                     // A protocol error is shown as is. A plain false status is reported as an
                     // authentication failure, but only while connected.
-                    if (error != VCM_ProtocolError.Success)
+                    if (error != VCM_ProtocolError.VCM_NO_ERROR)
                     {
                         ViewerUIUtilities.DisplayError(error, this);
                     }

@@ -310,7 +310,7 @@ namespace Viewer
                     }
 
                     // Modify the password that we store in the configuration
-                    Viewer.VCM.VCM_ConfigMngr instance = VCM.VCM_ConfigMngr.GetInstance();
+                    VCM.VCM_ConfigMngr instance = VCM.VCM_ConfigMngr.GetInstance();
                     // A false result is treated as a wrong old password: the old password is
                     // selected and focused so it can be retyped.
                     if (instance.ModifyPassword(m_ssgId, userIDTemp, controlPasswordBoxOldPassword.Password, tempPassword))
@@ -478,7 +478,7 @@ namespace Viewer
             try
             {
                 // There are many levels to navigate through so use the SelectSingleNode call on the root node
-                XmlNode nodeScoper = Viewer.VCM.VCM_ConfigMngr.GetInstance().GetSsgConfigNode(m_ssgId);
+                XmlNode nodeScoper = VCM.VCM_ConfigMngr.GetInstance().GetSsgConfigNode(m_ssgId);
                 if (nodeScoper != null)
                 {
                     XmlNode userNode = nodeScoper.SelectSingleNode("descendant::UserObject[ID='" + m_userId + "']");

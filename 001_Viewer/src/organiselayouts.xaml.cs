@@ -8,23 +8,15 @@ using System.Windows.Controls;
 
 using Viewer.Interfaces;
 
-using SSC = SSCCommunicationManager;
 
-using LYT = LayoutManager;
 
-using PRM = PreferencesManager;
 
-using CMN = CommonDataStructs;
+using CMN = ViewerComm.CMN;
 
-using MDA = ModalDialogAgent;
 
-using VCM = ConfigurationManager;
 
-using VIO = IOManager;
 
-using VLM = LogManager;
 
-using VOL = OpaqueDataManager;
 
 namespace Viewer
 {
@@ -396,7 +388,7 @@ namespace Viewer
                 item.IsSelected = true;
                 this.controlTreeViewLayoutsTree.Focus();
 
-                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "Created new folder: " + fullPath + folderName);
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Created new folder: " + fullPath + folderName);
             }
 
         }
@@ -488,7 +480,7 @@ namespace Viewer
                             ((App)Application.Current).DirMngr.FOLDER, false);
 
                     VLM.VLM_LogMngr.GetInstance().LogIf(isDeleted,
-                        VLM.VLM_LogLevel.INFO, "Deleted folder: "
+                        VLM.VLM_LogLevel.LOG_INFO, "Deleted folder: "
                         + fullPath.ToXml() + Path.DirectorySeparatorChar + itemName);
                 }
             }
@@ -554,7 +546,7 @@ namespace Viewer
                     ((App)Application.Current).DirMngr.FILE, false);
 
                 VLM.VLM_LogMngr.GetInstance().LogIf(isDeleted,
-                    VLM.VLM_LogLevel.INFO, "Deleted File: "
+                    VLM.VLM_LogLevel.LOG_INFO, "Deleted File: "
                     + fullPath.ToXml() + Path.DirectorySeparatorChar + name);
             }
 
@@ -707,7 +699,7 @@ namespace Viewer
                         ((App)Application.Current).DirMngr.CopyMoveFolder(name, srcFullPath, destFullPath, true);
                     }
 
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "Moved folder: " + srcFullPath + name + " to " + destFullPath);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Moved folder: " + srcFullPath + name + " to " + destFullPath);
 
                 }
                 else
@@ -758,7 +750,7 @@ namespace Viewer
                     ((App)Application.Current).LytMngr.UpdateAllLytSeq(name, destFullPath, prevOpaqueDataId,
                                                    prevSSGId, newOpaqueDataId);
 
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "Moved file: " + srcFullPath + name + " to " + destFullPath);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Moved file: " + srcFullPath + name + " to " + destFullPath);
                 }
 
                 // reflesh tree
@@ -960,7 +952,7 @@ namespace Viewer
 
                 if (((App)Application.Current).DirMngr.MoveUp(itemName, path, ((App)Application.Current).DirMngr.FOLDER))
                 {
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "Moved folder UP: " + path + itemName);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Moved folder UP: " + path + itemName);
                 }
             }
             else
@@ -974,7 +966,7 @@ namespace Viewer
 
                 if (((App)Application.Current).DirMngr.MoveUp(name, path, ((App)Application.Current).DirMngr.FILE))
                 {
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "Moved file UP: " + path + name);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Moved file UP: " + path + name);
                 }
             }
 
@@ -1039,7 +1031,7 @@ namespace Viewer
 
                 if (((App)Application.Current).DirMngr.MoveDown(itemName, path, ((App)Application.Current).DirMngr.FOLDER))
                 {
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "Moved folder DOWN: " + path + itemName);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Moved folder DOWN: " + path + itemName);
                 }
             }
             else
@@ -1052,7 +1044,7 @@ namespace Viewer
 
                 if (((App)Application.Current).DirMngr.MoveDown(name, path, ((App)Application.Current).DirMngr.FILE))
                 {
-                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.INFO, "Moved file DOWN: " + path + name);
+                    VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO, "Moved file DOWN: " + path + name);
                 }
             }
 
@@ -1381,7 +1373,7 @@ namespace Viewer
                         isSaved = ((App)Application.Current).LytMngr.SaveLayout(itemName, fullPath, dlgStatic.Layout);
 
                         VLM.VLM_LogMngr.GetInstance().LogIf(!isSaved,
-                            VLM.VLM_LogLevel.WARN,
+                            VLM.VLM_LogLevel.WARNING,
                             "Failed to save edited static layout properties: "
                             + fullPath.ToXml() + Path.DirectorySeparatorChar + itemName);
                     }
@@ -1409,7 +1401,7 @@ namespace Viewer
                             ((LYT.LYT_Layout)dlg.DynamicLayout));
 
                         VLM.VLM_LogMngr.GetInstance().LogIf(!isSaved,
-                            VLM.VLM_LogLevel.WARN,
+                            VLM.VLM_LogLevel.WARNING,
                             "Failed to save edited dynamic layout properties: "
                             + ((LYT.LYT_Layout)dlg.DynamicLayout).LogicalPath.ToXml() + Path.DirectorySeparatorChar
                             + ((LYT.LYT_Layout)dlg.DynamicLayout).Name);

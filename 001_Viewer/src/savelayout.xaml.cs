@@ -5,8 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
-using CCS;
-using CMN;
+using ViewerComm.CMN;
 using LYT;
 using SSC;
 using VCM;
@@ -109,7 +108,7 @@ namespace Viewer
 			{
 				switch(updateType)
 				{
-					case VCM_UpdateType.PermissionsRemoved:
+					case VCM_UpdateType.CAM_GROUP_CONTROL_PERMISSION_REMOVED:
 					case VCM_UpdateType.AddedToGroup:
 						//No modifications allowed anymore..
 						bool bAllowModification = false;
@@ -119,7 +118,7 @@ namespace Viewer
 						foreach(System.Xml.XmlNode permissionNode in permissionRefNodes)
 						{
 							// Modification not allowed any longer..
-							if(string.Equals(permissionNode.InnerText, VCM_PermissionType.ModifyViews.ToString()))
+							if(string.Equals(permissionNode.InnerText, VCM_PermissionType.AddEditSharedLayouts.ToString()))
 							{
 								bAllowModification = true;
 								//CloseAllChildDialogs..
@@ -380,7 +379,7 @@ namespace Viewer
 				lytUIMngr.SetLayoutTabIcon();
 				
 				// Reset layout to no deleted and no changes
-				lytUIMngr.SetCurrentLytStatus (false, LayoutStatus.Deleted);
+				lytUIMngr.SetCurrentLytStatus (false, LayoutStatus.DELETED);
 				lytUIMngr.SetCurrentLytStatus (false, LayoutStatus.ChangedHole);
 				lytUIMngr.SetCurrentLytStatus (false, LayoutStatus.ChangedNormal);
 								

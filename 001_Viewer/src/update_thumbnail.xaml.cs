@@ -137,7 +137,7 @@ namespace Viewer
                 VVM.VVM_VideoMngr.GetInstance().IsConnected(m_ssgId, m_camId))
             {
                 if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(ssgId, camId,
-                    VCM.VCM_PermissionType.CONTROL_CAMERAS))
+                    VCM.VCM_PermissionType.Control))
                 {
                     VVM.VVM_VideoMngr.GetInstance().GetCameraControl25(this.m_ssgId, this.m_camId);
                 }
@@ -214,7 +214,7 @@ namespace Viewer
             m_vw.Dispatcher.BeginInvoke(DispatcherPriority.Normal, hMsg);
 
             if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId,
-                VCM.VCM_PermissionType.VIEWLIVE_VIDEO))
+                VCM.VCM_PermissionType.LiveViewing))
             {
                 m_vw.Dispatcher.BeginInvoke(DispatcherPriority.Normal, sMsg, strMessage);
             }
@@ -255,7 +255,7 @@ namespace Viewer
                 // Preset element at any depth.
                 if (VVM.VVM_VideoMngr.GetInstance().HasCameraControl(m_self.m_ssgId, m_self.m_camId) &&
                     VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_self.m_ssgId, m_self.m_camId,
-                    VCM.VCM_PermissionType.CONTROL_CAMERAS))
+                    VCM.VCM_PermissionType.Control))
                 {
                     string strxml  = VVM.VVM_VideoMngr.GetInstance().GetCurrentState(m_self.m_ssgId, m_self.m_camId);
                     XmlDocument xml = CSM.CSM_CameraSettingsMngr.GetInstance().TransformToCameraSettingsInfo(m_self.m_ssgId, m_self.m_camId, strxml);
@@ -370,7 +370,7 @@ namespace Viewer
                 controlGridVideo.Width, controlGridVideo.Height, false, false);
             m_vw.VerticalAlignment   = VerticalAlignment.Stretch;
             m_vw.HorizontalAlignment = HorizontalAlignment.Stretch;
-            m_vw.Resolution          = CMN.VWResType.VWA_NORMAL;
+            m_vw.Resolution          = VVM.VWResolutionType.VWA_NORMAL;
 
             controlGridVideo.Children.Add(m_vw);
         }
@@ -544,7 +544,7 @@ namespace Viewer
             if (m_self.IsVisible)
             {
                 if (VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_self.m_ssgId, m_self.m_camId,
-                    VCM.VCM_PermissionType.CONTROL_CAMERAS))
+                    VCM.VCM_PermissionType.Control))
                 {
                     VVM.VVM_VideoMngr.GetInstance().GetCameraControl25(m_self.m_ssgId, m_self.m_camId);
                 }
@@ -564,7 +564,7 @@ namespace Viewer
                 {
                     // release the camera control from this window
                     if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_self.m_ssgId, m_self.m_camId, 
-                        VCM.VCM_PermissionType.CONTROL_CAMERAS))
+                        VCM.VCM_PermissionType.Control))
                     {
                         VVM.VVM_VideoMngr.GetInstance().ReleaseCameraControl(m_self.m_ssgId, m_self.m_camId);
                     }
@@ -837,7 +837,7 @@ namespace Viewer
         {
            // Once content is first shown, an operator without CONTROL_CAMERAS permission on a
            // connected camera sees the can't-get-control message.
-           if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.CONTROL_CAMERAS)
+           if (!VCM.VCM_ConfigMngr.GetInstance().HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.Control)
                 && VVM.VVM_VideoMngr.GetInstance().IsConnected(m_ssgId, m_camId))
             {
                 DisplayCantGetCameraControlMsg();

@@ -7,18 +7,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 
-using BrateVik.Communications.SSE;
-using BrateVik.Communications.SSEXml;
-using BrateVik.NVR30.ViewerComm.SSC;
-using BrateVik.NVR30.ViewerComm.CMN;
-using BrateVik.NVR30.ViewerComm.VLM;
-using BrateVik.NVR30.ViewerComm.LYT;
-using BrateVik.NVR30.ViewerComm.VIO;
-using BrateVik.NVR30.ViewerComm.CAM;
+using SSC;
+using ViewerComm.CMN;
+using VLM;
+using LYT;
+using VIO;
 using System.Windows.Threading;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
-using BrateVik.NVR30.ViewerComm.A;
 using System.Windows.Resources;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
@@ -26,9 +22,8 @@ using System.Windows.Interop;
 using System.Windows.Shell;
 
 
-namespace BrateVik.NVR30.Viewer
+namespace Viewer
 {
-    using AudioImages = BrateVik.NVR30.Viewer.ImagesForXaml;
 
     /// <summary>
     /// Interaction logic for MainWindow.xaml
@@ -68,7 +63,7 @@ namespace BrateVik.NVR30.Viewer
         {
             // Selecting video windows while a sequence runs would change them under the player, so
             // a non-empty sequence is paused first.
-            if (m_lytUIMngr.GetCurItemType() == (int)LayoutType.LayoutSequence)
+            if (m_lytUIMngr.GetCurItemType() == 2)
                 if (m_lytUIMngr.SrcCurView.VideoWindows.Count > 0)
                 {
                     m_lytUIMngr.PauseCurrentLytSeq();
@@ -117,7 +112,7 @@ namespace BrateVik.NVR30.Viewer
 
         void OnMenuFileNewWindowClick(object sender, RoutedEventArgs e)
         {
-            al(this, e);
+            m_openNewMainWindowHandler(this, e);
         }
 
         void OnMenuFileOpenBackupClick(object sender, RoutedEventArgs e)
@@ -159,7 +154,7 @@ namespace BrateVik.NVR30.Viewer
                      {
                          // A failed backup connection is only logged at debug level; the user gets
                          // no message and the live groups stay disconnected.
-                         VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_DEBUG, ex.Message);
+                         VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_DEBUG, ex.Message);
                      }
                  }
 
@@ -169,7 +164,7 @@ namespace BrateVik.NVR30.Viewer
         void OnMenuFileSaveLayoutAsClick(object sender, RoutedEventArgs e)
         {
             string msg;
-            if (m_lytUIMngr.GetCurItemType() == (int)LayoutType.LayoutSequence)
+            if (m_lytUIMngr.GetCurItemType() == 2)
             { m_lytUIMngr.PauseCurrentLytSeq(); }
             if (m_lytUIMngr.GetVWCount() > 32)
             {
@@ -192,7 +187,7 @@ namespace BrateVik.NVR30.Viewer
 
         void OnMenuFileSaveLayoutClick(object sender, RoutedEventArgs e)
         {
-            if (m_lytUIMngr.GetCurItemType() == (int)LayoutType.LayoutSequence)
+            if (m_lytUIMngr.GetCurItemType() == 2)
             { m_lytUIMngr.PauseCurrentLytSeq(); }
             ActiveLayout curActiveLayout = m_lytUIMngr.GetCurLayoutData();
             // The 32 video window limit is checked before any dialog opens, so an oversized layout
@@ -220,7 +215,7 @@ namespace BrateVik.NVR30.Viewer
                     // m_closecanceled records whether the user finished or backed out of the save,
                     // so a close that waits on this save can stop when it was cancelled.
                     m_closecanceled = false;
-                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_INFO, "Saved new layout: " + curActiveLayout.LogicalPath + curActiveLayout.SavedName);
+                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Saved new layout: " + curActiveLayout.LogicalPath + curActiveLayout.SavedName);
                 }
                 else
                 {
@@ -252,13 +247,13 @@ namespace BrateVik.NVR30.Viewer
                 } 
                 // Deleted and stale checks apply only to plain layouts. A layout shown inside a
                 // sequence is saved through the sequence's current element instead.
-                if (curActiveLayout.IsDeleted && (curActiveLayout.Type != (int) LayoutType.LayoutSequence))
+                if (curActiveLayout.IsDeleted && (curActiveLayout.Type != 2))
                 {
                     NVR30MessageBox.ShowResourceString(this, "MsgLayoutDeletedByAnotherUser", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     OnMenuFileSaveLayoutAsClick(null, null);
                     return;
                 } 
-                else if (curActiveLayout.IsStale && (curActiveLayout.Type != (int)LayoutType.LayoutSequence))
+                else if (curActiveLayout.IsStale && (curActiveLayout.Type != 2))
                 {
                     NVR30MessageBox.ShowResourceString(this, "MsgStaleLayoutWarning", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     // The cached copy is refreshed before Save As so the dialog starts from the
@@ -304,7 +299,7 @@ namespace BrateVik.NVR30.Viewer
                     }
 
                     curActiveLayout.SavedName = curActiveLayout.SavedName;
-                    if (m_lytUIMngr.GetCurItemType() == (int)LayoutType.LayoutSequence)
+                    if (m_lytUIMngr.GetCurItemType() == 2)
                     {
                         LayoutSequencePlayer lytSeqPlayer = m_lytUIMngr.GetCurrentLytSeqPlayer();
                         // Inside a sequence, a dynamic layout is taken from the layout the player
@@ -377,13 +372,13 @@ namespace BrateVik.NVR30.Viewer
                     {
                         Audio.GetInstance().UpdateAudioUI();
                     }
-                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_INFO, "Loading an opened Layout Sequence: " + strPath + strName);
+                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Loading an opened Layout Sequence: " + strPath + strName);
                     return;
                 }
             }
             UpdateLayoutTab(strName, strPath, e, LayoutType.Sequence);
             DisableCameraToolbarButtons();
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_INFO, "Loaded sequence layout: " + strPath + strName);
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Loaded sequence layout: " + strPath + strName);
         }
 
         void LayoutMenuItemSelected(object sender, RoutedEventArgs e)
@@ -412,13 +407,13 @@ namespace BrateVik.NVR30.Viewer
                         timerAudio.SetElapsedEventHandler(OnAudioIntervalElapsed);
                         timerAudio.Start();
                     }
-                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_INFO, "Loading an opened Layout: " + strPath + strName);
+                    VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Loading an opened Layout: " + strPath + strName);
                     return;
                 }
             } 
             UpdateLayoutTab(strName, strPath, e, LayoutType.Layout);
             DisableCameraToolbarButtons();
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_INFO, "Loaded Layout: " + strPath + strName);
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Loaded Layout: " + strPath + strName);
         }
 
         #region Graphics Management
@@ -507,7 +502,7 @@ namespace BrateVik.NVR30.Viewer
         }
         void OnMenuLayoutsNewDynamicLayoutClick(object sender, RoutedEventArgs e)
         {
-            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.VLM_LOG_INFO, "New Dynamic Layout was clicked.");
+            VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "New Dynamic Layout was clicked.");
             if (!DisplaySavePrompt())
             {
                 return;
@@ -609,7 +604,7 @@ namespace BrateVik.NVR30.Viewer
             CloseLayoutSubMenu();
             if (IsLayoutInList())
             {
-                al(null, null);
+                m_openNewMainWindowHandler(null, null);
             }
             //Give the new window more time to start
             ViewerComm.CMN.ViewerTimer newWindow = new ViewerComm.CMN.ViewerTimer(1);
