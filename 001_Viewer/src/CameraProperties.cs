@@ -536,7 +536,7 @@ namespace Viewer
                 VCM_ProtocolError error = VCM_ProtocolError.VCM_NO_ERROR;
                 // Success requires both a true return and no protocol error; either one failing
                 // counts as a failure.
-                if (!(m_configMngr.ModifyConfig(m_ssgId, camSvrNode, ref error) && error == VCM_ProtocolError.VCM_NO_ERROR))
+                if (!(m_configMngr.ModifyConfig(m_ssgId, camSvrNode, out error) && error == VCM_ProtocolError.VCM_NO_ERROR))
                 {
                     m_isModifyCameraServerNeeded = true;
                     ViewerUIUtilities.DisplayError(error);

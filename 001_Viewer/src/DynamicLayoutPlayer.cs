@@ -732,7 +732,7 @@ namespace Viewer
                     // below.
                     if(string.Equals(crit, "Operator triggered event"))
                     {
-                        crit = "Operator";
+                        crit = "EVT_ET_OPERATION";
                     }
                 if (string.Equals(oper, "is"))
                 {
@@ -746,7 +746,7 @@ namespace Viewer
                         {
                             result = true;
                         }
-                        else if (string.Equals(eventType.ToString(), "Plugin"))
+                        else if (string.Equals(eventType.ToString(), "EVT_ET_PLUGIN"))
                         {
                             if (string.Equals(crit, "Intelligent Function") 
                                 && item.EventDescription.Contains(App.Current.FindResource("stringMsgIntelligentFunctionPlugin").ToString()))
@@ -784,7 +784,7 @@ namespace Viewer
                         {
                             result = false;
                         }
-                        else if (string.Equals(eventType.ToString(), "Plugin"))
+                        else if (string.Equals(eventType.ToString(), "EVT_ET_PLUGIN"))
                         {
                             if (string.Equals(crit, "Intelligent Function") && item.EventDescription.Contains(App.Current.FindResource("stringMsgIntelligentFunctionPlugin").ToString()))
                             {

@@ -120,7 +120,7 @@ namespace Viewer
 
                                 // rename in logical path of the displayed layout
                                 ViewerUIUtilities.GetDisplayWindowIndex(layout.Name, layout.LogicalPath,
-                                                                        out windowIndex, out displayIndex);
+                                                                        ref windowIndex, ref displayIndex);
 
                                 // An index of -1 means the layout is not on a display window, so
                                 // only a hit on both indexes leads to an update.
@@ -140,7 +140,7 @@ namespace Viewer
                                     // Only transparent layouts are searched among the paused
                                     // displays.
                                     ViewerUIUtilities.GetPausedIndex(layout.Name, layout.LogicalPath,
-                                                                        out windowIndex, out displayIndex);
+                                                                        ref windowIndex, ref displayIndex);
 
                                     if (windowIndex != -1 && displayIndex != -1)
                                     {
@@ -182,7 +182,7 @@ namespace Viewer
                         // Records already carry the new name, but displays still show the old one,
                         // so the display and paused lookups use PreviousText.
                         ViewerUIUtilities.GetDisplayWindowIndex(this.controlViewerEditBoxItemBlock.PreviousText, path,
-                                                                out x, out y);
+                                                                ref x, ref y);
                         if ((x != -1) && (y != -1))
                         {
                             // Concurrent layouts, with or without audio, are renamed with
@@ -201,7 +201,7 @@ namespace Viewer
                         y = -1;
 
                         ViewerUIUtilities.GetPausedIndex(this.controlViewerEditBoxItemBlock.PreviousText, path,
-                                                                 out x, out y);
+                                                                 ref x, ref y);
                         if ((x != -1) && (y != -1))
                         {
                             // A paused layout is renamed with RenameLayout whatever its type.

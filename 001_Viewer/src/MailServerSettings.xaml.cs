@@ -709,7 +709,7 @@ namespace Viewer
             m_protocolError = VCM_ProtocolError.VCM_NO_ERROR;
 
             VCM_ConfigMngr configManager = VCM_ConfigMngr.GetInstance();
-            if (configManager.ModifyConfig(m_ssgId, m_modifiedSettings, ref m_protocolError))
+            if (configManager.ModifyConfig(m_ssgId, m_modifiedSettings, out m_protocolError))
             {
                 DialogResult = true;
                 m_statusUpdate = true;

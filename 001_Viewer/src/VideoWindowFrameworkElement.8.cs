@@ -770,7 +770,7 @@ namespace Viewer
             if (parent != null)
             {
                 int tabIdx = -1;
-                ViewerUIUtilities.GetGridMWIdxTabIdx(parent, out mainWindowIdx, out tabIdx);
+                ViewerUIUtilities.GetGridMWIdxTabIdx(parent, ref mainWindowIdx, ref tabIdx);
             }
 
             return mainWindowIdx;

@@ -651,7 +651,7 @@ namespace Viewer
 
                             bool bIsSelectedLayout = false;
 
-                            ViewerUIUtilities.GetDisplayWindowIndex(item.Name, item.LogicalPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                            ViewerUIUtilities.GetDisplayWindowIndex(item.Name, item.LogicalPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                             if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                             {
@@ -684,7 +684,7 @@ namespace Viewer
                                     logPath = item.LogicalPath;
                                 }
 
-                                ViewerUIUtilities.GetPausedIndex(item.Name, logPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                                ViewerUIUtilities.GetPausedIndex(item.Name, logPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                                 if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                                 {
@@ -714,7 +714,7 @@ namespace Viewer
 
                     int displayWindowIndex = -1;
                     int layoutIndexInDisplayWindow = -1;
-                    ViewerUIUtilities.GetDisplayWindowIndex(name, srcFullPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                    ViewerUIUtilities.GetDisplayWindowIndex(name, srcFullPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                     if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                     {
@@ -729,7 +729,7 @@ namespace Viewer
                     {
                         displayWindowIndex = -1;
                         layoutIndexInDisplayWindow = -1;
-                        ViewerUIUtilities.GetPausedIndex(name, srcFullPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                        ViewerUIUtilities.GetPausedIndex(name, srcFullPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                         if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                         {
@@ -1147,7 +1147,7 @@ namespace Viewer
                                 int displayWindowIndex = -1;
                                 int layoutIndexInDisplayWindow = -1;
 
-                                ViewerUIUtilities.GetDisplayWindowIndex(item.Name, item.LogicalPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                                ViewerUIUtilities.GetDisplayWindowIndex(item.Name, item.LogicalPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                                 if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                                 {
@@ -1163,7 +1163,7 @@ namespace Viewer
                                     layoutIndexInDisplayWindow = -1;
                                     // This is looked up with the old item path, because the
                                     // display-window update above does not feed into this lookup.
-                                    ViewerUIUtilities.GetPausedIndex(item.Name, item.LogicalPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                                    ViewerUIUtilities.GetPausedIndex(item.Name, item.LogicalPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                                     if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                                     {
@@ -1237,7 +1237,7 @@ namespace Viewer
                         int layoutIndexInDisplayWindow = -1;
                         // Open windows are looked up by the old name, which is what they still
                         // hold after the server rename.
-                        ViewerUIUtilities.GetDisplayWindowIndex(itemName, fullPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                        ViewerUIUtilities.GetDisplayWindowIndex(itemName, fullPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                         if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                         {
@@ -1256,7 +1256,7 @@ namespace Viewer
 
                         displayWindowIndex = -1;
                         layoutIndexInDisplayWindow = -1;
-                        ViewerUIUtilities.GetPausedIndex(itemName, fullPath, out displayWindowIndex, out layoutIndexInDisplayWindow);
+                        ViewerUIUtilities.GetPausedIndex(itemName, fullPath, ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                         if (displayWindowIndex != -1 && layoutIndexInDisplayWindow != -1)
                         {
@@ -1358,7 +1358,7 @@ namespace Viewer
                             ViewerUIUtilities.GetDisplayWindowIndex(
                                     dlgStatic.controlTextBoxLayoutName.Text,
                                     dlgStatic.LytLogicalPath,
-                                    out displayWindowIndex, out layoutIndexInDisplayWindow);
+                                    ref displayWindowIndex, ref layoutIndexInDisplayWindow);
 
                             layUIMngr.AddBackground(ViewerUIUtilities.GetLayoutScrollViewer(displayWindowIndex, layoutIndexInDisplayWindow),
                                 dlgStatic.Layout.Background, dlgStatic.LytLogicalPath, dlgStatic.IsImageSupported);
