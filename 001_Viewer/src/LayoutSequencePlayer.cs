@@ -153,9 +153,7 @@ namespace Viewer
          }
          else
          {
-            // GetElement(Order) is taken as the next element, which holds only if GetElement is
-            // offset by one from Order.
-            nextElem = m_lytSeq.GetElement(m_currElem.Order);
+            nextElem = m_lytSeq.GetElement(m_currElem.Order + 1);
          }
 
          return nextElem;

@@ -844,7 +844,7 @@ namespace Viewer
 
             string opaqueData = string.Empty;
             int opqDataID = -1;
-            (App.Current as App).DirMngr.GetSSGOpaqueDataID(active_Layout_Info.Name, active_Layout_Info.LogicalPath, ref opaqueData, ref opqDataID);
+            (App.Current as App).DirMngr.GetSSGOpaqueDataID(active_Layout_Info.Name, active_Layout_Info.LogicalPath, out opaqueData, out opqDataID);
             active_Layout_Info.OpqDataId = opqDataID;
 
             // Dynamic layouts without a stored id get a negative id from the player count, e.g.

@@ -60,7 +60,7 @@ namespace Viewer
                         // directory.
                         if (!LYT.LYT_LogicalPath.IsNullOrEmpty(newLogicalPath) && ((newLogicalPath != elem.LogicalPath) || (string.Compare(name, elem.LayoutName) != 0)))
                         {
-                            ((App)Application.Current).DirMngr.GetSSGOpaqueDataID(name, newLogicalPath, ref newSsgId, ref newOpqDataId);
+                            ((App)Application.Current).DirMngr.GetSSGOpaqueDataID(name, newLogicalPath, out newSsgId, out newOpqDataId);
 
                             status = ((App)Application.Current).LytMngr.UpdateAllLytSeq(
                                 name, newLogicalPath, elem.OpqDataId, rootName, newOpqDataId);
@@ -109,7 +109,7 @@ namespace Viewer
                                     lyt.Name = name;
                                     lyt.LogicalPath = newLogicalPath;
 
-                                    ((App)Application.Current).DirMngr.GetSSGOpaqueDataID(name, newLogicalPath, ref newSsgId, ref newOpqDataId);
+                                    ((App)Application.Current).DirMngr.GetSSGOpaqueDataID(name, newLogicalPath, out newSsgId, out newOpqDataId);
                                     //then, update layout sequences
                                     bool status = ((App)Application.Current).LytMngr.UpdateAllLytSeq(name, newLogicalPath, lyt.OpqDataId, rootName, newOpqDataId);
                                     VLM.VLM_LogMngr.GetInstance().LogIf(!status, VLM.VLM_LogLevel.WARNING, "Failed to update layout sequences that contain layout: " + newLogicalPath.ToXml() + " " + name);
@@ -133,7 +133,7 @@ namespace Viewer
                                         ViewerUIUtilities.UpdateLogicalPath(pausedIdx, slotIdx, newLogicalPath);
                                     }
 
-                                    ((App)Application.Current).DirMngr.GetSSGOpaqueDataID(name, newLogicalPath, ref newSsgId, ref newOpqDataId);
+                                    ((App)Application.Current).DirMngr.GetSSGOpaqueDataID(name, newLogicalPath, out newSsgId, out newOpqDataId);
                                     //update layout sequences
                                     bool status = ((App)Application.Current).LytMngr.UpdateAllLytSeq(name, newLogicalPath, lyt.OpqDataId, rootName, newOpqDataId);
                                     VLM.VLM_LogMngr.GetInstance().LogIf(!status, VLM.VLM_LogLevel.WARNING, "Failed to update layout sequences that contain layout: " + newLogicalPath.ToXml() + " " + name);
