@@ -117,12 +117,12 @@ namespace Viewer
 
                 // Only the group's port is used below; the ping goes to the new server's host on
                 // that port.
-                SSC.SSC_SSGCommMngr.GetInstance().GetSSGHostAndPort(this.m_ssgId, out ssgHost, out ssgPort);
+                SSC.SSC_SSGCommMngr.GetInstance().GetSSGHostAndPort(this.m_ssgId, ref ssgHost, ref ssgPort);
 
                 // PingSS also fills m_version and the overlap and aspect-ratio flags that the
                 // compatibility test needs. When the ping fails, the compatibility test is skipped
                 // and the flow goes on to the submission.
-                if (!SSC.SSC_Utilities.PingSS(server.Host, ssgPort, out this.m_version, ref pingInfo, out largeAspectRatio, out overlapping))
+                if (!SSC.SSC_Utilities.PingSS(server.Host, ssgPort, ref this.m_version, ref pingInfo, ref largeAspectRatio, ref overlapping))
                 {
                     // Do nothing
                 }

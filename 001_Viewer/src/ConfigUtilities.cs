@@ -150,6 +150,57 @@ namespace Viewer
             return value;
         }
 
+        /// <summary>
+        /// Index in the recording resolution combo boxes of a cached resolution value ("Not specified"
+        /// 0, "Low" 1 ... "Res1920x1080" 7, as AddScheduleItem.GetResolution writes them); -1 when unknown.
+        /// </summary>
+        public static int GetResolutionIndex(string resolution)
+        {
+            return System.Array.IndexOf(new[] { "Not specified", "Low", "Medium", "High", "VeryHigh", "Res480x270", "Res960x540", "Res1920x1080" }, resolution);
+        }
+
+        /// <summary>Index in the aspect ratio combo boxes of "Not specified", "4 : 3" or "16 : 9"; -1 when unknown.</summary>
+        public static int GetAspectRatioIndex(string aspectRatio)
+        {
+            return System.Array.IndexOf(new[] { "Not specified", "4 : 3", "16 : 9" }, aspectRatio);
+        }
+
+        /// <summary>
+        /// MJPEG chosen again: the frame rate box is enabled and, where it shows no rate ("Not
+        /// specified"), gets the rate kept when MJPEG was left, or 5 fps when none was kept.
+        /// </summary>
+        public static void UpdateFrameRateForMJPEG(System.Windows.Controls.ComboBox frameRate, string prevFrameRate, string schedId)
+        {
+            frameRate.IsEnabled = true;
+            double rate;
+            if (!double.TryParse(frameRate.Text, System.Globalization.NumberStyles.Number, System.Globalization.NumberFormatInfo.InvariantInfo, out rate))
+            {
+                frameRate.Text = string.IsNullOrEmpty(prevFrameRate) ? "5" : prevFrameRate;
+            }
+        }
+
+        /// <summary>MJPEG chosen again: the aspect ratio box is enabled and shows the ratio kept when MJPEG was left.</summary>
+        public static void UpdateAspectRatioForMJPEG(System.Windows.Controls.ComboBox aspectRatio, string prevAspectRatio)
+        {
+            aspectRatio.IsEnabled = true;
+            int index = GetAspectRatioIndex(prevAspectRatio);
+            if (index != -1)
+            {
+                aspectRatio.SelectedIndex = index;
+            }
+        }
+
+        /// <summary>MJPEG chosen again: the resolution box is enabled and shows the resolution kept when MJPEG was left.</summary>
+        public static void UpdateResolutionForMJPEG(System.Windows.Controls.ComboBox resolution, string prevResolution)
+        {
+            resolution.IsEnabled = true;
+            int index = GetResolutionIndex(prevResolution);
+            if (index != -1)
+            {
+                resolution.SelectedIndex = index;
+            }
+        }
+
 
     }
 }

@@ -614,7 +614,7 @@ namespace Viewer
 
                     string hostname = string.Empty;
                     int port = 0;
-                    SSC.SSC_SSGCommMngr.GetInstance().GetSSGHostAndPort(vw.SsgID, out hostname, out port);
+                    SSC.SSC_SSGCommMngr.GetInstance().GetSSGHostAndPort(vw.SsgID, ref hostname, ref port);
                     vw.HostName = hostname;
                     vw.Port = port;
                 }

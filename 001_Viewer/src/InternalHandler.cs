@@ -1066,9 +1066,9 @@ namespace Viewer
                 {
                     // Checks the layout is an opened layout or not.
                     ViewerUIUtilities.SetActivatedWindowTab(i, j);
-                    if (Audio.Audio.HasInstance())
+                    if (Audio.HasInstance())
                     {
-                        Audio.Audio.GetInstance().UpdateAudioUI();
+                        Audio.GetInstance().UpdateAudioUI();
                     }
                     VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.EqualAndAbove, __MODULE_NAME__, "Loading an opened " + layoutMessage + lytLogicalPath + layoutName);
                     return;
@@ -1639,9 +1639,9 @@ namespace Viewer
         public void SetLayoutLogicalPath(string mainWindowId, ref LYT.LYT_LogicalPath lytLogicalPath)
         {
             lytLogicalPath = LYT.LYT_LogicalPathBuilder.NormalizeLogicalPath(lytLogicalPath);
-            if (Audio.Audio.HasInstance())
+            if (Audio.HasInstance())
             {
-                Audio.Audio.GetInstance().StopAllAudio();
+                Audio.GetInstance().StopAllAudio();
             }
             GetMainWindow(mainWindowId).LayoutPath = lytLogicalPath;
         }

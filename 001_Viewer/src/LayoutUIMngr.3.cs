@@ -815,7 +815,7 @@ namespace Viewer
 			{
 				return;
 			}
-			List<string> mwConnectedSsgIDs = SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
+			Collection<string> mwConnectedSsgIDs = SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
             // A sequence is not resumed unless the SSG that owns the layout is currently
             // connected.
             if (mwConnectedSsgIDs.Contains(this.GetCurLayoutSSGid()) == false)

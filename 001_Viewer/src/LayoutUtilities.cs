@@ -282,7 +282,7 @@ namespace Viewer
 
                 // Host, port and name depend only on ssgId, so every window in this layout gets
                 // the same values.
-                ssgComm.GetSSGHostAndPort(ssgId, out hostName, out port);
+                ssgComm.GetSSGHostAndPort(ssgId, ref hostName, ref port);
                 //Using ssg name as label for video window.
                 ssgName = ssgComm.GetSSGName(ssgId);
 

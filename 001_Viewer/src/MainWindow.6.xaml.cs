@@ -57,6 +57,7 @@ namespace Viewer
             Btn_ExpandVideoDispSize,
             Btn_GetCameraControl,
             Btn_SelectVideoWindow,
+            Btn_FullscreenVideoWindow,
         };
 
         #endregion Private Variables Section.

@@ -361,6 +361,20 @@ namespace Viewer
             }
         }
 
+        /// <summary>True when the camera's thumbnail is already held; source then receives it.</summary>
+        public bool IsThumbnailLoaded(string ssgId, string camId, ref ImageSource source)
+        {
+            ImageSource stored = null;
+            GetStoredThumbnailImage(ssgId, camId, ref stored);
+            if (stored == null)
+            {
+                return false;
+            }
+
+            source = stored;
+            return true;
+        }
+
         /// <summary>
         /// Newly added cameras with a list are grabbed live from the camera; everything else is
         /// loaded from the server's stored opaque data.

@@ -178,7 +178,7 @@ namespace Viewer
                         // An event is skipped only when off-events are hidden, it is On, and it is
                         // one of the four activate or deactivate types.
                         if (isShowOffEvents ||
-							m_combinedEvtList[i].State != EventActiveState.On ||
+							m_combinedEvtList[i].State != 1 ||
 							(m_combinedEvtList[i].Type != EVT.EventType.eActivateMetadata && m_combinedEvtList[i].Type != EVT.EventType.eActivateInputDevice && 
 							m_combinedEvtList[i].Type != EVT.EventType.eDeactivateInputDevice && m_combinedEvtList[i].Type != EVT.EventType.eDeactivateMetadata))
                         {

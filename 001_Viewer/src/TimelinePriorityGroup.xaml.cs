@@ -114,7 +114,7 @@ namespace Viewer
         /// <param name="state">The state you want to redraw. Options -> Active, Inactive.</param>
         public void RedrawEventGroups(EventActiveState state)
         {
-            if (state == EventActiveState.On)
+            if (state == EventActiveState.Active)
             {
                 // Redraw
                 m_visActiveEvents.RedrawEvents(m_eventHeight, m_eventAreaWidth, m_isShowOffEvent);
@@ -135,7 +135,7 @@ namespace Viewer
             if (evt != null)
             {
                 // Add to appropriate event group based on active state
-                if (activeState == EventActiveState.On)
+                if (activeState == EventActiveState.Active)
                 {
                     m_visActiveEvents.AddEvent(evt);
                 }
