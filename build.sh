@@ -21,9 +21,10 @@ echo "Viewer build: $(grep -oE 'error [A-Z]+[0-9]+' /tmp/viewer-build.log | wc -
 
 # Tests
 passed=0; failed=0
+if python3 tests/check_resource_keys.py; then passed=$((passed + 1)); else failed=$((failed + 1)); fail=1; fi
 for proj in tests/*/*.csproj; do
   [ -f "$proj" ] || continue
-  out=$(dotnet test "$proj" -nologo 2>&1); rc=$?
+  out=$(xvfb-run -a dotnet test "$proj" -nologo 2>&1); rc=$?
   echo "$out" | tail -n 30
   p=$(echo "$out" | grep -oE 'Passed: +[0-9]+' | grep -oE '[0-9]+' | paste -sd+ | bc); f=$(echo "$out" | grep -oE 'Failed: +[0-9]+' | grep -oE '[0-9]+' | paste -sd+ | bc)
   passed=$((passed + ${p:-0})); failed=$((failed + ${f:-0}))

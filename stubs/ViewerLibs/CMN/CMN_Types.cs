@@ -49,18 +49,17 @@ namespace ViewerComm.CMN
         VWCount = VIDEO_WINDOW_COUNT   // other spelling in the callers
     }
 
-    public class Position
+    public struct Position
     {
-        public Position() { }
         public Position(double x, double y) { X = x; Y = y; }
-        public double X { get; set; }
-        public double Y { get; set; }
+        public double X;
+        public double Y;
     }
 
-    public class VwrSize
+    public struct VwrSize
     {
-        public double Width { get; set; }
-        public double Height { get; set; }
+        public double Width;
+        public double Height;
     }
 
     /// <summary>One rule of a dynamic layout: property, operator, criteria and extra info.</summary>
@@ -132,5 +131,7 @@ namespace ViewerComm.CMN
         public bool IsStale { get; set; }
         public bool IsEventLastSelected { get; set; }
         public LayoutTimelineInfo TimelineInfo { get; set; }
+        public LYT.LYT_LogicalPath LogicalPath { get; set; }
+        public LYT.LYT_Layout Layout { get; set; }
     }
 }

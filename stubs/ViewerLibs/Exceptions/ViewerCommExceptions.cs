@@ -16,6 +16,7 @@ namespace ViewerComm.Exceptions
     /// <summary>The host did not answer.</summary>
     public class PingFailedException : ConnectionException
     {
+        public PingFailedException() { }
         public PingFailedException(string message) : base(message) { }
     }
 
