@@ -145,6 +145,15 @@ namespace Selnevel.VNCViewer
 		/// [32] Shutter
 		/// </summary>
 		CURSOR = 0x08000000,
+
+		// Names the hard-key panels (HardKey/HardKeyForm*.cs) use, mapped onto the bits above.
+		// The four arrow keys exist on cursor (SFP) devices.
+		HK_0 = NUM_0, HK_1 = NUM_1, HK_2 = NUM_2, HK_3 = NUM_3, HK_4 = NUM_4,
+		HK_5 = NUM_5, HK_6 = NUM_6, HK_7 = NUM_7, HK_8 = NUM_8, HK_9 = NUM_9,
+		HK_ASTERISK = ASTER, HK_SHARP = SHARP, HK_START = START, HK_STOP = STOP, HK_HELP = GIDE,
+		HK_USERMODE = USER, HK_RESET = RESET, HK_COUNTER = COUNTER, HK_SAVEPOWER = ECO, HK_CLEAR = CLEAR,
+		HK_ID = ID, HK_UHOME = PORTAL, HK_TOPMENU = MAIN, HK_STATUS = SYSTEM, HK_OK = OK, HK_PREVIOUSKEY = PREV,
+		HK_UP = CURSOR, HK_DOWN = CURSOR, HK_LEFT = CURSOR, HK_RIGHT = CURSOR,
 	};
 
 
@@ -307,5 +316,14 @@ namespace Selnevel.VNCViewer
 		/// right
 		/// </summary>
 		RIGHT = 0x08000004,
+
+		// Names the hard-key panels use as catalog keys, mapped onto the values above.
+		KEYID_HK_0 = NUM_0, KEYID_HK_1 = NUM_1, KEYID_HK_2 = NUM_2, KEYID_HK_3 = NUM_3, KEYID_HK_4 = NUM_4,
+		KEYID_HK_5 = NUM_5, KEYID_HK_6 = NUM_6, KEYID_HK_7 = NUM_7, KEYID_HK_8 = NUM_8, KEYID_HK_9 = NUM_9,
+		KEYID_HK_ASTERISK = ASTER, KEYID_HK_SHARP = SHARP, KEYID_HK_START = START, KEYID_HK_STOP = STOP,
+		KEYID_HK_HELP = GIDE, KEYID_HK_USERMODE = USER, KEYID_HK_RESET = RESET, KEYID_HK_COUNTER = COUNTER,
+		KEYID_HK_SAVEPOWER = ECO, KEYID_HK_CLEAR = CLEAR, KEYID_HK_ID = ID, KEYID_HK_UHOME = PORTAL,
+		KEYID_HK_TOPMENU = MAIN, KEYID_HK_STATUS = SYSTEM, KEYID_HK_OK = OK, KEYID_HK_PREVIOUS = PREV,
+		KEYID_HK_UP = UP, KEYID_HK_DOWN = DOWN, KEYID_HK_LEFT = LEFT, KEYID_HK_RIGHT = RIGHT,
 	};
 }

@@ -8,7 +8,6 @@ using System.IO;
 using System.Threading;
 using System.Security.Cryptography;
 
-using Selnevel.Util;
 using Selnevel.VNCViewer;
 
 

@@ -1,0 +1,219 @@
+// Job tests: the viewer's forms (ConnectForm, MainForm and its menus, the hard-key panel, DiscoveryForm, AboutForm)
+// driven through their own code against the stand-in device, in-process on a free loopback port. Needs a display
+// (Xvfb). Private handlers are reached by reflection, the way a click would reach them.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceStandIn;
+using Selnevel.VNCViewer;
+using Selnevel.VNCViewer.HardKey;
+using Selnevel.VNCViewer.HardKey.KeyBase;
+using Selnevel.VNCViewer.Properties;
+using Xunit;
+
+namespace SelnevelVNCViewer.Tests
+{
+    /// <summary>Helpers of the form tests: stand-in devices, a message pump, reflection.</summary>
+    public abstract class FormsTests : IDisposable
+    {
+        protected const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        protected readonly List<StandInDevice> devices = new List<StandInDevice>();
+        protected StandInDevice device;
+        protected MainForm main;
+
+        protected StandInDevice Start(DeviceOptions options, int port = 0)
+        {
+            options.Port = port;
+            device = new StandInDevice(options);
+            device.Start();
+            devices.Add(device);
+            return device;
+        }
+
+        internal static bool Pump(Func<bool> done, int ms = 5000)
+        {
+            for (int t = Environment.TickCount; !done() && Environment.TickCount - t < ms; Thread.Sleep(10))
+                Application.DoEvents();
+            return done();
+        }
+
+        protected bool Seen(string text) { return Pump(() => device.Log.Any(l => l.Contains(text))); }
+
+        protected static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, Any).Invoke(target, args);
+        }
+
+        protected static T Find<T>(Control parent, string name) where T : Control { return (T)parent.Controls.Find(name, true)[0]; }
+
+        protected ToolStripItem Menu(string name)
+        {
+            return main.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).First(i => i.Name == name);
+        }
+
+        protected VNCClient Connect(ConnectForm form, out int code)
+        {
+            return form.Connect("127.0.0.1", device.Port, out code);
+        }
+
+        protected MainForm OpenMain()
+        {
+            Start(new DeviceOptions());
+            int code;
+            VNCClient client = Connect(new ConnectForm(), out code);
+            MainForm.IsCompletedShowImageWorker = false;
+            main = new MainForm(ref client, "127.0.0.1");
+            main.Show();
+            Assert.True(Seen("sent FramebufferUpdate"));
+            return main;
+        }
+
+        public void Dispose()
+        {
+            if (main != null && !main.IsDisposed)
+            {
+                main.Close();
+                Pump(() => main.IsDisposed);
+            }
+            foreach (StandInDevice d in devices) d.Stop();
+        }
+    }
+
+    [Collection("Forms")]
+    public class FormsJobTests : FormsTests
+    {
+
+        [Fact]
+        public void ConnectRunsTheHandshake()
+        {
+            Start(new DeviceOptions());
+            int code;
+            VNCClient client = Connect(new ConnectForm(), out code);
+            Assert.Equal(0, code);
+            Assert.Equal(VNCClient.ConnectionStatus.AfterHandShake, client.Status);
+            Assert.True(Seen("recv FramebufferUpdateRequest incremental=1"));
+            client.Close();
+        }
+
+        [Fact]
+        public void ViewShowsTheDeviceScreen()
+        {
+            PictureBox box = Find<PictureBox>(OpenMain(), "pictureBoxImage");
+            // The stand-in's bottom bars are red, green, blue, white.
+            Assert.True(Pump(() => ((Bitmap)box.Image).GetPixel(10, 235).ToArgb() == Color.Red.ToArgb()));
+            Assert.Equal(((Bitmap)box.Image).GetPixel(200, 235).ToArgb(), Color.Blue.ToArgb());
+            Assert.Equal(new Size(320, 240), box.Size);
+        }
+
+        [Fact]
+        public void MouseClickSendsPressAndRelease()
+        {
+            Call(OpenMain(), "PictureBoxImage_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 40, 50, 0));
+            Assert.True(Seen("PointerEvent mask=1 x=40 y=50"));
+            Assert.True(Seen("PointerEvent mask=0 x=40 y=50"));
+        }
+
+        [Fact]
+        public void KeysAreSent()
+        {
+            OpenMain().HardKeyOperationDispatcher(new PreviewKeyDownEventArgs(Keys.Up));
+            Call(main, "MainForm_KeyPress", null, new KeyPressEventArgs('a'));
+            Call(main, "MainForm_KeyUp", null, new KeyEventArgs(Keys.A));
+            Assert.True(Seen("down key=0xFF52"));
+            Assert.True(Seen("down key=0x0061"));
+            Assert.True(Seen("up key=0x0061"));
+        }
+
+        [Fact]
+        public void HardKeySendsItsCode()
+        {
+            HardKeyForm panel = OpenMain().OwnedForms.OfType<HardKeyForm>().Single();
+            var catalog = (Dictionary<HardKeyID, HardKeyButtonDesc>)typeof(HardKeyForm).GetField("buttonCatalog", Any).GetValue(panel);
+            HardKeyButtonDesc one = catalog[HardKeyID.KEYID_HK_1];
+            Assert.True(one.Box.Visible);
+            Call(one.Box, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            Assert.Same(one.PressedImage, one.Box.Image);
+            Call(one.Box, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            Assert.Same(one.NormalImage, one.Box.Image);
+            Assert.True(Seen("down key=0x0031"));
+            Assert.True(Seen("up key=0x0031"));
+        }
+
+        [Fact]
+        public void InterlaceTurnsOnLineByLineImages()
+        {
+            OpenMain();
+            Menu("interlaceToolStripMenuItem").PerformClick();
+            object connector = typeof(VNCClient).GetField("connector", Any).GetValue(typeof(MainForm).GetField("vncClient", Any).GetValue(main));
+            Assert.True(((ClientConnector)connector).ShowInterlace);
+        }
+
+        [Fact]
+        public void RefreshAsksForTheWholeScreen()
+        {
+            OpenMain();
+            Menu("refreshToolStripMenuItem").PerformClick();
+            Assert.True(Seen("incremental=0 x=0 y=0 w=320 h=240"));
+        }
+
+        [Fact]
+        public void AboutShowsVersionAndCopyright()
+        {
+            OpenMain();
+            string texts = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                AboutForm about = Application.OpenForms.OfType<AboutForm>().FirstOrDefault();
+                if (about == null) return;
+                timer.Stop();
+                texts = string.Join("|", about.Controls.Cast<Control>().Select(c => c.Text));
+                about.Close();
+            };
+            timer.Start();
+            Menu("aboutToolStripMenuItem").PerformClick();
+            Assert.Contains(Resources.PRODUCT_VERSION, texts);
+            Assert.Contains(Resources.PRODUCT_COPYRIGHT, texts);
+        }
+
+        [Fact]
+        public void HelpWithoutHelpPagesDoesNothing()
+        {
+            OpenMain();
+            Menu("helpToolStripMenuItem").PerformClick();
+            Assert.True(main.Visible);
+        }
+
+        [Fact]
+        public void ExitClosesWindowAndConnection()
+        {
+            HardKeyForm panel = OpenMain().OwnedForms.OfType<HardKeyForm>().Single();
+            Menu("exitToolStripMenuItem").PerformClick();
+            Assert.True(Pump(() => main.IsDisposed));
+            Assert.True(panel.IsDisposed);
+            Assert.True(Seen("disconnected"));
+        }
+
+        [Fact]
+        public void DiscoveryListsTheDeviceAndReturnsIt()
+        {
+            Environment.SetEnvironmentVariable("DEVCONFIG_DEVICES", "127.0.0.1=Stand-in device");
+            Start(new DeviceOptions(), ConnectForm.GetConfigValue("port", 5900));
+            using (var form = new DiscoveryForm())
+            {
+                form.Show();
+                ListView list = Find<ListView>(form, "listViewInfo");
+                Assert.Equal(new[] { "127.0.0.1" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.Equal("1", Find<Label>(form, "labelDeviceCount").Text);
+                list.Items[0].Selected = true;
+                Find<Button>(form, "buttonOK").PerformClick();
+                Assert.Equal("127.0.0.1", form.SelectedDeviceIP);
+            }
+            Assert.True(Seen("closed before the handshake (a probe)"));
+        }
+    }
+}
