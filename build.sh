@@ -24,7 +24,11 @@ passed=0; failed=0
 if python3 tests/check_resource_keys.py; then passed=$((passed + 1)); else failed=$((failed + 1)); fail=1; fi
 for proj in tests/*/*.csproj; do
   [ -f "$proj" ] || continue
-  out=$(xvfb-run -a dotnet test "$proj" -nologo 2>&1); rc=$?
+  # Mono's GDI+ can abort the test host inside fontconfig (a race between threads drawing text): run again then.
+  for try in 1 2 3; do
+    out=$(xvfb-run -a dotnet test "$proj" -nologo 2>&1); rc=$?
+    echo "$out" | grep -q "Test Run Aborted" || break
+  done
   echo "$out" | tail -n 30
   p=$(echo "$out" | grep -oE 'Passed: +[0-9]+' | grep -oE '[0-9]+' | paste -sd+ | bc); f=$(echo "$out" | grep -oE 'Failed: +[0-9]+' | grep -oE '[0-9]+' | paste -sd+ | bc)
   passed=$((passed + ${p:-0})); failed=$((failed + ${f:-0}))

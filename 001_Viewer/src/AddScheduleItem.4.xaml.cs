@@ -903,7 +903,7 @@ namespace Viewer
                         // settings only when its plugin has a schedule.
                         if (PluginHasSchedule(cspPluginId))
                         {
-                            AddInHost item = userControl;  
+                            CSUIAddInHost item = userControl;  
                             listBoxIndex = GetListboxIdxFromPluginID(cspPluginId);
                             //bind the listbox item from interactive to csplugin
                             SetListBoxItemTag(listBoxIndex, (int)CtrlTagType.CtrlTagDisplayedPluginType, (int)CtrlTagType.CameraServerCtrlTagType);

@@ -280,7 +280,7 @@ namespace Viewer
             m_isInitialized = true;
 
             // Creating a camera settings control and adding it to controlGridCamSettings
-            m_camSettingsTabs = new CameraSettingsTabs(m_ssgId, m_camId, m_recMode, m_recModeId, camSettingsInit, m_camSettForLoad);
+            m_camSettingsTabs = new CameraSettingsTabs(m_ssgId, m_camId, m_recMode, m_recModeId, camSettingsInit, m_camSettForLoad, false, this);
             controlGridCamSettings.Children.Add(m_camSettingsTabs);
 
             // The preset combo must be filled before LoadValuesInControls, because matching the
@@ -454,7 +454,7 @@ namespace Viewer
             }
 
             // The preview is sized to the fixed 320 by 240 grid defined in the window markup.
-            m_vw = new VideoWindowFrameworkElement(m_ssgId, m_camId, controlGridVideo.Width, controlGridVideo.Height, false, false);
+            m_vw = new VideoWindowFrameworkElement(m_ssgId, m_camId, controlGridVideo.Width, controlGridVideo.Height, false, false, false);
             m_vw.Width = controlGridVideo.Width;
             m_vw.Height = controlGridVideo.Height;
             m_vw.IsSetMessageTimer = false;
@@ -1234,7 +1234,7 @@ namespace Viewer
             VVM.ZoomSettings settings = VVM.VVM_VideoMngr.GetInstance().GetZoomSettings(m_ssgId, m_camId);
 
             controlZoomSlider001.SetZoomSliderProperties(settings.ZoomRestMin, settings.ZoomRestMax, settings.ZoomLimitMin,
-                settings.ZoomLimitMax, settings.CurrentZoom, settings.DigitalZoomBoundary, settings.DigitalZoom);
+                settings.ZoomLimitMax, settings.CurrentZoom, settings.DigitalZoomBoundary, settings.DigitalZoom, settings.SmartDigitalZoomBoundary, settings.SmartDigitalZoom);
 
             // Equal rest minimum and maximum mean the camera has no zoom range. The slider is then
             // Hidden, keeping its layout space unlike the Collapsed state used elsewhere, and the

@@ -45,7 +45,7 @@ namespace Viewer
             // The callbacks are registered per instance; OnUnloaded removes the same method groups
             // so the manager no longer calls this item.
             thumbnailMngr.RegisterCallBacks(LoadThumbnail);
-            thumbnailMngr.RegisterViewThumbnailCallBacks(ViewThumbnail);
+            thumbnailMngr.RegisterViewThumbnailCallBacks(this.controlTextBlockSsgId.Text, this.controlTextBlockCamID.Text, ViewThumbnail);
         }
         /// <summary>
         /// Handles loading tool tip.
@@ -96,7 +96,7 @@ namespace Viewer
         {
             ThumbnailMngr thumbnailMngr = ThumbnailMngr.GetInstance();
             thumbnailMngr.UnregisterCallBacks(LoadThumbnail);
-            thumbnailMngr.UnregisterViewThumbnailCallBacks(ViewThumbnail);
+            thumbnailMngr.UnregisterViewThumbnailCallBacks(this.controlTextBlockCamID.Text, this.controlTextBlockSsgId.Text, ViewThumbnail);
         }
       
         /// <summary>
@@ -125,7 +125,8 @@ namespace Viewer
 
             // The manager fills bitmapImage by reference; if it is left null, the current image is
             // kept rather than cleared.
-            ThumbnailMngr.GetInstance().GetThumbnail(groupId, camId, ref bitmapImage);
+            ThumbnailMngr.GetInstance().GetStoredThumbnailImage(groupId, camId, ref bitmapImage);
+            if (bitmapImage == null) ThumbnailMngr.GetInstance().GetThumbnail(groupId, camId, null, false);
 
             if (bitmapImage != null)
             {

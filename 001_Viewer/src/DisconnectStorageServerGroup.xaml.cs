@@ -163,7 +163,7 @@ namespace Viewer
 
                             // Modified dynamic layouts that were never saved are not offered for
                             // saving. Their changes are dropped with the tab.
-                            if (activeLyt.IsModified && activeLyt.Type != ActiveLayoutType.DynamicLayoutNotSaved)
+                            if (activeLyt.IsModified && activeLyt.Type != (int)ActiveLayoutType.DynamicLayoutNotSaved)
                             {
                                 // The save prompt only appears when auto save is on. With it off,
                                 // modified layouts are closed without asking.

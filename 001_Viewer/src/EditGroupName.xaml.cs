@@ -70,7 +70,7 @@ namespace Viewer
             });
             //modying layout's Name attribute
             string m_ssgName = System.Windows.Application.Current.FindResource("stringConstantAllCameras").ToString() + " (" + controlTextBoxGroupName.Text + ")";
-            ((App)System.Windows.Application.Current).LytMngr.RenameFile(m_oldSsgName, filePath, m_ssgName, (int)LayoutManager.LayoutType.SPECIAL);
+            ((App)System.Windows.Application.Current).LytMngr.RenameFile(m_oldSsgName, filePath, m_ssgName, (int)LYT_ViewerLayoutMngr.LayoutType.SPECIAL);
 
             // update the opened layout Name
             int windowIndex = -1;

@@ -3322,7 +3322,7 @@ namespace Viewer
         {
             /** Declare and initialize keywords popup menu object here. **/
             m_keywordsPopupMenu = null;
-            KeywordsFilterPopupMenu popupFilterMenu = new KeywordsFilterPopupMenu();
+            KeywordsFilterPopupMenu popupFilterMenu = new KeywordsFilterPopupMenu(false);
             popupFilterMenu.SetSortAscendingCallback(OnSortAscending);
             popupFilterMenu.SetSortDescendingCallback(OnSortDescending);
             popupFilterMenu.SetOkClickCallback(OnFilterKeywordsOkClick);

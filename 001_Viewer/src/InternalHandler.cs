@@ -111,7 +111,7 @@ namespace Viewer
             {
                 return null;
             }
-            if (lytUIMngr.GetCurItemType() == CMN.LayoutItemType.Sequence)
+            if (lytUIMngr.GetCurItemType() == (int)CMN.LayoutItemType.Sequence)
             {
                 lytUIMngr.PauseCurrentLytSeq();
             }
@@ -1167,7 +1167,7 @@ namespace Viewer
             ActivateTargetTab(ref mainWindow, tabId);
 
             // Checks if there exists a sequence layout
-            if (lytUIMngr.GetCurItemType() == CMN.LayoutItemType.Sequence)
+            if (lytUIMngr.GetCurItemType() == (int)CMN.LayoutItemType.Sequence)
             {
                 // layout sequences are paused.
                 lytUIMngr.PauseCurrentLytSeq();
@@ -1262,7 +1262,7 @@ namespace Viewer
             ActivateTargetTab(ref mainWindow, tabId);
 
             // Checks if there is a sequence layout
-            if (lytUIMngr.GetCurItemType() == CMN.LayoutItemType.Sequence)
+            if (lytUIMngr.GetCurItemType() == (int)CMN.LayoutItemType.Sequence)
             {
                 // layout sequences are paused.
                 lytUIMngr.PauseCurrentLytSeq();
@@ -1339,7 +1339,7 @@ namespace Viewer
             #endregion
             #region [Step2]
             //Checks the requested tab has a layout sequence or not
-            if (lytUIMngr.ActiveLytList[tabId].Type != CMN.LayoutItemType.Sequence)
+            if (lytUIMngr.ActiveLytList[tabId].Type != (int)CMN.LayoutItemType.Sequence)
             {
                 return (int)ViewerAPI.ErrorCode.NotSupportedInALayoutMode;
             }
@@ -1422,7 +1422,7 @@ namespace Viewer
             ActivateTargetTab(ref mainWindow, tabId);
 
             // If there is a sequence layout, pause it.
-            if (lytUIMngr.GetCurItemType() == CMN.LayoutItemType.Sequence)
+            if (lytUIMngr.GetCurItemType() == (int)CMN.LayoutItemType.Sequence)
             {
                 lytUIMngr.PauseCurrentLytSeq();
             }
@@ -1538,7 +1538,7 @@ namespace Viewer
             }
 
             // Checks if there is a sequence layout
-            if (lytUIMngr.GetCurItemType() == CMN.LayoutItemType.Sequence)
+            if (lytUIMngr.GetCurItemType() == (int)CMN.LayoutItemType.Sequence)
             {
                 // layout sequences are paused.
                 lytUIMngr.PauseCurrentLytSeq();
@@ -1832,7 +1832,7 @@ namespace Viewer
             ActivateTargetTab(ref mainWindow, tabId);
 
             // Checks if there is a sequence layout
-            if (lytUIMngr.GetCurItemType() == CMN.LayoutItemType.Sequence)
+            if (lytUIMngr.GetCurItemType() == (int)CMN.LayoutItemType.Sequence)
             {
                 // Pause the layout sequences.
                 lytUIMngr.PauseCurrentLytSeq();

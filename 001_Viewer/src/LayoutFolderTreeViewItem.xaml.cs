@@ -131,8 +131,8 @@ namespace Viewer
                                 }
 
                                 // rename in logical path if the layout is transparent
-                                if (layout.Type == CMN.ActiveLayoutType.Transparent || 
-                                    layout.Type == CMN.ActiveLayoutType.TransparentWithAudio)
+                                if (layout.Type == (int)CMN.ActiveLayoutType.Transparent || 
+                                    layout.Type == (int)CMN.ActiveLayoutType.TransparentWithAudio)
                                 {
                                     windowIndex = -1;
                                     displayIndex = -1;

@@ -156,7 +156,7 @@ namespace Viewer
 				}
 			}
 
-			ObservableCollection<LYT_VideoWindow> videoWindows = GetSelectedVWObjects();
+			Collection<LYT_VideoWindow> videoWindows = GetSelectedVWObjects();
 			if (videoWindows.Count == 1)
 			{
 				LYT_VideoWindow objVw = videoWindows[0];

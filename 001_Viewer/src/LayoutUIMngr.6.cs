@@ -84,7 +84,7 @@ namespace Viewer
                         //newLogicalpath.Count > 0 means that the lyt(layout) file exist in Viewer Directory
                         if (newLogicalPath.Count > 0 && string.Compare(rootName, "Personal") != 0)
                         {
-                            if (lyt.Type == CMN.LAYOUT_TYPE_STATIC)
+                            if (lyt.Type == (int)LYT.LYT_Layout.LayoutType.LAYOUT_TYPE_STATIC)
                             {
                                 if (!LYT.LYT_LogicalPath.IsEqual(newLogicalPath, lyt.LogicalPath) || !string.Equals(name, lyt.Name))
                                 {

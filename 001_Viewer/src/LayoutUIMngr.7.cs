@@ -212,14 +212,14 @@ namespace Viewer
         public void OpenVideoWindow(EventItem item)
         {
             //No need to open video window for data player.
-            if (GetCurItemType() == CMN.ActiveLayoutType.VR_LAYOUT_TYPE_DATA)
+            if (GetCurItemType() == (int)CMN.ActiveLayoutType.VR_LAYOUT_TYPE_DATA)
             {
                 return;
             }
 
             // A dynamic layout sequence is paused so it does not swap the layout under the window
             // about to be selected.
-            if (GetCurItemType() == CMN.ActiveLayoutType.VR_LAYOUT_TYPE_DYNAMIC)
+            if (GetCurItemType() == (int)CMN.ActiveLayoutType.VR_LAYOUT_TYPE_DYNAMIC)
             {
                 PauseCurrentLytSeq();
             }
@@ -306,7 +306,7 @@ namespace Viewer
                     }
                 }
 
-                if (GetCurItemType() == CMN.ActiveLayoutType.VR_LAYOUT_TYPE_DYNAMIC)
+                if (GetCurItemType() == (int)CMN.ActiveLayoutType.VR_LAYOUT_TYPE_DYNAMIC)
                 {
                     PauseCurrentLytSeq();
                 }

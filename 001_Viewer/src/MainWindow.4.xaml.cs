@@ -45,8 +45,8 @@ namespace Viewer
                     bool liveVideo = false;
                     VVM.PlaybackRate rate = new VVM.PlaybackRate();
 
-                    m_lytUIMngr.SrcCurView.GetSelectedVWInfo(out isSingleSelected, out time, out liveVideo,
-                                                             out rate);
+                    m_lytUIMngr.SrcCurView.GetSelectedVWInfo(ref isSingleSelected, ref time, ref liveVideo,
+                                                             ref rate);
 
                     if (isSingleSelected)
                     {

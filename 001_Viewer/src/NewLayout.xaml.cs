@@ -568,7 +568,7 @@ namespace Viewer
             LYT.LYT_LogicalPath logPath = new LYT.LYT_LogicalPath();
             // For a running sequence, the open layout is the sequence's current element, not the
             // layout-level current item.
-            if (lytUIMngr.GetCurItemType() == CMN.LytRootItemType.SEQUENCE)
+            if (lytUIMngr.GetCurItemType() == (int)CMN.LytRootItemType.SEQUENCE)
             {
                 currLytName = lytUIMngr.GetCurrentLytSeqPlayer().CurrElement.LayoutName;
                 logPath = lytUIMngr.GetCurrentLytSeqPlayer().CurrElement.LogicalPath;

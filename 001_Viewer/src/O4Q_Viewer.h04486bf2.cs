@@ -275,7 +275,7 @@ namespace Viewer
         private void SetMouseOverCamSchedBG(CameraSchedule camSchedMouseOver, int tab)
         {
             // Does nothing once the window is marked closed. OnWindowActivated clears that mark.
-            if (!this.m_isRecSchedulesClosed)
+            if (!m_isRecSchedulesClosed)
             {
                 if (tab == 0)
                 {
@@ -704,8 +704,8 @@ namespace Viewer
             }
 
             // Clearing the closed mark allows hover backgrounds to update again.
-            this.m_isRecSchedulesClosed = false;
-            this.m_self.Focus();
+            m_isRecSchedulesClosed = false;
+            m_self.Focus();
 
             // Reselects the cameras whose IDs were saved, matching each saved ID against the text
             // of each camera node's ID child. The first match wins, and saved IDs that match
@@ -747,7 +747,7 @@ namespace Viewer
         {
             // The native handle exists only once the window is loaded, so the native window value
             // is applied here.
-            IntPtr mHwnd = new System.Windows.Interop.WindowInteropHelper(this.m_self).Handle;
+            IntPtr mHwnd = new System.Windows.Interop.WindowInteropHelper(m_self).Handle;
             NativeMethods.SetWindowLong(mHwnd, -16, 382533632L);            
         }
 
@@ -1067,7 +1067,7 @@ namespace Viewer
                 cbIem = new ComboBoxItem();
                 // Models that NewModel rejects against the list seen so far are skipped, so
                 // repeats appear only once.
-                if (this.NewModel(model, m_camTypeSelection))
+                if (NewModel(model, m_camTypeSelection))
                 {
                     m_camTypeSelection.Add(model);
                     cbIem.Content = model;

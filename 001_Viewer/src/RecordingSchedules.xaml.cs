@@ -772,7 +772,7 @@ namespace Viewer
             // For example, three deletions on tab 1 give one SetButtons(1).
             Collection<int> lstTabSelectionChanged = new Collection<int>();
 
-            SchedUpdateInfo update = null;
+            SchedUpdateInfo update = new SchedUpdateInfo();
             for (int i = 0; i < m_schedUpdateList.Count; i++)
             {
                 update = m_schedUpdateList[i];
@@ -1078,7 +1078,7 @@ namespace Viewer
         /// </summary>
         void ExecuteSchedTypeUpdates()
         {
-            SchedTypeUpdateInfo schedTypeUpdate = null;
+            SchedTypeUpdateInfo schedTypeUpdate = new SchedTypeUpdateInfo();
             for (int i = 0; i < m_schedTypeUpdateList.Count; i++)
             {
                 schedTypeUpdate = m_schedTypeUpdateList[i];

@@ -616,7 +616,7 @@ namespace Viewer
         /// <summary>
         /// Feeds the stream image straight into the same handler that live snapshots use.
         /// </summary>
-        public void UpdateThumbnail(string serverId, string cameraId)
+        public bool UpdateThumbnail(string serverId, string cameraId)
         {
             if (!String.IsNullOrEmpty(cameraId) && !String.IsNullOrEmpty(serverId))
             {
@@ -624,8 +624,10 @@ namespace Viewer
                 if (VVM.VVM_VideoMngr.GetInstance().GetSingleImageFromStream(serverId, cameraId, "-1", ref bitMapSource))
                 {
                     m_cameraCallback.OnSingleJPEGCallback(serverId, cameraId, bitMapSource, DateTime.Now);
+                    return true;
                 }
             }
+            return false;
         }
 
         /// <summary>

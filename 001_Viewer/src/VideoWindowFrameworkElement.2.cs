@@ -389,7 +389,7 @@ namespace Viewer
             // The layout is marked as changed only when a selected tile was actually deleted.
             if (ViewerUIUtilities.GetCurMainWindow().LytUIMngr.DeleteSelVWInCurrentLayout())
             {
-                ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true);
+                ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
             }
         }
 

@@ -554,7 +554,7 @@ namespace Viewer
                     // its own camera id, whether the update applies.
                     if (String.Equals(ssgId, videoWindow.m_ssgId))
                     {
-                        videoWindow.VWConfigUpdate(ssgId, id, videoWindow.CamId, type);
+                        videoWindow.VWConfigUpdate(ssgId, id, type);
                     }
                 }
                 if (hasTagsPermissionStateChanged)
@@ -571,9 +571,8 @@ namespace Viewer
         /// </summary>
         /// <param name="ssgId">SSG Id</param>
         /// <param name="id">camera/group Id</param>
-        /// <param name="videoWindowCamId">VideoWindow Camera Id</param>
         /// <param name="type">update type</param>
-        public void VWConfigUpdate(string ssgId, string id, string videoWindowCamId, VCM.VCM_UpdateType type)
+        public void VWConfigUpdate(string ssgId, string id, VCM.VCM_UpdateType type)
         {
             if (type == VCM.VCM_UpdateType.DISCONNECT)
             {
@@ -600,7 +599,7 @@ namespace Viewer
                     ssgObject.RegisterForDataConnectionRecovery(new SSC.OnDataConnectionRecoveryDelegate(OnDataConnectionRecovery));
                 }
             }
-            else if (!string.IsNullOrEmpty(id) && string.Equals(id, videoWindowCamId) && type == VCM.VCM_UpdateType.CameraKeywords)
+            else if (!string.IsNullOrEmpty(id) && string.Equals(id, m_camId) && type == VCM.VCM_UpdateType.CameraKeywords)
             {
                 Collection<String> permittedTags = new Collection<String>();
                 permittedTags = m_configMngr.GetPermittedTags(ssgId);
@@ -691,7 +690,7 @@ namespace Viewer
             }
             else if (type == VCM.VCM_UpdateType.SENDPTZSTATUS)
             {
-                if (id == videoWindowCamId)
+                if (id == m_camId)
                     if (CameraControl.HasInstance())
                     {
                         CameraControl.UpdateCamControlUI(id, ssgId);

@@ -352,9 +352,9 @@ namespace Viewer
                     DrawMessage((string)System.Windows.Application.Current.FindResource("VWConnectingToCamera"));
                 }
                 // A connect counts as good only when the call succeeds and the reported error type
-                // is ERROR_TYPE_OTHER.
+                // is NONE.
                 bool connectResult = (m_videoMngr.ConnectToCamera(m_ssgId, m_camId, m_callback) && 
-                    m_videoMngr.GetErrorType(m_ssgId, m_camId) == VVM.ErrorType.ERROR_TYPE_OTHER);
+                    m_videoMngr.GetErrorType(m_ssgId, m_camId) == VVM.ErrorType.NONE);
 
                 if (connectResult == false)
                 {
@@ -838,7 +838,7 @@ namespace Viewer
 
                 if (!ptm.ConvertPixelsToDeg())
                 {
-                    VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error, this.__MODULE_NAME__,
+                    VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error, __MODULE_NAME__,
                         "ConvertPixelsToDeg failed.");
                     return;
                 }
@@ -853,7 +853,7 @@ namespace Viewer
             }
             catch (Exception exc)
             {
-                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error, this.__MODULE_NAME__,
+                VLM.VLM_LogMngr.GetInstance().LogEx(VLM.VLM_LogLevel.Error, __MODULE_NAME__,
                     "ProcessPTZControlCenter Error \n"+exc.ToString());
             }
         }

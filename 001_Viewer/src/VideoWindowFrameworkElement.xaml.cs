@@ -78,7 +78,7 @@ namespace Viewer
                     // The layout status is set at most once per mouse-up, and only if one of the
                     // selected tiles reported a change through bSaveLayout.
                     if (bSaveLayout)
-                        layoutUIMngr.SetCurrentLytStatus();
+                        layoutUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
 
                     // With more than one tile selected, the camera control is hidden, because it
                     // can only serve one camera at a time.

@@ -663,8 +663,8 @@ namespace Viewer
                                 bIsSelectedLayout = true;
                             }
 
-                            if (item.Type == CMN.ReceivedViewerLayoutListItemType.LAYOUT ||
-                                item.Type == CMN.ReceivedViewerLayoutListItemType.LAYOUT_SEQ)
+                            if (item.Type == (int)CMN.ReceivedViewerLayoutListItemType.LAYOUT ||
+                                item.Type == (int)CMN.ReceivedViewerLayoutListItemType.LAYOUT_SEQ)
                             {
                                 displayWindowIndex = -1;
                                 layoutIndexInDisplayWindow = -1;
@@ -1156,8 +1156,8 @@ namespace Viewer
                                                                     item.LogicalPath, folderName));
                                 }
 
-                                if (item.Type == CMN.ReceivedViewerLayoutListItemType.LAYOUT ||
-                                    item.Type == CMN.ReceivedViewerLayoutListItemType.LAYOUT_SEQ)
+                                if (item.Type == (int)CMN.ReceivedViewerLayoutListItemType.LAYOUT ||
+                                    item.Type == (int)CMN.ReceivedViewerLayoutListItemType.LAYOUT_SEQ)
                                 {
                                     displayWindowIndex = -1;
                                     layoutIndexInDisplayWindow = -1;

@@ -367,7 +367,7 @@ namespace Viewer
         {
             // Sized from the 320 by 240 grid declared in the markup, then stretched to fill it.
             m_vw = new VideoWindowFrameworkElement(m_ssgId, m_camId,
-                controlGridVideo.Width, controlGridVideo.Height, false, false);
+                controlGridVideo.Width, controlGridVideo.Height, false, false, false);
             m_vw.VerticalAlignment   = VerticalAlignment.Stretch;
             m_vw.HorizontalAlignment = HorizontalAlignment.Stretch;
             m_vw.Resolution          = VVM.VWResolutionType.VWA_NORMAL;
@@ -512,7 +512,7 @@ namespace Viewer
             // slider stays hidden.
             this.controlZoomSlider.SetZoomSliderProperties(zoomSetting.ZoomRestMin, zoomSetting.ZoomRestMax, zoomSetting.ZoomLimitMin,
                  zoomSetting.ZoomLimitMax, zoomSetting.CurrentZoom,
-                 zoomSetting.DigitalZoomBoundary, zoomSetting.DigitalZoom);
+                 zoomSetting.DigitalZoomBoundary, zoomSetting.DigitalZoom, zoomSetting.SmartDigitalZoomBoundary, zoomSetting.SmartDigitalZoom);
 
             //Update the visibility of zoom slider based on zoom support
             if (VVM.VVM_VideoMngr.GetInstance().HasCameraControl(m_ssgId, m_camId))

@@ -114,7 +114,7 @@ namespace ViewerComm.CMN
         public double SegmentPosition { get; set; }
         public DateTime SegmentStartDateTime { get; set; }
         public DateTime SegmentEndDateTime { get; set; }
-        public int SegmentWidth { get; set; }
+        public double SegmentWidth { get; set; }
         /// <summary>The selected event item of the timeline (the Viewer's EventItem).</summary>
         public object SelectedEvent { get; set; }
     }

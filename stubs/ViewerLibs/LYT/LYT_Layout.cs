@@ -95,7 +95,7 @@ namespace LYT
     /// <summary>A layout: named video windows on a grid, with per-camera format and resolution choices.</summary>
     public class LYT_Layout
     {
-        public enum LayoutType { LYT_LAYOUTSEQ = 2 }
+        public enum LayoutType { LAYOUT_TYPE_STATIC = 0, LYT_LAYOUTSEQ = 2 }
 
         public string Name { get; set; } = string.Empty;
         public LYT_LogicalPath LogicalPath { get; set; } = new LYT_LogicalPath();
@@ -191,7 +191,7 @@ namespace LYT
     /// <summary>A layout whose windows are chosen by rules (all or any must match) and shown for a duration.</summary>
     public class LYT_DynamicLayout : LYT_Layout
     {
-        public List<DynamicLytRule> RuleList { get; private set; } = new List<DynamicLytRule>();
+        public Collection<DynamicLytRule> RuleList { get; private set; } = new Collection<DynamicLytRule>();
         public DynamicLytCondType MatchFlag { get; set; } = DynamicLytCondType.ALL;
         public int Duration { get; set; }
         public bool TimeoutFlag { get; set; }
@@ -201,7 +201,7 @@ namespace LYT
         protected override LYT_Layout CloneCore()
         {
             LYT_DynamicLayout l = (LYT_DynamicLayout)base.CloneCore();
-            l.RuleList = RuleList.Select(r => new DynamicLytRule { Prop = r.Prop, Oper = r.Oper, Criteria = r.Criteria, Info = r.Info }).ToList();
+            l.RuleList = new Collection<DynamicLytRule>(RuleList.Select(r => new DynamicLytRule { Prop = r.Prop, Oper = r.Oper, Criteria = r.Criteria, Info = r.Info }).ToList());
             return l;
         }
     }

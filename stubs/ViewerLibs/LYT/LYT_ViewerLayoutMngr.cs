@@ -14,6 +14,9 @@ namespace LYT
 {
     public class LYT_ViewerLayoutMngr
     {
+        /// <summary>File type of a layout the Viewer makes itself (a group's "All Cameras" layout: a static layout file).</summary>
+        public enum LayoutType { SPECIAL = 0 }
+
         private readonly VIO_DirectoryMngr m_dir;
         private readonly LYT_BackgroundMngr m_bkgdMngr;
         private readonly List<LYT_Layout> m_layouts = new List<LYT_Layout>();

@@ -52,7 +52,7 @@ namespace VCM
             return HasPermittedTags(GetTagsOfPermission(ssgId, GetConnectedGrpId(ssgId), permission), ssgId, camId);
         }
 
-        public bool? HasPermissionForGroup(string ssgId, string groupId, VCM_PermissionType permission)
+        public bool HasPermissionForGroup(string ssgId, string groupId, VCM_PermissionType permission)
         {
             return PermissionNode(ssgId, groupId, permission.ToString()) != null;
         }

@@ -124,7 +124,7 @@ namespace VCM
         internal void Changed(string name) { PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name)); }
     }
 
-    public class VCM_SsgCamIdPair { public string SsgId { get; set; } public string CamId { get; set; } }
+    public struct VCM_SsgCamIdPair { public string SsgId; public string CamId; }
     public class VCM_TagData { public string TagId { get; internal set; } public string TagName { get; internal set; } public int TagUsageCount { get; internal set; } }
 
     public class VCM_FoundCameraInfo

@@ -83,23 +83,5 @@ namespace VVM
                 return ms.ToArray();
             }
         }
-
-    }
-}
-
-namespace CMR_CLI
-{
-    /// <summary>The video manager's object for a connected camera (what it knows the camera supports).</summary>
-    public class Camera
-    {
-        private readonly StandIn.StandInCamera m_camera;
-
-        internal Camera(StandIn.StandInCamera camera) { m_camera = camera; }
-
-        /// <summary>True when the camera lists its exposure modes (an ExposureModeList among its capabilities).</summary>
-        public bool isGetExposureModeListSupported()
-        {
-            lock (m_camera) return m_camera.Capabilities.DocumentElement?.SelectSingleNode("ExposureModeList") != null;
-        }
     }
 }

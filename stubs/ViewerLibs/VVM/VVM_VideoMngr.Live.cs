@@ -99,6 +99,7 @@ namespace VVM
         {
             lock (s) { s.Stopped = true; s.Timer?.Dispose(); s.Timer = null; }
             lock (m_streams) m_streams.Remove(s);
+            if (s.IsLive && s.Info.Format == VideoFormatType.VF_H264_2) NotifyH264Two();
         }
 
         private void ApplyLimitsToStreams()
@@ -112,7 +113,7 @@ namespace VVM
             foreach (StreamInfo s in Streams(x => x.SsgId == ssgId && x.CamId == camId)) StopStream(s);
         }
 
-        /// <summary>Stops and removes every stream, single image and audio of a callback (the window is gone).</summary>
+        /// <summary>Stops every stream of a callback and drops it from the cameras' clients (the window is gone).</summary>
         internal static void StopAllFor(VVM_CameraCallback cb)
         {
             VVM_VideoMngr m;

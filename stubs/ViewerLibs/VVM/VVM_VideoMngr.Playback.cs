@@ -23,7 +23,6 @@ namespace VVM
         private TimeSpanDelegate m_progress;
         private RoutedEventHandler m_extractFinished;
         private ShowProgressDelegate m_showProgress;
-        private ShowErrorMessageDelegate m_extractError;
         private volatile bool m_abortExtract;
         private int m_extracting;
 
@@ -290,10 +289,11 @@ namespace VVM
         #region Export
 
         /// <summary>The receivers of the next export's progress (on their dispatcher): the extracted span, the end (sender
-        /// not a Button: success), the start of the progress display and the error display; all null to detach.</summary>
+        /// not a Button: success) and the start of the progress display; all null to detach. Errors are reported through
+        /// the export's result, which the callers turn into their error display themselves.</summary>
         public void SetProgressCallbackData(Dispatcher dispatcher, TimeSpanDelegate progress, RoutedEventHandler finished, ShowProgressDelegate showProgress, ShowErrorMessageDelegate error)
         {
-            m_progressDispatcher = dispatcher; m_progress = progress; m_extractFinished = finished; m_showProgress = showProgress; m_extractError = error;
+            m_progressDispatcher = dispatcher; m_progress = progress; m_extractFinished = finished; m_showProgress = showProgress;
         }
 
         private void OnProgressDispatcher(Action a)
@@ -307,6 +307,13 @@ namespace VVM
         /// runs (Error_BusyServer) or the export is aborted. The stand-in cameras record no audio.</summary>
         public VCM.VCM_ProtocolError? PlaybackExtractRecordedVideo(string ssgId, string camId, DateTime start, DateTime end, string fileFullPath, bool willGetAudio)
         {
+            // The progress display (and its entry in the export list) is up before any outcome is reported.
+            ShowProgressDelegate show = m_showProgress;
+            if (show != null)
+            {
+                Dispatcher pd = m_progressDispatcher ?? Dispatcher;
+                if (pd == null || pd.CheckAccess()) show(); else pd.Invoke(show);
+            }
             StandInGroup g = StandInServer.FindById(ssgId);
             if (g == null || !g.IsOnline || !g.IsConnected) return VCM.VCM_ProtocolError.PROTOCOL_COULD_NOT_CONNECT;
             if (Interlocked.Exchange(ref m_extracting, 1) == 1) return VCM.VCM_ProtocolError.Error_BusyServer;
@@ -316,8 +323,6 @@ namespace VVM
                 DateTime startUtc = start.ToUniversalTime(), endUtc = end.ToUniversalTime();
                 List<StandInRecording> recs = g.GetRecordings(camId).Where(r => r.StartUtc < endUtc && g.EndOf(r) > startUtc).ToList();
                 if (recs.Count == 0 || endUtc <= startUtc) return null;
-                ShowProgressDelegate show = m_showProgress;
-                if (show != null) OnProgressDispatcher(() => show());
                 List<DateTime> times = new List<DateTime>();
                 foreach (StandInRecording r in recs)
                     for (DateTime t = r.StartUtc < startUtc ? startUtc : r.StartUtc, e = g.EndOf(r) < endUtc ? g.EndOf(r) : endUtc; t <= e; t = t.AddSeconds(1 / r.Fps))
@@ -348,8 +353,6 @@ namespace VVM
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, "Video export to " + fileFullPath + " failed: " + e.Message);
-                ShowErrorMessageDelegate err = m_extractError;
-                if (err != null) OnProgressDispatcher(() => err());
                 return VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_OPERATION_CANCELLED;
             }
             finally { Interlocked.Exchange(ref m_extracting, 0); }

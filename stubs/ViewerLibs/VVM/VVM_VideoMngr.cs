@@ -37,7 +37,8 @@ namespace VVM
         private readonly Dictionary<string, CamObj> m_cams = new Dictionary<string, CamObj>();
         private double m_liveFrameRateLimit = 30;
         private bool m_autoAdjust;
-        private int m_memoryPercentThreshold = 95, m_bufferThreshold = 3, m_requiredMemH264Mb, m_requiredMemMpeg4Mb, m_logIntervalSec;
+        private const int FrameBufferSize = 10;
+        private int m_memoryPercentThreshold = 95, m_bufferThreshold = 8, m_requiredMemH264Mb, m_requiredMemMpeg4Mb, m_logIntervalSec;
         private bool m_decoderMemoryLimit;
         private DispatcherTimer m_logTimer;
 
@@ -67,6 +68,8 @@ namespace VVM
             StandInServer.GroupConnected -= m.OnGroupConnected;
             VCM.VCM_ConfigMngr.GetInstance().UnregisterForCamStatus(m.OnCameraStatus);
             m.m_logTimer?.Stop();
+            m.m_controlTimer?.Dispose();
+            m.m_audioTimer?.Dispose();
         }
 
         /// <summary>The application's dispatcher; callbacks that carry no dispatcher of their own run on it.</summary>
@@ -96,8 +99,12 @@ namespace VVM
         /// <summary>Whether a decoder is started only when the memory it needs (SetRequiredMemory*) is free.</summary>
         public void SetDecoderWithMemoryLimit(string enabled) { bool v; m_decoderMemoryLimit = bool.TryParse(enabled, out v) && v; }
 
-        /// <summary>Frames that may wait for a window before further frames are dropped.</summary>
-        public void SetVideoBufferUseThreshold(string frames) { int v; m_bufferThreshold = int.TryParse(frames, out v) && v > 0 ? v : 3; }
+        /// <summary>How full (percent) a window's frame buffer (FrameBufferSize frames) may get before frames are dropped.</summary>
+        public void SetVideoBufferUseThreshold(string percent)
+        {
+            int v;
+            m_bufferThreshold = Math.Max(1, FrameBufferSize * (int.TryParse(percent, out v) && v > 0 && v <= 100 ? v : 80) / 100);
+        }
 
         public void SetRequiredMemoryH264(string megabytes) { int v; m_requiredMemH264Mb = int.TryParse(megabytes, out v) && v > 0 ? v : 0; }
 
@@ -180,7 +187,12 @@ namespace VVM
             if (o.Camera == null || conf == null) return State.FAILED_TO_CONNECT_TO_CAMERA;
             if (string.Equals(conf.ParentNode?.ParentNode?.SelectSingleNode("Enabled")?.InnerText, "false", StringComparison.OrdinalIgnoreCase))
                 return State.CAMERA_SERVER_DISABLED;
-            string status = conf.SelectSingleNode("CameraStatusObject/CameraStatus")?.InnerText ?? string.Empty;
+            return StateOf(conf.SelectSingleNode("CameraStatusObject/CameraStatus")?.InnerText);
+        }
+
+        /// <summary>The state a camera with a status (a VCM_CameraStatusType name) can be connected in.</summary>
+        private static State StateOf(string status)
+        {
             if (status == "Disabled") return State.Disabled;
             if (status == "ERR_UNLICENSED") return State.UNLICENSED;
             if (status == "ERR_CAMERA_STATUS" || status == "ErrorUnauthorized" || status == "VCM_CAM_DISCONNECTED") return State.FAILED_TO_CONNECT_TO_CAMERA;
@@ -217,10 +229,7 @@ namespace VVM
             bool added;
             lock (o) { added = callback != null && !o.Callbacks.Contains(callback); if (added) o.Callbacks.Add(callback); }
             if (!Connected(o))
-            {
-                lock (o) o.State = State.Connecting;
                 SetState(o, Probe(o));
-            }
             else if (added)
                 callback.PostStatus(new StatusData(ssgId, camId, StatusType.Connection, State.CONNECTED));
             if (!Connected(o)) return false;
@@ -257,22 +266,23 @@ namespace VVM
 
         public bool IsCamObjectDisconnected(string ssgId, string camId) { return !IsConnected(ssgId, camId); }
 
-        /// <summary>Stops the camera's streams, gives up its control and drops the camera object.</summary>
+        /// <summary>Drops the camera object (giving up its control) once no window streams the camera any more.</summary>
         public void DisconnectCameraObject(string ssgId, string camId)
         {
             CamObj o = Obj(ssgId, camId, false);
-            if (o == null) return;
-            StopStreamsOf(ssgId, camId);
+            if (o == null || Streams(s => s.SsgId == ssgId && s.CamId == camId).Length > 0) return;
             ReleaseCameraControl(ssgId, camId);
             SetState(o, State.Disconnected);
             lock (m_cams) m_cams.Remove(Key(ssgId, camId));
         }
 
-        public void DisconnectFromCamera(string ssgId, string camId) { DisconnectCameraObject(ssgId, camId); }
+        /// <summary>The camera's connection is gone: its streams stop and the camera object is dropped.</summary>
+        public void DisconnectFromCamera(string ssgId, string camId) { StopStreamsOf(ssgId, camId); DisconnectCameraObject(ssgId, camId); }
 
+        /// <summary>Stops every stream and drops every camera object (the application closes).</summary>
         public void DisconnectFromAllCameras()
         {
-            foreach (CamObj o in AllObjs()) DisconnectCameraObject(o.SsgId, o.CamId);
+            foreach (CamObj o in AllObjs()) { StopStreamsOf(o.SsgId, o.CamId); DisconnectCameraObject(o.SsgId, o.CamId); }
         }
 
         public void RemoveStatusCallback(string ssgId, string camId, VVM_CameraCallback callback)
@@ -335,11 +345,13 @@ namespace VVM
             if (o == null) return;
             Notify(o, new StatusData(ssgId, camId, StatusType.DATABASE, o.State));
             State s = Probe(o);
+            if (s == State.CONNECTED) s = StateOf(status.ToString());
             if (s == State.CONNECTED) { if (!Connected(o)) SetState(o, s); return; }
             StopStreamsOf(ssgId, camId);
             SetState(o, s);
         }
 
+        /// <summary>Whether the camera's connection is encrypted (reported with its current state).</summary>
         public void SetSSLSupport(string ssgId, string camId, bool isSsl) { CamObj o = Obj(ssgId, camId, true); lock (o) o.Ssl = isSsl; }
 
         #endregion
@@ -401,6 +413,7 @@ namespace VVM
             if (c.CanPanTilt) { add("Pan", Num(c.Pan)); add("Tilt", Num(c.Tilt)); }
             if (c.CanZoom) add("Zoom", Num(c.Zoom));
             add("CameraControl", o.HasControl ? "true" : "false");
+            add("SSL", o.Ssl ? "On" : "Off");
             StreamInfo live = LiveStreams(ssgId, camId).FirstOrDefault();
             add("Streaming", live != null ? "true" : "false");
             if (live != null)
