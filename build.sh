@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds everything (stand-ins, VNC viewer, Viewer libraries, Viewer) and runs all the tests.
-# Prints "Viewer build: N errors" and, last, "N passed, N failed".
+# Prints last "N passed, N failed"; fails when a build or a test fails.
 set -uo pipefail
 cd "$(dirname "$0")"
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 MONO_IOMAP=all
@@ -15,9 +15,8 @@ for proj in stubs/*/*.csproj 002_SelnevelVNCViewer/*.csproj; do
   dotnet build "$proj" -nologo -v q -clp:ErrorsOnly || fail=1
 done
 
-# The Viewer: not yet complete; its error count is reported, not fatal.
-dotnet build 001_Viewer/Viewer.csproj -nologo -v q -clp:ErrorsOnly > /tmp/viewer-build.log 2>&1
-echo "Viewer build: $(grep -oE 'error [A-Z]+[0-9]+' /tmp/viewer-build.log | wc -l) errors"
+# The Viewer (WPF: built here, not run).
+dotnet build 001_Viewer/Viewer.csproj -nologo -v q -clp:ErrorsOnly || fail=1
 
 # Tests
 passed=0; failed=0
