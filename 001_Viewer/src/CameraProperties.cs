@@ -374,22 +374,20 @@ namespace Viewer
 
         private void EnableDisableControlGeneral(bool isEnable)
         {
-            // The isEnable parameter is ignored; each call disables these controls.
-            controlButtonUpdate.IsEnabled = false;
-            controlTextBoxCamName.IsEnabled = false;
-            controlTextBlockTagInstructions.IsEnabled =false;
-            controlButtonEditTags.IsEnabled = false;
+            controlButtonUpdate.IsEnabled = isEnable;
+            controlTextBoxCamName.IsEnabled = isEnable;
+            controlTextBlockTagInstructions.IsEnabled = isEnable;
+            controlButtonEditTags.IsEnabled = isEnable;
         }
 
         private void EnableDisableControlAdvance(bool isEnable)
         {
-            // As in the General method, isEnable has no effect and every control here is disabled.
-            controlTextBoxUserName.IsEnabled = false;
-            controlTextBoxPort.IsEnabled = false;
-            controlPasswordBoxUserPassword.IsEnabled = false;
-            controlTextBoxIP.IsEnabled = false;
-            controlButtonDisableCamera.IsEnabled = false;
-            controlCheckBoxSSL.IsEnabled = false;             
+            controlTextBoxUserName.IsEnabled = isEnable;
+            controlTextBoxPort.IsEnabled = isEnable;
+            controlPasswordBoxUserPassword.IsEnabled = isEnable;
+            controlTextBoxIP.IsEnabled = isEnable;
+            controlButtonDisableCamera.IsEnabled = isEnable;
+            controlCheckBoxSSL.IsEnabled = isEnable;             
         }
 
         private void EnableDisableSSLSupport(bool isEnable)

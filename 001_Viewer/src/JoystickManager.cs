@@ -148,6 +148,12 @@ namespace Viewer
             {
                 m_self = new JoystickManager(windowHandle);
             }
+            else if (m_self.m_windowHandle == IntPtr.Zero)
+            {
+                // Made in a window's constructor, before it had a handle: take the handle of the
+                // window now activated, for the next initialize attempt.
+                m_self.m_windowHandle = windowHandle;
+            }
 
             return m_self;
         }
