@@ -73,6 +73,9 @@ namespace Viewer
 
 		public App()
 		{
+			// The application ends in ShutdownCleanup (settings and history saved first), not when
+			// the last window closes.
+			ShutdownMode = ShutdownMode.OnExplicitShutdown;
             VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "UI Culture: " + Thread.CurrentThread.CurrentUICulture.ToString());
             VLM_LogMngr.GetInstance().Log(VLM_LogLevel.LOG_INFO, "Culture: " + Thread.CurrentThread.CurrentCulture.ToString());
 

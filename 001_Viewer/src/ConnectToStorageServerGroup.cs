@@ -131,7 +131,7 @@ namespace Viewer
         {
             // With the NVR flag on, only host mode is offered, fixed to localhost, and the mode
             // switch button is disabled.
-            if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.NonNVRLocalMode)
+            if (CMN_NVRInfo.NVRFlag() == CMN_NVRInfo.NVRFlagValue.OFF)
             {
                 LoadUseGroupDialog();
             }

@@ -55,8 +55,8 @@ namespace Viewer
 			bool isPersonal = false;
 			if (!string.IsNullOrEmpty(layoutLogicalPath))
 			{
-				// A layout path containing "Personal" skips the group permission check.
-				if (layoutLogicalPath.Contains(Personal)) isPersonal = true;
+				// A layout path under the "Personal" root skips the group permission check.
+				if (layoutLogicalPath.Split('/')[0] == Personal) isPersonal = true;
 			}
 
 			if (!isPersonal)

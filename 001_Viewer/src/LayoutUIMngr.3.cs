@@ -169,7 +169,7 @@ namespace Viewer
 			}
 
 			GetCamerasInLayout();
-			RefreshStatusBar(CMN.StatusBarItem.Id);
+			RefreshStatusBar(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
 		    // The old tab's last-selected-is-event flag is saved before the new tab's value is
 		    // loaded into LastSelectedIsEvent, so each tab keeps its own value. Reversing these
 		    // steps would copy one tab's flag onto the other.
@@ -304,7 +304,7 @@ namespace Viewer
 			// any changes UpdateTimelineDisplay makes are stored on the active layout.
 			UpdateTimelineDisplay(ref info, shouldUpdateTimelineZoom);
 			curLayout.TimelineInfo = info;
-			RefreshStatusBar(CMN.StatusBarItem.TimelineRange);
+			RefreshStatusBar(CMN.StatusBarItem.DisplayedEvents);
 			if (VWSelectedState != null)
 			{
 				VWSelectedState();
@@ -507,8 +507,8 @@ namespace Viewer
 				layout.AddVideoWindow(newVideoWindow, true);
 
 				UpdateCurLayoutInfo(objVWparam);
-				RefreshStatusBar(CMN.StatusBarItem.Id);
-				RefreshStatusBar(CMN.StatusBarItem.TimelineRange);	
+				RefreshStatusBar(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
+				RefreshStatusBar(CMN.StatusBarItem.DisplayedEvents);	
 
 				// Callout settings are applied after the window has been added to the layout.
 				if (objVWparam.IsCalloutMode)
@@ -545,8 +545,8 @@ namespace Viewer
 				newVideoWindow.PausePlaybackVideo(newVideoWindow.CurrentDateTime);
 				
 				UpdateCurLayoutInfo(objVWparam);
-				RefreshStatusBar(CMN.StatusBarItem.Id);
-				RefreshStatusBar(CMN.StatusBarItem.TimelineRange);
+				RefreshStatusBar(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
+				RefreshStatusBar(CMN.StatusBarItem.DisplayedEvents);
 
 				if (objVWparam.IsCalloutMode)
 				{
@@ -605,8 +605,8 @@ namespace Viewer
                     
                     AddToLayoutCamList(vw.SsgID + vw.CameraID);
 
-                    RefreshStatusBar(CMN.StatusBarItem.Id);
-                    RefreshStatusBar(CMN.StatusBarItem.TimelineRange);
+                    RefreshStatusBar(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
+                    RefreshStatusBar(CMN.StatusBarItem.DisplayedEvents);
                     AutoAdjustLayoutGridSize();
                 }
             }

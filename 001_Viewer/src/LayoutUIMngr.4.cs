@@ -737,10 +737,10 @@ namespace Viewer
                     }
                 }
 
-                RefreshStatusBar(CMN.StatusBarItem.FPS);
+                RefreshStatusBar(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
                 // Let others know that cameras are removed from the layout
                 DeleteCameraEvents(cameCheckStream);
-                RefreshStatusBar(CMN.StatusBarItem.ALM);
+                RefreshStatusBar(CMN.StatusBarItem.DisplayedEvents);
 
                 m_srcCurView.ResetSelectedVW();
 

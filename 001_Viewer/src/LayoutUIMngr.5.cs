@@ -740,9 +740,9 @@ namespace Viewer
             // The camera list is cleared after the loop, so the per-window checks above still see
             // the old state.
             this.m_camOnLayoutList.Clear();
-            this.RefreshStatusBar(CMN.StatusBarItem.RESOLUTION);
+            this.RefreshStatusBar(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
             this.DeleteCameraEvents(collection);
-            this.RefreshStatusBar(CMN.StatusBarItem.PTZ);
+            this.RefreshStatusBar(CMN.StatusBarItem.DisplayedEvents);
             this.AutoAdjustLayoutGridSize();
             VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_DEBUG, "RemoveAllVW(" + hashCode + ") {Remove all Video window ended.}");
         }

@@ -907,9 +907,9 @@ namespace Viewer
             // timer, so no CPU or frame-rate work happens while hidden.
             if (controlStatusBarMain.IsVisible == true)
             {
-                RefreshStatusBar(CMN.StatusBarItem.PrefetchCount);
-                RefreshStatusBar(CMN.StatusBarItem.CacheSize);
-                RefreshStatusBar(CMN.StatusBarItem.Status);
+                RefreshStatusBar(CMN.StatusBarItem.VIDEO_WINDOW_COUNT);
+                RefreshStatusBar(CMN.StatusBarItem.DisplayedEvents);
+                RefreshStatusBar(CMN.StatusBarItem.GENERATIVE_CONNECTION_STATE);
             }
             else
             {

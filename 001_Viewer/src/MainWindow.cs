@@ -418,7 +418,7 @@ namespace Viewer
                     break;
 
                 // Refresh the count of live display event
-                case CMN.StatusBarItem.LIVE_EVENT_COUNT:
+                case CMN.StatusBarItem.DisplayedEvents:
                     // Update the live display events count in the status bar 
                     string eventLogTextLab;
                     eventLogTextLab = (string)Application.Current.FindResource("MsgEventLog");

@@ -189,12 +189,14 @@ namespace Viewer
             string frameworkVersion = "v3.0";
             if (!IsFrameworkInstalled(ref frameworkVersion))
             {
-                string errorMessage = System.Windows.Application.Current.FindResource("stringErrorMsgFramework3NotInstalled").ToString();
+                // No App exists yet, so the texts are read from the string resources directly.
+                ResourceDictionary texts = (ResourceDictionary)System.Windows.Application.LoadComponent(new Uri("/Viewer;component/src/Resources/Strings.xaml", UriKind.Relative));
+                string errorMessage = texts["stringErrorMsgFramework3NotInstalled"].ToString();
                 if (frameworkVersion.Equals("v4.0"))
                 {
-                    errorMessage = System.Windows.Application.Current.FindResource("stringErrorMsgFramework45NotInstalled").ToString();
+                    errorMessage = texts["stringErrorMsgFramework45NotInstalled"].ToString();
                 }
-                MessageBox.Show(errorMessage, System.Windows.Application.Current.FindResource("stringErrorMsgError").ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(errorMessage, texts["stringErrorMsgError"].ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
 

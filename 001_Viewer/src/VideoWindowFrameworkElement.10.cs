@@ -450,24 +450,24 @@ namespace Viewer
             controlContextMenuVW = new ContextMenu();
             controlContextMenuVW.Name = "controlContextMenuVW";
 
-            controlMenuItemReleaseCameraControl = CreateMenuItem("controlMenuItemReleaseCameraControl");
-            controlMenuItemGetCameraControl = CreateMenuItem("controlMenuItemGetCameraControl");
-            controlMenuItemPresetCameraAngles = CreateMenuItem("controlMenuItemPresetCameraAngles");
+            controlMenuItemReleaseCameraControl = CreateMenuItem("controlMenuItemReleaseCameraControl", "Release Camera Control");
+            controlMenuItemGetCameraControl = CreateMenuItem("controlMenuItemGetCameraControl", "Get Camera Control");
+            controlMenuItemPresetCameraAngles = CreateMenuItem("controlMenuItemPresetCameraAngles", "Preset Camera Angles");
             controlSeparator001 = CreateSeparator("controlSeparator001");
-            controlMenuItemAudioPanel = CreateMenuItem("controlMenuItemAudioPanel");
+            controlMenuItemAudioPanel = CreateMenuItem("controlMenuItemAudioPanel", "Audio Panel");
             controlSeparator002 = CreateSeparator("controlSeparator002");
             controlSeparator005 = CreateSeparator("controlSeparator005");
 
             // video display size
-            controlMenuItemVideoDisplaySize = CreateMenuItem("controlMenuItemVideoDisplaySize");
-            controlMenuItemSmall001 = CreateMenuItem("controlMenuItemSmall001");
-            controlMenuItemMedium001 = CreateMenuItem("controlMenuItemMedium001");
-            controlMenuItemLarge001 = CreateMenuItem("controlMenuItemLarge001");
-            MenuItemSmall16x9InVideoWindow = CreateMenuItem("MenuItemSmall16x9InVideoWindow");
-            MenuItemMedium16x9InVideoWindow = CreateMenuItem("MenuItemMedium16x9InVideoWindow");
-            MenuItemLarge16x9InVideoWindow = CreateMenuItem("MenuItemLarge16x9InVideoWindow");
-            controlMenuItemRawNative = CreateMenuItem("controlMenuItemRawNative");
-            controlMenuItemFullScreen = CreateMenuItem("controlMenuItemFullScreen");
+            controlMenuItemVideoDisplaySize = CreateMenuItem("controlMenuItemVideoDisplaySize", "Video Display Size");
+            controlMenuItemSmall001 = CreateMenuItem("controlMenuItemSmall001", "Small");
+            controlMenuItemMedium001 = CreateMenuItem("controlMenuItemMedium001", "Medium");
+            controlMenuItemLarge001 = CreateMenuItem("controlMenuItemLarge001", "Large");
+            MenuItemSmall16x9InVideoWindow = CreateMenuItem("MenuItemSmall16x9InVideoWindow", "Small 16:9");
+            MenuItemMedium16x9InVideoWindow = CreateMenuItem("MenuItemMedium16x9InVideoWindow", "Medium 16:9");
+            MenuItemLarge16x9InVideoWindow = CreateMenuItem("MenuItemLarge16x9InVideoWindow", "Large 16:9");
+            controlMenuItemRawNative = CreateMenuItem("controlMenuItemRawNative", "Raw (Native)");
+            controlMenuItemFullScreen = CreateMenuItem("controlMenuItemFullScreen", "Full Screen");
             controlMenuItemVideoDisplaySize.Items.Add(controlMenuItemSmall001);
             controlMenuItemVideoDisplaySize.Items.Add(controlMenuItemMedium001);
             controlMenuItemVideoDisplaySize.Items.Add(controlMenuItemLarge001);
@@ -478,12 +478,12 @@ namespace Viewer
             controlMenuItemVideoDisplaySize.Items.Add(controlMenuItemFullScreen);
 
             // video format
-            controlMenuItemVideoFormat = CreateMenuItem("controlMenuItemVideoFormat");
-            controlMenuItemMJPEG = CreateMenuItem("controlMenuItemMJPEG");
-            controlMenuItemMPEG4 = CreateMenuItem("controlMenuItemMPEG4");
-            controlMenuItemH264 = CreateMenuItem("controlMenuItemH264");
-            MenuItemH264TwoInVideoWindow = CreateMenuItem("MenuItemH264TwoInVideoWindow");
-            MenuItemDigitalPTZInVideoWindow = CreateMenuItem("MenuItemDigitalPTZInVideoWindow");
+            controlMenuItemVideoFormat = CreateMenuItem("controlMenuItemVideoFormat", "Video Format");
+            controlMenuItemMJPEG = CreateMenuItem("controlMenuItemMJPEG", "MJPEG");
+            controlMenuItemMPEG4 = CreateMenuItem("controlMenuItemMPEG4", "MPEG-4");
+            controlMenuItemH264 = CreateMenuItem("controlMenuItemH264", "H.264");
+            MenuItemH264TwoInVideoWindow = CreateMenuItem("MenuItemH264TwoInVideoWindow", "H.264 (2)");
+            MenuItemDigitalPTZInVideoWindow = CreateMenuItem("MenuItemDigitalPTZInVideoWindow", "Digital PTZ");
             controlMenuItemVideoFormat.Items.Add(controlMenuItemMJPEG);
             controlMenuItemVideoFormat.Items.Add(controlMenuItemMPEG4);
             controlMenuItemVideoFormat.Items.Add(controlMenuItemH264);
@@ -491,12 +491,14 @@ namespace Viewer
             controlMenuItemVideoFormat.Items.Add(MenuItemDigitalPTZInVideoWindow);
 
             // video receive size
-            controlMenuItemVideoReceiveSize = CreateMenuItem("controlMenuItemVideoReceiveSize");
+            controlMenuItemVideoReceiveSize = CreateMenuItem("controlMenuItemVideoReceiveSize", "Video Receive Size");
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement001 = CreateMenuItem("SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement001");
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement002 = CreateMenuItem("SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement002");
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement003 = CreateMenuItem("SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement003");
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement004 = CreateMenuItem("SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement004");
-            controlMenuItemDefault = CreateMenuItem("controlMenuItemDefault");
+            controlMenuItemDefault = CreateMenuItem("controlMenuItemDefault", "Default");
+            // The size items stay hidden until the MJPEG size list of the camera fills them (ToggleVideoReceiveSizeSelected).
+            foreach (MenuItem sizeItem in new[] { SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement001, SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement002, SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement003, SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement004 }) sizeItem.Visibility = Visibility.Collapsed;
             controlMenuItemVideoReceiveSize.Items.Add(SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement001);
             controlMenuItemVideoReceiveSize.Items.Add(SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement002);
             controlMenuItemVideoReceiveSize.Items.Add(SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement003);
@@ -504,10 +506,10 @@ namespace Viewer
             controlMenuItemVideoReceiveSize.Items.Add(controlMenuItemDefault);
 
             controlSeparator003 = CreateSeparator("controlSeparator003");
-            controlMenuItemProperties = CreateMenuItem("controlMenuItemProperties");
-            MenuItemCalloutModeInVideoWindow = CreateMenuItem("MenuItemCalloutModeInVideoWindow");
+            controlMenuItemProperties = CreateMenuItem("controlMenuItemProperties", "Properties...");
+            MenuItemCalloutModeInVideoWindow = CreateMenuItem("MenuItemCalloutModeInVideoWindow", "Callout Mode");
             controlSeparator004 = CreateSeparator("controlSeparator004");
-            controlMenuItemCloseWindow = CreateMenuItem("controlMenuItemCloseWindow");
+            controlMenuItemCloseWindow = CreateMenuItem("controlMenuItemCloseWindow", "Close");
 
             controlContextMenuVW.Items.Add(controlMenuItemReleaseCameraControl);
             controlContextMenuVW.Items.Add(controlMenuItemGetCameraControl);
@@ -531,10 +533,11 @@ namespace Viewer
         /// <summary>
         /// Named items can be found by name in the visual tree and in UI automation.
         /// </summary>
-        private static MenuItem CreateMenuItem(string name)
+        private static MenuItem CreateMenuItem(string name, string header = null)
         {
             MenuItem menuItem = new MenuItem();
             menuItem.Name = name;
+            menuItem.Header = header;
             return menuItem;
         }
 

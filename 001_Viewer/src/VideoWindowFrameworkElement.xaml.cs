@@ -719,7 +719,7 @@ namespace Viewer
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement002.Click += new RoutedEventHandler(OnVideoReceiveSizeClicked);
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement003.Click += new RoutedEventHandler(OnVideoReceiveSizeClicked);
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement004.Click += new RoutedEventHandler(OnVideoReceiveSizeClicked);
-            controlMenuItemDefault.Click += new RoutedEventHandler(OnVideoReceiveSizeClicked);
+            controlMenuItemDefault.Click += new RoutedEventHandler(OnVideoReceiveSizeDefaultClicked);
 
             controlMenuItemProperties.Click += new RoutedEventHandler(OnPropertiesClicked);
 
@@ -829,7 +829,7 @@ namespace Viewer
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement002.Click -= new RoutedEventHandler(OnVideoReceiveSizeClicked);
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement003.Click -= new RoutedEventHandler(OnVideoReceiveSizeClicked);
             SubMenuItemVideoReceiveSizeInVideoWindowFrameworkElement004.Click -= new RoutedEventHandler(OnVideoReceiveSizeClicked);
-            controlMenuItemDefault.Click -= new RoutedEventHandler(OnVideoReceiveSizeClicked);
+            controlMenuItemDefault.Click -= new RoutedEventHandler(OnVideoReceiveSizeDefaultClicked);
 
             controlMenuItemProperties.Click -= new RoutedEventHandler(OnPropertiesClicked);
 

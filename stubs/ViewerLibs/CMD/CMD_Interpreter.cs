@@ -186,12 +186,10 @@ namespace CMD
         private static int Int(ref int i, string next, bool nextIsValue, int current)
         {
             int value;
-            if (nextIsValue && int.TryParse(next, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-            {
-                i++;
-                return value;
-            }
-            return current;
+            if (!nextIsValue)
+                return current;
+            i++;    // the option's value is read, and skipped when it is no number
+            return int.TryParse(next, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : current;
         }
 
         /// <summary>A 0/1 option: alone it means 1; "0"/"false"/"off" or "1"/"true"/"on" may follow.</summary>

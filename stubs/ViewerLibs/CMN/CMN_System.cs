@@ -41,10 +41,11 @@ namespace ViewerComm.CMN
     /// </summary>
     public static class CMN_NVRInfo
     {
+        /// <summary>OFF: a normal start; True: NVR mode. NonNVRLocalMode, a mode some callers test for, is one no
+        /// command line selects, so it is never reported.</summary>
         public enum NVRFlagValue
         {
-            NonNVRLocalMode, True,
-            OFF = NonNVRLocalMode, Enabled = True, NVR = True, FROM_NVR = True   // other spellings in the callers
+            OFF, True, NonNVRLocalMode
         }
 
         public static bool IsNVRInitializeOnGoing { get; set; }
@@ -54,7 +55,7 @@ namespace ViewerComm.CMN
             foreach (CMD.CMD_ConnectionSettings cs in CMD.CMD_Interpreter.GetInstance().ConnectionList)
                 if (cs.Scheme == "nvr")
                     return NVRFlagValue.True;
-            return NVRFlagValue.NonNVRLocalMode;
+            return NVRFlagValue.OFF;
         }
     }
 

@@ -22,11 +22,11 @@ namespace ViewerComm.CMN
         CreateCallout, NormalLayout, NotEdited
     }
 
-    /// <summary>Type of an open layout tab (ActiveLayout.Type): 0 layout, 1 dynamic layout, 2 sequence.</summary>
+    /// <summary>Type of an open layout tab (ActiveLayout.Type): 0 layout, 1 dynamic layout, 2 sequence; 6 a data player.</summary>
     public enum ActiveLayoutType
     {
-        VR_LAYOUT_TYPE_DATA = 0, VR_LAYOUT_TYPE_DYNAMIC = 1, Sequence = 2, DynamicLayoutNotSaved = 3,
-        Transparent = 4, TransparentWithAudio = 5
+        VR_LAYOUT_TYPE_DYNAMIC = 1, Sequence = 2, DynamicLayoutNotSaved = 3,
+        Transparent = 4, TransparentWithAudio = 5, VR_LAYOUT_TYPE_DATA = 6
     }
 
     public enum LayoutItemType { Layout = 0, Dynamic = 1, Sequence = 2 }
@@ -43,10 +43,9 @@ namespace ViewerComm.CMN
 
     public enum StatusBarItem
     {
-        Status, Id, TimelineRange, DisplayedEvents, Files, FPS, ALM, PTZ, RESOLUTION, CacheSize, PrefetchCount,
-        FrameCounter, Timestamps, VIDEO_WINDOW_COUNT, VWSelCount, CURRENT_VIDEO_WINDOW, LIVE_EVENT_COUNT,
-        LAYOUT_COUNT, LAYOUT_SETTING, GENERATIVE_CONNECTION_STATE, TOTALACTIVECAMERAS, TOTALOFPLAYBACKVIDEOWINDOW,
-        VWCount = VIDEO_WINDOW_COUNT   // other spelling in the callers
+        DisplayedEvents, Files,
+        FrameCounter, Timestamps, VIDEO_WINDOW_COUNT, VWSelCount, CURRENT_VIDEO_WINDOW,
+        LAYOUT_COUNT, LAYOUT_SETTING, GENERATIVE_CONNECTION_STATE, TOTALACTIVECAMERAS, TOTALOFPLAYBACKVIDEOWINDOW
     }
 
     public struct Position

@@ -1,8 +1,8 @@
 // Replaces the missing common client library (namespace ViewerComm.CMN), settings part: the viewer settings
 // store. Settings live in <LocalApplicationData>\Selnevel\WebView\NVR30\viewersettings.xml, grouped as the
 // Viewer Settings dialog edits them (RecordingOption, VideoWindows, EventNotification, ...); a missing file or
-// missing entries take the defaults below. Each keyWords value names a group, a single setting (several names
-// may stand for the same setting), or a view group (a set of single settings read together by a client).
+// missing entries take the defaults below. Each keyWords value names a group, a single setting, or a view group
+// (a set of single settings read together by a client).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,26 +21,15 @@ namespace ViewerComm.CMN
         // view groups
         alerts, KEY_WORDS_ASA, KEY_WORDS_LIVELOG, KEY_WORDS_VIEWER_ALERT, KEY_WORDS_GENERAL_SETTINGS,
         kTimelineSettings, kLPR, kVideoLoss,
-        // single settings (a name after '=' stands for the same setting)
-        ManualRecordingDurationSec, ManualRecordSec = ManualRecordingDurationSec, ManualRecordingDurationMin = ManualRecordingDurationSec,
-        CONFIG_DURATION = ManualRecordingDurationSec, RequestedDurationMillisec = ManualRecordingDurationSec,
-        VC_ShowViewerFullScreenWarning, KEY_CONFIRMATION_ON_SET_VIDEOWINDOW_FULLSCREEN = VC_ShowViewerFullScreenWarning,
-        DisplayFrameRate, CONFIG_VIDEO_FRAMERATE = DisplayFrameRate, RECEIVING_FRAME_RATE = DisplayFrameRate,
-        liveVFR = DisplayFrameRate, FrameRateMeasureInterval = DisplayFrameRate,
-        AutoAdjust, Autoadjust_FPS = AutoAdjust, SC_AutoAdjustFrameRate = AutoAdjust,
-        CONFIG_AUTO_ADJUST_FRAMERATE_RESOLUTION = AutoAdjust, AUTO_ADJUST_ENABLED = AutoAdjust,
-        UseLargeFonts, CONFIG_USE_LARGE_FONTS = UseLargeFonts,
+        // single settings
+        CONFIG_DURATION, KEY_CONFIRMATION_ON_SET_VIDEOWINDOW_FULLSCREEN, CONFIG_VIDEO_FRAMERATE,
+        CONFIG_AUTO_ADJUST_FRAMERATE_RESOLUTION, CONFIG_USE_LARGE_FONTS,
         AudioTimeout,
         KEY_WORDS_NOTIFY_OPERATOR, KEY_WORDS_NOTIFY_OPERATOR_MAX_EVENT_PRIORITY,
-        KEYWORD_VIEWER_ALARM_LEVEL = KEY_WORDS_NOTIFY_OPERATOR_MAX_EVENT_PRIORITY,
-        FlashDuration, KEY_WORDS_FLASH_SETTING_BOLD = FlashDuration,
-        KEY_WORDS_ALERT_TO_EVENT, KEYWORD_ALARM_AUDIO = KEY_WORDS_ALERT_TO_EVENT,
-        FlashEventIndicatorDuringPlayback, CONFIG_FLASHEVENT_INDICATOR = FlashEventIndicatorDuringPlayback,
-        KEYWORD_PERSIST_EVENTS = FlashEventIndicatorDuringPlayback,
+        FlashDuration, KEYWORD_ALARM_AUDIO, CONFIG_FLASHEVENT_INDICATOR,
         KEY_WORDS_SHOW_TALKBACK_LOG, KEY_WORDS_DONOTSHOW_IF_EQUAL_GREATER,
         KEY_WORDS_ENABLE_EVENT_ALERT, KEY_WORDS_MAX_EVENT_PRIORITY,
-        SaveLayoutPrompt, SET_SAVE_LAYOUT_NOTIFICATION = SaveLayoutPrompt, WARNING_SAVE_MOD_LYT = SaveLayoutPrompt,
-        SHOW_WARNING_REVERT_LAYOUT = SaveLayoutPrompt,
+        SET_SAVE_LAYOUT_NOTIFICATION,
         KEY_WORDS_OPEN_VIDEO_PRIORITY, KEY_WORDS_OPEN_VIDEO_ON_EVENT,
         KEY_WORDS_MOTION_START_STOP, KEY_WORDS_SENSOR, KEY_WORDS_ASA_MOTION_SENSOR_EVENTS, KEY_WORDS_DISPLAY_ASA,
         KEY_WORDS_DISPLAY_AAD, KEY_WORDS_DISPLAY_SCREAM_PLUGIN, KEY_WORDS_DISPLAY_LINKEDEVENTS, VWEventShowInactiveData,
@@ -48,8 +37,7 @@ namespace ViewerComm.CMN
         KEY_WORDS_CAMERA_FILES_DELETED, KEY_WORDS_LOW_DISK_ERROR_OLD_VIDEO_AUTO_DELETED,
         KEY_WORDS_LOW_DISK_ERROR_RECORDING_SUSPENDED, KEY_WORDS_DISPLAY_COMM_ERRORS, KEY_WORDS_STORAGE_SERVER_STATUS,
         KEY_WORDS_STORAGE_SERVER_COMM_ERROR, KEY_WORDS_OPERATOR_REC_LOGIN_LOGOUT,
-        Viewer_timeSyncFlag, CheckTimeSync = Viewer_timeSyncFlag,
-        TimeTolerance, MinimumTimeOutOfSynchMessageDifference = TimeTolerance,
+        CheckTimeSync, TimeTolerance,
         CEKW_AppConfig_NTPSettings, CEKW_AppConfig_NTPHostEnabled,
         CFG_AUTO_SAVE, Duration, VC_MaximumMainWindow, VC_MaximumSSGsConnected, Viewer_AlertLostConnection,
         KEY_WORDS_AUDIO_STOPSOUND, KEY_WORDS_AUDIO_STOPSOUND_DURATION,
@@ -115,22 +103,22 @@ namespace ViewerComm.CMN
         // Where each single setting is stored (path below the root); keys not listed are General/<name>.
         private static readonly Dictionary<keyWords, string> s_paths = new Dictionary<keyWords, string>
         {
-            { keyWords.ManualRecordingDurationSec, "RecordingOption/ManualRecordingDuration" },
-            { keyWords.VC_ShowViewerFullScreenWarning, "UserInterface/FullScreenMode" },
-            { keyWords.DisplayFrameRate, "VideoWindows/MaxLiveFrameRate" },
-            { keyWords.AutoAdjust, "VideoWindows/AutoAdjustFrameRate" },
-            { keyWords.UseLargeFonts, "VideoWindows/UseLargeFonts" },
+            { keyWords.CONFIG_DURATION, "RecordingOption/ManualRecordingDuration" },
+            { keyWords.KEY_CONFIRMATION_ON_SET_VIDEOWINDOW_FULLSCREEN, "UserInterface/FullScreenMode" },
+            { keyWords.CONFIG_VIDEO_FRAMERATE, "VideoWindows/MaxLiveFrameRate" },
+            { keyWords.CONFIG_AUTO_ADJUST_FRAMERATE_RESOLUTION, "VideoWindows/AutoAdjustFrameRate" },
+            { keyWords.CONFIG_USE_LARGE_FONTS, "VideoWindows/UseLargeFonts" },
             { keyWords.AudioTimeout, "VideoWindows/AudioTimer" },
             { keyWords.KEY_WORDS_NOTIFY_OPERATOR, "VideoWindows/OperatorNotification/OperatorNotificationValue" },
             { keyWords.KEY_WORDS_NOTIFY_OPERATOR_MAX_EVENT_PRIORITY, "VideoWindows/OperatorNotification/OperatorNotificationEventPriority" },
             { keyWords.FlashDuration, "VideoWindows/OperatorNotification/FlashEventIndicator" },
-            { keyWords.KEY_WORDS_ALERT_TO_EVENT, "VideoWindows/OperatorNotification/PlayAudioAlert" },
-            { keyWords.FlashEventIndicatorDuringPlayback, "VideoWindows/OperatorNotification/DisplayEventIndicator" },
+            { keyWords.KEYWORD_ALARM_AUDIO, "VideoWindows/OperatorNotification/PlayAudioAlert" },
+            { keyWords.CONFIG_FLASHEVENT_INDICATOR, "VideoWindows/OperatorNotification/DisplayEventIndicator" },
             { keyWords.KEY_WORDS_SHOW_TALKBACK_LOG, "EventNotification/ShowEventsInLiveEventsLog/ShowEventsInLiveEventsLogValue" },
             { keyWords.KEY_WORDS_DONOTSHOW_IF_EQUAL_GREATER, "EventNotification/ShowEventsInLiveEventsLog/ShowEventsInLiveEventsLogEventPriority" },
             { keyWords.KEY_WORDS_ENABLE_EVENT_ALERT, "EventNotification/EventAcknowledgement/EventAcknowledgementValue" },
             { keyWords.KEY_WORDS_MAX_EVENT_PRIORITY, "EventNotification/EventAcknowledgement/AcknowledgementEventPriority" },
-            { keyWords.SaveLayoutPrompt, "LayoutWindow/PromptLayoutSaveChanges" },
+            { keyWords.SET_SAVE_LAYOUT_NOTIFICATION, "LayoutWindow/PromptLayoutSaveChanges" },
             { keyWords.KEY_WORDS_OPEN_VIDEO_PRIORITY, "LayoutWindow/ShowVideoWindow/ShowVideoWindowValue" },
             { keyWords.KEY_WORDS_OPEN_VIDEO_ON_EVENT, "LayoutWindow/ShowVideoWindow/ShowVideoWindowEventPriority" },
             { keyWords.KEY_WORDS_MOTION_START_STOP, "EventDisplay/MotionDetection" },
@@ -151,7 +139,7 @@ namespace ViewerComm.CMN
             { keyWords.KEY_WORDS_STORAGE_SERVER_STATUS, "EventDisplay/StorageServerStartStop" },
             { keyWords.KEY_WORDS_STORAGE_SERVER_COMM_ERROR, "EventDisplay/StorageServerCommunicationError" },
             { keyWords.KEY_WORDS_OPERATOR_REC_LOGIN_LOGOUT, "EventDisplay/OperatorLoginLogout" },
-            { keyWords.Viewer_timeSyncFlag, "Synchronization/TimeOutOfSynchDisplay" },
+            { keyWords.CheckTimeSync, "Synchronization/TimeOutOfSynchDisplay" },
             { keyWords.TimeTolerance, "Synchronization/TimeTolerance" },
             { keyWords.CEKW_AppConfig_NTPSettings, "Synchronization/NTPSettings" },
             { keyWords.CEKW_AppConfig_NTPHostEnabled, "Synchronization/NTPHostEnabled" },

@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Windows.Media.Imaging;
+using System.Xml;
 using StandIn;
 
 namespace OPQ
@@ -73,7 +75,32 @@ namespace OPQ
             StandInGroup g = Group(ssgId);
             if (g == null) { pairs = new IdNamePair[0]; return; }
             lock (StandInServer.SyncRoot)
+            {
+                if (type == OpqDataType.OPQ_DATA_TYPE_THUMBNAIL) AddMissingThumbnails(g);
                 pairs = g.OpaqueData.Where(i => i.Type == TypeName(type)).Select(i => new IdNamePair(i.Id, i.Name)).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// A group holds a thumbnail of each of its cameras, taken when the camera was added. The stand-in group's cameras
+        /// come from its data file, so the thumbnail of one that has none stored is taken now: a 160x120 snapshot (BMP).
+        /// </summary>
+        private static void AddMissingThumbnails(StandInGroup g)
+        {
+            if (g.Configuration == null) return;
+            foreach (XmlNode cam in g.Configuration.SelectNodes("CameraServerObject/Cameras/CameraObject"))
+            {
+                string id = cam.SelectSingleNode("ID")?.InnerText, name = cam.SelectSingleNode("CameraName")?.InnerText;
+                if (string.IsNullOrEmpty(id) || g.OpaqueData.Any(i => i.Type == TypeName(OpqDataType.OPQ_DATA_TYPE_THUMBNAIL) && i.Name == id)) continue;
+                BmpBitmapEncoder bmp = new BmpBitmapEncoder();
+                bmp.Frames.Add(BitmapFrame.Create(VVM.FrameRenderer.Render(string.IsNullOrEmpty(name) ? id : name, g.UtcNow, "SNAPSHOT", new System.Drawing.Size(160, 120), false).Image));
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    bmp.Save(ms);
+                    g.OpaqueData.Add(new StandInOpaqueItem { Id = g.NextOpaqueId(), Type = TypeName(OpqDataType.OPQ_DATA_TYPE_THUMBNAIL), Name = id, Version = 1,
+                        Attachments = { new KeyValuePair<string, byte[]>(id, ms.ToArray()) } });
+                }
+            }
         }
 
         public bool AddOpaqueData(string ssgId, string name, OpqDataType type, Collection<OpqDataAttachment> files, ref int id, ref int version)

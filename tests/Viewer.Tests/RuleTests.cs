@@ -1,0 +1,167 @@
+// Rules, branches and error paths the Viewer's jobs rest on: event and range ordering, timeline zoom rows, NVR layout
+// partition, input validation, the API's sign-in and limits, and the refusals of the command line and connection path.
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Xml.Linq;
+using ViewerComm.Exceptions;
+using Xunit;
+
+namespace Viewer.Tests
+{
+    public class RuleTests
+    {
+        public RuleTests() { TestEnv.Init(); }
+
+        /// <summary>Writes ViewerApiSettings.xml with users api1/pw1 … apiN/pwN.</summary>
+        internal static void WriteApiUsers(int count)
+        {
+            new XElement("ViewerApiSettings", new XElement("Port", "8731"), new XElement("Authentication",
+                Enumerable.Range(1, count).Select(i => new XElement("CustomUsers", new XElement("UserName", "api" + i), new XElement("Password", "pw" + i)))))
+                .Save(Path.Combine(UIConstants.AllUserAppDirPath, "ViewerApiSettings.xml"));
+        }
+
+        [Fact]
+        public void ApiSignIn_ChecksOnlyTheFirstFiveUsers()
+        {
+            WriteApiUsers(6);
+            CustomUserNamePasswordValidator validator = new CustomUserNamePasswordValidator();
+            validator.Validate("api5", "pw5");
+            Assert.Throws<FaultException>(() => validator.Validate("api6", "pw6"));
+        }
+
+        [Fact]
+        public void Api_ThirtyTwoVideoWindowsIsTheLicenceLimit()
+        {
+            Assert.False(ErrorHandler.GetInstance().HasVideoWindowLicenseError(31));
+            Assert.True(ErrorHandler.GetInstance().HasVideoWindowLicenseError(32));
+        }
+
+        [Fact]
+        public void Api_SharedFolderNamedPersonalStillNeedsTheGroupRight()
+        {
+            string ssgId = TestEnv.Connect("operator");
+            Assert.True(ErrorHandler.GetInstance().HasPermissionError(ssgId, VCM.VCM_PermissionType.AddEditSharedLayouts, ssgId + "/Personal views"));
+        }
+
+        [Fact]
+        public void Api_UnknownCameraAddressGivesNoId()
+        {
+            TestEnv.Connect("admin");
+            Assert.Null(InternalHandler.GetInstance().GetCameraId("localhost", "9999"));
+        }
+
+        [Fact]
+        public void LiveLog_DescendingSortPutsNewestEventFirst()
+        {
+            DateTime t0 = new DateTime(2026, 1, 1, 12, 0, 0, DateTimeKind.Utc);
+            ArrayList events = new ArrayList { JobTests.Ev(t0), JobTests.Ev(t0.AddSeconds(30)), JobTests.Ev(t0.AddSeconds(10)) };
+            events.Sort(new CustomEventSort(ListSortDirection.Descending));
+            Assert.Equal(new[] { 30, 10, 0 }, events.Cast<EventItem>().Select(e => (e.UtcTimeStamp - t0).Seconds));
+        }
+
+        [Fact]
+        public void TimelineGaps_RangeStartingInsideAnotherMatchesIt()
+        {
+            DateTime t0 = new DateTime(2026, 1, 1);
+            EVT.DateTimeRange listed = new EVT.DateTimeRange(t0.AddHours(1), t0.AddHours(2));
+            RangeStartInsertComparer comparer = new RangeStartInsertComparer();
+            Assert.Equal(0, comparer.Compare(listed, new EVT.DateTimeRange(t0.AddHours(2), t0.AddHours(5))));
+            Assert.Equal(1, comparer.Compare(listed, new EVT.DateTimeRange(t0, t0.AddHours(3))));
+            Assert.Equal(-1, comparer.Compare(listed, new EVT.DateTimeRange(t0.AddHours(3), t0.AddHours(4))));
+        }
+
+        [Fact]
+        public void Timeline_SliderValuePicksTheRowWhoseLimitCoversIt()
+        {
+            TimelineCalculator calc = new TimelineCalculator();
+            calc.SetZoomAndUnits(100);       // row 3 (limits 80..120]: minutes, 10 per tick, 40 px
+            Assert.Equal(40, calc.TimeToPixel(TimeSpan.FromMinutes(10)));
+            calc.SetZoomAndUnits(120);       // same row
+            Assert.Equal(40, calc.TimeToPixel(TimeSpan.FromMinutes(10)));
+            calc.SetZoomAndUnits(280);       // last row: seconds, 30 per tick, 40 px
+            Assert.Equal(UnitType.Second, calc.UnitType);
+            Assert.Equal(TimeSpan.FromSeconds(30), calc.PixelToTime(40));
+        }
+
+        [Theory]
+        [InlineData(3, true, 2)]
+        [InlineData(9, true, 3)]
+        [InlineData(20, true, 4)]
+        [InlineData(20, false, 5)]
+        [InlineData(40, false, 6)]
+        public void NvrLayout_PartitionGrowsWithCamerasUpTo4x4InNvrMode(int cameras, bool nvrMode, int side)
+        {
+            int cols = 0, rows = 0;
+            LayoutUtilities.GetNVRLayoutPartition(cameras, ref cols, ref rows, nvrMode);
+            Assert.Equal(side, cols);
+            Assert.Equal(side, rows);
+        }
+
+        [Fact]
+        public void InputValidation_HostsPasswordsAndNames()
+        {
+            Assert.True(InputValidator.IsValidCameraHostnameOrIPAddress("cam_1.local:8080"));
+            Assert.False(InputValidator.IsValidCameraHostnameOrIPAddress("cam 1"));
+            Assert.False(InputValidator.IsValidHostnameOrIPAddress("cam_1"));          // storage servers: no underscore
+            Assert.True(InputValidator.IsValidCameraPassword("p@ss word~"));
+            Assert.False(InputValidator.IsValidCameraPassword("p\u00e4ss"));
+            Assert.False(InputValidator.IsValidMailServerUsername("a\"b"));
+            Assert.True(InputValidator.IsEmptyOrContainsAllSpaces("   "));
+            Assert.False(InputValidator.IsAlpanumericUnderscoreHyphen("tag one"));
+            Assert.False(InputValidator.IsValidLicenseKeyValues("ABCO1"));              // no I or O in licence keys
+        }
+
+        [Fact]
+        public void InputValidation_RecordingFrameRateAndPortAreClamped()
+        {
+            Assert.Equal(30, InputValidator.SetRecordingFrameRateValue(45, false));
+            Assert.Equal(0.1, InputValidator.SetRecordingFrameRateValue(0.04, false));
+            Assert.Equal(10, InputValidator.SetRecordingFrameRateValue(25, true));      // streaming recording caps at 10
+            Assert.Equal(65535, ConfigUtilities.GetMinMaxPortNumber(70000));
+            Assert.Equal(1, ConfigUtilities.GetMinMaxPortNumber(0));
+        }
+
+        [Fact]
+        public void CommandLine_WrongPasswordIsRecordedOnItsGroup_AndBadArgumentsAreSkipped()
+        {
+            SSC.SSC_ConnectionBridge.GetInstance().DisconnectAllSSGs(false);
+            CMD.CMD_Interpreter.ReleaseInstance();
+            CMD.CMD_Interpreter cmd = CMD.CMD_Interpreter.GetInstance();
+            cmd.InterpretCommandLineArgs(new[] { "admin@", "admin:wrong@localhost:18080", "-log" });
+            Assert.Equal(-1, cmd.CMDOptions.Log);
+            SSC.SSC_ConnectionBridge.GetInstance().StartConnectingUsingCommandLineArgs();
+            CMD.CMD_ConnectionSettings group = Assert.Single(cmd.ConnectionList);
+            Assert.IsType<IncorrectCredentialException>(group.Exception);
+            Assert.Null(group.SSGID);
+            Assert.Equal(0, SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount());
+        }
+
+        [Fact]
+        public void CommandLine_BadOptionValueIsSkipped_NotTakenAsAGroup()
+        {
+            CMD.CMD_Interpreter.ReleaseInstance();
+            CMD.CMD_Interpreter cmd = CMD.CMD_Interpreter.GetInstance();
+            cmd.InterpretCommandLineArgs(new[] { "-log", "verbose" });
+            Assert.Equal(-1, cmd.CMDOptions.Log);
+            Assert.Empty(cmd.ConnectionList);
+        }
+
+        [Fact]
+        public void Connect_RefusesWrongPassword_AndASecondSessionWithTheGroup()
+        {
+            SSC.SSC_ConnectionBridge.GetInstance().DisconnectAllSSGs(false);
+            string ssgId = null;
+            Assert.Throws<IncorrectCredentialException>(() =>
+                SSC.SSC_ConnectionBridge.GetInstance().StartConnectingToSS(TestEnv.Host, TestEnv.Port, "admin", "nope", true, ref ssgId));
+            Assert.Equal(0, SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount());
+            TestEnv.Connect("operator");
+            Assert.Throws<SSGAlreadyConnectedException>(() =>
+                SSC.SSC_ConnectionBridge.GetInstance().StartConnectingToSS(TestEnv.Host, TestEnv.Port, "admin", "admin", true, ref ssgId));
+            Assert.Equal("operator", SSC.SSC_SSGCommMngr.GetInstance().GetSSGUser(TestEnv.SsgId));
+        }
+    }
+}
