@@ -184,7 +184,11 @@ namespace SelnevelVNCViewer.Tests
         public void HelpWithoutHelpPagesDoesNothing()
         {
             OpenMain();
-            Menu("helpToolStripMenuItem").PerformClick();
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "en-US", "index.html")));
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("fr-FR");
+            try { Menu("helpToolStripMenuItem").PerformClick(); }   // no page for this culture
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             Assert.True(main.Visible);
         }
 
