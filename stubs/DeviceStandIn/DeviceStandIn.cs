@@ -368,6 +368,7 @@ namespace DeviceStandIn
                         (word & DeviceOptions.DragBit) != 0 ? " drag" : ""), font, Brushes.White, 4, TitleHeight + 2);
                     g.DrawString("last: " + lastInput, font, Brushes.White, 4, TitleHeight + 16);
                     g.DrawString(string.Format("> {0}_  ({1} key events)", typed, keyEvents), font, Brushes.Yellow, 4, TitleHeight + 30);
+                    g.FillRectangle(Brushes.Yellow, 0, TitleHeight + PanelHeight - 2, keyEvents % opt.Width, 2); // key count, shown even when text cannot be drawn
                 }
                 version++;
             }
