@@ -59,13 +59,13 @@ namespace Viewer
         /// <summary>The tab the dialog was opened from: the weekly (day mode) tab.</summary>
         private enum SboxState
         {
-            DayMode = 0
+            DayMode = UIConstants.NormalTab
         }
 
         /// <summary>The special-day tab, where the weekday boxes do not apply.</summary>
         private enum AddScheduleTab
         {
-            ADD_AUTO_SCHEDULE = 1
+            ADD_AUTO_SCHEDULE = UIConstants.SpecialTab
         }
 
         /// <summary>Whether every camera of the schedule offers the frame rate for streaming recording.</summary>

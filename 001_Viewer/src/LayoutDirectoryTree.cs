@@ -22,8 +22,8 @@ namespace Viewer
 
     public sealed class LayoutDirectoryTree
     {
-        private const string RootItemTag = "RootItemLayoutTree";
-        private const string PersonalFolder = "Personal";
+        private const string RootItemTag = UIConstants.RootTreeItemTag;
+        private const string PersonalFolder = UIConstants.IdsPersonal;
 
         private TreeView m_treeView;
         private RoutedEventHandler m_folderSelectHandler;

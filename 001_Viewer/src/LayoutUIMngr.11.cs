@@ -6,15 +6,15 @@ namespace Viewer
     {
         private static class LayoutType
         {
-            public const int StaticLayout = 0;
-            public const int DynamicLayout = 1;
+            public const int StaticLayout = UIConstants.FileLyt;
+            public const int DynamicLayout = UIConstants.FileDynamicLyt;
             /// <summary>A tab whose layouts change by themselves: a layout sequence (SelectVideoWindowViaJoyOrKey pauses it).</summary>
-            public const int Dynamic = 2;
+            public const int Dynamic = UIConstants.FileLytSeq;
         }
 
         private static class LytHistoryItemType
         {
-            public const int LAYOUT_SEQUENCE = 2;
+            public const int LAYOUT_SEQUENCE = UIConstants.FileLytSeq;
         }
     }
 }

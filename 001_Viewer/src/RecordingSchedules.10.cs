@@ -5,8 +5,8 @@ namespace Viewer
     {
         private static class RecordingScheduleTabEnum
         {
-            public const int NORMAL_TAB = 0;
-            public const int SPECIAL_TAB = 1;
+            public const int NORMAL_TAB = UIConstants.NormalTab;
+            public const int SPECIAL_TAB = UIConstants.SpecialTab;
         }
     }
 }

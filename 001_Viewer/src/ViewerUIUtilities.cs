@@ -374,8 +374,8 @@ namespace Viewer
                     MessageDisplayer.MaxCamerasReachedDuringAddMsg(window);
                     return;
                 case VCM.VCM_ProtocolError.HttpAuthenticationFailure:
-                    message = string.Format(Res("MsgIncorrectUserNameOrPassWord"), host);
-                    break;
+                    MessageDisplayer.IncorrectUserOrPasswordMsg(host, window);
+                    return;
                 case VCM.VCM_ProtocolError.PROTOCOL_CONNECTION_REFUSED:
                 case VCM.VCM_ProtocolError.PROTOCOL_COULD_NOT_CONNECT:
                 case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_CANNOT_CONNECT_SERVER:
@@ -498,7 +498,7 @@ namespace Viewer
 
         #region Layout tree
 
-        private const string RootItemTag = "RootItemLayoutTree";
+        private const string RootItemTag = UIConstants.RootTreeItemTag;
 
         /// <summary>The shown name of a tree item.</summary>
         public static string GetItemName(TreeViewItem item)

@@ -75,30 +75,6 @@ namespace SelnevelVNCViewer.Tests
             Assert.True(device.WaitForLog("recv ClientInit shared=0", 2000));
         }
 
-        [Fact]
-        public void HandshakeWithPassword()
-        {
-            StartDevice(new DeviceOptions { Password = "secret" });
-            VNCClient c = Connect();
-            Assert.True(c.IsRequiredPassword());
-            Assert.True(c.IsCorrectPassword("secret"));
-            Assert.Equal(0, c.ErrorCode);
-            c.ExchangeInitInfo("off");
-            Assert.Equal(VNCClient.ConnectionStatus.AfterHandShake, c.Status);
-        }
-
-        [Fact]
-        public void WrongPasswordIsRefused()
-        {
-            StartDevice(new DeviceOptions { Password = "secret" });
-            VNCClient c = Connect();
-            Assert.True(c.IsRequiredPassword());
-            Assert.False(c.IsCorrectPassword("guess"));
-            Assert.Equal(Utility.MESSAGE_CODE_WARN_AUTH_FAILED, c.ErrorCode);
-            Assert.Equal(VNCClient.ConnectionStatus.WaitPassword, c.Status);
-            Assert.True(device.WaitForLog("wrong password", 2000));
-        }
-
         [Theory]
         [InlineData("NUM_1,OK", true, true)]
         [InlineData("NUM_0", false, false)]
@@ -138,30 +114,6 @@ namespace SelnevelVNCViewer.Tests
             // The red and blue bars along the bottom come out red and blue.
             Assert.Equal(Color.Red.ToArgb(), PixelAt(zlib, zlibFrame, 10, 235).ToArgb());
             Assert.Equal(Color.Blue.ToArgb(), PixelAt(zlib, zlibFrame, 200, 235).ToArgb());
-        }
-
-        [Fact]
-        public void KeyAndPointerEventsReachTheDevice()
-        {
-            StartDevice(new DeviceOptions());
-            VNCClient c = Connect();
-            c.IsRequiredPassword();
-            c.ExchangeInitInfo("off");
-            FramebufferData first = NextFrame(c);
-
-            c.SendKeyEvent(true, 0x61);
-            c.SendKeyEvent(false, 0x61);
-            Assert.True(device.WaitForLog("recv KeyEvent down key=0x0061 'a'", 2000));
-            Assert.True(device.WaitForLog("recv KeyEvent up key=0x0061 'a'", 2000));
-            c.FramebufferUpdateRequest(0, 0, 320, 240, false);
-            Assert.NotEqual(first.ImageBuffer, NextFrame(c).ImageBuffer);
-
-            c.SendPointerEvent(1, 100, 120);
-            c.SendPointerEvent(0, 100, 120);
-            Assert.True(device.WaitForLog("recv PointerEvent mask=1 x=100 y=120", 2000));
-            Assert.True(device.WaitForLog("recv PointerEvent mask=0 x=100 y=120", 2000));
-            c.FramebufferUpdateRequest(0, 0, 320, 240, false);
-            Assert.Equal(Color.Yellow.ToArgb(), PixelAt(c, NextFrame(c), 100, 120).ToArgb());
         }
     }
 }

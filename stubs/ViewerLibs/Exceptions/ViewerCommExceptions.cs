@@ -10,7 +10,6 @@ namespace ViewerComm.Exceptions
     {
         public ConnectionException() { }
         public ConnectionException(string message) : base(message) { }
-        public ConnectionException(string message, Exception inner) : base(message, inner) { }
     }
 
     /// <summary>The host did not answer.</summary>

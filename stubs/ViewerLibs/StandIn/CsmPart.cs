@@ -41,6 +41,13 @@ namespace StandIn
     {
         private readonly Dictionary<string, StandInCamera> m_cameras = new Dictionary<string, StandInCamera>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>The camera's own Camera entry of camerasettings.xml, or null.</summary>
+        internal XmlElement CameraSettingsEntry(string camId)
+        {
+            return StandInServer.CameraSettingsDoc.SelectNodes("/CameraSettings/Camera").Cast<XmlElement>()
+                .FirstOrDefault(e => string.Equals(e.GetAttribute("group"), Id, StringComparison.OrdinalIgnoreCase) && string.Equals(e.GetAttribute("id"), camId, StringComparison.OrdinalIgnoreCase));
+        }
+
         /// <summary>The group's camera, or null when the group has no such camera.</summary>
         public StandInCamera GetCamera(string camId)
         {
@@ -50,10 +57,8 @@ namespace StandIn
                 if (camId == null || m_cameras.TryGetValue(camId, out cam))
                     return cam;
                 XmlDocument doc = StandInServer.CameraSettingsDoc;
-                XmlElement own = doc.SelectNodes("/CameraSettings/Camera").Cast<XmlElement>()
-                    .FirstOrDefault(e => string.Equals(e.GetAttribute("group"), Id, StringComparison.OrdinalIgnoreCase) && string.Equals(e.GetAttribute("id"), camId, StringComparison.OrdinalIgnoreCase));
-                XmlElement conf = Configuration == null ? null : Configuration.SelectNodes("CameraServerObject/Cameras/CameraObject").Cast<XmlElement>()
-                    .FirstOrDefault(e => string.Equals(e.SelectSingleNode("ID")?.InnerText, camId, StringComparison.OrdinalIgnoreCase));
+                XmlElement own = CameraSettingsEntry(camId);
+                XmlElement conf = CameraConfig(camId);
                 XmlElement def = doc.SelectSingleNode("/CameraSettings/Default") as XmlElement;
                 if (own == null && conf == null)
                     return null;

@@ -55,6 +55,16 @@ namespace StandIn
 
         internal static void RaiseEventRaised(StandInGroup g, StandInEvent e) { EventRaised?.Invoke(g, e); }
 
+        /// <summary>When an Event entry happened (minutesAgo= counts back from 'now', else time=); null when neither is readable.</summary>
+        internal static DateTime? EventUtc(XmlElement e, DateTime now)
+        {
+            double minutes;
+            DateTime t;
+            if (double.TryParse(e.GetAttribute("minutesAgo"), NumberStyles.Float, CultureInfo.InvariantCulture, out minutes))
+                return now.AddMinutes(-minutes);
+            return DateTime.TryParse(e.GetAttribute("time"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out t) ? t : (DateTime?)null;
+        }
+
         internal static EventInfo ParseEvent(XmlElement e, string state, DateTime utc)
         {
             EventType type;
@@ -114,11 +124,9 @@ namespace StandIn
                     if (x != null)
                         foreach (XmlElement e in x.SelectNodes("Event"))
                         {
-                            double minutes;
-                            DateTime utc = double.TryParse(e.GetAttribute("minutesAgo"), NumberStyles.Float, CultureInfo.InvariantCulture, out minutes)
-                                ? now.AddMinutes(-minutes)
-                                : DateTime.Parse(e.GetAttribute("time"), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-                            m_events.Add(new StandInEvent(e.GetAttribute("camera"), StandInServer.ParseEvent(e, e.GetAttribute("state"), utc)));
+                            DateTime? utc = StandInServer.EventUtc(e, now);
+                            if (utc != null)
+                                m_events.Add(new StandInEvent(e.GetAttribute("camera"), StandInServer.ParseEvent(e, e.GetAttribute("state"), utc.Value)));
                         }
                     m_events.Sort((a, b) => a.Info.UtcTimeStamp.CompareTo(b.Info.UtcTimeStamp));
                 }

@@ -38,7 +38,7 @@ namespace StandIn
             {
                 string folder = Environment.GetEnvironmentVariable("VIEWER_STANDIN_STORE");
                 return !string.IsNullOrEmpty(folder) ? folder
-                    : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnevel", "WebView", "NVR30", "StandIn");
+                    : Path.Combine(VLM.VLM_Constants.CurrentUserAppDirPath, "StandIn");
             }
         }
 

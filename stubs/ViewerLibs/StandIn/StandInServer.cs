@@ -71,11 +71,6 @@ namespace StandIn
             return Groups.FirstOrDefault(g => string.Equals(g.Id, ssgId, StringComparison.OrdinalIgnoreCase));
         }
 
-        public static StandInGroup FindByName(string name)
-        {
-            return Groups.FirstOrDefault(g => string.Equals(g.Name, name, StringComparison.OrdinalIgnoreCase));
-        }
-
         /// <summary>The group answering at host:port, or null (only loopback names are listed in the data).</summary>
         public static StandInGroup FindByAddress(string host, int port)
         {

@@ -72,10 +72,7 @@ namespace StandIn
         /// <summary>A value of the camera's Ptz element in camerasettings.xml (its own entry, else the default), or NaN.</summary>
         public double PtzLimit(string camId, string name)
         {
-            XmlDocument doc = StandInServer.CameraSettingsDoc;
-            XmlElement own = doc.SelectNodes("/CameraSettings/Camera").Cast<XmlElement>().FirstOrDefault(e =>
-                string.Equals(e.GetAttribute("group"), Id, StringComparison.OrdinalIgnoreCase) && string.Equals(e.GetAttribute("id"), camId, StringComparison.OrdinalIgnoreCase));
-            XmlElement ptz = (own?.SelectSingleNode("Ptz") ?? doc.SelectSingleNode("/CameraSettings/Default/Ptz")) as XmlElement;
+            XmlElement ptz = (CameraSettingsEntry(camId)?.SelectSingleNode("Ptz") ?? StandInServer.CameraSettingsDoc.SelectSingleNode("/CameraSettings/Default/Ptz")) as XmlElement;
             double v;
             return ptz != null && double.TryParse(ptz.GetAttribute(name), NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : double.NaN;
         }

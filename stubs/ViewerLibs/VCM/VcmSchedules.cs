@@ -73,10 +73,7 @@ namespace VCM
             XmlElement s = doc.CreateElement("ScheduleObject");
             doc.AppendChild(s);
             Add(s, "ID", string.Empty);
-            XmlNode special = s.AppendChild(doc.CreateElement("Special"));
-            Add(special, "SpecialDayRef", specialId);
-            XmlNode range = special.AppendChild(doc.CreateElement("SpecialTimeRange"));
-            Add(range, "StartTime", "00:00:00"); Add(range, "Duration", NoLength);
+            s.AppendChild(SpecialPart(doc, specialId, new VCM_SpecialTimeRange { StartTime = "00:00:00", Duration = NoLength }));
             s.AppendChild(doc.CreateElement("RecordingModes"));
             return s;
         }

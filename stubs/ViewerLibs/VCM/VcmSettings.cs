@@ -39,7 +39,7 @@ namespace VCM
                     w.Key();
         }
 
-        public void StopFindSS() { }
+        public void StopFindSS() { }   // StartFindSS answers at once; no search is left running to stop
 
         private bool MayChange(string ssgId, string element)
         {
@@ -508,11 +508,8 @@ namespace VCM
             if (events != null)
                 foreach (XmlElement e in events.SelectNodes("Event[@camera='" + camId + "']"))
                 {
-                    DateTime t;
-                    double minutes;
-                    if (DateTime.TryParse(e.GetAttribute("time"), null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out t)
-                        || (double.TryParse(e.GetAttribute("minutesAgo"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out minutes) && (t = DateTime.UtcNow.AddMinutes(-minutes)) != default(DateTime)))
-                        if (t >= start && t <= end) root.AppendChild(doc.ImportNode(e, true));
+                    DateTime? t = StandInServer.EventUtc(e, DateTime.UtcNow);
+                    if (t >= start && t <= end) root.AppendChild(doc.ImportNode(e, true));
                 }
             string name = string.Concat((GetCameraName(ssgId, camId) + "_" + start.ToString("yyyyMMdd_HHmmss")).Select(ch => Path.GetInvalidFileNameChars().Contains(ch) ? '_' : ch));
             doc.Save(Path.Combine(folder, name + ".bkp"));

@@ -95,8 +95,7 @@ namespace VLM
 
         public static VLM_LogMngr GetInstance()
         {
-            lock (s_lock)
-                return s_instance ?? (s_instance = new VLM_LogMngr("viewer", "Viewer", VLM_LogLevel.LOG_INFO, 1000, 1, false, false, true, false));
+            return GetInstance(false);
         }
 
         public static VLM_LogMngr GetInstance(bool etwOnly)

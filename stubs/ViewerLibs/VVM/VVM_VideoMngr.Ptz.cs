@@ -183,7 +183,6 @@ namespace VVM
             CamObj o = Obj(ssgId, camId, false);
             if (o == null) return;
             string d = (direction ?? "stop").ToLowerInvariant();
-            lock (o) o.PtzDirection = d;
             StandInCamera c = Controlled(ssgId, camId);
             if (c == null) return;
             if (d == "stop") { c.StopMove(); NotifyPtz(ssgId, camId); return; }
@@ -243,9 +242,7 @@ namespace VVM
         /// <summary>Notes whether the camera's preset tour runs; while it runs, its end is reported.</summary>
         public void SetPresetTourStatus(string ssgId, string camId, bool isOn)
         {
-            CamObj o = Obj(ssgId, camId, true);
             StandInCamera c = Cam(ssgId, camId);
-            lock (o) o.TourOn = isOn;
             if (c == null) return;
             c.TourEnded -= OnTourEnded;
             if (isOn) c.TourEnded += OnTourEnded;
@@ -254,8 +251,6 @@ namespace VVM
         private void OnTourEnded(StandInCamera c)
         {
             c.TourEnded -= OnTourEnded;
-            CamObj o = Obj(c.Group.Id, c.Id, false);
-            if (o != null) lock (o) o.TourOn = false;
             NotifyPtz(c.Group.Id, c.Id);
             OnPresetTourCommandCallback cb = m_tourEnds;
             if (cb != null) RunOnDispatcher(() => cb(true));

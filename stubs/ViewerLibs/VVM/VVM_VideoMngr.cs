@@ -29,9 +29,8 @@ namespace VVM
             public ErrorType Error = ErrorType.NONE;
             public readonly List<VVM_CameraCallback> Callbacks = new List<VVM_CameraCallback>();
             public readonly List<OnStatusCallback> Listeners = new List<OnStatusCallback>();
-            public bool HasControl, Ssl, ZoomUpdate, TourOn;
+            public bool HasControl, Ssl, ZoomUpdate;
             public DateTime ControlActivityUtc;
-            public string PtzDirection = "stop";
         }
 
         private readonly Dictionary<string, CamObj> m_cams = new Dictionary<string, CamObj>();
