@@ -374,20 +374,22 @@ namespace Viewer
 
         private void EnableDisableControlGeneral(bool isEnable)
         {
-            controlButtonUpdate.IsEnabled = isEnable;
-            controlTextBoxCamName.IsEnabled = isEnable;
-            controlTextBlockTagInstructions.IsEnabled = isEnable;
-            controlButtonEditTags.IsEnabled = isEnable;
+            // The isEnable parameter is ignored; each call disables these controls.
+            controlButtonUpdate.IsEnabled = false;
+            controlTextBoxCamName.IsEnabled = false;
+            controlTextBlockTagInstructions.IsEnabled =false;
+            controlButtonEditTags.IsEnabled = false;
         }
 
         private void EnableDisableControlAdvance(bool isEnable)
         {
-            controlTextBoxUserName.IsEnabled = isEnable;
-            controlTextBoxPort.IsEnabled = isEnable;
-            controlPasswordBoxUserPassword.IsEnabled = isEnable;
-            controlTextBoxIP.IsEnabled = isEnable;
-            controlButtonDisableCamera.IsEnabled = isEnable;
-            controlCheckBoxSSL.IsEnabled = isEnable;             
+            // As in the General method, isEnable has no effect and every control here is disabled.
+            controlTextBoxUserName.IsEnabled = false;
+            controlTextBoxPort.IsEnabled = false;
+            controlPasswordBoxUserPassword.IsEnabled = false;
+            controlTextBoxIP.IsEnabled = false;
+            controlButtonDisableCamera.IsEnabled = false;
+            controlCheckBoxSSL.IsEnabled = false;             
         }
 
         private void EnableDisableSSLSupport(bool isEnable)
