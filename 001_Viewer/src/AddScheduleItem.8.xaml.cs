@@ -667,15 +667,15 @@ namespace Viewer
                 bool messageFlag = true;
                 foreach (XmlNode permissionRefNode in permissionRefNodes)
                 {
-                    // Refs other than Control and LiveViewing fall out of the switch and
+                    // Refs other than ControlCameras and ViewLiveVideo fall out of the switch and
                     // are ignored.
                     string refString = permissionRefNode.InnerText;
                     if (refString != null)
                     {
                         switch (refString)
                         {
-                            case "Control":
-                            case "LiveViewing":
+                            case "ControlCameras":
+                            case "ViewLiveVideo":
                                 // The raw ref text is passed on. UpdateBasedOnPermission compares
                                 // it with the names of VCM_PermissionType.Control and
                                 // VCM_PermissionType.LiveViewing.

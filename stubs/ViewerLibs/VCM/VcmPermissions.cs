@@ -1,5 +1,6 @@
-// VCM_ConfigMngr, permissions: a group (Configuration/GroupObject) holds Permissions/Permission{PermissionRef = the
-// VCM_PermissionType name, KeywordRef* = tags it is limited to}; a user (UserObject) belongs to groups through
+// Stand-in for the Viewer's missing configuration manager (VCM_ConfigMngr, see VcmConfigMngr.cs), permissions:
+// a group (Configuration/GroupObject) holds Permissions/Permission{PermissionRef = the right's name (RefOf),
+// KeywordRef* = tags it is limited to}; a user (UserObject) belongs to groups through
 // BelongsTo/GroupObject/ID. The user of each group is the one SSC connected as (StandInGroup.UserName).
 using System;
 using System.Collections.Generic;
@@ -16,6 +17,20 @@ namespace VCM
         private static readonly VCM_PermissionType[] s_allPermissions =
             ((VCM_PermissionType[])Enum.GetValues(typeof(VCM_PermissionType))).Where(p => p != VCM_PermissionType.None).ToArray();
 
+        /// <summary>The PermissionRef a right is stored and announced under: the server's names for the four camera
+        /// rights, the VCM_PermissionType name for the others. A PermissionRef is returned as it is.</summary>
+        private static string RefOf(string permission)
+        {
+            switch (permission)
+            {
+                case nameof(VCM_PermissionType.LiveViewing): return "ViewLiveVideo";
+                case nameof(VCM_PermissionType.Control): return "ControlCameras";
+                case nameof(VCM_PermissionType.PlaybackVideo): return "PlaybackRecordedVideo";
+                case nameof(VCM_PermissionType.SendReceiveAudio): return "SendAndReceiveAudio";
+                default: return permission;
+            }
+        }
+
         private XmlNode UserNode(string ssgId)
         {
             string user = StandInServer.FindById(ssgId)?.UserName;
@@ -27,7 +42,7 @@ namespace VCM
 
         private XmlNode PermissionNode(string ssgId, string groupId, string permission)
         {
-            return ConfigOf(ssgId)?.SelectSingleNode("GroupObject[ID='" + groupId + "']/Permissions/Permission[PermissionRef='" + permission + "']");
+            return ConfigOf(ssgId)?.SelectSingleNode("GroupObject[ID='" + groupId + "']/Permissions/Permission[PermissionRef='" + RefOf(permission) + "']");
         }
 
         public bool HasPermission(string ssgId, VCM_PermissionType permission)
@@ -114,7 +129,7 @@ namespace VCM
         {
             if (Change(ssgId, cfg =>
             {
-                XmlNode p = cfg.SelectSingleNode("GroupObject[ID='" + groupId + "']/Permissions/Permission[PermissionRef='" + permission + "']");
+                XmlNode p = cfg.SelectSingleNode("GroupObject[ID='" + groupId + "']/Permissions/Permission[PermissionRef='" + RefOf(permission.ToString()) + "']");
                 if (p == null) return false;
                 p.ParentNode.RemoveChild(p);
                 return true;
@@ -133,6 +148,7 @@ namespace VCM
         {
             XmlNode group = cfg.SelectSingleNode("GroupObject[ID='" + groupId + "']");
             if (group == null) return false;
+            permission = RefOf(permission);
             XmlNode list = group.SelectSingleNode("Permissions") ?? group.AppendChild(cfg.OwnerDocument.CreateElement("Permissions"));
             XmlNode p = list.SelectSingleNode("Permission[PermissionRef='" + permission + "']");
             if (p == null) { p = list.AppendChild(cfg.OwnerDocument.CreateElement("Permission")); Add(p, "PermissionRef", permission); }
@@ -144,6 +160,7 @@ namespace VCM
         /// <summary>Tells the clients that a group's permission was granted (or changed) or taken away.</summary>
         private void NotifyPermission(string ssgId, string groupId, string permission, Collection<string> keywords, bool enabled)
         {
+            permission = RefOf(permission);
             XmlDocument refs = new XmlDocument();
             XmlElement root = refs.CreateElement("Permissions");
             refs.AppendChild(root);
