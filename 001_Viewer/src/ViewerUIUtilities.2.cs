@@ -364,7 +364,7 @@ namespace Viewer
             Tuple.Create("stringConstantLinkedEventPlugin", CMN.keyWords.KEY_WORDS_DISPLAY_LINKEDEVENTS)
         };
 
-        /// <summary>The event type's filter text (the resource the event filters compare with).</summary>
+        /// <summary>The event type's filter text (the resource the event filters compare with; a detection type's name).</summary>
         public static string GetEventFilterDescription(EVT.EventType type, int state, string specificData)
         {
             string key;
@@ -387,6 +387,11 @@ namespace Viewer
                 case EVT.EventType.CameraError: key = "EventTypeFilterCameraError"; break;
                 case EVT.EventType.StorageServerStartingStopping: key = "EventTypeFilterStorageServerStartingStopping"; break;
                 case EVT.EventType.StorageServerError: key = "EventTypeFilterStorageServerCommunicationError"; break;
+                case EVT.EventType.Intrusion:
+                case EVT.EventType.Loitering:
+                case EVT.EventType.AbandonedObject:
+                case EVT.EventType.LineCrossing:
+                case EVT.EventType.ObjectRemoved: return type.ToString();
                 default: key = "EventTypeDescriptionNone"; break;
             }
 
@@ -444,8 +449,9 @@ namespace Viewer
 
         /// <summary>
         /// The viewer settings' per-type display rules: an event type with a switched-off setting
-        /// is hidden, unknown types are hidden, and stop events of motion, sensor, operator and
-        /// plug-in types are hidden when the motion/sensor event option is off.
+        /// is hidden, detection types (no setting) are shown, unknown types are hidden, and stop
+        /// events of motion, sensor, operator and plug-in types are hidden when the motion/sensor
+        /// event option is off.
         /// </summary>
         private static bool IsEventTypeShown(Dictionary<CMN.keyWords, string> settings, EVT.EventType type, int state, string description)
         {
@@ -472,6 +478,11 @@ namespace Viewer
                 case EVT.EventType.Recording: key = CMN.keyWords.KEY_WORDS_RECORDING_START_STOP; break;
                 case EVT.EventType.StorageServerStartingStopping: key = CMN.keyWords.KEY_WORDS_STORAGE_SERVER_STATUS; break;
                 case EVT.EventType.StorageServerError: key = CMN.keyWords.KEY_WORDS_STORAGE_SERVER_COMM_ERROR; break;
+                case EVT.EventType.Intrusion:
+                case EVT.EventType.Loitering:
+                case EVT.EventType.AbandonedObject:
+                case EVT.EventType.LineCrossing:
+                case EVT.EventType.ObjectRemoved: break;
                 case EVT.EventType.EVT_ET_PLUGIN:
                     foreach (Tuple<string, CMN.keyWords> plugin in PluginDisplaySettings)
                     {

@@ -3,6 +3,7 @@
 // 64 kbit/s, as the rate watchers show, when the camera has that audio (Info/AudioInfo/AudioSend: it sends sound,
 // AudioReceive: it plays sound). The stand-in microphone is silent, so with silence detection on nothing is sent.
 using System;
+using System.Linq;
 using System.Threading;
 using System.Xml;
 using StandIn;
@@ -115,13 +116,16 @@ namespace VVM
         /// <summary>0 .. 100: how loud sound must be not to count as silence.</summary>
         public void SetSilenceDetectionSensitivity(int sensitivity) { m_silenceSensitivity = Math.Max(0, Math.Min(100, sensitivity)); }
 
-        /// <summary>Listens to the audio recorded with a playback stream; the stand-in cameras record none.</summary>
+        /// <summary>Listens to the audio recorded with a playback stream, as live listening does, when the camera has a
+        /// recording at that time.</summary>
         public void StartPlaybackAudio(string ssgId, string camId, string clientId, DateTime startUtc, double rate, VVM_CameraCallback callback)
         {
-            Report(m_sendResult, ssgId, camId, AudioResult.EUnknown);
+            StandInGroup g = StandInServer.FindById(ssgId);
+            if (g != null && g.GetRecordings(camId).Any(r => r.StartUtc <= startUtc && startUtc <= g.EndOf(r))) StartListenToAudio(ssgId, camId, null);
+            else Report(m_sendResult, ssgId, camId, AudioResult.EUnknown);
         }
 
-        /// <summary>Ends the audio of a playback stream (nothing plays, as nothing was recorded).</summary>
-        public void StopPlaybackAudio(string ssgId, string camId, string clientId, VVM_CameraCallback callback) { }
+        /// <summary>Ends the audio of a playback stream.</summary>
+        public void StopPlaybackAudio(string ssgId, string camId, string clientId, VVM_CameraCallback callback) { StopListenToAudio(ssgId, camId); }
     }
 }

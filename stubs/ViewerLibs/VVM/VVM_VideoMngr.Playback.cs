@@ -23,7 +23,7 @@ namespace VVM
         private TimeSpanDelegate m_progress;
         private RoutedEventHandler m_extractFinished;
         private ShowProgressDelegate m_showProgress;
-        private volatile bool m_abortExtract;
+        private volatile bool m_abortExtract, m_cancelExtract;
         private int m_extracting;
 
         #region Requests
@@ -304,22 +304,23 @@ namespace VVM
 
         /// <summary>Writes the recorded video of a camera between two times to a QuickTime movie (Motion JPEG), reporting
         /// progress. Null when nothing was recorded in the range; an error when the group cannot be reached, another export
-        /// runs (Error_BusyServer) or the export is aborted. The stand-in cameras record no audio.</summary>
+        /// runs (Error_BusyServer) or the export is aborted (not when cancelled). The movie has no audio.</summary>
         public VCM.VCM_ProtocolError? PlaybackExtractRecordedVideo(string ssgId, string camId, DateTime start, DateTime end, string fileFullPath, bool willGetAudio)
         {
-            // The progress display (and its entry in the export list) is up before any outcome is reported.
+            // The progress display (modal) goes up without the export waiting for it to close; its entry in the export
+            // list is made (the empty call queued behind it has run) before any outcome is reported.
             ShowProgressDelegate show = m_showProgress;
             if (show != null)
             {
                 Dispatcher pd = m_progressDispatcher ?? Dispatcher;
-                if (pd == null || pd.CheckAccess()) show(); else pd.Invoke(show);
+                if (pd == null || pd.CheckAccess()) show(); else { pd.BeginInvoke(show); pd.Invoke(() => { }, DispatcherPriority.Normal); }
             }
             StandInGroup g = StandInServer.FindById(ssgId);
             if (g == null || !g.IsOnline || !g.IsConnected) return VCM.VCM_ProtocolError.PROTOCOL_COULD_NOT_CONNECT;
             if (Interlocked.Exchange(ref m_extracting, 1) == 1) return VCM.VCM_ProtocolError.Error_BusyServer;
             try
             {
-                m_abortExtract = false;
+                m_abortExtract = m_cancelExtract = false;
                 DateTime startUtc = start.ToUniversalTime(), endUtc = end.ToUniversalTime();
                 List<StandInRecording> recs = g.GetRecordings(camId).Where(r => r.StartUtc < endUtc && g.EndOf(r) > startUtc).ToList();
                 if (recs.Count == 0 || endUtc <= startUtc) return null;
@@ -340,10 +341,11 @@ namespace VVM
                     }
                     return FrameRenderer.Render(name, times[i], "RECORDED", new System.Drawing.Size(640, 480), true).Original.Data;
                 });
-                if (!done)
+                if (!done || m_cancelExtract)
                 {
                     try { File.Delete(fileFullPath); } catch (IOException) { }
-                    return VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_OPERATION_CANCELLED;
+                    // Cancelled by closing its window (ExtractVideoClose): the window is gone, so nothing more is reported.
+                    return m_cancelExtract ? VCM.VCM_ProtocolError.VCM_NO_ERROR : VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_OPERATION_CANCELLED;
                 }
                 TimeSpanDelegate last = m_progress;
                 RoutedEventHandler finished = m_extractFinished;
@@ -361,7 +363,7 @@ namespace VVM
         /// <summary>The export window closed; when it closed before the end (cancel), the export stops and its file goes.</summary>
         public void ExtractVideoClose(string fileFullPath, bool cancelled)
         {
-            if (cancelled && m_extracting == 1) m_abortExtract = true;
+            if (cancelled && m_extracting == 1) m_abortExtract = m_cancelExtract = true;
         }
 
         public void AbortOngoingExtractOperation() { if (m_extracting == 1) m_abortExtract = true; }
