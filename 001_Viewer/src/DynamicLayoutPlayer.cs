@@ -724,9 +724,9 @@ namespace Viewer
             EVT.EventType eventType = item.Type;
             switch (eventType)
             {
-                case EVT.EventType.BUTTON:
-                case EVT.EventType.IO:
-                case EVT.EventType.DRIBBLE:
+                case EVT.EventType.EVT_ET_OPERATION:
+                case EVT.EventType.Sensor:
+                case EVT.EventType.Motion:
                 case EVT.EventType.EVT_ET_PLUGIN:
                     // Maps the display wording to the name compared with the enum's ToString
                     // below.

@@ -4,18 +4,21 @@
 //   "Shared layouts" (Tag RootItemLayoutTree, no path part) > group folders (Tag = group id)
 //   "Personal layouts" (Tag "Personal") > user folders (Tag "user/groupId")
 //   > folders (Tag = name) and layouts / dynamic layouts / sequences (Tag = opaque data id).
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace Viewer
 {
-    /// <summary>Item types of the tree; files use the layout directory's file types 0, 1, 2.</summary>
+    /// <summary>Item types of the tree, as its callers pass them (Save Layout: 1 a layout, 3 a folder); every layout
+    /// file, static or dynamic, is a Layout item.</summary>
     public enum LayoutDirectoryTreeItemType
     {
-        Layout = 0,
-        DefaultLayout = 1,
+        Layout = 1,
+        DefaultLayout = 0,
         LayoutSequence = 2,
         LayoutFolder = 3
     }
@@ -111,6 +114,8 @@ namespace Viewer
                     root.IsExpanded = true;
                 }
             }
+
+            SelectSaveFolder();
         }
 
         /// <summary>Adds a new item under parent, folders after the other folders and before the layouts.</summary>
@@ -215,13 +220,73 @@ namespace Viewer
                 }
                 else
                 {
-                    LayoutFolderTreeViewItem file = new LayoutFolderTreeViewItem(name, browser.GetFileType(), m_isReadOnly);
+                    int type = browser.GetFileType() == (int)LayoutDirectoryTreeItemType.LayoutSequence
+                        ? (int)LayoutDirectoryTreeItemType.LayoutSequence : (int)LayoutDirectoryTreeItemType.Layout;
+                    LayoutFolderTreeViewItem file = new LayoutFolderTreeViewItem(name, type, m_isReadOnly);
                     file.Tag = browser.GetId();
                     HookItem(file);
                     parent.Items.Add(file);
                 }
             } while (browser.MoveToNext());
             browser.UpOneLevel();
+        }
+
+        /// <summary>
+        /// Selects the folder of the current layout, else the first folder the user may save into, else the
+        /// first folder: Save Layout reads the selected folder as soon as it sets the layout name.
+        /// </summary>
+        private void SelectSaveFolder()
+        {
+            MainWindow mainWindow = ViewerUIUtilities.GetCurMainWindow();
+            LYT.LYT_Layout current = mainWindow == null ? null : mainWindow.LytUIMngr.GetCurrentLayout();
+            List<LayoutFolderTreeViewItem> folders = Folders(m_treeView).ToList();
+            List<LayoutFolderTreeViewItem> savable = folders.Where(MaySaveInto).ToList();
+            LayoutFolderTreeViewItem folder = savable.FirstOrDefault(f => current != null && PathOf(f) == current.LogicalPath)
+                ?? savable.FirstOrDefault() ?? folders.FirstOrDefault();
+            if (folder == null)
+            {
+                return;
+            }
+
+            for (TreeViewItem parent = folder.Parent as TreeViewItem; parent != null; parent = parent.Parent as TreeViewItem)
+            {
+                parent.IsExpanded = true;
+            }
+            folder.IsSelected = true;
+        }
+
+        private static IEnumerable<LayoutFolderTreeViewItem> Folders(ItemsControl parent)
+        {
+            foreach (LayoutFolderTreeViewItem folder in parent.Items.OfType<LayoutFolderTreeViewItem>().Where(IsFolder))
+            {
+                yield return folder;
+                foreach (LayoutFolderTreeViewItem child in Folders(folder))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        /// <summary>The user folders and the group folders where the user may edit shared layouts, with the folders below them.</summary>
+        private static bool MaySaveInto(TreeViewItem folder)
+        {
+            TreeViewItem group = null;
+            TreeViewItem top = folder;
+            while (top.Parent is TreeViewItem)
+            {
+                group = top;
+                top = (TreeViewItem)top.Parent;
+            }
+
+            return group != null && (ViewerUIUtilities.GetItemTag(top) == PersonalFolder ||
+                                     ViewerUIUtilities.HasPermissionToEditSharedLyt(ViewerUIUtilities.GetItemTag(group)));
+        }
+
+        private static LYT.LYT_LogicalPath PathOf(TreeViewItem folder)
+        {
+            LYT.LYT_LogicalPath path = new LYT.LYT_LogicalPath();
+            ViewerUIUtilities.DeriveLogicalPathOfSelectedFolderItem(folder, ref path);
+            return path;
         }
 
         private LayoutFolderTreeViewItem NewFolder(string shownName, string tag, bool isReadOnly)

@@ -48,6 +48,7 @@ namespace ViewerComm.CMN
         LAYOUT_COUNT, LAYOUT_SETTING, GENERATIVE_CONNECTION_STATE, TOTALACTIVECAMERAS, TOTALOFPLAYBACKVIDEOWINDOW
     }
 
+    [Serializable]
     public struct Position
     {
         public Position(double x, double y) { X = x; Y = y; }
@@ -55,6 +56,7 @@ namespace ViewerComm.CMN
         public double Y;
     }
 
+    [Serializable]
     public struct VwrSize
     {
         public double Width;

@@ -10,7 +10,7 @@ namespace EVT
         DeletionDueToLowDiskSpace, CameraFilesDeleted, RecordingSuspendedDiskLimit, RecordingResumedDiskLimit, EventListCleaned,
         CameraError, StorageServerStartingStopping, StorageServerError, EVT_ET_CC_FILE_DELETED, RecordingContinueEvent, SensorEvent,
         Video, Audio, PointEvent, kNO_VIDEO, kNO_RECORDING, Intrusion, Loitering, AbandonedObject, LineCrossing, ObjectRemoved,
-        BUTTON, IO, DRIBBLE, eActivateMetadata, eActivateInputDevice, eDeactivateInputDevice, eDeactivateMetadata
+        eActivateMetadata, eActivateInputDevice, eDeactivateInputDevice, eDeactivateMetadata
     }
 
     /// <summary>1 is the most urgent (the Viewer compares "priority &lt;= level"); Invalid is no priority.</summary>

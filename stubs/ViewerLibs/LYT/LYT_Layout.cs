@@ -8,7 +8,7 @@ using ViewerComm.CMN;
 
 namespace LYT
 {
-    /// <summary>Tree item types of the layout directory: 0 layout, 1 dynamic layout, (2 sequence), 3 folder.</summary>
+    /// <summary>Item types of the layout folder tree (Viewer.LayoutDirectoryTreeItemType): 0 and 1 layouts, (2 sequence), 3 folder.</summary>
     public enum LAYOUT_TYPE { CONCURRENT = 0, CONCURRENT_WITH_AUDIO = 1, FOLDER = 3 }
 
     /// <summary>Item types of a dynamic layout tab, as the layout UI manager reports them (GetCurItemType).</summary>
@@ -54,7 +54,8 @@ namespace LYT
         public LYT_Background Clone() { return (LYT_Background)MemberwiseClone(); }
     }
 
-    /// <summary>One video window of a layout: camera, place, size, stream settings and callout state.</summary>
+    /// <summary>One video window of a layout: camera, place, size, stream settings and callout state (serializable: Cut and Copy put windows on the clipboard).</summary>
+    [Serializable]
     public class LYT_VideoWindow
     {
         public LYT_VideoWindow() { }
