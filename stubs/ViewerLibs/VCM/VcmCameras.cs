@@ -1,4 +1,5 @@
-// VCM_ConfigMngr, cameras: camera and camera-server reads, the camera lists the Viewer binds to, changes to camera
+// Stand-in for the Viewer's missing configuration manager (VCM_ConfigMngr, see VcmConfigMngr.cs), cameras:
+// camera and camera-server reads, the camera lists the Viewer binds to, changes to camera
 // servers and the camera search, all against the group configuration (Configuration/CameraServerObject/Cameras/CameraObject).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
-// VCM_ConfigMngr, recording schedules: CameraObject/Schedules/ScheduleObject{ID, Normal/WeeklyTimeRange* |
+// Stand-in for the Viewer's missing configuration manager (VCM_ConfigMngr, see VcmConfigMngr.cs), recording schedules:
+// CameraObject/Schedules/ScheduleObject{ID, Normal/WeeklyTimeRange* |
 // Special{SpecialDayRef, SpecialTimeRange}, RecordingModes{Continuous, Plugin*}} and the special days
 // (Configuration/SpecialDayObject{ID, SpecialDayName, Date*}). A "do not record" item is a special item of zero length
 // with no recording mode: on that special day the camera does not fall back to its weekly schedule.

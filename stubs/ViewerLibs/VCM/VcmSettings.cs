@@ -1,4 +1,5 @@
-// VCM_ConfigMngr, group settings: generic changes (ModifyConfig, DeleteFromConfig), users and groups, storage servers
+// Stand-in for the Viewer's missing configuration manager (VCM_ConfigMngr, see VcmConfigMngr.cs), group settings:
+// generic changes (ModifyConfig, DeleteFromConfig), users and groups, storage servers
 // and their drives, disk management, backup, e-mail settings, the storage server search and extraction from backup.
 using System;
 using System.Collections.Generic;
