@@ -1,7 +1,7 @@
 // Stand-in storage server group (see StandInServer.cs): what its cameras recorded, and their names and state, for VVM.
 // Data: data/recordings.xml, <Recordings><Group id=><Recording camera= fromMinutesAgo= [toMinutesAgo=] [fps=]/></Group>
 // </Recordings>; times count back from when the data is first read, and a recording without toMinutesAgo goes on
-// (it reaches the group's present time).
+// (it reaches the group's present time). Finished manual recordings (VCM) are kept as further spans while the process runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,12 +42,21 @@ namespace StandIn
 
     public partial class StandInGroup
     {
-        /// <summary>The camera's recordings, oldest first.</summary>
+        private readonly List<KeyValuePair<string, StandInRecording>> m_recorded = new List<KeyValuePair<string, StandInRecording>>();
+
+        /// <summary>Keeps a finished recording of a camera (a manual one; the group's clock), listed by GetRecordings.</summary>
+        public void AddRecording(string camId, DateTime startUtc, DateTime endUtc)
+        {
+            lock (m_recorded) m_recorded.Add(new KeyValuePair<string, StandInRecording>(camId, new StandInRecording(startUtc, endUtc, 5)));
+        }
+
+        /// <summary>The camera's recordings (those of the data and those kept since), oldest first.</summary>
         public List<StandInRecording> GetRecordings(string camId)
         {
             DateTime read;
             XmlElement g = StandInServer.RecordingsElement(Id, out read);
-            List<StandInRecording> list = new List<StandInRecording>();
+            List<StandInRecording> list;
+            lock (m_recorded) list = m_recorded.Where(k => string.Equals(k.Key, camId, StringComparison.OrdinalIgnoreCase)).Select(k => k.Value).OrderBy(x => x.StartUtc).ToList();
             if (g == null)
                 return list;
             TimeSpan offset = UtcNow - DateTime.UtcNow;

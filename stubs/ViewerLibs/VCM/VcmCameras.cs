@@ -155,7 +155,7 @@ namespace VCM
         // ---- operator-triggered (manual) recording ----
 
         /// <summary>Asks the group to record the camera for the given number of seconds (none: the viewer setting); the
-        /// camera shows Recording meanwhile.</summary>
+        /// camera shows Recording meanwhile, and the group keeps what it recorded unless the camera was recording already.</summary>
         public bool StartOperatorTriggeredRecording(string ssgId, string camId, string duration)
         {
             if (!HasPermissionForCamera(ssgId, camId, VCM_PermissionType.RecordNow) || !IsCameraAlive(ssgId, camId)) return false;
@@ -166,6 +166,8 @@ namespace VCM
             TimeSpan span = TimeSpan.FromSeconds(seconds > 0 ? seconds : 60);
             string key = ssgId + "/" + camId;
             VCM_CameraStatusType before = GetCameraStatus(ssgId, camId);
+            StandInGroup group = StandInServer.FindById(ssgId);
+            DateTime startUtc = group.UtcNow;
             lock (m_manualRecording) m_manualRecording.Add(key);
             SetCameraStatus(ssgId, camId, VCM_CameraStatusType.StatusRecording);
             Fire("ManualStarted", ssgId, camId, false, false);
@@ -174,6 +176,7 @@ namespace VCM
             {
                 lock (m_manualRecording) { m_manualRecording.Remove(key); m_manualStarted.Remove(key); }
                 SetCameraStatus(ssgId, camId, before);
+                if (before != VCM_CameraStatusType.StatusRecording) group.AddRecording(camId, startUtc, group.UtcNow);
                 Fire("Ending" + key);
                 Fire("ManualStarted", ssgId, camId, false, true);
                 timer.Dispose();
@@ -192,11 +195,12 @@ namespace VCM
             }
         }
 
-        /// <summary>Marks that this viewer is starting (true) or has failed to start (false) a manual recording.</summary>
-        public void StartingManualRecording(string ssgId, string camId, bool isStarting)
+        /// <summary>Marks that this viewer is starting a manual recording (hasFailed false, before it starts) or has failed
+        /// to start it (true).</summary>
+        public void StartingManualRecording(string ssgId, string camId, bool hasFailed)
         {
-            lock (m_manualRecording) { if (isStarting) m_manualStarted.Add(ssgId + "/" + camId); else m_manualStarted.Remove(ssgId + "/" + camId); }
-            Fire("ManualStarting", ssgId, camId, !isStarting);
+            lock (m_manualRecording) { if (!hasFailed) m_manualStarted.Add(ssgId + "/" + camId); else m_manualStarted.Remove(ssgId + "/" + camId); }
+            Fire("ManualStarting", ssgId, camId, hasFailed);
         }
 
         public bool HasStartedManualRecording(string ssgId, string camId) { lock (m_manualRecording) return m_manualStarted.Contains(ssgId + "/" + camId); }
