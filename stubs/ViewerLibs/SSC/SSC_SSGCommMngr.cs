@@ -155,10 +155,12 @@ namespace SSC
             return true;
         }
 
-        /// <summary>Checks each session: a group that stopped answering is reported lost once; one that answers again recovers.</summary>
+        /// <summary>Checks each session against the groups' online state in the data: a group that stopped answering is
+        /// reported lost once; one that answers again recovers.</summary>
         private void WatchGroups(object state)
         {
             SSC_SSGObject[] sessions;
+            StandInServer.ReadOnlineStates();
             lock (s_lock) { sessions = m_sessions.ToArray(); }
             foreach (SSC_SSGObject s in sessions)
             {

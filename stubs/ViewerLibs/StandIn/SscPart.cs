@@ -1,8 +1,11 @@
 // Stand-in storage server group (see StandInServer.cs): the connection state that SSC keeps per group, readable by
 // the other libraries (VCM, VVM, EVT, CSM): whether this client is connected, as which user, and whether the stand-in
-// group answers at all (IsOnline; a group listed with online="false" does not answer until set online).
+// group answers at all (IsOnline; a group listed with online="false" does not answer; SSC's connection watch reads
+// standin.xml again each time it looks, so editing online= there takes a group off line and back).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
 
 namespace StandIn
 {
@@ -13,6 +16,22 @@ namespace StandIn
 
         internal static void RaiseConnected(StandInGroup g) { GroupConnected?.Invoke(g); }
         internal static void RaiseDisconnected(StandInGroup g) { GroupDisconnected?.Invoke(g); }
+
+        /// <summary>Reads each group's online= from standin.xml again (a group no longer listed does not answer); a missing
+        /// or unreadable file, such as one being saved, leaves the states as they are.</summary>
+        internal static void ReadOnlineStates()
+        {
+            XmlDocument doc;
+            try { doc = LoadDataFile("standin.xml"); }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is XmlException || ex is UnauthorizedAccessException) { return; }
+            if (doc == null)
+                return;
+            foreach (StandInGroup g in Groups)
+            {
+                XmlElement e = doc.SelectNodes("/StandIn/Group").Cast<XmlElement>().FirstOrDefault(x => string.Equals(x.GetAttribute("id"), g.Id, StringComparison.OrdinalIgnoreCase));
+                g.IsOnline = e != null && e.GetAttribute("online") != "false";
+            }
+        }
     }
 
     public partial class StandInGroup
@@ -28,7 +47,7 @@ namespace StandIn
         public bool IsOnline
         {
             get { return m_online ?? (m_online = Element.GetAttribute("online") != "false").Value; }
-            set { m_online = value; }
+            internal set { m_online = value; }
         }
         /// <summary>The server software version the group reports to a ping.</summary>
         public string Version { get { string v = Element.GetAttribute("version"); return v.Length > 0 ? v : "3.0.0"; } }
