@@ -102,15 +102,18 @@ namespace VPM
         /// <summary>The highest plug-in id listed in the document (0 when none).</summary>
         public int GetPluginId(XmlDocument dom) { return dom == null ? 0 : Entries(dom).Select(IdOf).DefaultIfEmpty(0).Max(); }
 
-        public bool AddPluginManifestInCloneDom(string manifestPath, XmlDocument cloneDom, int tempId, ref VPM_PluginLoadErr err)
+        /// <summary>Lists the package of a chosen plug-in assembly (X.dll: its manifest is X.manifest beside it) in the document with the id.</summary>
+        public bool AddPluginManifestInCloneDom(string pluginPath, XmlDocument cloneDom, int tempId, ref VPM_PluginLoadErr err)
         {
-            return cloneDom != null && AddEntry(cloneDom, manifestPath, tempId, ref err);
+            return cloneDom != null && AddEntry(cloneDom, Path.ChangeExtension(pluginPath, ".manifest"), tempId, ref err);
         }
 
-        /// <summary>Installs a package into the plug-in folder and loads it; its new id comes back in pluginId (-1 on failure).</summary>
-        public void AddPluginToViewer(string manifestPath, ref int pluginId, ref VPM_PluginLoadErr err)
+        /// <summary>Installs the package of a chosen plug-in assembly (X.dll: its manifest is X.manifest beside it) into the plug-in
+        /// folder and loads it; its new id comes back in pluginId (-1 on failure).</summary>
+        public void AddPluginToViewer(string pluginPath, ref int pluginId, ref VPM_PluginLoadErr err)
         {
             pluginId = -1;
+            string manifestPath = Path.ChangeExtension(pluginPath, ".manifest");
             string asm;
             XmlElement m = VPM_Package.ReadManifest(manifestPath, out asm, ref err);
             if (m == null) return;
