@@ -329,6 +329,7 @@ namespace CSM
             if (direction == "centre")
             {
                 cam.MoveTo(0, 0, double.NaN);
+                VVM.VVM_VideoMngr.ReportPtz(ssgId, camId);
                 return;
             }
             double pan = isOldCameraSeries ? 1 : Percent(panSpeed), tilt = isOldCameraSeries ? 1 : Percent(tiltSpeed);
@@ -338,10 +339,10 @@ namespace CSM
                           direction == "tele" ? zoom : direction == "wide" ? -zoom : 0);
         }
 
-        public void StopPTZOperation(string ssgId, string camId) { Cam(ssgId, camId)?.StopMove(); }
-        public void SetZoom(string ssgId, string camId, double zoom) { Cam(ssgId, camId)?.MoveTo(double.NaN, double.NaN, zoom); }
-        public void SetPanTilt(string ssgId, string camId, int pan, int tilt) { Cam(ssgId, camId)?.MoveTo(pan, tilt, double.NaN); }
-        public void SetPanTiltZoom(string ssgId, string camId, double pan, double tilt, double zoom) { Cam(ssgId, camId)?.MoveTo(pan, tilt, zoom); }
+        public void StopPTZOperation(string ssgId, string camId) { Cam(ssgId, camId)?.StopMove(); VVM.VVM_VideoMngr.ReportPtz(ssgId, camId); }
+        public void SetZoom(string ssgId, string camId, double zoom) { Cam(ssgId, camId)?.MoveTo(double.NaN, double.NaN, zoom); VVM.VVM_VideoMngr.ReportPtz(ssgId, camId); }
+        public void SetPanTilt(string ssgId, string camId, int pan, int tilt) { Cam(ssgId, camId)?.MoveTo(pan, tilt, double.NaN); VVM.VVM_VideoMngr.ReportPtz(ssgId, camId); }
+        public void SetPanTiltZoom(string ssgId, string camId, double pan, double tilt, double zoom) { Cam(ssgId, camId)?.MoveTo(pan, tilt, zoom); VVM.VVM_VideoMngr.ReportPtz(ssgId, camId); }
         public void SetPanTiltSpeed(string speed, string ssgId, string camId) { Cam(ssgId, camId)?.SetSetting("PTSpeed", speed); }
 
         /// <summary>Gives the camera last worked with its default pan/tilt speed back.</summary>
@@ -356,7 +357,10 @@ namespace CSM
             Write(ssgId, camId, mode, modeId, false, "PresetType", "Preset", "Preset", presetId, "PresetName", presetName);
             XmlElement p = Preset(Cam(ssgId, camId), presetId, null);
             if (IsLive(mode) && p != null)
+            {
                 Cam(ssgId, camId).MoveTo(Number(p, "Pan"), Number(p, "Tilt"), Number(p, "Zoom"));
+                VVM.VVM_VideoMngr.ReportPtz(ssgId, camId);
+            }
         }
 
         public void SetCustomPreset(string ssgId, string camId, VCM_RecordingMode mode, string modeId, CSM_PTZ ptz)

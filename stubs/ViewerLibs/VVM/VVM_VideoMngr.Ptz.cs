@@ -99,6 +99,14 @@ namespace VVM
             if (d.pathList.Count > 0) Notify(o, d);
         }
 
+        /// <summary>A move of the camera made through CSM reports its position to the windows as VVM's own moves do.</summary>
+        internal static void ReportPtz(string ssgId, string camId)
+        {
+            VVM_VideoMngr m;
+            lock (s_lock) m = s_instance;
+            m?.NotifyPtz(ssgId, camId);
+        }
+
         public void RegisterForCameraOperatedByAnotherClient(OnCameraOperatedByAnotherClientCallback callback) { lock (m_operatedByOther) if (callback != null) m_operatedByOther.Add(callback); }
 
         public void UnRegisterForCameraOperatedByAnotherClient(OnCameraOperatedByAnotherClientCallback callback) { lock (m_operatedByOther) m_operatedByOther.Remove(callback); }
