@@ -774,8 +774,9 @@ namespace Viewer
             controlTransformGroup001.Children.Add(controlRotateTransform001);
             controlTransformGroup001.Children.Add(controlTranslateTransform001);
             controlImageTabIndicator.RenderTransform = controlTransformGroup001;
-            controlGridLayout.Children.Add(controlImageTabIndicator);
             controlGrid001.Children.Add(controlGridLayout);
+            Grid.SetRow(controlImageTabIndicator, 2);
+            controlGrid001.Children.Add(controlImageTabIndicator);
 
             Content = controlGrid001;
         }
