@@ -70,11 +70,11 @@ namespace Viewer
             // no need to check properties permission if it is personal server
             if (VIO_DirectoryMngr.IsPersonalServer(m_strCurLogicalPath))
             {
-                ((System.Windows.Controls.MenuItem)mnuItem.ContextMenu.Items[4]).IsEnabled = true;
+                ((System.Windows.Controls.MenuItem)mnuItem.ContextMenu.Items[6]).IsEnabled = true;
             }
             else
             {
-                ((System.Windows.Controls.MenuItem)mnuItem.ContextMenu.Items[4]).IsEnabled = m_configMngr.HasPermission(m_strCurLogicalPath.GetRootName(), VCM_PermissionType.Properties);
+                ((System.Windows.Controls.MenuItem)mnuItem.ContextMenu.Items[6]).IsEnabled = m_configMngr.HasPermission(m_strCurLogicalPath.GetRootName(), VCM_PermissionType.Properties);
             }
         }
 
