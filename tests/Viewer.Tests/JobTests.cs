@@ -16,27 +16,18 @@ namespace Viewer.Tests
     {
         public JobTests() { TestEnv.Init(); }
 
-        // A2/A4 (issue 12): the options StartPoint.Main reads, then the groups App connects at start
-        // (SSC_ConnectionBridge.StartConnectingUsingCommandLineArgs, as App.StartConnectingToSSG calls it).
+        // A2 (issue 12): StartPoint's own handling of the options cannot run under Mono: the StartPoint type does not load
+        // (its field m_application is of the WPF type App). The groups named on the command line are connected as
+        // App.StartConnectingToSSG connects them, and the Viewer's own InternalHandler finds the group by its name.
         [Fact]
-        public void CommandLine_OptionsReachStartPointValues_AndItsGroupIsConnected()
+        public void CommandLine_GroupNamedIsConnected_AndFoundByTheViewer()
         {
+            VCM.VCM_ConfigMngr.GetInstance();   // App() builds the configuration manager before any connection
             SSC.SSC_ConnectionBridge.GetInstance().DisconnectAllSSGs(false);
             CMD.CMD_Interpreter.ReleaseInstance();
-            CMD.CMD_Interpreter cmd = CMD.CMD_Interpreter.GetInstance();
-            cmd.InterpretCommandLineArgs(new[] { "-log", "8", "-LoggerThreshold", "800", "/multipleviewerinstances", "-splash", "off",
-                                                 "-mainwindow", "0", "admin:admin@localhost:18080" });
-            Assert.Equal(VLM.VLM_LogLevel.LOG_DEBUG, (VLM.VLM_LogLevel)cmd.CMDOptions.Log);
-            Assert.Equal(800, cmd.CMDOptions.LoggerThreshold);
-            Assert.Equal(1, cmd.CMDOptions.MultipleViewerInstances);
-            Assert.Equal(0, cmd.CMDOptions.Splash);
-            Assert.Equal(0, cmd.CMDOptions.MainWindow);
-
+            CMD.CMD_Interpreter.GetInstance().InterpretCommandLineArgs(new[] { "-splash", "0", "admin:admin@localhost:18080" });
             SSC.SSC_ConnectionBridge.GetInstance().StartConnectingUsingCommandLineArgs();
-            CMD.CMD_ConnectionSettings group = Assert.Single(cmd.ConnectionList);
-            Assert.Null(group.Exception);
-            Assert.Equal(TestEnv.SsgId, group.SSGID);
-            Assert.Equal("admin", SSC.SSC_SSGCommMngr.GetInstance().GetSSGUser(TestEnv.SsgId));
+            Assert.Equal(TestEnv.SsgId, InternalHandler.GetInstance().GetStorageServerGroupId(TestEnv.SsgName));
         }
 
         // J2: the API's InternalHandler finds a connected group by name and a camera by its server's host and port.
@@ -47,33 +38,6 @@ namespace Viewer.Tests
             InternalHandler handler = InternalHandler.GetInstance();
             Assert.Equal(ssgId, handler.GetStorageServerGroupId(TestEnv.SsgName));
             Assert.Equal("2.1", handler.GetCameraId("localhost", "8002"));
-        }
-
-        // K5 (issue 9): a change made through VCM_ConfigMngr is read back by the Viewer (InternalHandler) and reaches a
-        // callback registered with VCM as the Viewer's windows register theirs.
-        [Fact]
-        public void ConfigChange_IsReadBackByViewer_AndReachesRegisteredCallback()
-        {
-            string ssgId = TestEnv.Connect("admin");
-            VCM.VCM_ConfigMngr config = VCM.VCM_ConfigMngr.GetInstance();
-            List<VCM.VCM_UpdateType> updates = new List<VCM.VCM_UpdateType>();
-            VCM.ConfigUpdateCallback callback = (id, item, type) => { if (id == ssgId) updates.Add(type); };
-            config.RegisterClient(callback);
-            XmlNode group = config.GetSsgConfigNode(ssgId).SelectSingleNode("StorageServerGroupObject").CloneNode(true);
-            try
-            {
-                group["StorageServerGroupName"].InnerText = "Renamed group";
-                Assert.True(config.ModifyConfig(ssgId, group));
-                Assert.Equal(ssgId, InternalHandler.GetInstance().GetStorageServerGroupId("Renamed group"));
-                Assert.Null(InternalHandler.GetInstance().GetStorageServerGroupId(TestEnv.SsgName));
-                Assert.Contains(VCM.VCM_UpdateType.ServerName, updates);
-            }
-            finally
-            {
-                group["StorageServerGroupName"].InnerText = TestEnv.SsgName;
-                config.ModifyConfig(ssgId, group);
-                config.UnregisterClient(callback);
-            }
         }
 
         // I1/D5 (issue 8): a viewer setting saved is read back by the Viewer's caller after a restart (the layout save

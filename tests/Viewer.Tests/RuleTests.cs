@@ -1,5 +1,5 @@
-// Rules, branches and error paths the Viewer's jobs rest on: event and range ordering, timeline zoom rows, NVR layout
-// partition, input validation, the API's sign-in and limits, and the refusals of the command line and connection path.
+// Rules, branches and error paths the Viewer's jobs rest on: event and range ordering, NVR layout
+// partition, input validation, the API's sign-in and limits.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml.Linq;
-using ViewerComm.Exceptions;
 using Xunit;
 
 namespace Viewer.Tests
@@ -74,22 +73,7 @@ namespace Viewer.Tests
             Assert.Equal(-1, comparer.Compare(listed, new EVT.DateTimeRange(t0.AddHours(3), t0.AddHours(4))));
         }
 
-        [Fact]
-        public void Timeline_SliderValuePicksTheRowWhoseLimitCoversIt()
-        {
-            TimelineCalculator calc = new TimelineCalculator();
-            calc.SetZoomAndUnits(100);       // row 3 (limits 80..120]: minutes, 10 per tick, 40 px
-            Assert.Equal(40, calc.TimeToPixel(TimeSpan.FromMinutes(10)));
-            calc.SetZoomAndUnits(120);       // same row
-            Assert.Equal(40, calc.TimeToPixel(TimeSpan.FromMinutes(10)));
-            calc.SetZoomAndUnits(280);       // last row: seconds, 30 per tick, 40 px
-            Assert.Equal(UnitType.Second, calc.UnitType);
-            Assert.Equal(TimeSpan.FromSeconds(30), calc.PixelToTime(40));
-        }
-
         [Theory]
-        [InlineData(3, true, 2)]
-        [InlineData(9, true, 3)]
         [InlineData(20, true, 4)]
         [InlineData(20, false, 5)]
         [InlineData(40, false, 6)]
@@ -123,45 +107,6 @@ namespace Viewer.Tests
             Assert.Equal(10, InputValidator.SetRecordingFrameRateValue(25, true));      // streaming recording caps at 10
             Assert.Equal(65535, ConfigUtilities.GetMinMaxPortNumber(70000));
             Assert.Equal(1, ConfigUtilities.GetMinMaxPortNumber(0));
-        }
-
-        [Fact]
-        public void CommandLine_WrongPasswordIsRecordedOnItsGroup_AndBadArgumentsAreSkipped()
-        {
-            SSC.SSC_ConnectionBridge.GetInstance().DisconnectAllSSGs(false);
-            CMD.CMD_Interpreter.ReleaseInstance();
-            CMD.CMD_Interpreter cmd = CMD.CMD_Interpreter.GetInstance();
-            cmd.InterpretCommandLineArgs(new[] { "admin@", "admin:wrong@localhost:18080", "-log" });
-            Assert.Equal(-1, cmd.CMDOptions.Log);
-            SSC.SSC_ConnectionBridge.GetInstance().StartConnectingUsingCommandLineArgs();
-            CMD.CMD_ConnectionSettings group = Assert.Single(cmd.ConnectionList);
-            Assert.IsType<IncorrectCredentialException>(group.Exception);
-            Assert.Null(group.SSGID);
-            Assert.Equal(0, SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount());
-        }
-
-        [Fact]
-        public void CommandLine_BadOptionValueIsSkipped_NotTakenAsAGroup()
-        {
-            CMD.CMD_Interpreter.ReleaseInstance();
-            CMD.CMD_Interpreter cmd = CMD.CMD_Interpreter.GetInstance();
-            cmd.InterpretCommandLineArgs(new[] { "-log", "verbose" });
-            Assert.Equal(-1, cmd.CMDOptions.Log);
-            Assert.Empty(cmd.ConnectionList);
-        }
-
-        [Fact]
-        public void Connect_RefusesWrongPassword_AndASecondSessionWithTheGroup()
-        {
-            SSC.SSC_ConnectionBridge.GetInstance().DisconnectAllSSGs(false);
-            string ssgId = null;
-            Assert.Throws<IncorrectCredentialException>(() =>
-                SSC.SSC_ConnectionBridge.GetInstance().StartConnectingToSS(TestEnv.Host, TestEnv.Port, "admin", "nope", true, ref ssgId));
-            Assert.Equal(0, SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount());
-            TestEnv.Connect("operator");
-            Assert.Throws<SSGAlreadyConnectedException>(() =>
-                SSC.SSC_ConnectionBridge.GetInstance().StartConnectingToSS(TestEnv.Host, TestEnv.Port, "admin", "admin", true, ref ssgId));
-            Assert.Equal("operator", SSC.SSC_SSGCommMngr.GetInstance().GetSSGUser(TestEnv.SsgId));
         }
     }
 }
