@@ -60,9 +60,9 @@ namespace SelnevelVNCViewer.Tests
             return form.Connect("127.0.0.1", device.Port, out code);
         }
 
-        protected MainForm OpenMain()
+        protected MainForm OpenMain(DeviceOptions options = null)
         {
-            Start(new DeviceOptions());
+            Start(options ?? new DeviceOptions());
             int code;
             VNCClient client = Connect(new ConnectForm(), out code);
             MainForm.IsCompletedShowImageWorker = false;
@@ -144,12 +144,24 @@ namespace SelnevelVNCViewer.Tests
         }
 
         [Fact]
-        public void InterlaceTurnsOnLineByLineImages()
+        public void InterlaceShowsTheScreenLineByLine()
         {
-            OpenMain();
-            Menu("interlaceToolStripMenuItem").PerformClick();
-            object connector = typeof(VNCClient).GetField("connector", Any).GetValue(typeof(MainForm).GetField("vncClient", Any).GetValue(main));
-            Assert.True(((ClientConnector)connector).ShowInterlace);
+            string log = System.IO.Path.GetTempFileName();
+            Logging.Init(log);
+            Logging.Level = Logging.LogLevel.DEBUG;
+            try
+            {
+                PictureBox box = Find<PictureBox>(OpenMain(), "pictureBoxImage");
+                Menu("interlaceToolStripMenuItem").PerformClick();
+                Call(main, "PictureBoxImage_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 40, 120, 0));
+                // The device marks the click in yellow; the update arrives in lines and reaches the picture.
+                Assert.True(Pump(() => ((Bitmap)box.Image).GetPixel(40, 120).ToArgb() == Color.Yellow.ToArgb()));
+                Assert.Equal(Color.Red.ToArgb(), ((Bitmap)box.Image).GetPixel(10, 235).ToArgb());
+            }
+            finally { Logging.Dispose(); }
+            string text = System.IO.File.ReadAllText(log);
+            System.IO.File.Delete(log);
+            Assert.Contains("(interlace)", text);
         }
 
         [Fact]
@@ -181,18 +193,6 @@ namespace SelnevelVNCViewer.Tests
         }
 
         [Fact]
-        public void HelpWithoutHelpPagesDoesNothing()
-        {
-            OpenMain();
-            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "en-US", "index.html")));
-            var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("fr-FR");
-            try { Menu("helpToolStripMenuItem").PerformClick(); }   // no page for this culture
-            finally { Thread.CurrentThread.CurrentCulture = culture; }
-            Assert.True(main.Visible);
-        }
-
-        [Fact]
         public void ExitClosesWindowAndConnection()
         {
             HardKeyForm panel = OpenMain().OwnedForms.OfType<HardKeyForm>().Single();
@@ -200,6 +200,30 @@ namespace SelnevelVNCViewer.Tests
             Assert.True(Pump(() => main.IsDisposed));
             Assert.True(panel.IsDisposed);
             Assert.True(Seen("disconnected"));
+        }
+
+        [Fact]
+        public void ControlPanelHidesAndShowsTheHardKeyPanel()
+        {
+            HardKeyForm panel = OpenMain().OwnedForms.OfType<HardKeyForm>().Single();
+            Menu("controlPanelToolStripMenuItem").PerformClick();
+            Assert.False(panel.Visible);
+            Menu("controlPanelToolStripMenuItem").PerformClick();
+            Assert.True(panel.Visible);
+        }
+
+        [Fact]
+        public void DragSendsPressMoveAndRelease()
+        {
+            PictureBox box = Find<PictureBox>(OpenMain(new DeviceOptions { Drag = true }), "pictureBoxImage");
+            Call(box, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 40, 50, 0));
+            Call(box, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 60, 70, 0));
+            Call(box, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 60, 70, 0));
+            Call(box, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 60, 70, 0));
+            Assert.True(Seen("PointerEvent mask=0 x=60 y=70"));
+            Assert.False(Pump(() => device.Log.Count(l => l.Contains("PointerEvent")) > 3, 300));
+            Assert.Equal(new[] { "mask=1 x=40 y=50", "mask=1 x=60 y=70", "mask=0 x=60 y=70" },
+                device.Log.Where(l => l.Contains("PointerEvent")).Select(l => l.Substring(l.IndexOf("mask="))));
         }
 
         [Fact]

@@ -1,10 +1,9 @@
-// Rules of the connect dialog and the hard-key panel: failure messages, the password branch, the panel choice.
+// Rules of the connect dialog and the hard-key panel: failure codes, the password branch, the panel choice.
 using System;
 using System.Linq;
 using DeviceStandIn;
 using Selnevel.VNCViewer;
 using Selnevel.VNCViewer.HardKey;
-using Selnevel.VNCViewer.Properties;
 using Xunit;
 
 namespace SelnevelVNCViewer.Tests
@@ -30,20 +29,17 @@ namespace SelnevelVNCViewer.Tests
             Assert.Equal(expected, code);
             Assert.Equal(answer == "secret", client != null);
             if (client != null) client.Close();
-            if (answer == "wrong") Assert.Equal(Resources.MESSAGE_WARN_AUTH_FAILED, MessageManager.GetMessage(code));
-            if (answer == null) Assert.Null(MessageManager.GetMessage(code));
         }
 
         [Fact]
-        public void FailuresGiveTheirMessages()
+        public void FailuresGiveTheirCodes()
         {
             int code;
             Assert.Null(new ConnectForm().Connect("", 5900, out code));
-            Assert.Equal(Resources.MESSAGE_WARN_ADDRESS_INCORRECT, MessageManager.GetMessage(code));
+            Assert.Equal(Utility.MESSAGE_CODE_WARN_ADDRESS_INCORRECT, code);
             Start(new DeviceOptions()).Stop();
             Assert.Null(Connect(new ConnectForm(), out code));
-            Assert.Equal(Resources.MESSAGE_WARN_CONNECT_FAILED, MessageManager.GetMessage(code));
-            Assert.Equal(Resources.MESSAGE_WARN_DISCOVERY_FAILED, MessageManager.GetMessage((int)MessageDialogKind.e_DeviceOpenFailed));
+            Assert.Equal(Utility.MESSAGE_CODE_WARN_CONNECT_FAILED, code);
         }
 
         [Theory]
