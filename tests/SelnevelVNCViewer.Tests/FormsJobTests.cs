@@ -1,9 +1,12 @@
 // Job tests: the viewer's forms (ConnectForm, MainForm and its menus, the hard-key panel, DiscoveryForm, AboutForm)
 // driven through their own code against the stand-in device, in-process on a free loopback port. Needs a display
-// (Xvfb). Private handlers are reached by reflection, the way a click would reach them.
+// (Xvfb). Private handlers are reached by reflection, the way a click would reach them; the lost-connection test runs
+// Program itself in a child process (ProgramHost).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -20,7 +23,7 @@ namespace SelnevelVNCViewer.Tests
     /// <summary>Helpers of the form tests: stand-in devices, a message pump, reflection.</summary>
     public abstract class FormsTests : IDisposable
     {
-        protected const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        protected internal const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         protected readonly List<StandInDevice> devices = new List<StandInDevice>();
         protected StandInDevice device;
         protected MainForm main;
@@ -48,7 +51,7 @@ namespace SelnevelVNCViewer.Tests
             return target.GetType().GetMethod(method, Any).Invoke(target, args);
         }
 
-        protected static T Find<T>(Control parent, string name) where T : Control { return (T)parent.Controls.Find(name, true)[0]; }
+        protected internal static T Find<T>(Control parent, string name) where T : Control { return (T)parent.Controls.Find(name, true)[0]; }
 
         protected ToolStripItem Menu(string name)
         {
@@ -242,6 +245,70 @@ namespace SelnevelVNCViewer.Tests
                 Assert.Equal("127.0.0.1", form.SelectedDeviceIP);
             }
             Assert.True(Seen("closed before the handshake (a probe)"));
+        }
+
+        [Fact]
+        public void LostConnectionGivesTheLostMessage()
+        {
+            // The test host turns the runtime's unhandled-exception handling off (legacyUnhandledExceptionPolicy),
+            // so Program runs in a child process, ProgramHost.Main below, against the device here.
+            Start(new DeviceOptions(), ConnectForm.GetConfigValue("port", 5900));
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var info = new ProcessStartInfo("mono", '"' + typeof(ProgramHost).Assembly.Location + '"')
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            var lines = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            using (Process child = Process.Start(info))
+            {
+                child.OutputDataReceived += (s, e) => lines.Enqueue(e.Data);
+                child.ErrorDataReceived += (s, e) => lines.Enqueue(e.Data);
+                child.BeginOutputReadLine();
+                child.BeginErrorReadLine();
+                bool ended = Pump(() => lines.Contains("MainForm"), 20000) && Seen("sent FramebufferUpdate");
+                device.Stop();
+                ended = ended && child.WaitForExit(20000);
+                if (!ended) child.Kill();
+                child.WaitForExit();
+                Assert.True(ended, string.Join("\n", lines));
+            }
+            Assert.Contains(Resources.MESSAGE_ERROR_CONNECT_LOST, lines);
+            Directory.Delete(dir, true);
+        }
+    }
+
+    /// <summary>Runs Program.Main (mono SelnevelVNCViewer.Tests.exe): connects, reports the main window and the message shown.</summary>
+    public static class ProgramHost
+    {
+        [STAThread]
+        public static void Main()
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            bool connecting = false, main = false;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                {
+                    if (form is ConnectForm && !connecting)
+                    {
+                        connecting = true;
+                        FormsTests.Find<TextBox>(form, "textBoxAddress").Text = "127.0.0.1";
+                        FormsTests.Find<Button>(form, "buttonConnect").PerformClick();
+                    }
+                    else if (form is MainForm && !main)
+                    {
+                        main = true;
+                        Console.WriteLine("MainForm");
+                    }
+                    else if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        // Mono's message box is a form that keeps its text in this field.
+                        timer.Stop();
+                        Console.WriteLine(form.GetType().GetField("msgbox_text", FormsTests.Any).GetValue(form));
+                        form.BeginInvoke((Action)form.Close);
+                    }
+                }
+            };
+            timer.Start();
+            typeof(Program).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
         }
     }
 }
