@@ -719,12 +719,12 @@ namespace Viewer
 
         /// <summary>
         /// Enables each format item the camera supports. This relies on the enum values running
-        /// 0..n-1 in the same order as the submenu items.
+        /// 0..n-1 in the same order as the submenu items; formats past the submenu's items are not read.
         /// </summary>
         private void UpdateVideoFormatSubMenu()
         {
             int count = 0;
-            int enumLength = Enum.GetValues(typeof(VVM.VideoFormatType)).Length;
+            int enumLength = Math.Min(Enum.GetValues(typeof(VVM.VideoFormatType)).Length, controlMenuItemVideoFormat.Items.Count);
 
             for (int i = 0; i < enumLength; i++)
             {

@@ -16,7 +16,8 @@ namespace VVM
         Normal = 1, PlaybackRate_2 = 2, PlaybackRate_5 = 5, PlaybackRate_10 = 10, None = -100, STOP = -101
     }
 
-    public enum VideoFormatType { None, MJPEG, MPEG4, H264, VF_H264_2, DigitalPTZ, JPEG, Panoramic, MainStream, USE_DEFAULT, WhiteBalance }
+    /// <summary>The first five in the order of the video window's Video Format submenu (the Viewer reads item i for value i).</summary>
+    public enum VideoFormatType { MJPEG, MPEG4, H264, VF_H264_2, DigitalPTZ, None, JPEG, Panoramic, MainStream, USE_DEFAULT, WhiteBalance }
 
     public enum VWResolutionType
     {
