@@ -33,7 +33,9 @@ namespace ViewerComm.CMN
 
     public enum LytRootItemType { LAYOUT = 0, DYNAMIC = 1, SEQUENCE = 2 }
 
-    public enum ReceivedViewerLayoutListItemType { LAYOUT, LAYOUT_SEQ }
+    /// <summary>The Type of a moved layout (RenameFolder, MoveFolder): the values the layout tree reads as ActiveLayoutType
+    /// Transparent and TransparentWithAudio.</summary>
+    public enum ReceivedViewerLayoutListItemType { LAYOUT = 4, LAYOUT_SEQ = 5 }
 
     public enum DynamicLytCondType { ALL, SINGLE, EVENT }
 

@@ -70,7 +70,7 @@ namespace ViewerComm.CMN
             "<AcknowledgementEventPriority>1</AcknowledgementEventPriority></EventAcknowledgement></EventNotification>" +
             "<LayoutWindow><PromptLayoutSaveChanges>True</PromptLayoutSaveChanges>" +
             "<ShowVideoWindow><ShowVideoWindowValue>False</ShowVideoWindowValue>" +
-            "<ShowVideoWindowEventPriority>0</ShowVideoWindowEventPriority></ShowVideoWindow></LayoutWindow>" +
+            "<ShowVideoWindowEventPriority>1</ShowVideoWindowEventPriority></ShowVideoWindow></LayoutWindow>" +
             "<EventDisplay><MotionDetection>True</MotionDetection><SensorEvent>True</SensorEvent>" +
             "<ExternallyTriggeredEvent>True</ExternallyTriggeredEvent><VideoAnalytic>True</VideoAnalytic>" +
             "<AudioDetection>True</AudioDetection><ScreamDetection>True</ScreamDetection><LinkedEvent>True</LinkedEvent>" +

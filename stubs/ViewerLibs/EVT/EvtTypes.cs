@@ -26,8 +26,8 @@ namespace EVT
 
     public enum EVT_SelectedFilterItemType { NotSpecified, CameraName, SsgName, Tag }
 
-    /// <summary>The storage server plug-ins that raise plug-in events, in the order of the Viewer's filter menu.</summary>
-    public enum SSPlugins { DLC_SYS_PLUGIN_INTELLIGENT_FUNCTION, DLC_SYS_PLUGIN_VOLUME_DETECTION, DLC_SYS_PLUGIN_SCREAM_DETECTION, DLC_SYS_PLUGIN_LINKED_EVENT_DETECTION }
+    /// <summary>The storage server plug-ins that raise plug-in events, in the order of Event Search's Events combo.</summary>
+    public enum SSPlugins { DLC_SYS_PLUGIN_LINKED_EVENT_DETECTION, DLC_SYS_PLUGIN_SCREAM_DETECTION, DLC_SYS_PLUGIN_VOLUME_DETECTION, DLC_SYS_PLUGIN_INTELLIGENT_FUNCTION }
 
     public delegate void EventSearchNearestDelegate(EventInfo nearestEvent);
 

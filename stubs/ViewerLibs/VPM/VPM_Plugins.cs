@@ -19,8 +19,9 @@ namespace VPM
         PLUGIN_CONFIG_ERR_NO_PERMISSION, PLUGIN_CONFIG_ERR_NO_REMOVE_PERMISSION
     }
 
-    /// <summary>The places a group plug-in shows a settings view in.</summary>
-    public enum SupportedUiPluginTypes { SmartSearch, CameraServer, CameraBasedSettings, StorageServer, MotionDetection, CameraSettingsUi, Controls, SmartSearchUi }
+    /// <summary>The places a group plug-in shows a settings view in. SmartSearch is 2, the motion row of Add Schedule Item's
+    /// recording types, which the Viewer compares with (int)SmartSearch.</summary>
+    public enum SupportedUiPluginTypes { CameraServer, CameraBasedSettings, SmartSearch, StorageServer, MotionDetection, CameraSettingsUi, Controls, SmartSearchUi }
 
     public class VPM_PluginInternalErrorException : Exception { public VPM_PluginInternalErrorException(string message, Exception inner) : base(message, inner) { } }
     public class VPM_PluginMissingDependenciesException : Exception { public VPM_PluginMissingDependenciesException(string message, Exception inner) : base(message, inner) { } }
