@@ -700,7 +700,7 @@ namespace Viewer
         //Event Priority "is equal or lower than" <> "High"
         private bool IsEventPriorityAcceptableToOperator(int priority, CMN.DynamicLytRule rule)
         {
-            //highest = 0
+            //highest = 1
             int targetPriority = ConvertPriorityToInt(rule.Info);
 
             bool ok = false;

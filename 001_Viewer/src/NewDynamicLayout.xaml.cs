@@ -660,7 +660,8 @@ namespace Viewer
                     }
                     else
                     {
-                        rule.Info = String.Empty;
+                        // An Event Priority criteria ("2. High") gives the player its priority name ("High").
+                        rule.Info = rule.Prop == "Event Priority" && rule.Criteria.Length > 3 ? rule.Criteria.Substring(3) : String.Empty;
                     }
 
                     m_ruleList.Add(rule);

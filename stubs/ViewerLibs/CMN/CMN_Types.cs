@@ -65,8 +65,8 @@ namespace ViewerComm.CMN
         public double Height;
     }
 
-    /// <summary>One rule of a dynamic layout: property, operator, criteria and extra info.</summary>
-    public class DynamicLytRule
+    /// <summary>One rule of a dynamic layout: property, operator, criteria and extra info (a value: the Viewer fills one and adds it per row).</summary>
+    public struct DynamicLytRule
     {
         public string Prop { get; set; }
         public string Oper { get; set; }

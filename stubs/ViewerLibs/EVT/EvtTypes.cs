@@ -16,10 +16,10 @@ namespace EVT
     /// <summary>1 is the most urgent (the Viewer compares "priority &lt;= level"); Invalid is no priority.</summary>
     public enum EventPriority { Invalid = 0, Highest = 1, High = 2, Medium = 3, Low = 4, Lowest = 5 }
 
-    /// <summary>The priority scale of the dynamic-layout rules (0 is the highest).</summary>
+    /// <summary>The priority scale of the dynamic-layout rules, the same as EventPriority's (1 is the highest).</summary>
     public static class Event
     {
-        public enum Priority { HIGHEST, HIGH, MEDIUM, LOW, LOWEST }
+        public enum Priority { HIGHEST = 1, HIGH, MEDIUM, LOW, LOWEST }
     }
 
     public enum SearchMode { NEXT, PREVIOUS }
