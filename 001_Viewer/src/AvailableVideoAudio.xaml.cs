@@ -490,9 +490,9 @@ namespace Viewer
 
                                 // A State of 1 starts a recording and a State of 0 stops it. Any
                                 // other event type is ignored.
-                                if ((evtCurr.Type == EVT.EventType.Recording) && (evtCurr.State == 1))
+                                if ((evtCurr.Type == EVT.EventType.Video) && (evtCurr.State == 1))
                                     AnalyzeRecordingStartedEvent(evtCurr, evtNext);
-                                else if ((evtCurr.Type == EVT.EventType.Recording) && (evtCurr.State == 0))
+                                else if ((evtCurr.Type == EVT.EventType.Video) && (evtCurr.State == 0))
                                     AnalyzeRecordingStoppedEvent(evtPrev, evtCurr);
                                 else if (evtCurr.Type == EVT.EventType.RecordingContinueEvent)
                                     AnalyzeRecordingContinueEvent(evtPrev, evtCurr, evtNext);

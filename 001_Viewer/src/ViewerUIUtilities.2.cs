@@ -509,9 +509,10 @@ namespace Viewer
                      !IsSettingOn(settings, CMN.keyWords.KEY_WORDS_ASA_MOTION_SENSOR_EVENTS, true) && state == 0);
         }
 
+        /// <summary>Video events (recorded spans) always go on, to the recorded-video strip; TimelineUI keeps them off the event rows.</summary>
         public static bool ShouldDisplayEventInTimeline(Dictionary<CMN.keyWords, string> settings, EVT.EventPriority priority, EVT.EventType type, int state, string description)
         {
-            return IsEventTypeShown(settings, type, state, description);
+            return type == EVT.EventType.Video || IsEventTypeShown(settings, type, state, description);
         }
 
         /// <summary>The timeline's rules, and the live log's own: off when it is switched off, and

@@ -155,6 +155,23 @@ namespace Viewer.Tests
             Assert.Equal(new[] { "8002", "8001" }, cameras.Cast<VCM.VCM_CameraData>().Select(c => c.Port));
         }
 
+        // F (issue 25): the timeline's search of a camera gets the group's recorded spans as Video events (start 1, end 0),
+        // and the Viewer's timeline filter keeps them for the recorded-video strip.
+        [Fact]
+        public void Timeline_RecordedSpansReachTheStripAsVideoEvents()
+        {
+            string ssgId = TestEnv.Connect("admin");
+            List<EVT.EventInfo> got = new List<EVT.EventInfo>();
+            int client = 0;
+            EVT.EVT_EventMngr.GetInstance().RegisterPastClient((g, c, events) => got.AddRange(events ?? new System.Collections.ObjectModel.Collection<EVT.EventInfo>()), ref client);
+            EVT.EVT_EventMngr.GetInstance().GetEventsPerCamera(DateTime.UtcNow.AddHours(-4), DateTime.UtcNow, client, new EVT.GroupCameraIds(ssgId, "2.1"));
+            EVT.EVT_EventMngr.GetInstance().DeregisterPastClient(client);
+            List<EVT.EventInfo> video = got.Where(e => e.Type == EVT.EventType.Video).ToList();
+            Assert.Equal(new[] { 1, 0, 1, 0 }, video.Select(e => e.State));
+            Assert.Equal(new[] { 60, 42 }, new[] { video[1].UtcTimeStamp - video[0].UtcTimeStamp, video[3].UtcTimeStamp - video[2].UtcTimeStamp }.Select(d => (int)Math.Round(d.TotalMinutes)));
+            Assert.True(ViewerUIUtilities.ShouldDisplayEventInTimeline(new Dictionary<keyWords, string>(), video[0].Priority, video[0].Type, video[0].State, video[0].EventSpecificData));
+        }
+
         // H7: the recording schedules' temporary configuration follows a group connecting and disconnecting.
         [Fact]
         public void RecordingSchedules_TempCacheFollowsGroupConnectAndDisconnect()

@@ -93,20 +93,21 @@ namespace EVT
         public void GetEventsWithinDates(DateTime start, DateTime end, int clientId, Collection<string> ssgIds, Collection<EVT_SsgCamIdPair> ssgCamIdPairs)
         {
             if (ssgCamIdPairs != null)
-                Search(start, end, clientId, ssgCamIdPairs.Select(p => new GroupCameraIds(p.SsgId, p.CamId)), true);
+                Search(start, end, clientId, ssgCamIdPairs.Select(p => new GroupCameraIds(p.SsgId, p.CamId)), true, false);
             else
                 Search(start, end, clientId, (ssgIds ?? new Collection<string>(StandInServer.Groups.Where(g => g.IsConnected).Select(g => g.Id).ToList()))
-                    .Select(id => new GroupCameraIds(id, null)), true);
+                    .Select(id => new GroupCameraIds(id, null)), true, false);
         }
 
+        /// <summary>The timeline's search: the group's events with its recorded spans (Video events).</summary>
         public void GetEventsPerGroup(DateTime start, DateTime end, int clientId, string ssgId)
         {
-            Search(start, end, clientId, new[] { new GroupCameraIds(ssgId, null) }, false);
+            Search(start, end, clientId, new[] { new GroupCameraIds(ssgId, null) }, false, true);
         }
 
         public void GetEventsPerCamera(DateTime start, DateTime end, int clientId, GroupCameraIds ids)
         {
-            Search(start, end, clientId, new[] { ids }, false);
+            Search(start, end, clientId, new[] { ids }, false, true);
         }
 
         /// <summary>The event of the cameras closest after (NEXT) or before (PREVIOUS) the time; EventFound is false when none.</summary>
@@ -156,7 +157,7 @@ namespace EVT
             lock (s_lock) { return m_liveClients.Values.Any(c => c.CameraGroups.Contains(ssgId)); }
         }
 
-        private void Search(DateTime start, DateTime end, int clientId, IEnumerable<GroupCameraIds> scope, bool tellEnd)
+        private void Search(DateTime start, DateTime end, int clientId, IEnumerable<GroupCameraIds> scope, bool tellEnd, bool withRecordings)
         {
             EventsReceivedCallback callback;
             int generation;
@@ -170,7 +171,7 @@ namespace EVT
             DateTime from = ToUtc(start), to = ToUtc(end);
             foreach (GroupCameraIds ids in scope.ToList())
             {
-                IEnumerable<IGrouping<string, StandInEvent>> batches = Events(ids.GroupId)
+                IEnumerable<IGrouping<string, StandInEvent>> batches = Events(ids.GroupId, withRecordings)
                     .Where(e => e.Info.UtcTimeStamp >= from && e.Info.UtcTimeStamp <= to && (ids.CameraId == null || e.CameraId == ids.CameraId))
                     .GroupBy(e => e.CameraId);
                 foreach (IGrouping<string, StandInEvent> b in batches)
@@ -180,11 +181,13 @@ namespace EVT
                 Deliver(clientId, generation, callback, null, null, null);
         }
 
-        /// <summary>The events of a group this client is connected to.</summary>
-        private static IEnumerable<StandInEvent> Events(string ssgId)
+        /// <summary>The events of a group this client is connected to (with its Video events, oldest first, when asked).</summary>
+        private static IEnumerable<StandInEvent> Events(string ssgId, bool withRecordings = false)
         {
             StandInGroup g = StandInServer.FindById(ssgId);
-            return g != null && g.IsConnected ? g.GetEvents() : Enumerable.Empty<StandInEvent>();
+            if (g == null || !g.IsConnected)
+                return Enumerable.Empty<StandInEvent>();
+            return withRecordings ? g.GetEvents().Concat(g.GetRecordingEvents()).OrderBy(e => e.Info.UtcTimeStamp) : (IEnumerable<StandInEvent>)g.GetEvents();
         }
 
         private void Deliver(int clientId, int generation, EventsReceivedCallback callback, string groupId, string cameraId, Collection<EventInfo> events)

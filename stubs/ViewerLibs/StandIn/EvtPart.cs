@@ -2,6 +2,9 @@
 // recorded events come from data/events.xml (<Events><Group id=><Event camera= ss= type= priority= state= data=
 // minutesAgo= | time=/>), and while a client is connected its cameras raise the events of the <Raise camera= ss=
 // type= priority= states="1,0" data= everySeconds=/> entries. Other libraries may raise events too (RaiseEvent).
+// Each recorded span of its cameras (GetRecordings) is reported as Video events: State 1 at its start and, once it has
+// ended, State 0 at its end, with the data "pre-event seconds&audio" ("0&0"). The Viewer's strip fills at most 1h05 on
+// from a start event, so a longer span also has a State 1 event at each whole hour after its start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -108,6 +111,32 @@ namespace StandIn
                     Events.RemoveAt(0);
             }
             StandInServer.RaiseEventRaised(this, e);
+        }
+
+        /// <summary>The recorded spans of the group's cameras as Video events, oldest first.</summary>
+        public List<StandInEvent> GetRecordingEvents()
+        {
+            XmlElement conf = Configuration;
+            IEnumerable<string> cams = conf == null ? Enumerable.Empty<string>()
+                : conf.SelectNodes("CameraServerObject/Cameras/CameraObject/ID").Cast<XmlNode>().Select(n => n.InnerText);
+            return cams.SelectMany(c => GetRecordings(c).SelectMany(r => RecordingEvents(c, r))).OrderBy(e => e.Info.UtcTimeStamp).ToList();
+        }
+
+        /// <summary>Tells the listeners of a recording that has ended (its Video events).</summary>
+        internal void RaiseRecordingEvents(string camId, StandInRecording r)
+        {
+            foreach (StandInEvent e in RecordingEvents(camId, r))
+                StandInServer.RaiseEventRaised(this, e);
+        }
+
+        private IEnumerable<StandInEvent> RecordingEvents(string camId, StandInRecording r)
+        {
+            string ss = StorageServerIds().FirstOrDefault() ?? string.Empty;
+            DateTime end = EndOf(r);
+            for (DateTime t = r.StartUtc; t == r.StartUtc || t < end; t = t.AddHours(1))
+                yield return new StandInEvent(camId, new EventInfo(ss, EventType.Video, EventPriority.Low, 1, t, "0&0"));
+            if (!r.Open)
+                yield return new StandInEvent(camId, new EventInfo(ss, EventType.Video, EventPriority.Low, 0, r.FixedEndUtc.Value, "0&0"));
         }
 
         private object EventsLock { get { return m_raise; } }

@@ -44,10 +44,13 @@ namespace StandIn
     {
         private readonly List<KeyValuePair<string, StandInRecording>> m_recorded = new List<KeyValuePair<string, StandInRecording>>();
 
-        /// <summary>Keeps a finished recording of a camera (a manual one; the group's clock), listed by GetRecordings.</summary>
+        /// <summary>Keeps a finished recording of a camera (a manual one; the group's clock), listed by GetRecordings, and
+        /// reports it to the event listeners.</summary>
         public void AddRecording(string camId, DateTime startUtc, DateTime endUtc)
         {
-            lock (m_recorded) m_recorded.Add(new KeyValuePair<string, StandInRecording>(camId, new StandInRecording(startUtc, endUtc, 5)));
+            StandInRecording r = new StandInRecording(startUtc, endUtc, 5);
+            lock (m_recorded) m_recorded.Add(new KeyValuePair<string, StandInRecording>(camId, r));
+            RaiseRecordingEvents(camId, r);
         }
 
         /// <summary>The camera's recordings (those of the data and those kept since), oldest first.</summary>
