@@ -1484,7 +1484,8 @@ namespace Viewer
         /// </summary>
         private bool CheckIfDisplayableEvent(EventInfo info)
         {
-            if (info.Type == EventType.EVT_ET_CC_FILE_DELETED)
+            // A recorded span's Video event goes to the timeline's strip only (as TimelineUI.CheckIfDisplayableEvent).
+            if (info.Type == EventType.EVT_ET_CC_FILE_DELETED || info.Type == EventType.Video)
             {
                 return false;
             }

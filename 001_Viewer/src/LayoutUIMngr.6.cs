@@ -875,9 +875,9 @@ namespace Viewer
                             }
                         }
 
-                        // Event-rule layouts whose match type is EVENT get new cameras only
-                        // through RefreshCamCollection(EventItem), not here.
-                        if (!player.HasEventRule || player.Layout.MatchFlag != CMN.DynamicLytCondType.EVENT)
+                        // Event-rule layouts that match all rules get new cameras only
+                        // through RefreshCamCollection(EventItem), not here (as ShowDynamicLayout).
+                        if (!player.HasEventRule || player.Layout.MatchFlag != CMN.DynamicLytCondType.ALL)
                         {
                             LayoutScrollViewer scrViewer = null;
                             if (m_tabControl == null)

@@ -99,7 +99,8 @@ namespace EVT
                     .Select(id => new GroupCameraIds(id, null)), true, false);
         }
 
-        /// <summary>The timeline's search: the group's events with its recorded spans (Video events).</summary>
+        /// <summary>The timeline's search: the group's events with its recorded spans (Video events, from the hour before
+        /// the start on, since the strip fills an hour on from each).</summary>
         public void GetEventsPerGroup(DateTime start, DateTime end, int clientId, string ssgId)
         {
             Search(start, end, clientId, new[] { new GroupCameraIds(ssgId, null) }, false, true);
@@ -172,7 +173,7 @@ namespace EVT
             foreach (GroupCameraIds ids in scope.ToList())
             {
                 IEnumerable<IGrouping<string, StandInEvent>> batches = Events(ids.GroupId, withRecordings)
-                    .Where(e => e.Info.UtcTimeStamp >= from && e.Info.UtcTimeStamp <= to && (ids.CameraId == null || e.CameraId == ids.CameraId))
+                    .Where(e => e.Info.UtcTimeStamp >= (e.Info.Type == EventType.Video ? from.AddHours(-1) : from) && e.Info.UtcTimeStamp <= to && (ids.CameraId == null || e.CameraId == ids.CameraId))
                     .GroupBy(e => e.CameraId);
                 foreach (IGrouping<string, StandInEvent> b in batches)
                     Deliver(clientId, generation, callback, ids.GroupId, b.Key, new Collection<EventInfo>(b.Select(e => e.Info.Copy()).ToList()));

@@ -84,6 +84,7 @@ namespace StandIn
     {
         private const int MaxEvents = 20000;
         private List<StandInEvent> m_events;
+        private DateTime? m_recordingsRaised;
         private readonly Dictionary<XmlElement, (DateTime due, int next)> m_raise = new Dictionary<XmlElement, (DateTime, int)>();
 
         /// <summary>A copy of the group's events, oldest first.</summary>
@@ -163,11 +164,18 @@ namespace StandIn
             }
         }
 
-        /// <summary>While a client is connected and the group answers, raises each scheduled event that is due.</summary>
+        /// <summary>While a client is connected and the group answers, raises each scheduled event that is due, and the
+        /// hourly Video event of a recording still going on as its hour passes.</summary>
         internal void RaiseDueEvents(DateTime now)
         {
             XmlElement x = StandInServer.EventsElement(Id);
-            if (x == null || !IsConnected || !IsOnline)
+            if (!IsConnected || !IsOnline)
+                return;
+            DateTime clock = UtcNow, last = m_recordingsRaised ?? clock;
+            m_recordingsRaised = clock;
+            foreach (StandInEvent e in GetRecordingEvents().Where(e => e.Info.State == 1 && e.Info.UtcTimeStamp > last && e.Info.UtcTimeStamp <= clock))
+                StandInServer.RaiseEventRaised(this, e);
+            if (x == null)
                 return;
             foreach (XmlElement r in x.SelectNodes("Raise"))
             {

@@ -62,7 +62,7 @@ namespace StandIn
             lock (m_recorded) list = m_recorded.Where(k => string.Equals(k.Key, camId, StringComparison.OrdinalIgnoreCase)).Select(k => k.Value).OrderBy(x => x.StartUtc).ToList();
             if (g == null)
                 return list;
-            TimeSpan offset = UtcNow - DateTime.UtcNow;
+            TimeSpan offset = TimeSpan.FromSeconds(Math.Round((UtcNow - DateTime.UtcNow).TotalSeconds, 3));   // the same times at each call
             foreach (XmlElement r in g.SelectNodes("Recording"))
             {
                 if (!string.Equals(r.GetAttribute("camera"), camId, StringComparison.OrdinalIgnoreCase))
