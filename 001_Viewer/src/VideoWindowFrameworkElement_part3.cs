@@ -355,7 +355,7 @@ namespace Viewer
             LayoutUIMngr uiMngr = ViewerUIUtilities.GetCurMainWindow().LytUIMngr;
             LYT.LYT_Layout srcLayout = uiMngr.GetCurrentLayout();
             // mark the current layout is dirty
-            uiMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.InitializationState);
+            uiMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
             // The format is keyed by ssgId and camId combined. UpdateReceiveSizeInfo builds the
             // same key for resolutions.
             srcLayout.AddToFormatList(m_ssgId + m_camId, vFormatType);
@@ -511,7 +511,7 @@ namespace Viewer
                         m_displaySizeIndex = tempIndex;
                     }
                 }
-                ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.InitializationState);
+                ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
             }
             // if under L-shape layout, the videowindow size change may cause the layout size changed.
             ViewerUIUtilities.GetCurMainWindow().LytUIMngr.AutoAdjustLayoutGridSize();
@@ -604,7 +604,7 @@ namespace Viewer
             // The resolution is stored under the same combined key that UpdateCurLayoutInfo uses
             // for formats.
             srcLayout.AddToResolutionList(key, m_resolution);
-            ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.InitializationState);
+            ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
         }
 
 
@@ -925,7 +925,7 @@ namespace Viewer
                 }
             }
             // Any size change marks the layout dirty, so the new size is stored with it.
-            ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.InitializationState);
+            ViewerUIUtilities.GetCurMainWindow().LytUIMngr.SetCurrentLytStatus(true, CMN.LayoutStatus.MODIFIED);
             // if under L-shape layout, the videowindow size change may cause the layout size changed.
             ViewerUIUtilities.GetCurMainWindow().LytUIMngr.AutoAdjustLayoutGridSize();
         }

@@ -18,7 +18,7 @@ namespace ViewerComm.CMN
 
     public enum LayoutStatus
     {
-        Default, None, InitializationState, MODIFIED, ChangedNormal, ChangedHole, DELETED, STALE, INSEQUENCE,
+        Default, None, MODIFIED, ChangedNormal, ChangedHole, DELETED, STALE, INSEQUENCE,
         CreateCallout, NormalLayout, NotEdited
     }
 
