@@ -1478,13 +1478,13 @@ namespace Viewer
         }
 
         /// <summary>
-        /// Hides file-deleted events. An operation event is shown only when its last
+        /// Hides file-deleted events and recorded spans' Video events. An operation event is shown only when its last
         /// '&amp;'-separated field parses to 1. Example: "x&amp;REC_NOW&amp;1" is shown,
         /// "x&amp;REC_NOW&amp;0" is not, and a non-numeric tail is hidden.
         /// </summary>
         private bool CheckIfDisplayableEvent(EventInfo info)
         {
-            // A recorded span's Video event goes to the timeline's strip only (as TimelineUI.CheckIfDisplayableEvent).
+            // A Video event goes to the timeline's strip only (as TimelineUI.CheckIfDisplayableEvent).
             if (info.Type == EventType.EVT_ET_CC_FILE_DELETED || info.Type == EventType.Video)
             {
                 return false;

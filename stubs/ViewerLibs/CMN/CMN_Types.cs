@@ -37,7 +37,7 @@ namespace ViewerComm.CMN
     /// Transparent and TransparentWithAudio.</summary>
     public enum ReceivedViewerLayoutListItemType { LAYOUT = 4, LAYOUT_SEQ = 5 }
 
-    public enum DynamicLytCondType { ALL, SINGLE, EVENT }
+    public enum DynamicLytCondType { ALL, SINGLE }
 
     public enum PlaybackType { ShowLive, Playhead, StartAtTime, StartAtOffset }
 
