@@ -59,6 +59,7 @@ namespace LYT
         /// <summary>
         /// Stores a layout in its folder (the given path when the layout has none). The file savedName of the path is
         /// replaced (renamed to the layout's name when that differs). An unsaved background is copied into the folder of the root.
+        /// Each window record takes the format the layout holds for its camera, which opening writes back into the layout.
         /// </summary>
         public bool SaveLayout(string savedName, LYT_LogicalPath path, LYT_Layout layout)
         {
@@ -66,6 +67,8 @@ namespace LYT
             LYT_LogicalPath target = LYT_LogicalPath.IsNullOrEmpty(layout.LogicalPath) ? path : layout.LogicalPath;
             if (LYT_LogicalPath.IsNullOrEmpty(target)) return false;
             StoreBackground(layout, target.GetRootName());
+            foreach (LYT_VideoWindow vw in layout.VideoWindowList)
+                if (layout.VideoFormatList.ContainsKey(vw.SsgID + vw.CameraID)) vw.VideoFormat = layout.GetVideoFormat(vw.SsgID + vw.CameraID);
             if (!string.IsNullOrEmpty(savedName) && savedName != layout.Name && target == path && m_dir.TypeOfFile(savedName, path) == LYT_Xml.TypeOf(layout))
                 m_dir.Rename(savedName, path, layout.Name, false);
             int id, version;
