@@ -48,8 +48,8 @@ namespace Viewer
         private AddSingleCameraCompleted m_singleCameraCompetedCallback;
 
         /// <summary>
-        /// The root window's topmost child before the dialog opened, restored when AddNextCamera
-        /// runs past the end of the list.
+        /// The root window's topmost child before the dialog opened, restored once the dialog
+        /// closes.
         /// </summary>
         private IConfigChildWindow m_currentTopmost;
 
@@ -103,8 +103,10 @@ namespace Viewer
                 addCamera.controlTextBoxPort.Text = m_selectedCameras[0].Port;
 
                 m_currentTopmost = m_rootParentWindow.TopMost;
+                bool confirmed = LaunchConfigChildModalWindow(addCamera);
+                m_rootParentWindow.TopMost = m_currentTopmost;
                 // A cancelled dialog ends the run and reports false.
-                if (LaunchConfigChildModalWindow(addCamera)) 
+                if (confirmed) 
                 {
                     if (m_selectedCameras.Count > 1)
                     {
@@ -126,6 +128,11 @@ namespace Viewer
                         }
                         else
                         {
+                            m_configMngr.UnregisterForAddCameraStatus(new AddCameraStatusUpdateCallback(CheckAddedCameras));
+                            if (m_multipleCameraCompletedCallback != null)
+                            {
+                                m_multipleCameraCompletedCallback.Invoke(false);
+                            }
                             return;
                         }
                         m_username = addCamera.controlTextBoxUserName.Text;
