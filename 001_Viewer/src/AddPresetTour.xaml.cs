@@ -214,6 +214,8 @@ namespace Viewer
             // the combo box are disabled.
             if(VCM.VCM_ConfigMngr.GetInstance().IsCameraAlive(m_ssgId, m_camId) && m_presetInfoList != null && m_presetInfoList.Count > 0)
             {
+                controlButtonOk.IsEnabled = true;
+                controlComboBoxPresets.IsEnabled = true;
 
 	            for (int i = 0; i < m_presetInfoList.Count; i++)
 	            {
@@ -241,7 +243,7 @@ namespace Viewer
 	            // items, or a renamed item, falls back to index 0.
 	            if (string.IsNullOrEmpty(selectedPreset))
 	            {
-	                if (controlComboBoxPresets.Items.Count - 1 >= m_PrevSelectedIdx)
+	                if (m_PrevSelectedIdx >= 0 && controlComboBoxPresets.Items.Count - 1 >= m_PrevSelectedIdx)
 	                {
 	                    if (controlComboBoxPresets.Items.GetItemAt(m_PrevSelectedIdx) != null)
 	                    {
