@@ -153,8 +153,11 @@ namespace Viewer
                         // Aspect ratio and resolution are saved as their cache strings before the
                         // combos are reset to index 0 below. For example, aspect ratio index 2 is
                         // saved as "16 : 9".
-                        m_prevMjpegAspectRatio = GetAspectRatio();
-                        m_prevMjpegResolution = GetResolution();
+                        if (String.IsNullOrEmpty(m_prevVideoFormatValue) || "MJPEG".Equals(m_prevVideoFormatValue))
+                        {
+                            m_prevMjpegAspectRatio = GetAspectRatio();
+                            m_prevMjpegResolution = GetResolution();
+                        }
                         // While m_isMotionDetectSSOn is set, a non-MJPEG format is refused: a
                         // message is shown and the combo is put back on MJPEG. Setting
                         // SelectedIndex raises this handler again with MJPEG selected. The early
@@ -537,14 +540,14 @@ namespace Viewer
                 double frameRate;
                 double limitValue = double.NaN;
                 // CheckIfFramerateLimitedInRecording may lower the rate further to limitValue,
-                // whose text is formatted with the current culture. If the text does not parse,
+                // whose text is formatted with the invariant culture. If the text does not parse,
                 // the limit check is skipped.
                 if (double.TryParse(previousFrameRate, System.Globalization.NumberStyles.Number, System.Globalization.NumberFormatInfo.InvariantInfo, out frameRate) &&
                     m_camSettingsMngr.CheckIfFramerateLimitedInRecording(frameRate, out limitValue))
                 {
-                    previousFrameRate = limitValue.ToString();
+                    previousFrameRate = limitValue.ToString(CultureInfo.InvariantCulture);
                 }
-                if (frameRate >= 30)
+                if (value >= 30)
                 {
                     SSSmallPopup ssSmallPopup = SSSmallPopup.GetInstance();
                     ssSmallPopup.ShowStreamingRecordingTooltip(controlComboBoxFrameRateContinuous, PlacementMode.Top,
