@@ -355,20 +355,20 @@ namespace Viewer
                     if (tabItem != null)
                     {
 
-                        ComboBox comboBoxMotionAspectRatio = tabItem.FindName("cmbAspectRatioMotion") as ComboBox;
+                        ComboBox comboBoxMotionAspectRatio = tabItem.FindName("controlComboBoxAspectRatioMotion") as ComboBox;
                         if (comboBoxMotionAspectRatio != null)
                             comboBoxMotionAspectRatio.IsEnabled = false;
 
-                        ComboBox comboBoxMotionResolution = tabItem.FindName("cmbResolutionMotion") as ComboBox;
+                        ComboBox comboBoxMotionResolution = tabItem.FindName("controlComboBoxResolutionMotion") as ComboBox;
                         if (comboBoxMotionResolution != null)
                             comboBoxMotionResolution.IsEnabled = false;
 
-                        ComboBox comboBoxVideoFormat = tabItem.FindName("cmbVideoFormat") as ComboBox;                        
+                        ComboBox comboBoxVideoFormat = tabItem.FindName("controlComboBoxVideoFormat") as ComboBox;                        
                         if (comboBoxVideoFormat != null)
                         {
                             comboBoxVideoFormat.IsEnabled = false;
 
-                            ComboBox comboBoxMotionFPS = tabItem.FindName("cmbFrameRateMotion") as ComboBox;
+                            ComboBox comboBoxMotionFPS = tabItem.FindName("controlComboBoxFrameRateMotion") as ComboBox;
                             if (comboBoxMotionFPS != null)
                             {
                                 comboBoxMotionFPS.IsEnabled = false;
@@ -393,7 +393,7 @@ namespace Viewer
                                 }
                                 else
                                 {   //In case of no, shows the "not specified" item, which is the first item in motion sensor fps combo box.              
-                                    ComboBox comboBoxItemNotSpecified = tabItem.FindName("controlComboBoxItemNotSpecified004") as ComboBox;
+                                    ComboBoxItem comboBoxItemNotSpecified = tabItem.FindName("controlComboBoxItemNotSpecified004") as ComboBoxItem;
                                     if(comboBoxItemNotSpecified != null)
                                         comboBoxItemNotSpecified.Visibility = Visibility.Visible;
 
@@ -445,7 +445,7 @@ namespace Viewer
                 if(continuousCamSettingsNode != null)
                 {
                     XmlDocument continuousCamSettingsDoc = new XmlDocument();
-                    continuousCamSettingsDoc.LoadXml(continuousCamSettingsNode.InnerXml);
+                    continuousCamSettingsDoc.LoadXml(continuousCamSettingsNode.OuterXml);
                 }
                     
                 dlg.controlRadioButtonNotSpecified.IsEnabled = false;
