@@ -747,8 +747,6 @@ namespace Viewer
                     // Hidden keeps the item's row in the list, unlike Collapsed.
                     pListItem.Visibility = Visibility.Hidden;
                 }
-                // The visibility set last is the one that stays on the item.
-                pListItem.Visibility = Visibility.Hidden;
             }
         }
 
