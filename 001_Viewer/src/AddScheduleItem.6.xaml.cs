@@ -1086,6 +1086,7 @@ namespace Viewer
                         e.Handled = true;
                     }
                     else if (int.Parse(text) == 24
+                             && !string.IsNullOrEmpty(this.controlTextBoxDurationMinute.Text)
                              && int.Parse(this.controlTextBoxDurationMinute.Text) > 0)
                     {
                         e.Handled = true;
@@ -1099,7 +1100,8 @@ namespace Viewer
                     {
                         e.Handled = true;
                     }
-                    else if (int.Parse(this.controlTextBoxDurationHour.Text) == 24)
+                    else if (!string.IsNullOrEmpty(this.controlTextBoxDurationHour.Text)
+                             && int.Parse(this.controlTextBoxDurationHour.Text) == 24)
                     {
                         if (int.Parse(e.Text) == 0)
                         {
@@ -1147,6 +1149,7 @@ namespace Viewer
                             e.CancelCommand();
                         }
                         else if (int.Parse(text) == 24
+                                 && !string.IsNullOrEmpty(this.controlTextBoxDurationMinute.Text)
                                  && int.Parse(this.controlTextBoxDurationMinute.Text) > 0)
                         {
                             e.CancelCommand();
@@ -1166,7 +1169,8 @@ namespace Viewer
                         {
                             e.CancelCommand();
                         }                        
-                        else if (int.Parse(this.controlTextBoxDurationHour.Text) == 24)
+                        else if (!string.IsNullOrEmpty(this.controlTextBoxDurationHour.Text)
+                                 && int.Parse(this.controlTextBoxDurationHour.Text) == 24)
                         {
                             if (int.Parse(copyString) == 0)
                             {
