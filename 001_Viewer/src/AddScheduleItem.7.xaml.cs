@@ -135,7 +135,7 @@ namespace Viewer
            if (ViewerUIUtilities.IsNumber(textBox.Text))
            {
                //if it exceeds 24, set it to 24 hours 
-               if (Int32.Parse(controlTextBoxDurationHour.Text) >= 24)
+               if (ViewerUIUtilities.IsNumber(controlTextBoxDurationHour.Text) && Int32.Parse(controlTextBoxDurationHour.Text) >= 24)
                {
                    controlTextBoxDurationHour.Text = "24";
                    controlTextBoxDurationMinute.Text = "00";
