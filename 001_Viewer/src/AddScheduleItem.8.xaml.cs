@@ -99,10 +99,10 @@ namespace Viewer
             // PreRecord, PostRecord and Invert below.
             pluginRecModeData.PluginSettings = string.Empty;
 
-            // The analysis settings are built from the dialog's m_ssgId field and the given camId.
+            // The analysis settings are built from the given ssgId and camId.
             // They come back as an empty string whenever GetAnalysisSettings cannot build them.
-            pluginRecModeData.AnalysisSettings = GetAnalysisSettings(m_ssgId, camId, analysisFrameRate, false);
-            pluginRecModeData.AnalysisFrameRate = analysisFrameRate.ToString();
+            pluginRecModeData.AnalysisSettings = GetAnalysisSettings(ssgId, camId, analysisFrameRate, false);
+            pluginRecModeData.AnalysisFrameRate = analysisFrameRate.ToString(CultureInfo.InvariantCulture);
 
             pluginRecModeData.AreaNumber = areaNumber;
 
@@ -346,15 +346,15 @@ namespace Viewer
                 recModeInfoNode = schedXmlData.SelectSingleNode("RecordingModes/Continuous/FrameRate");
                 if (recModeInfoNode != null)
                 {
-                    // double.Parse uses the current culture and throws on text it cannot parse.
+                    // double.Parse uses the invariant culture and throws on text it cannot parse.
                     // The parsed value is turned back into text for the match, so "5.0" matches an
                     // item "5" and "7.50" matches "7.5". If no item matches, the selection stays
                     // as it was.
-                    double frameRateValue = double.Parse(recModeInfoNode.InnerXml);
+                    double frameRateValue = double.Parse(recModeInfoNode.InnerXml, CultureInfo.InvariantCulture);
 
                     foreach (ComboBoxItem item in controlComboBoxFrameRateContinuous.Items)
                     {
-                        if (item.Content.Equals(frameRateValue.ToString()))
+                        if (item.Content.Equals(frameRateValue.ToString(CultureInfo.InvariantCulture)))
                         {
                             controlComboBoxFrameRateContinuous.SelectedValue = item;
                             break;
@@ -545,9 +545,9 @@ namespace Viewer
         /// <param name="val">True to enable controls.</param>
         private void EnableDisableControls(bool val)
         {
-            // Continuous controls are always enabled here, whatever val is. Only the plugin
-            // controls follow val, and that choice is passed as an XML command string.
-            EnableDisableContinuousControls(true);
+            // Continuous and plugin controls both follow val, and the plugin choice is passed
+            // as an XML command string.
+            EnableDisableContinuousControls(val);
 
             if (val)
             {
@@ -1110,10 +1110,9 @@ private void SetVideoFormatInMotionComboBox(ComboBox videoFormatCbox, RecModeTyp
                         if (!string.IsNullOrEmpty(frateVal))
                         {
                             double frameRateResult;
-                            // TryParse uses the current culture, and a failed parse keeps the
-                            // frame rate at 0. Example: "7.5" gives 7.5 under a culture with a
-                            // period as decimal separator.
-                            bool gotFrameRate = double.TryParse(frateVal, out frameRateResult);
+                            // TryParse uses the invariant culture, and a failed parse keeps the
+                            // frame rate at 0. Example: "7.5" gives 7.5.
+                            bool gotFrameRate = double.TryParse(frateVal, NumberStyles.Number, NumberFormatInfo.InvariantInfo, out frameRateResult);
                             if (gotFrameRate)
                             {
                                 frameRate = (double)frameRateResult;
