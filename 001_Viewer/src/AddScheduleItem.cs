@@ -323,7 +323,7 @@ namespace Viewer
             if (frameRateNode == null)
                 return;
             double rate;
-            if (double.TryParse(frameRateNode.InnerText, out rate))
+            if (double.TryParse(frameRateNode.InnerText, NumberStyles.Number, NumberFormatInfo.InvariantInfo, out rate))
             {
                 if (!m_pluginSettingsAnalysisFramerates.ContainsKey(pluginId))
                     m_pluginSettingsAnalysisFramerates.Add(pluginId, rate); 
@@ -346,10 +346,10 @@ namespace Viewer
             {
                 VideoFrame videoFrame = m_oldestFrame.OriginalImage.Clone();
                 VPM.VPM_PluginMngr vpmInstance = VPM.VPM_PluginMngr.GetInstance();
-                vpmInstance.GetUnifiedId(m_ssgId, m_currentPluginId, true, PluginTypes.MotionDetection);
-                // The view is looked up with m_currentPluginId as a motion detection view, so that
-                // field must identify the plugin being streamed to.
-                ViewerHostView.AddInHost view = vpmInstance.GetPluginView(m_ssgId, m_currentPluginId, PluginTypes.MotionDetection);
+                int unifiedId = vpmInstance.GetUnifiedId(m_ssgId, m_currentPluginId, true, PluginTypes.MotionDetection);
+                // The view is looked up through the unified id of m_currentPluginId as a motion
+                // detection view, so that field must identify the plugin being streamed to.
+                ViewerHostView.AddInHost view = vpmInstance.GetPluginView(m_ssgId, unifiedId, PluginTypes.MotionDetection);
                 if (view == null)
                     return;
 
