@@ -332,9 +332,8 @@ namespace Viewer
 
         /// <summary>
         /// For each unified plugin id of the server, asks for the view of each supported UI type
-        /// and builds a list item named after that plugin. The loop variable is overwritten on each
-        /// pass, so only the item built last, if any, is added to the recording type list. Nothing
-        /// happens for a null or empty id.
+        /// and builds a list item named after that plugin. The item built last for each plugin,
+        /// if any, is added to the recording type list. Nothing happens for a null or empty id.
         /// </summary>
         private void AddSsUiPluginsToRecTypeListBox(string ssgId)
         {
@@ -342,11 +341,11 @@ namespace Viewer
             {
                 VPM.VPM_PluginMngr pluginMngr = VPM.VPM_PluginMngr.GetInstance();
                 Collection<int> listOfUnifiedPluginIds = pluginMngr.GetListOfUnifiedIds(ssgId);
-                ListBoxItem lbItem = null;
 
                 for (int i = 0; i < listOfUnifiedPluginIds.Count; ++i)
                 {
                     int pluginId = listOfUnifiedPluginIds[i];
+                    ListBoxItem lbItem = null;
                     AddInHost _foundView = null;
                     Dictionary<VPM.SupportedUiPluginTypes, int> __subPIdDic = pluginMngr.GetPluginViewsSubIds(m_ssgId, pluginId);
 
@@ -379,11 +378,11 @@ namespace Viewer
 
                         lbItem = CreateListBoxItem(tabName);
                     }
-                }
 
-                if (lbItem != null)
-                {
-                    controlListBoxRecordingTypes.Items.Add(lbItem);
+                    if (lbItem != null)
+                    {
+                        controlListBoxRecordingTypes.Items.Add(lbItem);
+                    }
                 }
             }
         }
@@ -825,8 +824,8 @@ namespace Viewer
                             // 1, 2, 5, 10, 15 add 1, 2 and 5, and the loop stops at 10.
                             if (string.Equals(type, "FrameRate"))
                             {
-                                string optionValue = option.InnerText.Replace(".", "0");
-                                if (Convert.ToSingle(optionValue) > 5)
+                                string optionValue = option.InnerText;
+                                if (Convert.ToSingle(optionValue, CultureInfo.InvariantCulture) > 5)
                                 {
                                     break;
                                 }
