@@ -190,7 +190,7 @@ namespace Viewer
                             case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_USED_DIFFERENT_PROFILE: warningMsg = (string)Application.Current.FindResource("MsgStorageServerInAnotherGroup"); break;
                             case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_CANNOT_ADD_SERVER:
                             case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_CANNOT_DELETE_SERVER: warningMsg = (string)Application.Current.FindResource("MsgCannotAddStorageServer"); break;
-                            case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_OPERATION_CANCELLED: warningMsg = string.Empty; break;
+                            case VCM.VCM_ProtocolError.PROTOCOL_CONFIGURATION_OPERATION_CANCELLED: warningMsg = string.Empty; showMsgAndQuit = false; this.Cursor = null; break;
                             default: break;
                         }   // switch (this.m_error)
 
