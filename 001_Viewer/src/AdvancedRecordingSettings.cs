@@ -229,15 +229,18 @@ namespace Viewer
                 owner.RegisterForDisableControlsOnNotConnected(new AddScheduleItem.DisableControlsOnNotConnectedCallback(DisableControlSettings));
             }
 
-            // The saved camera settings sit as the inner XML of a CameraSettingsInfo element
-            // inside the recording node. They are loaded into their own document so that later
-            // descendant queries search only those settings. LoadXml throws unless that inner
-            // content has a single root element.
+            // The saved camera settings sit inside a CameraSettingsInfo element of the recording
+            // node. That element is loaded into its own document so that later descendant
+            // queries search only those settings, however many children it holds.
             XmlNode camSettingsNode = recordingNode.SelectSingleNode("descendant::CameraSettingsInfo");
             if (camSettingsNode != null)
             {
                 m_camSettForLoad = new XmlDocument();
-                m_camSettForLoad.LoadXml(camSettingsNode.InnerXml);
+                m_camSettForLoad.LoadXml(camSettingsNode.OuterXml);
+            }
+            else
+            {
+                m_camSettForLoad = new XmlDocument();
             }
 
             // Read compensation value for PluginCamera
