@@ -1325,9 +1325,12 @@ namespace Viewer
                 // The node is imported into m_docSSPlugin so it can be inserted there;
                 // ReplaceChild keeps the restored plugin at the placeholder's position, and the
                 // placeholder leaves the tracked set.
-                XmlNode ssPluginUiInfoNode = m_docSSPlugin.ImportNode(pluginNode, true); 
-                ssPluginRoot.ReplaceChild(ssPluginUiInfoNode, ssPluginPlaceHolderUiInfoNode);
-                m_placeHolderNodes.Remove(ssPluginPlaceHolderUiInfoNode);
+                if (ssPluginPlaceHolderUiInfoNode != null)
+                {
+                    XmlNode ssPluginUiInfoNode = m_docSSPlugin.ImportNode(pluginNode, true); 
+                    ssPluginRoot.ReplaceChild(ssPluginUiInfoNode, ssPluginPlaceHolderUiInfoNode);
+                    m_placeHolderNodes.Remove(ssPluginPlaceHolderUiInfoNode);
+                }
             }
 
             controlButtonRemove001.IsEnabled = false;
@@ -1650,34 +1653,36 @@ namespace Viewer
         /// If the plugin update is not successful, thread performs restoration and 
         /// calls (ActivatePlugin , passes restored values) to activate the previous plugin.  
         /// </summary>
-        /// <param name="args">object [], containing the values pluginPath and unifiedId </param>
+        /// <param name="args">object [], containing the values pluginPath, unifiedId and ssgId </param>
         private void UpdateSSPluginThreadProc(object args)
         {
             bool ret = false;
             object[] tempArgs = args as object[];
             string pluginPath = (string)tempArgs[0];
             int unifiedId = (int)tempArgs[1];
+            string ssgId = (string)tempArgs[2];
 
             VPM.VPM_PluginMngr pMngr = VPM.VPM_PluginMngr.GetInstance();
             if (pMngr != null)
             {
-                // args is the array from OnUpdatePluginClick: the chosen manifest path and the
+                // args is the array from OnUpdatePluginClick: the chosen manifest path, the
                 // plugin's unified id, which also serves as the placeholder id set by
-                // UpdatePlaceHolder. The update call below reports through refs the error code,
-                // whether a new plugin was added and the plugin's previous info node.
+                // UpdatePlaceHolder, and the group id. The update call below reports through refs
+                // the error code, whether a new plugin was added and the plugin's previous info
+                // node.
                 VPM.VPM_PluginLoadErr errorCode = VPM.VPM_PluginLoadErr.PLUGIN_LOAD_ERR_NONE;
                 XmlNode preSsUiPluginInfoNode = null;
                 XmlNode retXmlNode = null;
                 bool isAddNew = false;
                 //Update the plugin
-                ret = pMngr.UpdatePluginInSS(pluginPath, m_ssgId, unifiedId, ref errorCode, ref isAddNew, ref preSsUiPluginInfoNode);
+                ret = pMngr.UpdatePluginInSS(pluginPath, ssgId, unifiedId, ref errorCode, ref isAddNew, ref preSsUiPluginInfoNode);
                 // The backup object is built after the update call from the previous info node and
                 // the current view ids; every outcome below either restores from it or cleans it
                 // up.
-                Dictionary<VPM.SupportedUiPluginTypes, int> pluginViewsSubIds = pMngr.GetPluginViewsSubIds(m_ssgId, unifiedId);
+                Dictionary<VPM.SupportedUiPluginTypes, int> pluginViewsSubIds = pMngr.GetPluginViewsSubIds(ssgId, unifiedId);
                 
                 // backup plugin 
-                VPM.VPM_PluginBackupRestore restore = new VPM.VPM_PluginBackupRestore(m_ssgId, unifiedId, preSsUiPluginInfoNode, pluginViewsSubIds);
+                VPM.VPM_PluginBackupRestore restore = new VPM.VPM_PluginBackupRestore(ssgId, unifiedId, preSsUiPluginInfoNode, pluginViewsSubIds);
 
                 if (ret)
                 {
@@ -1685,7 +1690,7 @@ namespace Viewer
                     ActivateNewPluginDelegate d = new ActivateNewPluginDelegate(ActivateNewPlugin);
                     // The unified id is passed twice, as plugin id and placeholder id, and the
                     // manifest path is the file name that identifies the placeholder.
-                    Dispatcher.BeginInvoke(d, DispatcherPriority.Background, new object[] { m_ssgId, unifiedId, pluginPath, unifiedId, preSsUiPluginInfoNode, restore });
+                    Dispatcher.BeginInvoke(d, DispatcherPriority.Background, new object[] { ssgId, unifiedId, pluginPath, unifiedId, preSsUiPluginInfoNode, restore });
                 }
                 else
                 {
@@ -1695,7 +1700,7 @@ namespace Viewer
                         // When isAddNew is set the failed update is undone by restoring the backup
                         // and reactivating it; otherwise the placeholder is just swapped back for
                         // the previous plugin's node and the backup is discarded.
-                        RestorePreviousPlugin(m_ssgId, unifiedId, pluginPath, unifiedId, preSsUiPluginInfoNode, errorCode, restore);
+                        RestorePreviousPlugin(ssgId, unifiedId, pluginPath, unifiedId, preSsUiPluginInfoNode, errorCode, restore);
                     }
                     else
                     {
@@ -1734,32 +1739,40 @@ namespace Viewer
         /// <param name="args"></param>
         private void AddPluginToSSThreadProc(object args)
         {
-            // args holds the manifest path and placeholder id from OnAddPluginClick. Installation
-            // runs on this worker thread; only its results are posted to the UI thread.
+            // args holds the manifest path, placeholder id and group id from OnAddPluginClick.
+            // Installation runs on this worker thread; only its results are posted to the UI
+            // thread.
             bool ret = false;
             object[] tempArgs = args as object[];
             string pluginPath = (string)tempArgs[0];
             int placeHolderId = (int)tempArgs[1];
+            string ssgId = (string)tempArgs[2];
 
             VPM.VPM_PluginMngr pMngr = VPM.VPM_PluginMngr.GetInstance();
             if (pMngr != null)
             {
                 int unifiedId = INVALID_UNIFIED_ID;
                 VPM.VPM_PluginLoadErr errorCode = VPM.VPM_PluginLoadErr.PLUGIN_LOAD_ERR_NONE;
-                ret = pMngr.AddPluginToSS(pluginPath, m_ssgId, out unifiedId, out errorCode);
+                ret = pMngr.AddPluginToSS(pluginPath, ssgId, out unifiedId, out errorCode);
 
                 // A true result with the invalid unified id is handled like a failure:
                 // PerformRollback is called with that id and the placeholder is marked failed.
                 if (ret && unifiedId != INVALID_UNIFIED_ID)
                 {
                     XmlNode ssUiPluginInfoNode = null;
-                    ret = pMngr.GetSsUiPluginInfoNode(m_ssgId, unifiedId, out ssUiPluginInfoNode);
+                    ret = pMngr.GetSsUiPluginInfoNode(ssgId, unifiedId, out ssUiPluginInfoNode);
                     XmlNode pluginNode = null;
                     pMngr.GetPluginInfoFromNode(ssUiPluginInfoNode, out pluginNode);
                     if (ret)
                     {
                         ActivatePluginDelegate d = new ActivatePluginDelegate(ActivatePlugin);
-                        Dispatcher.BeginInvoke(d, DispatcherPriority.Background, new object[] { m_ssgId, unifiedId, pluginPath, placeHolderId, pluginNode });
+                        Dispatcher.BeginInvoke(d, DispatcherPriority.Background, new object[] { ssgId, unifiedId, pluginPath, placeHolderId, pluginNode });
+                    }
+                    else
+                    {
+                        PlaceHolderUpdateDelegate fd = new PlaceHolderUpdateDelegate(UpdatePlaceHolderFailed);
+                        pMngr.PerformRollback(ssgId, unifiedId);
+                        Dispatcher.BeginInvoke(fd, DispatcherPriority.Background, new object[] { placeHolderId, pluginPath, GetPluginInstallErrorMessage(errorCode) });
                     }
                 }
                 else
@@ -1767,7 +1780,7 @@ namespace Viewer
                     // PerformRollback runs here on the worker thread before the UI update is
                     // queued, so the failed placeholder appears only after it has returned.
                     PlaceHolderUpdateDelegate d = new PlaceHolderUpdateDelegate(UpdatePlaceHolderFailed);
-                    pMngr.PerformRollback(m_ssgId, unifiedId);
+                    pMngr.PerformRollback(ssgId, unifiedId);
                     Dispatcher.BeginInvoke(d, DispatcherPriority.Background, new object[] { placeHolderId, pluginPath, GetPluginInstallErrorMessage(errorCode) });
                 }
             }
@@ -1915,9 +1928,10 @@ namespace Viewer
                 // The placeholder was added on the UI thread before this thread starts, so it
                 // already exists when the worker posts its results back.
                 Thread aPluginThread = new Thread(new ParameterizedThreadStart(AddPluginToSSThreadProc));
-                object[] args = new object[2];
+                object[] args = new object[3];
                 args[0] = dlg.FileName;
                 args[1] = placeholderId;
+                args[2] = m_ssgId;
                 aPluginThread.Start(args);
             }
         }
@@ -1950,9 +1964,10 @@ namespace Viewer
                                 // success or rollback.
                                 UpdatePlaceHolder(unifiedId, dlg.FileName);
                                 Thread updateThread = new Thread(new ParameterizedThreadStart(UpdateSSPluginThreadProc));
-                                object[] args = new object[2];
+                                object[] args = new object[3];
                                 args[0] = dlg.FileName;
                                 args[1] = unifiedId;
+                                args[2] = m_ssgId;
                                 updateThread.Start(args);
                             }
                         }
