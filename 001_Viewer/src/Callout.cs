@@ -145,7 +145,20 @@ namespace Viewer
         /// <returns></returns>
         protected override Size ArrangeOverride(Size arrangeBounds)
         {
-            Size slideSize = new Size(this.Width - 10, this.Height - 4);
+            // The box occupies the control minus the arrow band, which lies before the box for
+            // left and upper arrows.
+            double arrow = m_arrowLength > 0 ? m_arrowLength : 0;
+            double offsetX = 0;
+            double offsetY = 0;
+            if (m_callType == CalloutType.BottomLeft || m_callType == CalloutType.LeftBottom || m_callType == CalloutType.LeftUpper || m_callType == CalloutType.UpperLeft)
+            {
+                offsetX = arrow;
+            }
+            if (m_callType == CalloutType.UpperRight || m_callType == CalloutType.RightUpper || m_callType == CalloutType.LeftUpper || m_callType == CalloutType.UpperLeft)
+            {
+                offsetY = arrow;
+            }
+            Size slideSize = new Size(this.Width - 10 - arrow, this.Height - 4 - arrow);
             UIElement child = null;
             if (this.VisualChildrenCount > 0)
             {
@@ -153,7 +166,7 @@ namespace Viewer
             }
             if (child != null)
             {
-                child.Arrange(new Rect(5, 2, slideSize.Width, slideSize.Height));
+                child.Arrange(new Rect(offsetX + 5, offsetY + 2, slideSize.Width, slideSize.Height));
             }
             return arrangeBounds;
         }
