@@ -88,6 +88,8 @@ namespace Viewer
             // The ids are read from the bound text blocks at load time, so the data context must
             // already have filled them for the right camera to be registered.
             m_thumbnailMngr.RegisterViewThumbnailCallBacks(controlTextBlockSsgId.Text, controlTextBlockCamID.Text, new ThumbnailMngr.ViewThumbnailDelegate(ViewThumbnail));
+            m_thumbnailMngr.UnregisterCallBacks(new ThumbnailMngr.UpdateReceived(LoadThumbnail));
+            m_thumbnailMngr.RegisterCallBacks(new ThumbnailMngr.UpdateReceived(LoadThumbnail));
         }
 
         /// <summary>
