@@ -329,9 +329,9 @@ namespace Viewer
 
                     controlTextBoxIP.Text = m_camServerObj.SelectSingleNode("Host").InnerXml;
                     controlTextBoxPort.Text = m_camServerObj.SelectSingleNode("Port").InnerXml;
-                    // int.Parse throws on an empty or non-numeric port; the empty catch then skips
-                    // every field that follows, including user, password, SSL and storage group.
-                    m_defaultPortValue = int.Parse(controlTextBoxPort.Text);
+                    // An empty or non-numeric port leaves the default port value at 0, and the
+                    // fields that follow are still filled in.
+                    int.TryParse(controlTextBoxPort.Text, out m_defaultPortValue);
                     controlTextBoxUserName.Text = m_camServerObj.SelectSingleNode("User").InnerXml;
                     controlPasswordBoxUserPassword.Password = m_configMngr.DecodePassword(m_camServerObj.SelectSingleNode("Password").InnerXml);
                     bool ssl = false;
@@ -549,12 +549,12 @@ namespace Viewer
             }
             if (m_isModifyCameraNeeded)
             {
-                // The flag is cleared before the edit and is not set again if CameraInfoEdit
-                // fails.
+                // The flag is cleared before the edit and set again if CameraInfoEdit fails.
                 m_isModifyCameraNeeded = false;
                 
                 if(!CameraInfoEdit())
                 {
+                    m_isModifyCameraNeeded = true;
                     return false;
                 }               
             }
@@ -774,7 +774,7 @@ namespace Viewer
                                 m_hasMessageBox = false;
 
                                 m_tempThumbnail = null;
-                                RefreshThumbnailImage(ssgId, csId);
+                                RefreshThumbnailImage(ssgId, m_camId);
                                 PopulateUI();
 
                                 // After reloading, the shown values match the config, so nothing
