@@ -183,8 +183,7 @@ namespace Viewer
         /// <summary>
         /// Returns true as soon as another block has neither its left edge at or after this span's
         /// right edge nor its right edge at or before this span's left edge. A left margin of
-        /// exactly 0 returns true once any schedule item is met, including a block with the same
-        /// id.
+        /// exactly 0 is tested the same way as any other left margin.
         /// </summary>
         private bool HasOverlapAboveOrBelow(string currentSchedId, double leftMargin, double width)
         {
@@ -204,7 +203,7 @@ namespace Viewer
                         isAbove = Math.Floor(Math.Round(leftMargin + width, PixelDecimalPrecision)) <= Math.Floor(Math.Round(schedItem.Margin.Left, PixelDecimalPrecision));
                         isBelow = Math.Ceiling(Math.Round(leftMargin, PixelDecimalPrecision)) >= Math.Ceiling(Math.Round((schedItem.Margin.Left + schedItem.Width), PixelDecimalPrecision));
                     } 
-                    if (isAbove == false && isBelow == false || leftMargin == 0)
+                    if (isAbove == false && isBelow == false)
                     {
                         return true;
                     }
