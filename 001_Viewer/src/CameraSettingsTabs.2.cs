@@ -76,7 +76,7 @@ namespace Viewer
                 var treeViewItem = new TreeViewItem();
 
                 //get the node list for each setting
-                XmlNodeList pSettingNodeList = xmlDoc.SelectNodes("descendant::" + Setting);
+                XmlNodeList pSettingNodeList = grpSettingList[count].SelectNodes("descendant::" + Setting);
 
                 // create the tree view item
                 treeViewItem = this.CreateTreeViewItem(pSettingNodeList, pluginSettings, pluginId, true);
