@@ -792,8 +792,9 @@ namespace Viewer
                                     controlSliderBGain.Value = 0;
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.Error, "Failed to set white balance: " + ex.Message);
                             }
                         }
                     }
