@@ -131,10 +131,9 @@ namespace Viewer
                     controlComboBoxExposure.IsEnabled = !m_isCSMotionDetectVidAnal;
                 }
 
-                // This overrides the analytics lock set just above, because the enabled state ends
-                // up depending only on the item count. A single mode leaves nothing to choose, so
-                // the box is disabled; two or more enable it even when analytics are active.
-                controlComboBoxExposure.IsEnabled = (1 == controlComboBoxExposure.Items.Count) ? false : true;
+                // A single mode leaves nothing to choose, so the box is disabled; two or more
+                // enable it unless the analytics lock set just above applies.
+                controlComboBoxExposure.IsEnabled = (1 == controlComboBoxExposure.Items.Count) ? false : !(m_isAdvRecordSettings && m_isCSMotionDetectVidAnal);
             }
             else
             {
@@ -734,10 +733,9 @@ namespace Viewer
                         if (!string.IsNullOrEmpty(translatedValue) &&
                             !ComboBoxDefogControlInCameraSettingsTabs.Items.Contains(translatedValue))
                         {
-                            // The test is made on the translated text, unlike the shade control,
-                            // which tests the raw value. So Auto is moved next to Off only when
-                            // its translation is literally "Auto".
-                            if (string.Equals(translatedValue, "Auto"))
+                            // The test is made on the raw value, as in the shade control, so Auto
+                            // is moved next to Off whatever its translation.
+                            if (string.Equals(controlValues[i], "Auto"))
                             {
                                 int addIndex = ComboBoxDefogControlInCameraSettingsTabs.Items.IndexOf(Application.Current.FindResource("controlComboBoxOff").ToString());
                                 ComboBoxDefogControlInCameraSettingsTabs.Items.Insert(addIndex + 1, translatedValue);
