@@ -493,8 +493,9 @@ namespace Viewer
             controlLabelFar = new Label();
             controlStackPanel008.Children.Add(controlLabelFar);
             controlButtonFar = new Button();
-            // Click fires on release over the button, by default. LostMouseCapture fires on the
-            // same release, so both handlers run for a normal click.
+            // Click fires on press, and LostMouseCapture fires on the release that follows, so
+            // both handlers run for a normal click, start first.
+            controlButtonFar.ClickMode = ClickMode.Press;
             controlButtonFar.Click += OnFarClick;
             // A Button captures the mouse while it is pressed, and capture is lost when the button
             // is released or when capture is taken away. This handler therefore runs at the end of
@@ -508,9 +509,10 @@ namespace Viewer
             controlLabelNear = new Label();
             controlStackPanel008.Children.Add(controlLabelNear);
             controlButtonNear = new Button();
+            controlButtonNear.ClickMode = ClickMode.Press;
             controlButtonNear.Click += OnNearClick;
-            // Same pairing as the Far button: Click starts the movement on release over the
-            // button, and losing capture ends it in every case.
+            // Same pairing as the Far button: Click starts the movement on press, and losing
+            // capture ends it in every case.
             controlButtonNear.LostMouseCapture += OnStopCommand;
             controlButtonNear.Content = controlImage002 = new Image();
             controlStackPanel008.Children.Add(controlButtonNear);
@@ -546,8 +548,10 @@ namespace Viewer
             // Row 3 starts the zoom section directly under the last pan/tilt option.
             controlLabelZoom001 = Cell(controlGrid019, new Label(), 3, 0);
             controlRadioButtonSlow002 = Cell(controlGrid019, new RadioButton(), 3, 1);
+            controlRadioButtonSlow002.GroupName = "CameraSettingsTabsZoomSpeed";
             controlRadioButtonSlow002.Checked += OnZoomSpeedChecked;
             controlRadioButtonFast002 = Cell(controlGrid019, new RadioButton(), 4, 1);
+            controlRadioButtonFast002.GroupName = "CameraSettingsTabsZoomSpeed";
             controlRadioButtonFast002.Checked += OnZoomSpeedChecked;
 
             return tab;
