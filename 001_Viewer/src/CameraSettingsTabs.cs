@@ -741,8 +741,8 @@ namespace Viewer
                             fixedShutterValue = fixedShutterValue.Substring("1/".Length);
                         }
                         // The aperture is sent only when the slider is enabled, meaning an iris
-                        // value is present. Otherwise an empty aperture goes to the camera with
-                        // shutter and gain.
+                        // value is present. Otherwise, once loaded, an empty aperture goes to the
+                        // camera with shutter and gain.
                         if (m_isLoaded && controlSliderFixedAperture.IsEnabled)
                         {
                             m_camSettingsMngr.SetManualExposure(
@@ -751,7 +751,7 @@ namespace Viewer
                                 fixedShutterValue,
                                 controlSliderFixedGain.Value.ToString());
                         }
-                        else
+                        else if (m_isLoaded)
                         {
                             m_camSettingsMngr.SetManualExposure(
                                 m_ssgId, m_camId, m_recMode, m_recModeId,
