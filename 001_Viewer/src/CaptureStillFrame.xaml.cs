@@ -264,9 +264,10 @@ namespace Viewer
 
             DrawingVisual drawingVisual = new DrawingVisual();
             DrawingContext drawingCxt = drawingVisual.RenderOpen();
-            // The drawing context opened above is left unclosed on this early return.
+            // The drawing context opened above is closed before this early return.
             if (m_captureBmpSource == null)
             {
+                drawingCxt.Close();
                 return;
             }
 
@@ -275,9 +276,11 @@ namespace Viewer
             // Use the short enough one for checking, to make sure both of the two lines can be shown as fully as possbile.
             double x = m_captureBmpSource.Width - (label.Width + 5);
             double y = m_captureBmpSource.Height - (label.Height + 5);
-            // When the full one-line label is wider than the image, it is split into two lines:
-            // "name -" above and the time below, both right-aligned.
-            if (x < 0)
+            // When both name and time are shown and the full one-line label is wider than the image,
+            // it is split into two lines: "name -" above and the time below, both right-aligned.
+            if (x < 0 &&
+                controlCheckBoxCameraName.IsChecked == true &&
+                controlCheckBoxTimestamp.IsChecked == true)
             {
                 FormattedText label2 = new FormattedText(m_cameraName + " -",
                                                             Thread.CurrentThread.CurrentUICulture,
