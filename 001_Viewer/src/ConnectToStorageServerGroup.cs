@@ -44,6 +44,7 @@ namespace Viewer
         public ConnectToStorageServerGroup(Collection<SSC_UseGroupHistory> groupHistory)
         {
             InitializeFunctionalComponents();
+            m_hostHistory = m_historyProv.HostHistory;
             m_groupHistory = groupHistory;
             InitializeDialogUI();
             OnTextChanged(null, null);
@@ -65,6 +66,7 @@ namespace Viewer
             InitializeFunctionalComponents();
             // Initialize m_groupHistory to have only the SSGs in ssgIds
             // and initialize combobox.
+            m_hostHistory = m_historyProv.HostHistory;
             m_groupHistory = new Collection<SSC_UseGroupHistory>();
 
             // With more than one id, Connect uses StartConnectingToMultipleSSGs.
@@ -234,6 +236,7 @@ namespace Viewer
         {
             Collection<string> ssgIdCollection = m_commMngr.GetConnectedSsgIds();
             controlComboBoxGroups.Items.Clear();
+            m_notConnectedSSGs.Clear();
 
             for (int i = 0; i < m_groupHistory.Count; i++)
             {
@@ -705,6 +708,7 @@ namespace Viewer
             // stays open and no further groups are tried.
             if (!m_commMngr.GetConnectedSsgIds().Contains(ssgID))
             {
+                IsEnabled = true;
                 return;
             }
 
