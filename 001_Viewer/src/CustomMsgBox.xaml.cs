@@ -197,16 +197,17 @@ namespace Viewer
                 // add the last part of the message
                 this.controlTextBlockCustomMsg.Inlines.Add(lowerRun);
             }
+            this.SetButtons(msgButtons);
             // If it's yes or no message box. set focus on No as default
             if (msgButtons == MessageBoxButton.YesNo)
             {
-                // This runs before SetButtons makes the No button visible, and SetButtons then
-                // makes Yes the default, so Space and Enter still act on Yes.
+                // This runs after SetButtons, so No replaces Yes as the default for Space and Enter.
+                this.controlButtonYes.IsDefault = false;
+                this.controlButtonNo.IsDefault = true;
                 this.controlButtonNo.Focus();
             }          
             // Each message part is added in turn; a null upperMessage still adds the two newlines,
             // and a null or malformed installerUrl throws from the Uri constructor.
-            this.SetButtons(msgButtons);
         }
 
         #endregion
@@ -230,7 +231,7 @@ namespace Viewer
         /// <returns>the matched screen</returns>
         private Screen FindCurrentScreen(Window owner)
         {
-            // The first screen whose bounds contain the owner's clamped top-left corner wins; if
+            // The first screen whose bounds contain the owner's top-left corner wins; if
             // none match, the result is null.
             foreach (Screen item in Screen.AllScreens)
             {
@@ -251,19 +252,11 @@ namespace Viewer
         /// <returns>true if the window is in the screen else false</returns>
         private bool IsWindowInCurrentScreen(Window owner, Screen screen)
         {
-            // Negative coordinates are clamped to 0, so a window on a monitor left of or above the
-            // primary is matched against the screen at the origin instead.
+            // Negative coordinates are kept, so a window on a monitor left of or above the
+            // primary is matched against that monitor.
             double localLeft = owner.Left;
-            if (localLeft < 0)
-            {
-                localLeft = 0;
-            }
 
             double localTop = owner.Top;
-            if (localTop < 0)
-            {
-                localTop = 0;
-            }
             
             // Edges are inclusive on both sides, so a point on the border shared by two screens
             // matches whichever comes first in AllScreens.
@@ -375,7 +368,7 @@ namespace Viewer
                     this.Top = m_messageBoxPoint.Y;
                 }
                 // The count is raised only after placement, so the first box sees 0. It goes down
-                // again in OnButtonClick.
+                // again in OnClosed.
                 m_messageBoxCount++;
             }
         }
@@ -410,14 +403,6 @@ namespace Viewer
                 m_result = MessageBoxResult.Cancel;
             }
 
-            //Only need to update m_ messageBoxCount when this message box is cascaded
-            if (m_isCascaded)
-            {
-                // Closing any other way, such as with the title bar button, skips this decrement.
-                // The stack then never counts back to 0.
-                m_messageBoxCount--;
-            }
-
             //Include MessageCustomBox which was cascaded
             m_isMessageBoxShown = false;
 
@@ -433,6 +418,20 @@ namespace Viewer
                 NextMsgBox.ShowDialog();
                 NextMsgBox = null;
             }
+        }
+
+        /// <summary>
+        /// Lowers the shared cascade count however the window is closed.
+        /// </summary>
+        /// <param name="e">An object that contains the event data</param>
+        protected override void OnClosed(EventArgs e)
+        {
+            //Only need to update m_ messageBoxCount when this message box is cascaded
+            if (m_isCascaded)
+            {
+                m_messageBoxCount--;
+            }
+            base.OnClosed(e);
         }
 
         /// <summary>
