@@ -603,9 +603,9 @@ namespace Viewer
                 }
             }
 
-            // An empty or null value on either side makes the pair compare equal, the same as a
+            // An empty or null value on both sides makes the pair compare equal, the same as a
             // missing value.
-            if (string.IsNullOrEmpty(leftString) || string.IsNullOrEmpty(rightString))
+            if (string.IsNullOrEmpty(leftString) && string.IsNullOrEmpty(rightString))
             {
                 return 0;
             }
