@@ -74,8 +74,8 @@ namespace Viewer
 						continue;
 					}
 
-					string customUserName = userNameNode.InnerXml;
-					string customPassword = passwordNode.InnerXml;
+					string customUserName = userNameNode.InnerText;
+					string customPassword = passwordNode.InnerText;
 
 					// Custom 인증 시, 실제 계정 정보와 입력 대화 상자 상에 입력된 계정 정보가 일치하는지 확인한다..
 					if (string.Equals(customUserName, userName) && string.Equals(customPassword, password))
