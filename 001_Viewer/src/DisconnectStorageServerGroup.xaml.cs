@@ -138,7 +138,7 @@ namespace Viewer
                         {
                             String logicalName = activeLyt.LogicalPath.GetPathPartAt(1).Name;
                             String[] storageServerName = logicalName.Split(new char[] { '/' });
-                            rootName = storageServerName[1];
+                            rootName = storageServerName.Length > 1 ? storageServerName[1] : rootName;
                         }
 
                         if (rootName.Equals(ssgId))
@@ -188,7 +188,7 @@ namespace Viewer
 
                                     ActiveLayout curLyt = window.LytUIMngr.GetCurLayoutData();
                                     if (String.Compare(curLyt.Name, activeLyt.Name) != 0 ||
-                                          curLyt.LogicalPath == activeLyt.LogicalPath)
+                                          curLyt.LogicalPath != activeLyt.LogicalPath)
                                     {
                                         // Remove the cloned layout from the layout manager list
                                         LYT_Layout l = ((App)Application.Current).LytMngr.GetLayoutInList(curLyt.Name, curLyt.LogicalPath);
