@@ -660,7 +660,7 @@ namespace Viewer
             {
                 if (String.Compare(m_settings[CMN.keyWords.KEY_WORDS_SHOW_TALKBACK_LOG], true.ToString(), true) == 0)
                 {
-                    if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_DONOTSHOW_IF_EQUAL_GREATER))
+                    if (m_settings.ContainsKey(CMN.keyWords.KEY_WORDS_MAX_EVENT_PRIORITY))
                     {
                         string maxPriority = m_settings[CMN.keyWords.KEY_WORDS_MAX_EVENT_PRIORITY][0].ToString();
                         int maxPriorityValue = Int32.Parse(maxPriority);
@@ -2415,9 +2415,9 @@ namespace Viewer
                 {
                     m_isCameraNameFilterEnabled = false;
                     m_cameraNameCriteria = string.Empty;
-                    if (m_FilterBulletList.ContainsKey(m_columnToSortOrFilter))
+                    if (m_FilterBulletList.ContainsKey(2)) //Specifies the Camera column
                     {
-                        m_FilterBulletList.Remove(m_columnToSortOrFilter);
+                        m_FilterBulletList.Remove(2);
                     }
                     if (m_CamButton != null)
                     {
@@ -2697,10 +2697,15 @@ namespace Viewer
                                     // Before the log has been opened once, live events are
                                     // buffered instead of shown. GetLastHourEvents sets
                                     // m_isOpenedOnce, and OnReceivePastHourData adds the buffer
-                                    // after the history. Once opened, the buffer is cleared so a
-                                    // stale backlog cannot block the dispatch check below.
+                                    // after the history. Once opened, the buffered events are
+                                    // shown with this one and the buffer is cleared, so a stale
+                                    // backlog cannot block the dispatch check below.
                                     if (m_isOpenedOnce)
                                     {
+                                        for (int bufIdx = 0; bufIdx < m_liveEventCollection.Count; ++bufIdx)
+                                        {
+                                            liveEventsToBeDisplayed.Add(m_liveEventCollection[bufIdx]);
+                                        }
                                         liveEventsToBeDisplayed.Add(eventItem);
                                         m_liveEventCollection.Clear();
                                     }
