@@ -701,7 +701,15 @@ namespace Viewer
                     {
                         List<string> strItemList = new List<string>();
                         GenerateFilterItems(filterXPath, strItemList);
-                        if (strItemList.Contains(m_dicBulletItems[columnKey]) == false)
+                        // The bullet holds the popup header text, so it is turned back into the
+                        // raw value before looking it up among the generated values.
+                        string rawItem = bulletItem.Replace("__", "_");
+                        if (string.Equals(filterXPath, "UserStatus"))
+                        {
+                            rawItem = GetTranslatedUserStatus(rawItem);
+                        }
+
+                        if (strItemList.Contains(rawItem) == false)
                         {
                             // The filter dictionary is keyed by XPath and the bullet dictionary by
                             // column key, which is why two different keys are used here.
@@ -873,7 +881,11 @@ namespace Viewer
 
                 // Started again after each tick; once Dispose has run, the m_isDisposed check
                 // skips this.
-                m_refreshTimer.Start();
+                ViewerTimer refreshTimer = m_refreshTimer;
+                if (!m_isDisposed && refreshTimer != null)
+                {
+                    refreshTimer.Start();
+                }
             }
         }
 
@@ -1060,7 +1072,10 @@ namespace Viewer
                     m_lastSelectedHeader = controlGridViewColumn014.Header as GridViewColumnHeader;
                 }
 
-                m_lastSortDirection = System.ComponentModel.ListSortDirection.Ascending;
+                if (curTabControl != null)
+                {
+                    m_lastSortDirection = System.ComponentModel.ListSortDirection.Ascending;
+                }
             }
         }
 
