@@ -707,9 +707,10 @@ namespace Viewer
 
             try
             {
-                // FileMode.Create truncates the existing file. If serialization fails partway, the
-                // file can be left shorter than the previous save.
-                fileStream = File.Open(m_path, FileMode.Create, FileAccess.Write);
+                // The document is written to a temporary file first, which then replaces the
+                // settings file, so a failed save leaves the previous settings in place.
+                string tempPath = m_path + ".tmp";
+                fileStream = File.Open(tempPath, FileMode.Create, FileAccess.Write);
 
                 if (fileStream != null)
                 {
@@ -730,6 +731,15 @@ namespace Viewer
                     {
                         fileStream.Close();
                     }
+
+                    if (File.Exists(m_path))
+                    {
+                        File.Replace(tempPath, m_path, null);
+                    }
+                    else
+                    {
+                        File.Move(tempPath, m_path);
+                    }
                 }
             }
             catch
@@ -743,6 +753,8 @@ namespace Viewer
                 {
                     writer.Close();
                 }
+
+                VLM_LogMngr.GetInstance().LogEx(VLM_LogLevel.Error, __MODULE_NAME__, "Failed to save init settings");
             }
         }
 
@@ -820,10 +832,15 @@ namespace Viewer
 
 				// Only a parse failure (XmlException) replaces the file with freshly built
 				// defaults. CreateXml reloads the DOM before writing. Any other error, such as an
-				// I/O or access failure, is swallowed and leaves the DOM empty.
+				// I/O or access failure, is rethrown so that the constructor rebuilds the defaults
+				// in memory.
 				if (ex.GetType().Equals(typeof(XmlException)))
 				{
 					CreateXml();
+				}
+				else
+				{
+					throw;
 				}
 				
 			}
@@ -1490,7 +1507,7 @@ namespace Viewer
                 {
                     if (string.Compare(value, "0") == 0)
                     {
-                        value = "Minimized";
+                        value = "Normal";
                     }
                     else if (string.Compare(value, "1") == 0)
                     {

@@ -31,7 +31,7 @@ namespace CMD
         public bool ViewerPlugin { get; internal set; }
         public bool SSPlugin { get; internal set; }
         public int MaxVWToScale { get; internal set; }
-        // windows (-1 = not given): MainWindow 0 minimized, 1 as saved, 2 maximized; Timeline, CameraSelector,
+        // windows (-1 = not given): MainWindow 0 normal, 1 minimized (not written: as saved), 2 maximized; Timeline, CameraSelector,
         // EventLog 0 hidden, 1 shown; Width/Height in pixels
         public int MainWindow { get; internal set; } = -1;
         public int Width { get; internal set; } = -1;
