@@ -42,18 +42,23 @@ namespace Viewer
                     m_joystickStatusCallback = null;
                 }
 
-                // The timers are released here, but a callback already running may still touch
-                // them. Calling StopTimers first keeps new callbacks from re-arming them.
-                if (m_initializeJoystickTimer != null)
+                // The timers are released under the timer lock, so a callback that runs later
+                // finds them null and exits.
+                lock (m_timerLock)
                 {
-                    m_initializeJoystickTimer.Dispose();
-                    m_initializeJoystickTimer = null;
-                }
+                    m_isTimerStopped = true;
 
-                if (m_updateJoystickInputStateTimer != null)
-                {
-                    m_updateJoystickInputStateTimer.Dispose();
-                    m_updateJoystickInputStateTimer = null;
+                    if (m_initializeJoystickTimer != null)
+                    {
+                        m_initializeJoystickTimer.Dispose();
+                        m_initializeJoystickTimer = null;
+                    }
+
+                    if (m_updateJoystickInputStateTimer != null)
+                    {
+                        m_updateJoystickInputStateTimer.Dispose();
+                        m_updateJoystickInputStateTimer = null;
+                    }
                 }
             }
         }
@@ -67,6 +72,7 @@ namespace Viewer
             lock (m_timerLock)
             {
                 m_isJoystickEnabled = false;
+                m_isTimerStopped = true;
                 m_updateJoystickInputStateTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 m_initializeJoystickTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
@@ -177,6 +183,11 @@ namespace Viewer
                 // Stop the retry timer before probing, so a slow device probe can't overlap with a
                 // second initialize callback. On failure it is re-armed once for another try in
                 // 5000 ms.
+                if (m_initializeJoystickTimer == null || m_isTimerStopped)
+                {
+                    return;
+                }
+
                 m_initializeJoystickTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
                 if (!InitializeJoystickDevice(m_windowHandle))
@@ -199,6 +210,11 @@ namespace Viewer
                 // Every timer here is one-shot (period Infinite), and each callback re-arms it
                 // only after its own work is done. So a callback can never run again while the
                 // last one is still going, however long a read takes.
+                if (m_updateJoystickInputStateTimer == null)
+                {
+                    return;
+                }
+
                 m_updateJoystickInputStateTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
                 // StopTimers or SetJoystickStatus(false) may have cleared the flag after this
@@ -254,6 +270,7 @@ namespace Viewer
                 {
                     if (m_isJoystickEnabled)
                     {
+                        m_isTimerStopped = false;
                         m_updateJoystickInputStateTimer.Change(UpdateJoystickInputStateTimerInterval, Timeout.Infinite);
                     }
                     else
@@ -434,6 +451,7 @@ namespace Viewer
 
         // Flag
         private bool m_isJoystickEnabled;              // isEnabled
+        private bool m_isTimerStopped;
         private Timer m_initializeJoystickTimer;
         private Timer m_updateJoystickInputStateTimer;
 
