@@ -83,15 +83,16 @@ namespace Viewer
             }
 
             m_lyt = ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetCurLayoutData().Layout;
-            m_logicalPath = m_lyt.LogicalPath;
             m_selIndex = -1;
             m_savedBkgdIndex = -1;
-            controlTextBoxLayoutName.Text = m_lyt.Name;
 
             // Display the LayoutProperties from the Layout saved under the LayoutTab
             // for the active MainWin
             if (m_lyt != null)
             {
+               m_logicalPath = m_lyt.LogicalPath;
+               controlTextBoxLayoutName.Text = m_lyt.Name;
+
                if (m_lyt.Background.IsSaved)
                {
                   m_prevBkgdName = m_lyt.Background.PhysicalName;
@@ -176,9 +177,13 @@ namespace Viewer
                }
 
                // Select this background
+               int pendingIndex = m_selIndex;
                m_selIndex = -1;
-               // Selecting fires OnBackgroundSelChange, which also clears any leftover pending
-               // import.
+               if (pendingIndex != -1)
+               {
+                  controlComboBoxBackground.Items.RemoveAt(pendingIndex);
+               }
+               // The pending import is gone, so index + 1 is this background's combo index.
                controlComboBoxBackground.SelectedIndex = index + 1;
                m_bkgdFullPath = String.Empty;
             }
@@ -298,7 +303,10 @@ namespace Viewer
                this.DialogResult = true;
             }
          }
-         catch {}
+         catch (Exception ex)
+         {
+            MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+         }
       }
 
       /// <summary>
