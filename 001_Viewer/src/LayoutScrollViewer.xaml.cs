@@ -831,14 +831,20 @@ namespace Viewer
             {
                 Rectangle rect = item as Rectangle;
                 // A right-click on the zoom-slider mark or on an image shows the first selected
-                // window's menu instead of the layout menu. This assumes at least one window is
-                // selected.
+                // window's menu instead of the layout menu. With no window selected, the layout
+                // menu is left to open as usual.
                 if ((rect != null && rect.Name.Equals("RectangleDigitalZoomMarkInZoomSlider"))
                     || item.GetType() == typeof(Image))
                 {
+                    Collection<VideoWindowFrameworkElement> selVws = ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetSelectedVideoWindows();
+                    if (selVws == null || selVws.Count == 0)
+                    {
+                        return;
+                    }
+
                     e.Handled = true;
 
-                    VideoWindowFrameworkElement vw = ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetSelectedVideoWindows()[0];
+                    VideoWindowFrameworkElement vw = selVws[0];
 
                     FrameworkElement source = e.Source as FrameworkElement;
                     source.ContextMenu = vw.ContextMenu;
