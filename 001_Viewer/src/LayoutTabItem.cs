@@ -38,6 +38,7 @@ namespace Viewer
         private AutoResetEvent              m_dragevent;
         private bool                        m_dragging;
         private bool                        m_disposed;
+        private readonly object             m_timerLock = new object();
 
         private delegate void SetTabBackgroundColorDelegate();
         #endregion
@@ -160,13 +161,23 @@ namespace Viewer
                 // only while DoDragDrop has not returned.
                 m_dragevent.Reset();
                 m_dragging = true;
+                DragDropEffects dropResult = DragDropEffects.None;
                 try
                 {
                     // DoDragDrop does not return until the drop ends, so OnTabDrop and ArrangeTab
                     // run before the flag is cleared.
-                    DragDrop.DoDragDrop (this, dataObject, DragDropEffects.Copy);
+                    dropResult = DragDrop.DoDragDrop (this, dataObject, DragDropEffects.Copy);
                 }
                 catch { }
+                // When nothing was dropped, OnTabDrop did not run, so the sequence is resumed here.
+                if (dropResult == DragDropEffects.None)
+                {
+                    LayoutSequencePlayer curLytSeqPlayer = ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetCurrentLytSeqPlayer();
+                    if (curLytSeqPlayer != null && !curLytSeqPlayer.WasPaused)
+                    {
+                        ViewerUIUtilities.GetCurMainWindow().LytUIMngr.ResumeCurrentLytSeq();
+                    }
+                }
                 // Any exception from the drag is swallowed above, so the flag is always cleared
                 // and waiters are always released.
                 m_dragging = false;
@@ -326,14 +337,16 @@ namespace Viewer
         {
             // A new timer is made only when no timer is running, so calling this while the tab
             // already flashes changes nothing.
-            if (m_timer == null ||
-               (m_timer != null && !m_timer.Enabled))
+            lock (m_timerLock)
             {
-                m_SetTabBackgroundColorDelegate = new SetTabBackgroundColorDelegate(SetTabBackgroundColor);
-                m_timer = new ViewerTimer (1000);
-                m_timer.SetElapsedEventHandler(OnTimerElapsed);
-                m_timer.Start();
-                m_isFlashing = true;
+                if (m_timer == null || !m_isFlashing)
+                {
+                    m_SetTabBackgroundColorDelegate = new SetTabBackgroundColorDelegate(SetTabBackgroundColor);
+                    m_timer = new ViewerTimer (1000);
+                    m_timer.SetElapsedEventHandler(OnTimerElapsed);
+                    m_timer.Start();
+                    m_isFlashing = true;
+                }
             }
         }
 
@@ -343,13 +356,16 @@ namespace Viewer
         /// </summary>
         public void StopFlashing()
         {
-            if (m_timer != null && m_timer.Enabled)
+            lock (m_timerLock)
             {
-                 m_timer.Stop();
-                 m_timer.RemoveElapsedEventHandler(OnTimerElapsed);
-                m_timer.Dispose();
-                m_timer = null;
-                m_isFlashing = false;
+                if (m_timer != null)
+                {
+                    m_timer.Stop();
+                    m_timer.RemoveElapsedEventHandler(OnTimerElapsed);
+                    m_timer.Dispose();
+                    m_timer = null;
+                    m_isFlashing = false;
+                }
             }
             // The normal brush is restored even when no timer was running, so a tab left in the
             // flash colour goes back to normal.
@@ -365,11 +381,16 @@ namespace Viewer
         {
             // The timer is stopped while the colour change is queued so ticks cannot pile up, then
             // restarted for the next one.
-            m_timer.Stop();
-            // Elapsed fires on a timer thread, so the brush is changed through the Dispatcher on
-            // the UI thread.
-            this.Dispatcher.BeginInvoke (System.Windows.Threading.DispatcherPriority.ApplicationIdle, m_SetTabBackgroundColorDelegate);
-            m_timer.Start();
+            lock (m_timerLock)
+            {
+                if (m_timer == null || !m_isFlashing)
+                    return;
+                m_timer.Stop();
+                // Elapsed fires on a timer thread, so the brush is changed through the Dispatcher on
+                // the UI thread.
+                this.Dispatcher.BeginInvoke (System.Windows.Threading.DispatcherPriority.ApplicationIdle, m_SetTabBackgroundColorDelegate);
+                m_timer.Start();
+            }
         }
 
         /// <summary>
