@@ -686,7 +686,8 @@ namespace Viewer
                                 {
                                     //if the user cancels the closing of layout, 
                                     //we should not be closing the SSG, so return.
-                                    if (SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount() > 0)
+                                    //A cancel on the tab's close button also keeps the tab.
+                                    if (SSC.SSC_SSGCommMngr.GetInstance().GetConnectedSSGCount() > 0 || null != sender)
                                     {
                                         return;
                                     }
