@@ -266,7 +266,7 @@ namespace Viewer
 						// Not ready yet
 						return;
 					}
-					format = lytRec.GetVideoFormat(videoWin.SsgId + videoWin.CamId);
+					format = lytRec != null ? lytRec.GetVideoFormat(videoWin.SsgId + videoWin.CamId) : default(VideoFormatType);
 					// m_shouldLoadTabVW affects only this pass. It is set back to true below,
 					// unless the method returned early.
 					videoWin.SetShouldLoadVideoWindow(m_shouldLoadTabVW);
@@ -393,11 +393,10 @@ namespace Viewer
 			SetMainTitle(strLayoutName);
 
 			// When no tab is current, nIndex stays 0, so the first entry is renamed. The entry is
-			// rebuilt from Name, LogicalPath, Type and SavedName only, so its other fields go back
-			// to their defaults.
+			// copied from the existing one, so its other fields are kept.
 			if (nIndex >= 0)
 			{
-				ActiveLayout tempItem = new ActiveLayout();
+				ActiveLayout tempItem = m_activeLytList[nIndex];
 				tempItem.Name = strLayoutName;
 				tempItem.LogicalPath = m_activeLytList[nIndex].LogicalPath;
 				tempItem.Type = m_activeLytList[nIndex].Type;
