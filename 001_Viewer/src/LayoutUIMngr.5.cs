@@ -69,7 +69,7 @@ namespace Viewer
                 this.m_srcCurView.SelVwIDs.Add(vwID);
                 return;
             }
-            if (this.m_srcCurView.SelVwIDs.Contains(vwID))
+            if (!addVwId && this.m_srcCurView.SelVwIDs.Contains(vwID))
             {
                 this.m_srcCurView.SelVwIDs.Remove(vwID);
             }
