@@ -273,7 +273,7 @@ namespace Viewer
                 foreach (VideoWindowFrameworkElement lastSelectedVW in prevSelectedVW)
                 {
                     ViewerUIUtilities.DeleteRubberband((Grid)m_srcCurView.Content, lastSelectedVW.VideoWindowId);
-                    DeleteCalloutRubberband(vwFrmEle);
+                    DeleteCalloutRubberband(lastSelectedVW);
                     lastSelectedVW.Cursor = Cursors.Arrow;
                 }
                 // The target window is taken out of the previous selection so it is neither
@@ -493,8 +493,8 @@ namespace Viewer
                     continue;
                 }
 
-                dialogPointTopLeft.Add(win.TranslatePoint(new Point(0, 0), parent));
-                dialogPointBottomRight.Add(win.TranslatePoint(new Point(win.ActualWidth, win.ActualHeight), parent));
+                dialogPointTopLeft.Add(parent.PointFromScreen(win.PointToScreen(new Point(0, 0))));
+                dialogPointBottomRight.Add(parent.PointFromScreen(win.PointToScreen(new Point(win.ActualWidth, win.ActualHeight))));
             }
         }
 
