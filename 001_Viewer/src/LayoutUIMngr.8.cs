@@ -51,12 +51,15 @@ namespace Viewer
                         VideoWindowFrameworkElement curVideoWindow = vwGridLayout.Children[index] as VideoWindowFrameworkElement;
 
                         // One camera can appear in several windows; every match gets the
-                        // indicator, and the last match is the one kept as firstFoundVideoWindow.
+                        // indicator, and the first match is the one kept as firstFoundVideoWindow.
                         if (curVideoWindow != null && curVideoWindow.SsgId == ssgId && curVideoWindow.CamId == camId)
                         {
                             curVideoWindow.ShowEventPriorityIndicator(eventItem.Priority);
                             i++;
-                            firstFoundVideoWindow = curVideoWindow;
+                            if (firstFoundVideoWindow == null)
+                            {
+                                firstFoundVideoWindow = curVideoWindow;
+                            }
                         }
                     }
 
