@@ -212,6 +212,7 @@ namespace Viewer
                             info.VW.Width = info.LargeVWWidth;
                             info.VW.Height = info.LargeVWHeight;
                             info.IsLarge = true;
+                            info.IsLargeByEvent = false;
                         }
                         else
                         {
