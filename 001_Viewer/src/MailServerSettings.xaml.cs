@@ -280,7 +280,10 @@ namespace Viewer
                         }
                     }
                 }
-                catch {}
+                catch (Exception ex)
+                {
+                    System.Windows.MessageBox.Show(ex.Message, (string)Application.Current.FindResource("MsgProductName"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }
             }
         }
 
