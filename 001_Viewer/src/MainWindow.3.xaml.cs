@@ -754,8 +754,8 @@ namespace Viewer
         /// <summary>
         /// Closes tabs until none remain. If the first child of the layout grid is a ScrollViewer
         /// the window is in single-layout view; that case stops any sequence, prompts to save and
-        /// replaces the view with an untitled layout instead of closing tabs. The result is
-        /// ignored: both paths return true, even if the user cancels the save prompt.
+        /// replaces the view with an untitled layout instead of closing tabs. Returns false if the
+        /// user cancels the save prompt; otherwise true.
         /// </summary>
         public bool CloseAllTabs()
         {
@@ -764,7 +764,10 @@ namespace Viewer
                 if (this.controlGridLayout.Children[0] is ScrollViewer)
                 {
                     m_lytUIMngr.StopCurrentLytSeq();
-                    DisplaySavePrompt();
+                    if (!DisplaySavePrompt())
+                    {
+                        return false;
+                    }
                     m_lytUIMngr.CreateSingleLayout(controlGridLayout, false, Application.Current.FindResource("stringConstantUntitled").ToString());
                     controlButtonBackTo.IsEnabled = false;
                     return true;
