@@ -695,7 +695,7 @@ namespace Viewer
                 {
                     currMenuItem.Tag = "Personal";
                     currMenuItem.Header = Application.Current.FindResource("stringConstantIdsPersonal").ToString();
-                    m_browser.DownOneLevel();
+                    bool hasUserFolders = m_browser.DownOneLevel();
 
                     do
                     {
@@ -735,6 +735,10 @@ namespace Viewer
                             }
                         }
                     } while (m_browser.MoveToNext());
+                    if (hasUserFolders)
+                    {
+                        m_browser.UpOneLevel();
+                    }
                 }
                 MenuItem controlMenuItem = objControl as MenuItem;
 
