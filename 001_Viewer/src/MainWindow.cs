@@ -48,10 +48,9 @@ namespace Viewer
 
             lock (m_joystickMngr.ButtonCollectionLock)
             {
-                // The last entry of buttonCollection is never examined, because the loop stops at
-                // Count - 1. With a collection of 12 entries, only indexes 0 to 11 - 1 = 10 are
-                // scanned.
-                while (index < buttonCollection.Count - 1)
+                // Every entry of buttonCollection is examined. With a collection of 12 entries,
+                // indexes 0 to 11 are scanned.
+                while (index < buttonCollection.Count)
                 {
                     if (buttonCollection[index] != 0)
                     {
