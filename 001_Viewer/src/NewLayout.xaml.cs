@@ -162,7 +162,7 @@ namespace Viewer
                 else if (!String.IsNullOrEmpty(m_lytStatic.Background.Name))
                 {
                     // Show loaded but not saved background.                   
-                    if (controlComboBoxBackground.Items.Count >= MAX_BKGD_ITEMS)
+                    if (controlComboBoxBackground.Items.Count > MAX_BKGD_ITEMS)
                     {
                         controlComboBoxBackground.Items.RemoveAt(controlComboBoxBackground.Items.Count - 1);
                     }
@@ -434,7 +434,7 @@ namespace Viewer
             }
             else if (!String.IsNullOrEmpty(m_bkgdFullPath))
             {
-                // If the file is missing, the exception is swallowed and the layout keeps its
+                // If the file is missing, the image is marked unsupported and the layout keeps its
                 // previous background.
                 try
                 {
@@ -493,6 +493,7 @@ namespace Viewer
                 }
                 catch (FileNotFoundException)
                 {
+                    m_isImageSupported = false;
                 }
             }
             else
@@ -700,9 +701,13 @@ namespace Viewer
 
                 // Time-based options fall through to here and take the start time from the spin
                 // box text, keeping the previous value if any field is not numeric.
-                String hour = controlViewerTimeEditSpinBoxPlayheadPosition.controlTextBoxHour.Text;
-                String min = controlViewerTimeEditSpinBoxPlayheadPosition.controlTextBoxMinute.Text;
-                String sec = controlViewerTimeEditSpinBoxPlayheadPosition.controlTextBoxSeconds.Text;
+                TimeEditSpinBox sourceSpinBox =
+                    (m_SelectedPlaybackOption == CMN.PlaybackType.StartAtOffset)
+                        ? controlViewerTimeEditSpinBoxOffsetPosition
+                        : controlViewerTimeEditSpinBoxPlayheadPosition;
+                String hour = sourceSpinBox.controlTextBoxHour.Text;
+                String min = sourceSpinBox.controlTextBoxMinute.Text;
+                String sec = sourceSpinBox.controlTextBoxSeconds.Text;
                 if (ViewerUIUtilities.IsNumber(hour) && ViewerUIUtilities.IsNumber(min) &&
                     ViewerUIUtilities.IsNumber(sec))
                 {
