@@ -342,9 +342,10 @@ namespace Viewer {
             Tree.SetLayoutItemDoubleClickHandler(new MouseButtonEventHandler(this.OnLayoutItemDoubleClick));
             Tree.SetLayoutSeqSelectHandler(new RoutedEventHandler(this.OnLayoutSeqSel));
             
-            // This builds the shared tree even when the type was just forced to personal;
-            // OnTypeSelectionChanged may already have rebuilt the tree when SelectedIndex changed.
-            Tree.InitializeTree(this.controlTreeViewLayoutsTree, "shared", true, true, false);
+            // This builds the personal tree when the type was just forced to personal; any tree
+            // OnTypeSelectionChanged built when SelectedIndex changed is cleared first.
+            this.controlTreeViewLayoutsTree.Items.Clear();
+            Tree.InitializeTree(this.controlTreeViewLayoutsTree, hasPermission ? "shared" : "Personal", true, true, false);
            
             this.m_lytSequence = new LYT_LayoutSequence();
             this.m_prevLayoutSeqElements = new Collection<LYT_LayoutSeqElement>();
@@ -510,7 +511,7 @@ namespace Viewer {
                             // reference into the old tree.
                             ViewerUIUtilities.CloseAllChildDialogs(this);
                             this.RefreshDialog();
-                            ViewerUIUtilities.DisplayPermissionChangedMessage(m_self);
+                            ViewerUIUtilities.DisplayPermissionChangedMessage(this);
                         break;
                     }
                 }
@@ -543,8 +544,8 @@ namespace Viewer {
             this.controlButtonMoveUp.IsEnabled = tempLytSeqElement != null && tempLytSeqElement.Order > 0;
             this.controlButtonMoveDown.IsEnabled = tempLytSeqElement != null && tempLytSeqElement.Order < this.ListViewLayoutSequenceInNewLayoutSequence.Items.Count - 1;
 
-            // When editing, OK also needs ViewSharedLayouts on some connected SSG, so losing it
-            // during editing disables OK.
+            // When editing, OK also needs AddEditSharedLayouts (ViewSharedLayouts for a personal
+            // sequence) on some connected SSG, so losing it during editing disables OK.
             if (this.m_isLaunchedFromEdit) {
                 this.controlButtonOk.IsEnabled = !InputValidator.IsEmptyOrContainsAllSpaces(this.controlTextBoxSequenceName.Text) && this.ListViewLayoutSequenceInNewLayoutSequence.Items.Count > 0 && this.HasPermissionToEditSharedLayout();
             }
@@ -558,9 +559,10 @@ namespace Viewer {
         /// </summary>
         /// <returns>True to has permission to share layout</returns>
         private bool HasPermissionToEditSharedLayout() {
+            VCM_PermissionType permission = (null == this.m_lytSequence || VIO_DirectoryMngr.IsPersonalServer(this.m_lytSequence.LogicalPath)) ? VCM_PermissionType.ViewSharedLayouts : VCM_PermissionType.AddEditSharedLayouts;
             Collection<string> connectedSSGNames = SSC_SSGCommMngr.GetInstance().GetConnectedSsgIds();
             for (int i = 0; i < connectedSSGNames.Count; i++) {
-                if (VCM_ConfigMngr.GetInstance().HasPermission(connectedSSGNames[i], VCM_PermissionType.ViewSharedLayouts)) {
+                if (VCM_ConfigMngr.GetInstance().HasPermission(connectedSSGNames[i], permission)) {
                     return true;
                 }
             }
@@ -803,7 +805,9 @@ namespace Viewer {
                     this.DialogResult = true;
                 }
             }
-            catch {
+            catch (Exception ex) {
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LL_TRACE, "Saving layout sequence failed: " + ex.Message);
+                MessageDisplayer.ErrorMessageWithOkButton(ViewerUIUtilities.GetCurMainWindow(), ex.Message);
             }
         }
 
@@ -965,7 +969,9 @@ namespace Viewer {
         /// <param name="e">Selection changed event args data type</param>
         private void OnDurationSelectionChanged(object sender, SelectionChangedEventArgs e) {
             ComboBoxItem durationTimeItem = (ComboBoxItem)controlComboBoxDuration.SelectedItem;
-            this.m_cmbDurationPrevText = durationTimeItem.Content.ToString();
+            if (null != durationTimeItem) {
+                this.m_cmbDurationPrevText = durationTimeItem.Content.ToString();
+            }
         }
 
         /// <summary>       
@@ -1194,7 +1200,7 @@ namespace Viewer {
         /// <param name="e">Event args data type</param>
         private void OnClosed(object sender, EventArgs e) {
             // if cancel is done
-            if (false == this.m_isOkClicked) {
+            if (false == this.m_isOkClicked || true != this.DialogResult) {
                 // Cancel path: the sequence object may be shared with the layout manager's list,
                 // so it is rebuilt in place from the snapshot taken in the edit constructor, using
                 // the durations saved at that time, because elements edited in the list may hold
@@ -1258,10 +1264,10 @@ namespace Viewer {
         private void OnPreviewExecuted(object sender, ExecutedRoutedEventArgs e) {
             if (e.Command == ApplicationCommands.Paste) {
                 ListView listView = sender as ListView;
-                // The first generated duration box is looked up in the row templates; the paste
-                // check is done against that box's text.
+                // The paste check is done against the text box receiving the paste; the first
+                // generated duration box in the row templates is the fallback.
                 EditableComboBox cb = ViewerUIUtilities.FindDataTemplateGeneratedElementFromListView(listView, "EditableComboBoxDurationPerLayoutInNewLayoutSequence") as EditableComboBox;
-                TextBox tb = (TextBox) cb.Template.FindName("PART_EditableTextBox", cb);
+                TextBox tb = e.OriginalSource as TextBox ?? (TextBox) cb.Template.FindName("PART_EditableTextBox", cb);
                 string pasteText = Clipboard.GetText(TextDataFormat.UnicodeText);
                 // The same rule as for typing: numeric only and at most four digits after
                 // replacing the selection.
