@@ -533,12 +533,12 @@ namespace Viewer
 
             CameraSchedule camSchedMove = null;
             // A pointer exactly on a row boundary counts as no row. Otherwise the row is the
-            // truncated quotient: with row height h, y = 2.5h gives row 2.
+            // floored quotient: with row height h, y = 2.5h gives row 2.
             if (mousePos.Y % CameraItemSched.CameraItemHeight != 0)
             {
                 // 마우스 좌표를 기준으로 실제 마우스 Index를 파악.
                 // (스케쥴 영역 밖에서도 스케쥴 타입 드래깅이 가능하도록 하기 위함)
-                int mouseIndex = (int)(mousePos.Y / CameraItemSched.CameraItemHeight);
+                int mouseIndex = (int)Math.Floor(mousePos.Y / CameraItemSched.CameraItemHeight);
                 // The index is stored before the range check, so the drag code still sees where
                 // the pointer is after it leaves the list.
                 if (this.controlTabControlRecordingSchedules.SelectedIndex == 0)
@@ -655,7 +655,9 @@ namespace Viewer
                 }
                 else
                 {
-                    this.OnCamSchedRightButtonUp(sender, e);
+                    ListBox schedList = this.controlTabControlRecordingSchedules.SelectedIndex == 0
+                        ? this.controlListBoxSchedNormal : this.controlListBoxSchedSpecial;
+                    this.OnCamSchedRightButtonUp(schedList.ItemContainerGenerator.ContainerFromItem(camSchedRight), e);
                     camSchedRight.controlContextMenuSched.IsOpen = true;
                 }
             }
