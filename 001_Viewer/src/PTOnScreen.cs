@@ -229,8 +229,12 @@ namespace Viewer {
 			    r= max_cam_rotate;
 		    }
 
-		    // This overload validates its arguments but stores none of them; it only resets cam_is
+		    // Values are clamped to the constructor limits before they are stored; cam_is is reset
 		    // to 1.
+		    cam_pan = p;
+		    cam_tilt = t;
+		    cam_zoom = z;
+		    cam_rotate = r;
 		    cam_is = 1;
 		    return true;
 	    }
