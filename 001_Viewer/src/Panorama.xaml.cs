@@ -98,6 +98,8 @@ namespace Viewer
             {
                 InitializeComponent();
                 ViewerUIUtilities.InitializeSharedDialogInfo(this, ViewerWindows.Panorama);
+                m_ssgId = ssgId;
+                m_camId = camId;
                 InitializePanorama();
 
                 InitializeFunctionalComponents(ssgId, camId);
@@ -127,6 +129,8 @@ namespace Viewer
             }
             Top = iTop;
             Left = iLeft;
+            m_ssgId = ssgId;
+            m_camId = camId;
             InitializePanorama();
             InitializeFunctionalComponents(ssgId, camId);
         }
@@ -156,6 +160,7 @@ namespace Viewer
                 m_camId = camId;
                 VCM.VCM_CameraStatusType camStatus = VCM.VCM_ConfigMngr.GetInstance().GetCameraStatus(m_ssgId, m_camId);
                 bool isCamStatus = VCM.VCM_ConfigMngr.GetInstance().CheckCamBasedOnStatusType(camStatus);
+                Closing -= new System.ComponentModel.CancelEventHandler(MainWindowUtilities.OnChildWindowClosing);
                 Closing += new System.ComponentModel.CancelEventHandler(MainWindowUtilities.OnChildWindowClosing);
                 // Setting the enviroment for the panorama
                 controlLabelMessage.Foreground = (System.Windows.Media.Brush)System.Windows.Application.Current.FindResource("VWMessageBrush");
@@ -312,6 +317,7 @@ namespace Viewer
                 if (m_callback != null)
                 {
                     m_callback.OnSingleJPEGCallback = null;
+                    m_callback.Dispose();
                     m_callback = null;
                 }
 
