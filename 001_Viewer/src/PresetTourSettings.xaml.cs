@@ -693,7 +693,7 @@ namespace Viewer {
 
                 //Get the maximum travel time of pan and tilt
                 //from current preset pos to the next preset pos
-                scheduleDurationConsumed += Math.Max(Math.Max(panWidth, tiltWidth) / presetPanTiltSpeeds[i + 1],
+                scheduleDurationConsumed += Math.Max((presetPanTiltSpeeds[i + 1] > 0) ? Math.Max(panWidth, tiltWidth) / presetPanTiltSpeeds[i + 1] : 0,
                                              GetZoomChangeDuration(zooms[i], zooms[i + 1], presetZoomSpeeds[i + 1]));
             }
             // multFactor is the number of tour cycles in the schedule; it stays 0 when the cycle
