@@ -703,7 +703,7 @@ namespace Viewer
             }
             // Only the grid of the last camera handled in the loop is checked; when it has no
             // children left, the special selection is cleared.
-            if (camSched.controlGridSched.Children.Count == 0)
+            if (camSched != null && camSched.controlGridSched.Children.Count == 0)
             {
                 m_selectedItemsSpecial.Clear();
             }
