@@ -225,8 +225,9 @@ namespace Viewer
                         // The schedule's ID text is the key passed to the modify calls and to
                         // AddSchedItemFromSchedObjNode when the block is rebuilt.
                         string tabnode = schedObj.SelectSingleNode("ID").InnerText;
-                        // A schedule with a Normal child is saved as weekly and returns early, so
-                        // the Special branch and the rebuild step below never run for it.
+                        // A schedule with a Normal child is saved as weekly, rebuilt at once if the
+                        // save fails, and returns early, so the Special branch and the rebuild step
+                        // below never run for it.
                         XmlNode normalsched = schedObj.SelectSingleNode("Normal");
                         if (normalsched != null)
                         {
@@ -283,6 +284,8 @@ namespace Viewer
                             if (!m_configMngr.ModifyNormalSchedule(item.SsgId, tabnode, timerange))
                             {
                                 reselectSchedItem = true;
+                                RemoveExistingSchedItem(this.controlTabControlRecordingSchedules.SelectedIndex, camSched.ssgId, camSched.camId, item.SchedId, item.SsgId);
+                                AddSchedItemFromSchedObjNode(camSched.ssgId, camSched.camId, tabnode);
                             }
 
                             // The dragged-block reference is cleared before returning, the same as
