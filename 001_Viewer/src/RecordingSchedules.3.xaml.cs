@@ -993,7 +993,7 @@ namespace Viewer
 
         private void OnTagClickSpecial(object sender, RoutedEventArgs e)
         {
-            m_categorySpecial = controlMenuItemTag001.Header.ToString();
+            m_categorySpecial = controlMenuItemTag002.Header.ToString();
             m_camStatusFilterNormal = false;
             m_camStatusFilterSpecial = false;
 
@@ -1047,6 +1047,7 @@ namespace Viewer
                     m_camCollectionNormal.Filter += m_filterHandlerNormal;
                     // The schedule area gets its own filter so that its rows follow the filtered
                     // camera list.
+                    m_camSchedCollectionNormal.Filter -= m_schedFilterHandlerNormal;
                     m_schedFilterHandlerNormal = new FilterEventHandler(FilterScheduleAreaNormal);
                     m_camSchedCollectionNormal.Filter += m_schedFilterHandlerNormal;
                 }
