@@ -785,7 +785,7 @@ namespace Viewer
                         // Each group gets its own list of special days, read from that group's
                         // configuration node.
                         ssgSpecialSched.SsgId = ssgId;
-                        ssgSpecialSched.SpecialObjectList = GetSpecialObjectList(ssgId);
+                        ssgSpecialSched.SpecialObjectList = GetSpecialObjectList(ssgId) ?? new ArrayList();
 
                         XmlNodeList camList = ssg.ParentNode.SelectNodes("descendant::CameraObject");
                         if (camList != null)
@@ -846,7 +846,7 @@ namespace Viewer
                                                                 // scale.
                                                                 position = ComputeSchedItemPosition(0, XmlConvert.ToDateTime(specialStartNode.InnerText, XmlDateTimeSerializationMode.Unspecified), 1);
                                                                 schedItem = CreateSchedItem(ssgId, camId, schedId, durationInPx, position, color, modes, 1);
-                                                                specialObject.AddScheduleItemToList(schedItem);
+                                                                if (specialObject != null) specialObject.AddScheduleItemToList(schedItem);
                                                             }
                                                         }
                                                     }
