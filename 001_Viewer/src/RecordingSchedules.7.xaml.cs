@@ -279,7 +279,7 @@ namespace Viewer
         #region Delete Schedules
         /// <summary>
         /// Deletes every selected schedule on the given tab and removes its drawn item. Any
-        /// exception stops the loop and is swallowed, so schedules deleted before it stay deleted
+        /// exception stops the loop and is shown to the user, so schedules deleted before it stay deleted
         /// and later ones stay in place. The wait cursor is always cleared and the window
         /// reactivated afterwards.
         /// </summary>
@@ -380,12 +380,14 @@ namespace Viewer
                     SetButtons(tab);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Mouse.OverrideCursor = null;
+                MessageBox.Show(ex.Message, (string)Application.Current.FindResource("MsgProductName"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
-                // Runs even after a swallowed exception, so the wait cursor never stays on screen.
+                // Runs even after a reported exception, so the wait cursor never stays on screen.
                 Mouse.OverrideCursor = null;
                 ActivateWindows();
             }
@@ -524,7 +526,7 @@ namespace Viewer
         /// <summary>
         /// Ends a grid drag. It gathers the cameras under the dragged rows, opens the add-schedule
         /// dialog filled with the dragged start, end and day, saves the result if it is accepted,
-        /// and clears the drag highlights. After a normal finish or a swallowed exception, the grid
+        /// and clears the drag highlights. After a normal finish or a reported exception, the grid
         /// flag, mouse capture and dragged item are reset at the end. The two early returns clear
         /// only m_isPerformingLeftButtonUp.
         /// </summary>
@@ -809,8 +811,9 @@ namespace Viewer
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, (string)Application.Current.FindResource("MsgProductName"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
