@@ -767,6 +767,8 @@ namespace Viewer
             }
             catch
             {
+                System.Windows.Input.Mouse.OverrideCursor = null;
+                throw;
             }
 
         }
