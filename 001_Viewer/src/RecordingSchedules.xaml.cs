@@ -816,10 +816,13 @@ namespace Viewer
                                 // When the notified camera has no items for the schedule, the row
                                 // under drag is searched instead.
                                 CameraSchedule camSchedule = GetCamSchedInList(update.Tab, m_dragCurCamIndex);
-                                int dragCamIndex = FindCamInList(camSchedule.ssgId, camSchedule.camId, update.Tab);
-                                delSchedItems = GetCamItemListForDelete(dragCamIndex, update.Tab, update.SchedId);
-                                if (delSchedItems.Count > 0)
-                                    DeleteNormalScheduleItems(delSchedItems, dragCamIndex);
+                                if (camSchedule != null)
+                                {
+                                    int dragCamIndex = FindCamInList(camSchedule.ssgId, camSchedule.camId, update.Tab);
+                                    delSchedItems = GetCamItemListForDelete(dragCamIndex, update.Tab, update.SchedId);
+                                    if (delSchedItems.Count > 0)
+                                        DeleteNormalScheduleItems(delSchedItems, dragCamIndex);
+                                }
                             }
                         }
                         RefreshSchedItems(update.SsgId, update.CamId, update.SchedId);
