@@ -98,7 +98,7 @@ namespace Selnevel.VNCViewer
                             IntPtr ptr = DiscoveryExcute.devconfig_discover(fh);
                             if (ptr != IntPtr.Zero)
                             {
-                                IAsyncResult lastHandle = null;
+                                List<IAsyncResult> handles = new List<IAsyncResult>();
                                 // Cancellation is checked once per device record, so records
                                 // already handed to probes still run unless the probe itself sees
                                 // the flag.
@@ -111,7 +111,7 @@ namespace Selnevel.VNCViewer
                                     // are logged and skipped.
                                     if ((info.status == 0) || (info.status != 2))
                                     {
-                                        lastHandle = threadConnectDevice.BeginInvoke(info.ipAddress, new AsyncCallback(ConnectCallback), null);
+                                        handles.Add(threadConnectDevice.BeginInvoke(info.ipAddress, new AsyncCallback(ConnectCallback), null));
                                     }
                                     else
                                     {
@@ -119,9 +119,9 @@ namespace Selnevel.VNCViewer
                                     }
                                     ptr = info.next;
                                 }
-                                if (lastHandle != null)
+                                foreach (IAsyncResult handle in handles)
                                 {
-                                    lastHandle.AsyncWaitHandle.WaitOne();
+                                    handle.AsyncWaitHandle.WaitOne();
                                 }
                             }
                         }
