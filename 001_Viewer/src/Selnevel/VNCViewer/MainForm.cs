@@ -274,7 +274,7 @@ namespace Selnevel.VNCViewer
 
         private void RefreshToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            this.vncClient.FramebufferUpdateRequest(0, 0, this.pictureBoxImage.Width, this.pictureBoxImage.Height, false);
+            this.vncClient.FramebufferUpdateRequest(0, 0, this.FrameSize.Width, this.FrameSize.Height, false);
         }
 
         private void HelpToolStripMenuItem_Click(object sender, EventArgs e)
@@ -533,7 +533,12 @@ namespace Selnevel.VNCViewer
             }
             else
             {
+                var oldImage = this.pictureBoxImage.Image;
                 this.pictureBoxImage.Image = bmp;
+                if (oldImage != null && oldImage != bmp)
+                {
+                    oldImage.Dispose();
+                }
             }
         }
 
