@@ -66,6 +66,10 @@ namespace Viewer
             {
                 DisplaySplashScreen(handleInstance, imgWidth, imgHeight);
             }
+            else
+            {
+                NativeMethods.DeleteObject(handleBackground);
+            }
         }
 
         protected virtual void Dispose(bool bDisposing)
