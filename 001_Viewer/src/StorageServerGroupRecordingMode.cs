@@ -2,7 +2,8 @@
  * Dialog where the user chooses between one and two recording copies for one storage group. OK
  * stores the radio choice in a field unless Escape was pressed first, and then closes the window.
  * Every close, by OK, Escape or the title bar, calls the update controller back; Update then
- * writes the stored choice to the config manager. The two images only show which choice is active.
+ * writes the stored choice to the config manager if OK was pressed without Escape. The two images
+ * only show which choice is active.
  */
 using System.Windows;
 using System.Windows.Input;
@@ -23,17 +24,24 @@ namespace Viewer
         #region IConfigUpdatingClient Members
 
         /// <summary>
-        /// False until OK is pressed without Escape, so an Update after Escape or a title bar close
-        /// writes false.
+        /// False until OK is pressed without Escape.
         /// </summary>
         private bool m_mirrorRecordButtonChecked;
 
         /// <summary>
-        /// Always reports success; the stored choice is written whether or not OK was pressed.
+        /// Set when OK is pressed without Escape, so Update writes only an accepted choice.
+        /// </summary>
+        private bool m_isAccepted;
+
+        /// <summary>
+        /// Always reports success; the stored choice is written only if OK was pressed without Escape.
         /// </summary>
         public bool Update()
         {
-            VCM.VCM_ConfigMngr.GetInstance().SetDiskManagementOption(m_ssgId, m_mirrorRecordButtonChecked);
+            if (m_isAccepted)
+            {
+                VCM.VCM_ConfigMngr.GetInstance().SetDiskManagementOption(m_ssgId, m_mirrorRecordButtonChecked);
+            }
             return true;
         }
 
@@ -71,6 +79,7 @@ namespace Viewer
             {
                 // The radio button is not three-state, so IsChecked always has a value here.
                 m_mirrorRecordButtonChecked = controlRadioButtonMirrorRec.IsChecked.Value;
+                m_isAccepted = true;
             }
 
             Close();
