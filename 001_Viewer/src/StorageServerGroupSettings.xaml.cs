@@ -457,8 +457,8 @@ namespace Viewer
             EnableDisableServersTab();
             EnableDisableUsersTab();
 
-            EnableDisbleAddSS();
             controlButtonAdd002.IsEnabled = false;
+            EnableDisbleAddSS();
         }
         /// <summary>
         /// Enables Add on the Storage Servers tab only with a group selected, fewer than
@@ -1094,10 +1094,10 @@ namespace Viewer
                             }
                         }
 
-                        // Only a first visit read while the flag is false is cached. A reread for
+                        // Only a first visit is cached. A reread for
                         // a cached group changes only this local copy, so the entry in
                         // m_videoStorage keeps its earlier values.
-                        if (!m_isVideoStorageRefresh && !isStored)
+                        if (!isStored)
                         {
                             //cache video storage
                             m_videoStorage.Add(videoStorage);
