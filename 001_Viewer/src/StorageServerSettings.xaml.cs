@@ -228,9 +228,11 @@ namespace Viewer
                             {
                                 StorageServerDriveItem driveItem = new StorageServerDriveItem();
                                 driveItem.DriveType = DriveType.NetworkDrive;
-                                // Network sizes are read with int.Parse, so a value with a
-                                // fraction throws and the catch ends loading at this drive.
-                                driveItem.TotalDiskSpace = int.Parse(networkDrives[i].SelectSingleNode("TotalDiskSpace").InnerText);
+                                // Network sizes may have a fraction; only the whole part is
+                                // shown and compared.
+                                double networkTotalDiskSpace = 0.0;
+                                ViewerUIUtilities.ConvertToDouble(networkDrives[i].SelectSingleNode("TotalDiskSpace").InnerText, ref networkTotalDiskSpace);
+                                driveItem.TotalDiskSpace = (int)networkTotalDiskSpace;
                                 driveItem.NetworkPath = networkDrives[i].SelectSingleNode("NetworkPath").InnerText;
                                 driveItem.UserName = networkDrives[i].SelectSingleNode("UserName").InnerText;
                                 driveItem.Password = networkDrives[i].SelectSingleNode("Password").InnerText;
@@ -312,9 +314,10 @@ namespace Viewer
                                 if (clone != null)
                                 {
                                     // modify diskInUse flag
-                                    clone.SelectSingleNode("DiskInUse").InnerText = m_driveList[index].DiskInUse.ToString().ToLower();
+                                    GetOrAddChild(clone, "DiskInUse").InnerText = m_driveList[index].DiskInUse.ToString().ToLower();
 
                                     // modify the diskSpaceLimit
+                                    GetOrAddChild(clone, "DiskSpaceLimit");
                                     if (m_driveList[index].IsLimitSet == false)
                                     {
                                         // With no limit, the limit is the unrounded stored total
@@ -450,6 +453,19 @@ namespace Viewer
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// Returns the named child of parent, appending an empty one first if it is missing.
+        /// </summary>
+        private static XmlNode GetOrAddChild(XmlNode parent, string name)
+        {
+            XmlNode child = parent.SelectSingleNode(name);
+            if (child == null)
+            {
+                child = parent.AppendChild(parent.OwnerDocument.CreateElement(name));
+            }
+            return child;
         }
 
         /// <summary>
@@ -863,7 +879,9 @@ namespace Viewer
 
                     StorageServerDriveItem driveItem = new StorageServerDriveItem();
                     driveItem.DriveType = DriveType.NetworkDrive;
-                    driveItem.TotalDiskSpace = int.Parse(networkDriveNode.SelectSingleNode("TotalDiskSpace").InnerText);
+                    double networkTotalDiskSpace = 0.0;
+                    ViewerUIUtilities.ConvertToDouble(networkDriveNode.SelectSingleNode("TotalDiskSpace").InnerText, ref networkTotalDiskSpace);
+                    driveItem.TotalDiskSpace = (int)networkTotalDiskSpace;
                     driveItem.NetworkPath = networkDriveNode.SelectSingleNode("NetworkPath").InnerText;
                     driveItem.UserName = networkDriveNode.SelectSingleNode("UserName").InnerText;
                     driveItem.Password = networkDriveNode.SelectSingleNode("Password").InnerText;
