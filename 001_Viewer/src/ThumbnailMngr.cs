@@ -92,6 +92,7 @@ namespace Viewer
         /// </summary>
         private Collection<ThumbRequestInfo> m_thumbnailProcessedRequest;
         private volatile bool m_isThumbnailAcquisitionThreadRunning;
+        private volatile bool m_isDisposed;
         /// <summary>
         /// Keyed by camId followed by ssgId, so only one view callback is kept per camera and
         /// server pair.
@@ -287,7 +288,7 @@ namespace Viewer
         /// </summary>
         private void OnCameraUpdate(string groupId, Collection<string> camIdList, VCM.VCM_UpdateType type, bool isCameraAdded)
         {
-            if (!String.IsNullOrEmpty(groupId) && camIdList != null)
+            if (!m_isDisposed && !String.IsNullOrEmpty(groupId) && camIdList != null)
             {
                 switch (type)
                 {
@@ -376,12 +377,12 @@ namespace Viewer
         }
 
         /// <summary>
-        /// Newly added cameras with a list are grabbed live from the camera; everything else is
+        /// Newly added cameras are grabbed live from the camera; everything else is
         /// loaded from the server's stored opaque data.
         /// </summary>
         public void GetThumbnailImageAsync(ThumbRequestInfo thumbReqInfo)
         {
-            if (thumbReqInfo.IsCamNewlyAdded && thumbReqInfo.CamIdList != null)
+            if (thumbReqInfo.IsCamNewlyAdded)
             {
                 GetThumbnailFromCamera(thumbReqInfo);
             }
@@ -562,6 +563,11 @@ namespace Viewer
         /// </summary>
         private void AddToLocalList(string cameraId, string serverId, CameraThumbnail cameraThumbnail)
         {
+            if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => AddToLocalList(cameraId, serverId, cameraThumbnail)));
+                return;
+            }
             if (cameraThumbnail != null && m_cameraThumbnails != null)
             {
                 int i;
@@ -653,20 +659,22 @@ namespace Viewer
                     }
 
                     // Dropping the processed entry lets the same camera be requested again later.
-                    for (int j = 0; j < m_thumbnailProcessedRequest.Count; j++)
+                    lock (m_thumbnailAcquisitionLock)
                     {
-                        ThumbRequestInfo reqInfo = m_thumbnailProcessedRequest[j];
-                        if (reqInfo.CamId == cameraId)
-                            if (m_thumbnailProcessedRequest[j].SsgId == serverId)
+                        for (int j = 0; j < m_thumbnailProcessedRequest.Count; j++)
+                        {
+                            ThumbRequestInfo reqInfo = m_thumbnailProcessedRequest[j];
+                            if (CompareThumbnailRequest(reqInfo, serverId, cameraId))
                             {
                                 itemToBeRemoved = j;
                                 break;
                             }
-                    }
+                        }
 
-                    if (itemToBeRemoved != -1)
-                    {
-                        m_thumbnailProcessedRequest.RemoveAt(itemToBeRemoved);
+                        if (itemToBeRemoved != -1)
+                        {
+                            m_thumbnailProcessedRequest.RemoveAt(itemToBeRemoved);
+                        }
                     }
                     if (i != -1)
                     {
@@ -990,6 +998,7 @@ namespace Viewer
             {
                 m_cameraCallback.Dispose();
             }
+            m_isDisposed = true;
             lock (m_thumbnailAcquisitionLock)
             {
                 m_isThumbnailAcquisitionThreadRunning = false;
@@ -1129,7 +1138,14 @@ namespace Viewer
                 {
                     // AutoResetEvent: one Set wakes one wait, and queued items are rechecked on
                     // every pass.
-                    m_enqueueEvent.WaitOne();
+                    try
+                    {
+                        m_enqueueEvent.WaitOne();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        break;
+                    }
                 }
                 else
                 {
