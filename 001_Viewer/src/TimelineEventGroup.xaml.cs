@@ -196,9 +196,9 @@ namespace Viewer
                                 }
                             }
 
-                            // Only index 0 opens the figure. If item 0 is filtered out, isBegin
-                            // stays false and the later branches never start a figure.
-                            if (i == 0)
+                            // The first event that passes the filter opens the figure and sets
+                            // isBegin, so the later branches continue that figure.
+                            if (!isBegin)
                             {
                                 geoContext.BeginFigure(new Point(0, 0), true, true);
                                 geoContext.LineTo(new Point(itmPos, 0), false, false);
