@@ -51,7 +51,9 @@ namespace Viewer
         /// Holds only the latest range asked for while a request thread is running. A newer range
         /// overwrites an older one, so intermediate ranges are never fetched.
         /// </summary>
-        private EVT.DateTimeRange m_dateTimeRangeNextReq;
+        private EVT.DateTimeRange m_dateTimeRangeNextReq = new EVT.DateTimeRange();
+
+        private readonly object m_nextReqLock = new object();
 
         private volatile bool m_isShuttingDown;
         /// <summary>
@@ -384,14 +386,17 @@ namespace Viewer
 
 
             // If there's an on-going event request, save the new request for later
-            if (m_threadReqAllEvtRefCount.Count > 0)
+            lock (m_nextReqLock)
             {
-                m_dateTimeRangeNextReq = range;
-            }
-            else
-            {
-                m_threadReqAllEvtRefCount.AddRef();
-                thread.Start(range);
+                if (m_threadReqAllEvtRefCount.Count > 0)
+                {
+                    m_dateTimeRangeNextReq = range;
+                }
+                else
+                {
+                    m_threadReqAllEvtRefCount.AddRef();
+                    thread.Start(range);
+                }
             }
         }
 
@@ -529,19 +534,22 @@ namespace Viewer
             // Call Release() here instead of encapsulating the whole thread in a Try/Catch/Finally block
             // This is because we don't need to Release in case of exception, 
             // since we won't be able to SetBusyCount as it will throw the same exception.
-            m_threadReqAllEvtRefCount.Release();
-
-            // There's a new pending event request
-            if (!IsShuttingDown && 
-                m_threadReqAllEvtRefCount.Count == 0 && 
-                m_dateTimeRangeNextReq.IsValid())
+            lock (m_nextReqLock)
             {
-                Thread thread = new Thread(RequestEventsHandler);
-                thread.Name = "TimelineMngrThread[2]";
+                m_threadReqAllEvtRefCount.Release();
 
-                m_threadReqAllEvtRefCount.AddRef();
-                thread.Start(m_dateTimeRangeNextReq);
-                m_dateTimeRangeNextReq.Invalidate();
+                // There's a new pending event request
+                if (!IsShuttingDown && 
+                    m_threadReqAllEvtRefCount.Count == 0 && 
+                    m_dateTimeRangeNextReq.IsValid())
+                {
+                    Thread thread = new Thread(RequestEventsHandler);
+                    thread.Name = "TimelineMngrThread[2]";
+
+                    m_threadReqAllEvtRefCount.AddRef();
+                    thread.Start(m_dateTimeRangeNextReq);
+                    m_dateTimeRangeNextReq = new EVT.DateTimeRange();
+                }
             }
         } // end void RequestEventsHandler
 
@@ -619,10 +627,11 @@ namespace Viewer
 
                 // m_selectedCams is replaced by OnUpdateVWSelectionState. This loop reads
                 // whichever list is current when the thread runs.
-                for (int i = 0; i < m_selectedCams.Count; i++)
+                List<CMN.GroupCamCount> selectedCams = m_selectedCams;
+                for (int i = 0; i < selectedCams.Count; i++)
                 {
-                    CMN.GroupCamCount groupId = m_selectedCams[i];
-                    EVT.GroupCameraIds pair = new EVT.GroupCameraIds(groupId.GroupId, m_selectedCams[i].CameraId);
+                    CMN.GroupCamCount groupId = selectedCams[i];
+                    EVT.GroupCameraIds pair = new EVT.GroupCameraIds(groupId.GroupId, selectedCams[i].CameraId);
                     idPairs.Add(pair);   
                 }
 
