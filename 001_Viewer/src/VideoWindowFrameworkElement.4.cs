@@ -736,17 +736,23 @@ namespace Viewer
                             // If another thread holds this plugin's token, the whole plugin pass
                             // is abandoned with false instead of blocking the frame.
                             if (Monitor.TryEnter(pluginExecuteToken) == false) return false;
-                            // Locking the loader keeps ApplySettings and RunFilter together.
-                            // Otherwise another window sharing the filter could swap settings in
-                            // between.
-                            lock (filter)
+                            try
                             {
-                                filter.ApplySettings(m_PluginSettings[pluginIDs[i]].OuterXml);
-                                result = filter.RunFilter(clonedFrames, filterType, pluginExecuteToken, ref filteredImageData);
+                                // Locking the loader keeps ApplySettings and RunFilter together.
+                                // Otherwise another window sharing the filter could swap settings in
+                                // between.
+                                lock (filter)
+                                {
+                                    filter.ApplySettings(m_PluginSettings[pluginIDs[i]].OuterXml);
+                                    result = filter.RunFilter(clonedFrames, filterType, pluginExecuteToken, ref filteredImageData);
+                                }
                             }
-                            // Monitor.Exit sits outside a finally block, so an exception from the
-                            // filter would leave the token held.
-                            Monitor.Exit(pluginExecuteToken);
+                            finally
+                            {
+                                // Monitor.Exit sits in a finally block, so an exception from the
+                                // filter still releases the token.
+                                Monitor.Exit(pluginExecuteToken);
+                            }
 
                             // Plugins are chained. Each successful output replaces the decoded
                             // data and becomes the input for the next plugin. An empty or failed
