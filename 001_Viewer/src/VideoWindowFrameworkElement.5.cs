@@ -222,7 +222,7 @@ namespace Viewer
                                 }
                                 else
                                 {
-                                    leftPos = finalWidth / 2 - this.ActualWidth / 2;
+                                    leftPos = 0.0;
                                 }
 
                                 // The width is limited to the space right of the text start, and
