@@ -884,11 +884,10 @@ namespace Viewer
         /////////////////////////////////////////////////////////////////////////
         public void UpdateTimer(int duration)
         {
-            // The time left until expiry is used, but only its seconds component; minutes and
-            // hours are ignored.
+            // The whole time left until expiry is used, counted in seconds.
             DateTime now = System.DateTime.Now;
             System.TimeSpan span = m_timer.ExpireTime - now;
-            int secsRunning = span.Seconds;
+            int secsRunning = (int)span.TotalSeconds;
 
             int secsLeft = duration - secsRunning;
 
