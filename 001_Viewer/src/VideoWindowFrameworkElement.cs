@@ -464,9 +464,9 @@ namespace Viewer
                         m_changeH264FormatTimer.Dispose();
                         m_changeH264FormatTimer = null;
                     }
-                    // The logger is released only while FPS logging is enabled. If logging was
-                    // turned off after the logger was created, it is left as is.
-                    if ((VLM.VLM_LogMngr.GetInstance().FpsLoggingIsEnabled()) && (null != m_liveImageLogger))
+                    // The logger is released whenever it was created, even if FPS logging was
+                    // turned off afterwards.
+                    if (null != m_liveImageLogger)
                     {
                         m_liveImageLogger.Dispose();
                         m_liveImageLogger = null;
@@ -698,8 +698,8 @@ namespace Viewer
             {
                 m_visualList.Add(m_visMessageShadow);
                 m_visualList.Add(m_visMessage);
-                m_visualList.Add(m_visManualRecordingMessage);
                 m_visualList.Add(m_visManualRecordingMessageShadow);
+                m_visualList.Add(m_visManualRecordingMessage);
             }
             m_visualList.Add(m_visBorder);
 			
@@ -724,8 +724,8 @@ namespace Viewer
 			{
                 AddVisual(m_visMessageShadow);
                 AddVisual(m_visMessage);
-                AddVisual(m_visManualRecordingMessage);
                 AddVisual(m_visManualRecordingMessageShadow);
+                AddVisual(m_visManualRecordingMessage);
 			}
             AddVisual(m_visBorder);
 
@@ -758,7 +758,8 @@ namespace Viewer
         {
             return( !m_shouldCropImage && m_configMngr.HasPermissionForCamera(m_ssgId, m_camId, VCM.VCM_PermissionType.OPERATE_VIDEO_WINDOW) &&
                 result.VisualHit != m_visTitlebar &&  result.VisualHit != m_visCameraName &&
-                result.VisualHit != m_visViewMode && result.VisualHit != m_visViewModeIcon && m_videoMngr.HasCameraControl(m_ssgId, m_camId));            
+                result.VisualHit != m_visViewMode && result.VisualHit != m_visViewModeIcon && result.VisualHit != m_visMenuIcon &&
+                m_videoMngr.HasCameraControl(m_ssgId, m_camId));            
         }
         #endregion
     }
