@@ -10,8 +10,8 @@ namespace Viewer
     class VideoWindowPositionSort
     {
         /// <summary>
-        /// Tiebreak for tiles at the same position. It never returns 0, so a tile compared with
-        /// itself, or two tiles with equal ids, still gives 1.
+        /// Tiebreak for tiles at the same position. It returns 0 only when the ids are equal, such
+        /// as a tile compared with itself.
         /// </summary>
         private static int CheckVideoWindowId(int vwId1, int vwId2)
         {
@@ -23,7 +23,7 @@ namespace Viewer
             {
                 intResult = -1;
             }
-            else
+            else if (vwId1 < vwId2)
             {
                 intResult = 1;
             }
@@ -53,15 +53,14 @@ namespace Viewer
                     }
                     else
                     {
-                        // The margin difference is truncated to int, so tiles less than one unit
-                        // apart compare as 0 instead of falling through to the id. Example: 10.4 -
-                        // 10.0 gives 0.
-                        intResult = (int)(vw1.Margin.Left - vw2.Margin.Left);
+                        // The margins are compared as doubles, so tiles less than one unit apart
+                        // still order correctly. Example: 10.4 against 10.0 gives 1.
+                        intResult = vw1.Margin.Left.CompareTo(vw2.Margin.Left);
                     }
                 }
                 else
                 {
-                    intResult = (int)(vw1.Margin.Top - vw2.Margin.Top);
+                    intResult = vw1.Margin.Top.CompareTo(vw2.Margin.Top);
                 }
 
                 return intResult;
@@ -86,12 +85,12 @@ namespace Viewer
                     }
                     else
                     {
-                        intResult = (int)(vw2.Margin.Left - vw1.Margin.Left);
+                        intResult = vw2.Margin.Left.CompareTo(vw1.Margin.Left);
                     }
                 }
                 else
                 {
-                    intResult = (int)(vw2.Margin.Top - vw1.Margin.Top);
+                    intResult = vw2.Margin.Top.CompareTo(vw1.Margin.Top);
                 }
 
                 return intResult;
@@ -115,12 +114,12 @@ namespace Viewer
                     }
                     else
                     {
-                        intResult = (int)(vw1.Margin.Top - vw2.Margin.Top);
+                        intResult = vw1.Margin.Top.CompareTo(vw2.Margin.Top);
                     }
                 }
                 else
                 {
-                    intResult = (int)(vw1.Margin.Left - vw2.Margin.Left);
+                    intResult = vw1.Margin.Left.CompareTo(vw2.Margin.Left);
                 }
 
                 return intResult;
@@ -144,12 +143,12 @@ namespace Viewer
                     }
                     else
                     {
-                        intResult = (int)(vw2.Margin.Top - vw1.Margin.Top);
+                        intResult = vw2.Margin.Top.CompareTo(vw1.Margin.Top);
                     }
                 }
                 else
                 {
-                    intResult = (int)(vw2.Margin.Left - vw1.Margin.Left);
+                    intResult = vw2.Margin.Left.CompareTo(vw1.Margin.Left);
                 }
 
                 return intResult;
