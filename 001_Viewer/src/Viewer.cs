@@ -282,12 +282,15 @@ namespace Viewer
                             {
                                 System.Windows.MessageBox.Show(Application.Current.FindResource("MsgDuplicateLayoutNameError").ToString(),
                                     Application.Current.FindResource("MsgProductName").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                                if (null != itemToSave)
+                                {
+                                    itemToSave.LogicalPath = selectedLayoutLogPath;
+                                }
                                 return;
                             }
 
-                            // isClearLayoutSeq is true on every path that reaches here, so this
-                            // restore branch does not run as written.
-                            if (null != itemToSave && !isClearLayoutSeq)
+                            // Declining the overwrite puts the sequence back on its original path.
+                            if (null != itemToSave && bOverwrite == System.Windows.MessageBoxResult.No)
                             {
                                 if (selectedLayoutLogPath != (LYT.LYT_LogicalPath)null)
                                 {
@@ -306,6 +309,10 @@ namespace Viewer
                         // replace the existing entry.
                         if (bOverwrite == System.Windows.MessageBoxResult.No)
                         {
+                            if (null != itemToSave)
+                            {
+                                itemToSave.LogicalPath = selectedLayoutLogPath;
+                            }
                             return;
                         }
 
