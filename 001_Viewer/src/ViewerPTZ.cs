@@ -30,6 +30,7 @@ namespace Viewer
         private string m_ssgID;
         private string m_camID;
         private VideoWindowFrameworkElement m_vw = null;
+        private VideoWindowFrameworkElement m_forwardingVW = null;
         private bool m_canDrawRec = false;
         private Point m_point;
         private Point m_prevBorderPoint;
@@ -246,6 +247,11 @@ namespace Viewer
                 {
                     vw.SetForwardImageDelegate(null);
                 }
+                if (m_forwardingVW != null)
+                {
+                    m_forwardingVW.SetForwardImageDelegate(null);
+                    m_forwardingVW = null;
+                }
                 if (m_vw != null)
                 {
                     m_vw.UnregisterCallbacks();
@@ -426,8 +432,9 @@ namespace Viewer
                    {
                        controlMenuItemReset.IsEnabled = true;
                        // Frames from the selected video window are forwarded to the preview.
-                       // Dispose and the unsupported-ratio branch clear this delegate.
+                       // RemoveVideoWindow, Dispose and the unsupported-ratio branch clear it.
                        vw.SetForwardImageDelegate(m_vw.UpdateVisual);
+                       m_forwardingVW = vw;
                    }
                }
                else
@@ -457,6 +464,12 @@ namespace Viewer
                {
                    m_tooltip = new ToolTip();
                    controlGridViewerPTZCanvas.ToolTip = m_tooltip;
+                   if (m_tooltipTimer != null)
+                   {
+                       m_tooltipTimer.Stop();
+                       m_tooltipTimer.RemoveElapsedEventHandler(OnTooltipTimerElapsed);
+                       m_tooltipTimer.Dispose();
+                   }
                    m_tooltipTimer = new ViewerTimer(m_tooltipTimerInterval);
                    m_tooltipTimer.SetElapsedEventHandler(OnTooltipTimerElapsed);
                    m_HideTooltipDelegate = new HideTooltipDelegate(HideTooltip);
@@ -1340,6 +1353,11 @@ namespace Viewer
 
         private void RemoveVideoWindow()
         {
+            if (m_forwardingVW != null)
+            {
+                m_forwardingVW.SetForwardImageDelegate(null);
+                m_forwardingVW = null;
+            }
             if (m_vw != null)
             {
                 controlGridViewerPTZCanvas.Children.Remove(m_vw);
