@@ -700,11 +700,11 @@ namespace Viewer
                             break;
                         }
                     }
-                    userGroup = matchingUserNode.SelectSingleNode("descendant::GroupName");
+                    userGroup = (matchingUserNode != null) ? matchingUserNode.SelectSingleNode("descendant::GroupName") : null;
 
                     // The group name must be exactly "Administrator", with case-sensitive
                     // matching.
-                    if (userGroup.InnerText.Equals("Administrator"))
+                    if (userGroup != null && userGroup.InnerText.Equals("Administrator"))
                     {
                         bIsAdmin = true;
                         break;
