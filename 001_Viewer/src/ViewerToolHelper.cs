@@ -1,6 +1,7 @@
 using System.IO;
 using Microsoft.Win32;
 using System.Security;
+using System.Globalization;
 
 namespace Viewer
 {
@@ -44,7 +45,7 @@ namespace Viewer
 
 		public bool IsInstalled()
 		{
-			return !(string.IsNullOrEmpty(m_toolPath) || !File.Exists(m_toolPath));
+			return !(string.IsNullOrEmpty(m_toolPath) || !(File.Exists(m_toolPath) || Directory.Exists(m_toolPath)));
 		}
 
 		private string GetRegSubKeyValue(string regKeyPath, string subKeyName)
@@ -55,8 +56,8 @@ namespace Viewer
 				try
 				{
 					// The default is an empty string, so a missing value yields "". A null result
-					// means the key itself is missing. A value that is not a string fails the
-					// cast.
+					// means the key itself is missing. A value that is not a string also yields
+					// "".
 					output = Registry.GetValue(regKeyPath, subKeyName, string.Empty);
 				}
 				catch (SecurityException)
@@ -66,7 +67,7 @@ namespace Viewer
 
 				if (output != null)
 				{
-					return (string)output;
+					return output as string ?? string.Empty;
 				}
 			}
 
@@ -111,11 +112,11 @@ namespace Viewer
 			{
 				string versionInfo = GetRegSubKeyValue(regKeyPath, versionRegKeyName);
 				double result;
-				// A version that parses as a number becomes the last folder. For example, "2.1"
-				// gives ...\2.1, using the current culture's format.
-				if (!string.IsNullOrEmpty(versionInfo) && double.TryParse(versionInfo, out result))
+				// A version made of digits and dots becomes the last folder, as written. For
+				// example, "2.1" gives ...\2.1.
+				if (!string.IsNullOrEmpty(versionInfo) && double.TryParse(versionInfo.Replace(".", string.Empty), NumberStyles.None, CultureInfo.InvariantCulture, out result))
 				{
-					toolPath = Path.Combine(toolPath, result.ToString());
+					toolPath = Path.Combine(toolPath, versionInfo);
 				}
 			}
 		}
