@@ -241,7 +241,8 @@ namespace Viewer
             if (m_smartDigitalZoom == true)
             {
                 // Inverse of ConvertSliderValueToZoom in smart mode. A zoom exactly at the
-                // boundary takes the else branch of the inner test and gives 0, not 3000.
+                // boundary takes the else branch of the inner test and gives 3000, or 0 when
+                // the boundary equals MinRestZoom.
                 if (value <= DigitalZoomBoundary)
                 {
                     double valueRange = DigitalZoomBoundary - MinRestZoom;
@@ -256,7 +257,7 @@ namespace Viewer
                     }
                     else
                     {
-                        dValue = 0;
+                        dValue = (valueRange != 0) ? DigitalZoomSliderRange() : 0;
                     }
                 }
                 else
