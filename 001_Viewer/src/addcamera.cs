@@ -445,6 +445,7 @@ namespace Viewer
 				 }
 				 catch
 				 {
+					this.SetAddCameraUIBusy(false);
 				 }
 			}
         }
