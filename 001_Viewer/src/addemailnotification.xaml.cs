@@ -204,6 +204,10 @@ namespace Viewer
                     else
                     {
                         ModifyEmailNotification(ref eventSettingsNode);
+                        if (eventSettingsNode == null)
+                        {
+                            return;
+                        }
                         m_modifiedEventSettingsNode = eventSettingsNode;
                     }
                 }
@@ -324,9 +328,9 @@ namespace Viewer
 
                 XmlNode expectedNode = null;
                 XmlNodeList emailNodeList = eventSettingsNode.SelectNodes("EmailNotification");
-                // With no EmailNotification children, nothing changes and no message is shown; the
-                // unmodified clone is still returned.
-                if (emailNodeList != null && emailNodeList.Count != 0)
+                // With no EmailNotification children, no entry can match, so the not-found
+                // message below is shown.
+                if (emailNodeList != null)
                 {
                     // The search key is the entry's values as they were when the dialog opened,
                     // not the edited text.
@@ -356,7 +360,7 @@ namespace Viewer
                     }
 
                     // The loop reached Count without a break, so no entry matched. The user is
-                    // told, and the clone is returned unchanged.
+                    // told, and no clone is returned.
                     if(i == emailNodeList.Count)
                     {
                         string msg = string.Format(Application.Current.FindResource("MsgErrEmailNotFound") as string);
@@ -364,6 +368,7 @@ namespace Viewer
                                         Application.Current.FindResource("MsgProductName") as string, 
                                         MessageBoxButton.OK, 
                                         MessageBoxImage.Error);
+                        eventSettingsNode = null;
                         return;
                     }
 
