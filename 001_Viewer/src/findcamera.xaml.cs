@@ -4,7 +4,7 @@
  * Discovery results arrive through FindCameraUpdate and go into a plain collection that a
  * CollectionViewSource shows. After each change the code calls View.Refresh and recounts the
  * selection to set the Select All and Add buttons. The add manager's completion callbacks mark the
- * window busy, recount on a thread-pool thread and post the button updates back to the dispatcher.
+ * window busy, recount on the UI thread and post the button updates back to the dispatcher.
  * The busy state also blocks closing, and closing stops discovery and removes the callbacks the
  * constructor registered.
  */
@@ -118,9 +118,8 @@ namespace Viewer
         {
             // Loop through the list of cameras
             int index;
-            // OnAddMultipleCameraCompleted starts this method through delegate BeginInvoke, so it
-            // runs on a thread-pool thread. It only counts here, and all control access is posted
-            // to the dispatcher below.
+            // OnAddMultipleCameraCompleted calls this method on the UI thread. It only counts
+            // here, and all control access is posted to the dispatcher below.
             int countNotRegistered = 0;
             int countSelected = 0;
 
@@ -239,10 +238,10 @@ namespace Viewer
                     }
                 }
 
-                IsFindCameraUIBusy(false);
-
                 if (m_selectedCameras.Count > 0)
                 {
+                    IsFindCameraUIBusy(true);
+
                     // Disable the Add button until we are done with adding cameras
                     controlButtonAdd001.IsEnabled = false;
                 }
@@ -295,10 +294,10 @@ namespace Viewer
 
             // Now update the UI
             StartUpdatingFindCamera operationAsync = UpdateUIOnCamerasAdded;
-            // BeginInvoke on the delegate runs the recount on a thread-pool thread, leaving the UI
-            // thread free. The busy state set above is cleared only by the work that method posts
+            // The recount runs on the UI thread, so it does not race with discovery or selection
+            // changes. The busy state set above is cleared only by the work that method posts
             // back to the dispatcher.
-            operationAsync.BeginInvoke(null, null);
+            operationAsync();
             return;
         }
 
@@ -826,6 +825,7 @@ namespace Viewer
                 IPHostEntry temp = null;
                 for (int index = 0; index < camServerNodeList.Count; index++)
                 {
+                    temp = null;
                     // SelectSingleNode requires every direct CameraServerObject to have a Host
                     // child.
                     String host2 = camServerNodeList[index].SelectSingleNode("Host").InnerText;
@@ -903,8 +903,8 @@ namespace Viewer
                 }
             };
 
-            // Delegate BeginInvoke runs the DNS comparison on a thread-pool thread.
-            action.BeginInvoke(null, null);
+            // The DNS comparison completes before the result is returned.
+            action();
 
             return isReg;
         }
@@ -1037,13 +1037,12 @@ namespace Viewer
         #endregion IConfigChildWindow members
 
         /// <summary>
-        /// Parameterless delegate so the DNS comparison in IsCameraRegistered can be started with
-        /// BeginInvoke.
+        /// Parameterless delegate that holds the DNS comparison in IsCameraRegistered.
         /// </summary>
         private delegate void CheckIfCameraIsRegistered();
 
         /// <summary>
-        /// Used to start the recount with BeginInvoke and as the action posted to the dispatcher.
+        /// Used to run the recount and as the action posted to the dispatcher.
         /// </summary>
         private delegate void StartUpdatingFindCamera();
     }
