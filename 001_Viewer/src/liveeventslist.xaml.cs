@@ -494,6 +494,7 @@ namespace Viewer
         private void CleanUp()
         {
             m_timer.Stop();
+            Closing -= OnLiveEventsListClosing;
         }
 
         public void Dispose()
