@@ -218,6 +218,10 @@ namespace Viewer
 			// across types, then same-type overwrite is confirmed, then names by other users are
 			// checked. Only after all of these are old entries deleted and the layout saved. Every
 			// failed check returns with the dialog still open.
+			// Without a current layout there is nothing to save, so nothing is deleted either.
+			if (m_currLyt == null)
+				return;
+
 			TreeViewItem selItem    = (TreeViewItem)controlTreeViewLayoutsTree.SelectedItem;
 			String layoutName       = controlTextBoxLayoutName.Text.Trim();
 			
@@ -451,7 +455,7 @@ namespace Viewer
 				LayoutFolderTreeViewItem selItem = (LayoutFolderTreeViewItem)(controlTreeViewLayoutsTree.SelectedItem);					
 				// 3 is the type given to folder items, as created in OnNewFolderClick. Selecting a
 				// layout or sequence keeps OK disabled.
-				if (selItem.LayoutType == 3)					
+				if (selItem != null && selItem.LayoutType == 3)					
 					controlButtonOk.IsEnabled = IsValidParentFolder (selItem);
 				else
 					controlButtonOk.IsEnabled = false;
@@ -543,7 +547,8 @@ namespace Viewer
 			
 			// A new delegate for the same instance and method compares equal, so unregistering
 			// removes the handler added in the constructor.
-			m_configMngr.UnregisterForSpecificPermissions(new PermissionSpecificUpdateCallback(ExecuteOnSettingsConflict));
+			if (m_configMngr != null)
+				m_configMngr.UnregisterForSpecificPermissions(new PermissionSpecificUpdateCallback(ExecuteOnSettingsConflict));
 		}
 #endregion
 		
@@ -585,6 +590,7 @@ namespace Viewer
 		private void RefreshTree()
 		{
 			// Initialize tree
+			Dispose();
 			m_layoutTree = new LayoutDirectoryTree();
 			// Selection handlers must be attached before InitializeTree fills the control.
 			m_layoutTree.SetFolderSelectHandler(OnFolderSel);
