@@ -422,7 +422,6 @@ namespace Viewer
             if((controlComboBoxPresetInfo.SelectedIndex != m_prevSelectedIdx) && (controlComboBoxPresetInfo.SelectedIndex > 0))
             {
                 ComboBoxItem selItem = controlComboBoxPresetInfo.SelectedItem as ComboBoxItem;
-                selItem.Tag = controlComboBoxPresetInfo.SelectedIndex;
                 if (selItem != null && selItem.Tag != null && selItem.HasContent == true)
                 {
                     // preset id value
