@@ -83,6 +83,7 @@ namespace Selnevel.VNCViewer
 		const int Z_BINARY = 0;
 		const int Z_SYNC_FLUSH = 2;
 		const int Z_OK = 0;
+		const int Z_STREAM_END = 1;
 		#endregion
 
 		#endregion
@@ -296,6 +297,10 @@ namespace Selnevel.VNCViewer
 		private void AddReceiveBuffer(IAsyncResult ar)
 		{
 			int receiveLength = receiveStream.EndRead(ar);
+			if (receiveLength == 0)
+			{
+				throw new CommunicationEndException();
+			}
 			byte[] receiveBytes = new byte[receiveLength];
 			Buffer.BlockCopy(receiveBufferBytes, 0, receiveBytes, 0, receiveLength);
 			receiveBufferList.AddRange(receiveBytes);
@@ -426,13 +431,15 @@ namespace Selnevel.VNCViewer
 											if (result != Z_OK)
 											{
 												Logging.DebugFormat("zlib inflateInit error:{0}", MethodBase.GetCurrentMethod().Name, result);
+												throw new ApplicationException(string.Format("zlib inflateInit error.({0})", result));
 											}
 											decompStreamInited = true;
 										}
 										int res = vitzlib.unLZCzip_CS(ref z_stream, Z_SYNC_FLUSH);
-										if (res != Z_OK)
+										if ((res != Z_OK) && (res != Z_STREAM_END))
 										{
 											Logging.DebugFormat("zlib inflate error:{0}", MethodBase.GetCurrentMethod().Name, res);
+											throw new ApplicationException(string.Format("zlib inflate error.({0})", res));
 										}
 										imgBuffer = z_stream.next_out;
 										res = vitzlib.unLZCzipReset_CS(ref z_stream);
