@@ -85,6 +85,11 @@ namespace Viewer
             {
                 m_CamItemHeight = this.ActualHeight;
             }
+            // Registered again on each load, as OnUnloaded removes them.
+            ThumbnailMngr thumbnailMngr = ThumbnailMngr.GetInstance();
+            thumbnailMngr.UnregisterCallBacks(LoadThumbnail);
+            thumbnailMngr.RegisterCallBacks(LoadThumbnail);
+            thumbnailMngr.RegisterViewThumbnailCallBacks(this.controlTextBlockSsgId.Text, this.controlTextBlockCamID.Text, ViewThumbnail);
         }
 
         /// <summary>

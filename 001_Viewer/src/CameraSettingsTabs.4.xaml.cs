@@ -1078,9 +1078,8 @@ namespace Viewer
                 string CamModel = m_videoMngr.GetCamModel(m_ssgId, m_camId);
                 CamSettingsInfoNode = m_camSettingsMngr.TransformToCameraSettingsInfo(m_ssgId, m_camId, CamSettings, CamModel);
             }
-            // m_loadDoc receives the inner XML of the settings node, so the node's children must
-            // form a single root element for LoadXml to accept them.
-            m_loadDoc.LoadXml(CamSettingsInfoNode.InnerXml);
+            // m_loadDoc receives the whole settings node, however many children it holds.
+            m_loadDoc.LoadXml(CamSettingsInfoNode.OuterXml);
         }
 
         

@@ -3539,9 +3539,9 @@ namespace Viewer
                     m_isCameraNameFilterEnabled = false;
                     m_cameraCriteria = string.Empty;
                     
-                    if (m_FilterBulletList.ContainsKey(m_columnToSortOrFilter))
+                    if (m_FilterBulletList.ContainsKey(3)) //Specifies the Camera column
                     {
-                        m_FilterBulletList.Remove(m_columnToSortOrFilter);
+                        m_FilterBulletList.Remove(3);
                     }
                     if(m_CamButton != null)
                     {
@@ -3569,9 +3569,9 @@ namespace Viewer
                         m_isSsgNameFilterEnabled = false;
                         m_ssgCriteria = string.Empty;
 
-                        if (m_FilterBulletList.ContainsKey(m_columnToSortOrFilter))
+                        if (m_FilterBulletList.ContainsKey(2)) //Specifies the SSG column
                         {
-                            m_FilterBulletList.Remove(m_columnToSortOrFilter);
+                            m_FilterBulletList.Remove(2);
                         }
                         if(m_ssgButton != null)
                         {

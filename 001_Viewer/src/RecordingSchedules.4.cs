@@ -1032,6 +1032,7 @@ namespace Viewer
                     m_filterHandlerNormal = new FilterEventHandler(FilterListByTag);
                     m_camCollectionNormal.Filter += m_filterHandlerNormal;
 
+                    m_camSchedCollectionNormal.Filter -= m_schedFilterHandlerNormal;
                     m_schedFilterHandlerNormal = new FilterEventHandler(FilterScheduleAreaNormal);
                     m_camSchedCollectionNormal.Filter += m_schedFilterHandlerNormal;
                 }

@@ -1040,6 +1040,7 @@ namespace Viewer
                     m_keyNormal = key;
                     m_filterHandlerNormal = new FilterEventHandler(FilterListByStatus);
                     m_camCollectionNormal.Filter += m_filterHandlerNormal;
+                    m_camSchedCollectionNormal.Filter -= m_schedFilterHandlerNormal;
                     m_schedFilterHandlerNormal = new FilterEventHandler(FilterScheduleAreaNormal);
                     m_camSchedCollectionNormal.Filter += m_schedFilterHandlerNormal;
                 }
@@ -1197,6 +1198,7 @@ namespace Viewer
                     m_keyNormal = key;
                     m_filterHandlerNormal = new FilterEventHandler(FilterListByModel);
                     m_camCollectionNormal.Filter += m_filterHandlerNormal;
+                    m_camSchedCollectionNormal.Filter -= m_schedFilterHandlerNormal;
                     m_schedFilterHandlerNormal = new FilterEventHandler(FilterScheduleAreaNormal);
                     m_camSchedCollectionNormal.Filter += m_schedFilterHandlerNormal;
                 }

@@ -173,8 +173,9 @@ namespace Viewer
                     AddSchedItemFromDlg(dlg);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, (string)Application.Current.FindResource("MsgProductName"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {
