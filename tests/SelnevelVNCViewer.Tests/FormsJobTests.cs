@@ -167,10 +167,12 @@ namespace SelnevelVNCViewer.Tests
             Assert.Contains("(interlace)", text);
         }
 
-        [Fact]
-        public void RefreshAsksForTheWholeScreen()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]   // SFP: the picture box is twice the frame size, the request is not
+        public void RefreshAsksForTheWholeScreen(bool sfp)
         {
-            OpenMain();
+            OpenMain(new DeviceOptions { Sfp = sfp });
             Menu("refreshToolStripMenuItem").PerformClick();
             Assert.True(Seen("incremental=0 x=0 y=0 w=320 h=240"));
         }
