@@ -63,6 +63,18 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void LiveLog_CameraSortPutsUnnamedEventFirst()
+        {
+            DateTime t0 = new DateTime(2026, 1, 1, 12, 0, 0, DateTimeKind.Utc);
+            EventItem unnamed = JobTests.Ev(t0), named = JobTests.Ev(t0.AddSeconds(1));
+            unnamed.CameraName = "";
+            named.CameraName = "A";
+            CustomColumnSort sort = new CustomColumnSort("CameraName", ListSortDirection.Ascending);
+            Assert.True(sort.Compare(unnamed, named) < 0);
+            Assert.True(sort.Compare(named, unnamed) > 0);
+        }
+
+        [Fact]
         public void TimelineGaps_RangeStartingInsideAnotherMatchesIt()
         {
             DateTime t0 = new DateTime(2026, 1, 1);
