@@ -1,6 +1,6 @@
 /*
  * Builds the schedule item dialog in code over the named fields declared in AddScheduleItem.xaml.cs
- * (as MainWindow.6.xaml.cs and CameraSettingsTabs.5.xaml.cs do for their windows) and wires the
+ * (as MainWindow.InitializeComponent.cs and CameraSettingsTabs.InitializeComponent.cs do for their windows) and wires the
  * dialog's handlers: start, end and duration times with the week days, the recording types list
  * (continuous first, plug-in modes are added later), and the continuous recording settings tab,
  * which is child 0 of the plug-in placement grid.

@@ -1,4 +1,4 @@
-// ViewerUIUtilities, second part: conversions, input checks, control helpers, plug-in and event
+// ViewerUIUtilities: conversions, input checks, control helpers, plug-in and event
 // texts (see ViewerUIUtilities.cs).
 using System;
 using System.Collections.Generic;
