@@ -10,13 +10,13 @@ fail=0
 for mk in stubs/*/Makefile; do
   [ -f "$mk" ] && { make -s -C "$(dirname "$mk")" || fail=1; }
 done
-for proj in stubs/*/*.csproj 002_SelnevelVNCViewer/*.csproj; do
+for proj in stubs/*/*.csproj SelnevelVNCViewer/*.csproj; do
   [ -f "$proj" ] || continue
   dotnet build "$proj" -nologo -v q -clp:ErrorsOnly || fail=1
 done
 
 # The Viewer (WPF: built here, not run).
-dotnet build 001_Viewer/Viewer.csproj -nologo -v q -clp:ErrorsOnly || fail=1
+dotnet build Viewer/Viewer.csproj -nologo -v q -clp:ErrorsOnly || fail=1
 
 # Tests
 passed=0; failed=0

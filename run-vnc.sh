@@ -7,8 +7,8 @@ cd "$(dirname "$0")"
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 make -s -C stubs/devconfig
 dotnet build stubs/DeviceStandIn/DeviceStandIn.csproj -nologo -v q -clp:ErrorsOnly >/dev/null
-dotnet build 002_SelnevelVNCViewer/SelnevelVNCViewer.csproj -nologo -v q -clp:ErrorsOnly >/dev/null
-bin=002_SelnevelVNCViewer/bin/Debug/net48
+dotnet build SelnevelVNCViewer/SelnevelVNCViewer.csproj -nologo -v q -clp:ErrorsOnly >/dev/null
+bin=SelnevelVNCViewer/bin/Debug/net48
 port=$(sed -n 's/.*key="port" value="\([0-9]*\)".*/\1/p' "$bin/SelnevelVNCViewer.exe.config")
 mono stubs/DeviceStandIn/bin/Debug/net48/DeviceStandIn.exe --port "${port:-5900}" "$@" &
 device=$!

@@ -2,7 +2,7 @@
 """Lists the Viewer's resource keys used (FindResource/TryFindResource in C#, Static/DynamicResource in XAML)
 and defined (x:Key in XAML); prints the used keys defined nowhere and exits 1 when there is one."""
 import glob, os, re, sys
-src = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "001_Viewer", "src")
+src = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "Viewer", "src")
 used, defined = {}, set()
 for path in glob.glob(os.path.join(src, "**", "*.*"), recursive=True):
     if "Selnevel" in path or not path.endswith((".cs", ".xaml")):

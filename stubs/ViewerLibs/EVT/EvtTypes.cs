@@ -1,5 +1,5 @@
 // Stand-in for the Viewer's missing event library (EVT): the value types of events, search filters and date ranges.
-// Each enum value has the one spelling used most in 001_Viewer/src.
+// Each enum value has the one spelling used most in Viewer/src.
 using System;
 
 namespace EVT
