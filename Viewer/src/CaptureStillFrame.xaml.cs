@@ -74,7 +74,7 @@ namespace Viewer
             // if the bitmap source was not null set the member variables
             if (bmpSource != null)
             {
-                // Issue 1193: use local time when open CaptureStillFrame.
+                // Use local time when open CaptureStillFrame.
                 m_dateTimeTaken = dtTaken.ToLocalTime();
 
                 // enable buttons

@@ -16,7 +16,7 @@ namespace Viewer.Tests
     {
         public JobTests() { TestEnv.Init(); }
 
-        // A2 (issue 12): StartPoint's own handling of the options cannot run under Mono: the StartPoint type does not load
+        // StartPoint's own handling of the options cannot run under Mono: the StartPoint type does not load
         // (its field m_application is of the WPF type App). The groups named on the command line are connected as
         // App.StartConnectingToSSG connects them, and the Viewer's own InternalHandler finds the group by its name.
         [Fact]
@@ -30,7 +30,7 @@ namespace Viewer.Tests
             Assert.Equal(TestEnv.SsgId, InternalHandler.GetInstance().GetStorageServerGroupId(TestEnv.SsgName));
         }
 
-        // J2: the API's InternalHandler finds a connected group by name and a camera by its server's host and port.
+        // The API's InternalHandler finds a connected group by name and a camera by its server's host and port.
         [Fact]
         public void Api_FindsConnectedGroupByName_AndCameraByAddress()
         {
@@ -40,7 +40,7 @@ namespace Viewer.Tests
             Assert.Equal("2.1", handler.GetCameraId("localhost", "8002"));
         }
 
-        // I1/D5 (issue 8): a viewer setting saved is read back by the Viewer's caller after a restart (the layout save
+        // A viewer setting saved is read back by the Viewer's caller after a restart (the layout save
         // prompt, MainWindowUtilities.CheckIfSavePromptDisabled).
         [Fact]
         public void ViewerSetting_SavedIsReadBackAfterRestart()
@@ -57,7 +57,7 @@ namespace Viewer.Tests
             Assert.True(MainWindowUtilities.CheckIfSavePromptDisabled());
         }
 
-        // A5/D5 (issue 12): an NVR layout built by LayoutUtilities as CreateNVRLayout builds it, saved by the layout
+        // An NVR layout built by LayoutUtilities as CreateNVRLayout builds it, saved by the layout
         // manager, is loaded back the same by a new run.
         [Fact]
         public void NvrLayout_SavedIsLoadedBackTheSame()
@@ -93,7 +93,7 @@ namespace Viewer.Tests
             return new LYT.LYT_ViewerLayoutMngr(dir, new LYT.LYT_BackgroundMngr());
         }
 
-        // J1: the API host's sign-in accepts a user of ViewerApiSettings.xml and refuses a wrong password.
+        // The API host's sign-in accepts a user of ViewerApiSettings.xml and refuses a wrong password.
         [Fact]
         public void ApiSignIn_AcceptsConfiguredUser_RefusesWrongPassword()
         {
@@ -103,7 +103,7 @@ namespace Viewer.Tests
             Assert.Throws<FaultException>(() => validator.Validate("api1", "wrong"));
         }
 
-        // J3/D5: a shared layout needs the group right of the signed-in user; a personal one does not.
+        // A shared layout needs the group right of the signed-in user; a personal one does not.
         [Fact]
         public void Api_SharedLayoutNeedsGroupRight_PersonalLayoutDoesNot()
         {
@@ -115,7 +115,7 @@ namespace Viewer.Tests
             Assert.False(errors.HasPermissionError(ssgId, VCM.VCM_PermissionType.AddEditSharedLayouts, ssgId));
         }
 
-        // F1: the timeline's zoom level turns a span into pixels and back.
+        // The timeline's zoom level turns a span into pixels and back.
         [Fact]
         public void Timeline_ZoomLevelConvertsBetweenTimeAndPixels()
         {
@@ -128,7 +128,7 @@ namespace Viewer.Tests
             Assert.Equal(TimeSpan.FromMinutes(10), calc.PixelToTime(160));
         }
 
-        // G1/F1: events are kept in time order and found by time (EventItemSortComparer, as the timeline lists use it).
+        // Events are kept in time order and found by time (EventItemSortComparer, as the timeline lists use it).
         [Fact]
         public void Events_AreSortedAndFoundByTime()
         {
@@ -142,7 +142,7 @@ namespace Viewer.Tests
 
         internal static EventItem Ev(DateTime utc) { return new EventItem(utc.ToLocalTime()) { UtcTimeStamp = utc }; }
 
-        // E1: the Camera Selector sorts the group's cameras by a numeric column (port) either way.
+        // The Camera Selector sorts the group's cameras by a numeric column (port) either way.
         [Fact]
         public void CameraSelector_SortsCamerasByPort()
         {
@@ -155,7 +155,7 @@ namespace Viewer.Tests
             Assert.Equal(new[] { "8002", "8001" }, cameras.Cast<VCM.VCM_CameraData>().Select(c => c.Port));
         }
 
-        // F (issue 25): the timeline's search of a camera gets the group's recorded spans as Video events (start 1, end 0),
+        // The timeline's search of a camera gets the group's recorded spans as Video events (start 1, end 0),
         // and the Viewer's timeline filter keeps them for the recorded-video strip.
         [Fact]
         public void Timeline_RecordedSpansReachTheStripAsVideoEvents()
@@ -172,7 +172,7 @@ namespace Viewer.Tests
             Assert.True(ViewerUIUtilities.ShouldDisplayEventInTimeline(new Dictionary<keyWords, string>(), video[0].Priority, video[0].Type, video[0].State, video[0].EventSpecificData));
         }
 
-        // H7: the recording schedules' temporary configuration follows a group connecting and disconnecting.
+        // The recording schedules' temporary configuration follows a group connecting and disconnecting.
         [Fact]
         public void RecordingSchedules_TempCacheFollowsGroupConnectAndDisconnect()
         {
