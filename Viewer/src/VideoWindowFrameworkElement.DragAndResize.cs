@@ -507,9 +507,9 @@ namespace Viewer
                 {
                     LayoutScrollViewer VWTabContainer = ((Grid)(this.Parent)).Parent as LayoutScrollViewer;
 
-                    Boolean bPlaybackMode = false;
+                    Boolean isLive = false;
                     DateTime refTime = new DateTime();
-                    bool isPaused = false;
+                    bool isPlaying = false;
                     VVM.PlaybackRate playRate = VVM.PlaybackRate.Normal;
 
 
@@ -524,7 +524,7 @@ namespace Viewer
                         if (VWTabContainer.HasSelectedVW())
                         {
                             VWTabContainer.GetSelectedVWInfo(
-                                ref bPlaybackMode, ref refTime, ref isPaused, ref playRate);
+                                ref isLive, ref refTime, ref isPlaying, ref playRate);
                         }
                         else
                         {
@@ -542,10 +542,9 @@ namespace Viewer
                         {
                             if (vw.IsSelected || vw == this)
                             {
-                                // bPlaybackMode set means the current selection is moving to live.
-                                // The names are inverted relative to the comments here, so keep
-                                // the branches as they stand.
-                                if (bPlaybackMode)//switch to live mode
+                                // If the windows already selected are live, this one joins them
+                                // in live mode; otherwise it joins their playback.
+                                if (isLive)//switch to live mode
                                 {
                                     if (!(vw.IsLive))
                                     {
@@ -578,9 +577,9 @@ namespace Viewer
                         // if there are multiple video windows in playback mode, issue synchronized playback command.
                         if (collVW.Count > 1)
                         {
-                            layoutUIMngr.StartPlaybackMultiple(collVW, refTime.ToUniversalTime(), playRate, isPaused);
+                            layoutUIMngr.StartPlaybackMultiple(collVW, refTime.ToUniversalTime(), playRate, isPlaying);
                             //update states even no video returned due to playback   
-                            if (!isPaused)
+                            if (!isPlaying)
                             {
                                 foreach (VideoWindowFrameworkElement vw in collVW)
                                 {
