@@ -231,9 +231,9 @@ namespace Viewer
                         XmlNode normalsched = schedObj.SelectSingleNode("Normal");
                         if (normalsched != null)
                         {
-                            string time = string.Empty;
                             string day = string.Empty;
-                            string duration = string.Empty;
+                            string time = string.Empty;
+                            string startTime = string.Empty;
                             // Every non-dummy block of the schedule becomes one WeeklyTimeRange.
                             // This is because ModifyNormalSchedule gets the whole list of ranges
                             // for the schedule, not just the dragged block.
@@ -245,7 +245,7 @@ namespace Viewer
                                 // Converts the block's left margin to a start time and day on the
                                 // weekly scale (mode 0). The width is converted to a duration on
                                 // the same scale.
-                                ConvertPixelsToTime(it.Margin.Left, ref time, ref day, 0);
+                                ConvertPixelsToTime(it.Margin.Left, ref day, ref time, 0);
                                 string itemDuration = ConvertDuration(it.Width, 0);
 
                                 // After a drag, the stored Duration from the configuration
@@ -267,13 +267,13 @@ namespace Viewer
                                 }
                                 // Blocks whose margin gives no time or day are left out of the
                                 // saved list.
-                                if (!String.IsNullOrEmpty(time) && !String.IsNullOrEmpty(day))
+                                if (!String.IsNullOrEmpty(day) && !String.IsNullOrEmpty(time))
                                 {
-                                    if (String.IsNullOrEmpty(duration))
+                                    if (String.IsNullOrEmpty(startTime))
                                     {
-                                        duration = day;
+                                        startTime = time;
                                     }
-                                    XmlNode normalnode = CreateWeeklyTimeRangeNode(time, duration, itemDuration);
+                                    XmlNode normalnode = CreateWeeklyTimeRangeNode(day, startTime, itemDuration);
                                     if (normalnode != null)
                                     {
                                         timerange.Add(normalnode);
