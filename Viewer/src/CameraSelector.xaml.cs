@@ -3241,8 +3241,7 @@ namespace Viewer
             // Hide Minimize and Maximize buttons only which containts in title bar
             var helper = new WindowInteropHelper(m_self);
             IntPtr handle = helper.Handle;
-            // -16 is GWL_STYLE
-            NativeMethods.SetWindowLong(handle, -16, 382533632L);
+            NativeMethods.SetWindowLong(handle, UIConstants.GWL_STYLE, 382533632L);
 
             // Update tags
             this.UpdateTags();

@@ -1642,7 +1642,7 @@ namespace Viewer
         private void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
             IntPtr hwnd = new System.Windows.Interop.WindowInteropHelper(m_eventSearch).Handle;
-            NativeMethods.SetWindowLong(hwnd, -16, 382533632L);
+            NativeMethods.SetWindowLong(hwnd, UIConstants.GWL_STYLE, 382533632L);
 
             ViewerUIUtilities.AdjustComboBoxSizeBasedOnLongestContent(controlComboBox001);
             ViewerUIUtilities.AdjustComboBoxSizeBasedOnLongestContent(controlComboBoxEvents);

@@ -750,7 +750,7 @@ namespace Viewer
             // The native handle exists only once the window is loaded, so the native window value
             // is applied here.
             IntPtr mHwnd = new System.Windows.Interop.WindowInteropHelper(m_self).Handle;
-            NativeMethods.SetWindowLong(mHwnd, -16, 382533632L);            
+            NativeMethods.SetWindowLong(mHwnd, UIConstants.GWL_STYLE, 382533632L);            
         }
 
         private void OnCamSchedRightButtonUp(object sender, System.Windows.Input.MouseEventArgs e)

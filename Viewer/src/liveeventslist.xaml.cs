@@ -531,7 +531,7 @@ namespace Viewer
         private void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
             IntPtr hWnd = new WindowInteropHelper(m_liveEventsList).Handle;
-            NativeMethods.SetWindowLong(hWnd, -16, 382533632L);
+            NativeMethods.SetWindowLong(hWnd, UIConstants.GWL_STYLE, 382533632L);
         }
         #endregion
     }
