@@ -51,7 +51,7 @@ namespace Viewer
         /// Holds only the latest range asked for while a request thread is running. A newer range
         /// overwrites an older one, so intermediate ranges are never fetched.
         /// </summary>
-        private EVT.DateTimeRange m_dateTimeRangeNextReq = new EVT.DateTimeRange();
+        private EVT.DateTimeRange m_dateTimeRangeNextReq;
 
         private readonly object m_nextReqLock = new object();
 
@@ -548,7 +548,7 @@ namespace Viewer
 
                     m_threadReqAllEvtRefCount.AddRef();
                     thread.Start(m_dateTimeRangeNextReq);
-                    m_dateTimeRangeNextReq = new EVT.DateTimeRange();
+                    m_dateTimeRangeNextReq.Invalidate();
                 }
             }
         } // end void RequestEventsHandler

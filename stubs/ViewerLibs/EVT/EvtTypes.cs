@@ -49,9 +49,8 @@ namespace EVT
         public string CamId;
     }
 
-    public class DateTimeRange
+    public struct DateTimeRange
     {
-        public DateTimeRange() { }
         public DateTimeRange(DateTime start, DateTime end) { Start = start; End = end; }
         public DateTime Start { get; set; }
         public DateTime End { get; set; }
