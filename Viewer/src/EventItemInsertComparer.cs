@@ -15,8 +15,8 @@ namespace Viewer
         /// This function will be called when an EventItem ( actually a newly inserted EventItem ) needs to be inserted into the 
         /// master list. The compared order will be returned &gt;0 – X is later than Y i.e toInsert is later than listItem;
         /// 0 – X is the same as Y ;&lt;0 – X is earlier than Y i.e toInsert is earlier than listItem.
-        /// When the timestamps are the same, 0 is returned only if type, state, priority and event specific data are also
-        /// the same; otherwise -1 is returned.
+        /// When the timestamps are the same, type, state, priority and event specific data are compared in that order, so
+        /// 0 is returned only if all of them are also the same.
         /// </summary>
         /// <param name="toInsert">EventItem object to be compared with/inserted into the argument listItem master list</param>
         /// <param name="listItem">EventItem object which this function will compare with toInsert argument</param>
@@ -31,17 +31,15 @@ namespace Viewer
             {
                 // With equal timestamps an item counts as a duplicate only if all four fields
                 // match, so a binary search then returns its index and the caller can tell it is
-                // already present.
-                if (toInsert.Type != listItem.Type
-                    || toInsert.State != listItem.State
-                    || toInsert.Priority != listItem.Priority
-                    || toInsert.EventSpecificData != listItem.EventSpecificData)
-                {
-                    // A distinct event at the same instant always sorts before the list item. The
-                    // ordering is therefore not symmetric, so use it for insert lookups and not
-                    // for List.Sort.
-                    returnVal = -1;
-                }
+                // already present. Distinct events at the same instant are ordered by these
+                // fields, so the order stays consistent for the binary search.
+                returnVal = toInsert.Type.CompareTo(listItem.Type);
+                if (returnVal == 0)
+                    returnVal = toInsert.State.CompareTo(listItem.State);
+                if (returnVal == 0)
+                    returnVal = toInsert.Priority.CompareTo(listItem.Priority);
+                if (returnVal == 0)
+                    returnVal = string.CompareOrdinal(toInsert.EventSpecificData, listItem.EventSpecificData);
             }
             return returnVal;
         }

@@ -2,9 +2,11 @@
 // partition, input validation, the API's sign-in and limits.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using System.Xml.Linq;
 using Xunit;
@@ -72,6 +74,28 @@ namespace Viewer.Tests
             CustomColumnSort sort = new CustomColumnSort("CameraName", ListSortDirection.Ascending);
             Assert.True(sort.Compare(unnamed, named) < 0);
             Assert.True(sort.Compare(named, unnamed) > 0);
+        }
+
+        // The timeline's video ranges keep one copy of an event that arrives again after others at the same time.
+        [Fact]
+        public void EventRanges_SameTimeEventIsNotAddedTwice()
+        {
+            DateTime t0 = new DateTime(2026, 1, 1, 12, 0, 0, DateTimeKind.Utc);
+            // The full constructor reads WPF resources for the description, so the fields are set directly.
+            Func<EVT.EventType, int, EventItem> ev = (type, state) =>
+            {
+                EventItem e = JobTests.Ev(t0);
+                typeof(EventItem).GetField("m_eventType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(e, type);
+                typeof(EventItem).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(e, state);
+                return e;
+            };
+            List<EventItem> list = new List<EventItem>();
+            foreach (EventItem e in new[] { ev(EVT.EventType.Video, 1), ev(EVT.EventType.Video, 0), ev(EVT.EventType.Motion, 0), ev(EVT.EventType.Video, 1) })
+            {
+                int idx = list.BinarySearch(e, new EventItemInsertComparer());
+                if (idx < 0) list.Insert(~idx, e);
+            }
+            Assert.Equal(3, list.Count);
         }
 
         [Fact]
