@@ -467,9 +467,8 @@ namespace Viewer
         /// Hour : 24 >= Hour  >= 0 and if length is greater than 2, paste not allowed.</remarks>
         private bool HandleHourPasting(string hour)
         {
-            // The value check runs before the length check, so a long numeric string can make
-            // int.Parse throw on overflow before the length limit is reached.
-            if (int.Parse(hour) >= MAX_HOUR)
+            int value;
+            if (!int.TryParse(hour, out value) || value >= MAX_HOUR)
             {
                 return false;
             }
@@ -489,7 +488,8 @@ namespace Viewer
         /// Minute & Seconds : 60 >= value  >= 0 and if length is greater than 2, paste not allowed.</remarks>
         private bool HandleMinutesSecondsPasting(string value)
         {
-            if (int.Parse(value) >= MAX_MINSEC)
+            int number;
+            if (!int.TryParse(value, out number) || number >= MAX_MINSEC)
             {
                 return false;
             }
