@@ -340,10 +340,10 @@ namespace Viewer
                     return;
                 }         
             }
-            // When not connected, the first main window's first owned window is activated. This
-            // assumes it owns at least one, which is normally the open connect dialog.
+            // When not connected, the first main window's first owned window, normally the open
+            // connect dialog, is activated. Nothing happens if it owns none.
             MainWindow mainWindow = ViewerUIUtilities.GetMainWindow(0);
-            if (mainWindow != null)
+            if (mainWindow != null && mainWindow.OwnedWindows.Count > 0)
             {
                 mainWindow.OwnedWindows[0].Activate();
             }
@@ -459,6 +459,7 @@ namespace Viewer
             this.m_commMngr = SSC.SSC_SSGCommMngr.GetInstance();
             this.m_configMngr = VCM.VCM_ConfigMngr.GetInstance();
             this.m_connectionBridge = SSC.SSC_ConnectionBridge.GetInstance();
+            this.m_ssLiteMngr = SSC.SSC_SSLiteManager.HasInstance() ? SSC.SSC_SSLiteManager.GetInstance() : null;
             this.m_videoMngr = VVM.VVM_VideoMngr.GetInstance();
             // The camera info must hold this window's video entry before layouts are created
             // below.
