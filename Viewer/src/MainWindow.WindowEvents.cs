@@ -35,19 +35,6 @@ namespace Viewer
             // is closed.
             m_configMngr.UnregisterForMaxCamerasReached(TotalCamerasReachedMaximum);
 
-            // Joystick timers are shared across main windows, so they are stopped only when this
-            // is the last window left open.
-            if (ViewerUIUtilities.GetAllMainWindows().Count == 1)
-            {
-                m_joystickMngr.StopTimers();
-            }
-            // The closing type is read only when it has been registered and this is the last main
-            // window.
-            if (ViewerUIUtilities.IsClosingTypeRegistered() && ViewerUIUtilities.GetAllMainWindows().Count == 1)
-            {
-                ViewerUIUtilities.GetClosingTypeOfMW(true);
-            }
-
             // A ScrollViewer as the first child means a single layout without tabs, so the prompt
             // is shown once; otherwise each tab is selected in turn and prompted for.
             if (controlGridLayout.Children[0] is ScrollViewer)
@@ -60,6 +47,7 @@ namespace Viewer
                 {
                     e.Cancel = true;
                     m_closecanceled = true;
+                    m_configMngr.RegisterForMaxCamerasReached(new VCM.MaxCamerasForClientReachedCallback(TotalCamerasReachedMaximum));
                     // The closing flag is reset so the layout manager goes back to normal
                     // behaviour, because the window stays open.
                     m_lytUIMngr.SetIsMainWindowClosing(false);
@@ -83,6 +71,7 @@ namespace Viewer
                     {
                         e.Cancel = true;
                         m_closecanceled = true;
+                        m_configMngr.RegisterForMaxCamerasReached(new VCM.MaxCamerasForClientReachedCallback(TotalCamerasReachedMaximum));
                         m_lytUIMngr.SetIsMainWindowClosing(false);
                         return;
                     }
@@ -91,6 +80,19 @@ namespace Viewer
                         m_closecanceled = false;
                     }
                 }
+            }
+
+            // Joystick timers are shared across main windows, so they are stopped only when this
+            // is the last window left open.
+            if (ViewerUIUtilities.GetAllMainWindows().Count == 1)
+            {
+                m_joystickMngr.StopTimers();
+            }
+            // The closing type is read only when it has been registered and this is the last main
+            // window.
+            if (ViewerUIUtilities.IsClosingTypeRegistered() && ViewerUIUtilities.GetAllMainWindows().Count == 1)
+            {
+                ViewerUIUtilities.GetClosingTypeOfMW(true);
             }
 
             // Identity for every open layout (SSG root, opaque data id, name) is recorded in
