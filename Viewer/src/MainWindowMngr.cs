@@ -2211,12 +2211,18 @@ namespace Viewer
                         // the users the disconnection so that failover/backup can take care of it, or users can exit Viewer.
                         if (m_mainWindowList.Count > 1)
                         {
-                            for (int i = 0; i < (m_mainWindowList.Count - 1); i--, i++)
+                            for (int i = 0; i < (m_mainWindowList.Count - 1); )
                             {
                                 MainWindow tmpWindow = m_mainWindowList[i];
                                 tmpWindow.Activate();
                                 tmpWindow.Show();
                                 tmpWindow.Close();
+
+                                // A closed window leaves the list; one whose close was cancelled stays, so the index moves past it.
+                                if (m_mainWindowList.Contains(tmpWindow))
+                                {
+                                    i++;
+                                }
                             }
                         }
 
@@ -2655,9 +2661,9 @@ namespace Viewer
                     srcLogicalPath = lytSeq.LayoutSeqElemList[0].LogicalPath;
                     lyt = lytLoader.GetLayoutInfo(srcName, srcLogicalPath);
 
-                    // A sequence layout will have static layouts. Layout sequence is not  supported by NVR. So there
-                    // is no need for checking if the layout exists in the folder.
-                    if (lyt.VideoWindowList != null && lyt.VideoWindowList.Count > 0)
+                    // A sequence layout will have static layouts. Layout sequence is not  supported by NVR. The first
+                    // layout may have been deleted since the sequence was saved, so it is checked for null.
+                    if (lyt != null && lyt.VideoWindowList != null && lyt.VideoWindowList.Count > 0)
                     {
                         // For a sequence, only the first video window of its first layout gives
                         // the server to wait for.
