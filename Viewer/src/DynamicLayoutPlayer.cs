@@ -489,21 +489,28 @@ namespace Viewer
             LYT.LYT_LogicalPath lytLgPath = m_layout.LogicalPath;
             // Reloads m_layout so the window is added to the live layout data and not a stale
             // copy. Without a logical path the tab's active layout is used; otherwise the
-            // manager's copy is used, then the app's layout manager.
+            // manager's copy is used, then the app's layout manager. If none is found, m_layout
+            // is kept and false is returned.
+            LYT.LYT_DynamicLayout foundLayout;
             if (lytLgPath.Empty)
             {
-                this.m_layout 
+                foundLayout 
                     = m_lytUIMngr.ActiveLytList[tabIdx].Layout as LYT.LYT_DynamicLayout;
             }
             else
             {
-                this.m_layout = m_lytUIMngr.GetLayoutData(m_layout.Name, m_layout.LogicalPath) as LYT.LYT_DynamicLayout;
-                if (null == this.m_layout)
+                foundLayout = m_lytUIMngr.GetLayoutData(m_layout.Name, m_layout.LogicalPath) as LYT.LYT_DynamicLayout;
+                if (null == foundLayout)
                 {
-                    this.m_layout
+                    foundLayout
                         = ((App)Application.Current).LytMngr.GetLayoutInfo(layoutName, lytLgPath) as LYT.LYT_DynamicLayout;
                 }
             }
+            if (null == foundLayout)
+            {
+                return false;
+            }
+            this.m_layout = foundLayout;
             if (this.m_layout != null)
             {
                 VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.LOG_INFO,
