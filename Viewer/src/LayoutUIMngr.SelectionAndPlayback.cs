@@ -315,6 +315,14 @@ namespace Viewer
 
                     Collection<VideoWindowFrameworkElement> selectedVWList = new Collection<VideoWindowFrameworkElement>();
 
+                    // When a reference already exists, its info is read here, before any window
+                    // inside the outline is selected.
+                    if (pF.HasSelectedVW() == true && m_referenceVWSelected == true)
+                    {
+                        pF.GetSelectedVWInfo(ref isAlreadySelected, ref referenceTimeUTC, ref isReferenceVWPlaying, ref playbackRate);
+                        canCheckSelectedVW = true;
+                    }
+
                     int i;
                     for (i = grid.Children.Count - 1; i >= 0; i--)
                     {
@@ -1072,7 +1080,7 @@ namespace Viewer
                     layoutInfo.Name = newName;
                     layoutInfo.Layout.Name = newName;
                 }
-                else if (layoutInfo.Layout.Equals(null) == false)
+                else if (layoutInfo.Layout != null)
                 {
                     isSequencePaused = true;
                     layoutInfo.Layout.Name = newName;
