@@ -188,9 +188,8 @@ namespace Viewer
             {
                 camMovementTypeZ = TypeOfCamMovementZ.Tele;
 
-                // Zoom is resent only when the speed class changes. Crossing from tele to wide at
-                // the same class sends nothing.
-                if (!string.Equals(m_prevZoomSpeedValue, zoomSpeedValue))
+                // Zoom is resent only when the speed class or the direction changes.
+                if (!string.Equals(m_prevZoomSpeedValue, zoomSpeedValue + camMovementTypeZ))
                 {
                     directionValue = "tele";
                     m_PTZMovingStateValue = true;
@@ -200,7 +199,7 @@ namespace Viewer
             {
                 camMovementTypeZ = TypeOfCamMovementZ.Wide;
 
-                if (!string.Equals(m_prevZoomSpeedValue, zoomSpeedValue))
+                if (!string.Equals(m_prevZoomSpeedValue, zoomSpeedValue + camMovementTypeZ))
                 {
                     directionValue = "wide";
                     m_PTZMovingStateValue = true;
@@ -213,7 +212,7 @@ namespace Viewer
                 m_camSettingsMngr.SetDirectionAndSpeed(m_ssgId, m_camId, "100", "100", zoomSpeedValue, directionValue,m_isOldCameraSeries);
             }
 
-            m_prevZoomSpeedValue = zoomSpeedValue;
+            m_prevZoomSpeedValue = zoomSpeedValue + camMovementTypeZ;
 
             return camMovementTypeZ;
         }
