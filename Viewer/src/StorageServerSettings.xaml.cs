@@ -280,7 +280,7 @@ namespace Viewer
         /// Builds a modified clone of each configured drive that has a matching list entry, then
         /// sends local drives through the update controller and network drives straight to
         /// ModifyNetworkDrive. The window closes only if every step succeeds; an exception is
-        /// swallowed and the dialog stays open.
+        /// shown in a message box and the dialog stays open.
         /// </summary>
         private void OnOkClick(object sender, RoutedEventArgs e)
         {
@@ -427,9 +427,10 @@ namespace Viewer
                                 clone.SelectSingleNode("Password").InnerText = m_driveList[index].Password;
 
                                 // modify diskInUse flag
-                                clone.SelectSingleNode("DiskInUse").InnerText = m_driveList[index].DiskInUse.ToString().ToLower();
+                                GetOrAddChild(clone, "DiskInUse").InnerText = m_driveList[index].DiskInUse.ToString().ToLower();
 
                                 // modify the diskSpaceLimit
+                                GetOrAddChild(clone, "DiskSpaceLimit");
                                 if (m_driveList[index].IsLimitSet == false)
                                 {
                                     // With no limit set, the network drive's limit is its whole
@@ -450,8 +451,9 @@ namespace Viewer
                 // Reached only when no step above threw.
                 Close();
             }
-            catch
+            catch (System.Exception ex)
             {
+                System.Windows.MessageBox.Show(ex.Message, (string)Application.Current.FindResource("MsgProductName"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
