@@ -819,16 +819,18 @@ namespace Viewer
             if (!string.IsNullOrEmpty(value))
             {
                 value = GetTranslatedAdjustmentValue(value);
-                // If the combo box has no selected item, reading SelectedItem throws a
-                // NullReferenceException. The stored previous value is always taken from the
-                // current selection, even when the stored value matched no item.
+                // The stored previous value is taken from the current selection, even when the
+                // stored value matched no item; with no selection it is left unchanged.
                 int index = controlComboBoxCameraShadeCtrl.Items.IndexOf(value);
                 if (index != -1)
                 {
                     controlComboBoxCameraShadeCtrl.SelectedIndex = index;
                 }
 
-                m_prevShadeControlValue = GetShadeControlValue(controlComboBoxCameraShadeCtrl.SelectedItem.ToString());
+                if (controlComboBoxCameraShadeCtrl.SelectedItem != null)
+                {
+                    m_prevShadeControlValue = GetShadeControlValue(controlComboBoxCameraShadeCtrl.SelectedItem.ToString());
+                }
             }
         }
 
