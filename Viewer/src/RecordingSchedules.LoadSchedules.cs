@@ -483,8 +483,8 @@ namespace Viewer
                                         camSched.SetAsDummy();
 
                                         // Replace the drag handlers of the camera schedule style
-                                        // so that a camera without schedule change permission
-                                        // cannot be dragged on
+                                        // with ones that skip dummy rows, so that a camera without
+                                        // schedule change permission cannot be dragged on
                                         Style sStyle = TryFindResource("CameraSchedStyleRecSched") as Style;
                                         // The style resource may be absent, in which case the row
                                         // keeps its default handlers.
@@ -507,10 +507,10 @@ namespace Viewer
                                                         {
 
                                                             // The press and release handlers, and below the move
-                                                            // handler, are swapped for empty ones so that
-                                                            // starting a drag on the row does nothing. Because
-                                                            // the style is a shared resource, the swap reaches
-                                                            // every element that uses it.
+                                                            // handler, are swapped for ones that do nothing on a
+                                                            // dummy row and pass other rows on to the usual
+                                                            // handlers. Because the style is a shared resource,
+                                                            // the swap reaches every element that uses it.
                                                             if (evSetter.Event == Windows.UIElement.PreviewMouseLeftButtonDownEvent || evSetter.Event == Windows.UIElement.MouseLeftButtonUpEvent)
                                                             {
                                                                 evSetter.Handler = new MouseButtonEventHandler(this.DummyMouseButtonEventHandler);
@@ -545,19 +545,37 @@ namespace Viewer
             return collectionList;
         }
 
-        // Dummy event handler to avoid dragging, and Right mouse button on dragging camera sched
+        // Dummy event handler to avoid dragging, and Right mouse button on dragging camera sched;
+        // rows that are not dummies keep the usual press and release handlers
         private void DummyMouseButtonEventHandler(object sender, MouseButtonEventArgs e)
         {
-
+            ListBoxItem item = sender as ListBoxItem;
+            CameraSchedule camSched = (item != null) ? item.Content as CameraSchedule : null;
+            if (camSched != null && !camSched.IsDummy)
+            {
+                if (e.RoutedEvent == Windows.UIElement.PreviewMouseLeftButtonDownEvent)
+                {
+                    OnCamSchedLeftButtonDown(sender, e);
+                }
+                else
+                {
+                    OnCamSchedLeftButtonUp(sender, e);
+                }
+            }
         }
 
         /// <summary>
-        /// An empty handler with the mouse move signature, used to replace the style's move setter
-        /// so moving over the row does nothing.
+        /// A handler with the mouse move signature, used to replace the style's move setter so
+        /// moving over a dummy row does nothing, while other rows keep the usual move handler.
         /// </summary>
         private void DummyMouseEventHandler(object sender, MouseEventArgs e)
         {
-
+            ListBoxItem item = sender as ListBoxItem;
+            CameraSchedule camSched = (item != null) ? item.Content as CameraSchedule : null;
+            if (camSched != null && !camSched.IsDummy)
+            {
+                OnCamSchedMouseMove(sender, e);
+            }
         }
         #endregion
 
