@@ -463,7 +463,7 @@ namespace Viewer
                         if (((App)Application.Current).LytMngr.FindLayoutSeqInList(file.Name, file.LogicalPath) != -1)
                         {
                             //If the layout sequence is in the active layout sequences list then display error.
-                            msg = String.Format((string)Application.Current.FindResource("MsgErrCannotDeleteFolderWithCurrentLayout"), itemName);
+                            msg = String.Format((string)Application.Current.FindResource("MsgErrCannotDeleteFolderWithCurrentLayout"), itemName, lytName);
                             MessageDisplayer.ErrorMessageWithOkButton(this, msg);
                             return;
                         }
