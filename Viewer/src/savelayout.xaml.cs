@@ -247,14 +247,14 @@ namespace Viewer
 			}
 			
 			// Check duplicate layout and layoutsequence name by other user
-			// The User can overwrite the same type. duplicate across types are caught here
+			// The User can overwrite the same type unless it is open elsewhere. duplicate across types are caught here
 			// No need to refresh the tree here..
 			ActiveLayout curLayout = ViewerUIUtilities.GetCurMainWindow().LytUIMngr.GetCurLayoutData();
-			// A name clash with a layout sequence or layout in the target folder is an error only
-			// while the active layout is not marked deleted.
+			// A name clash with an open layout sequence, or with a layout open other than the current
+			// one, in the target folder is an error only while the active layout is not marked deleted.
 			if(!curLayout.IsDeleted)
 			{
-			  if (((App) Application.Current).LytMngr.FindLayoutSeqInList (layoutName, lysq) != -1 || ((App) Application.Current).LytMngr.FindLayoutInList(layoutName, lysq) != -1)
+			  if (((App) Application.Current).LytMngr.FindLayoutSeqInList (layoutName, lysq) != -1 || (((App) Application.Current).LytMngr.FindLayoutInList(layoutName, lysq) != -1 && !(layoutName == m_currLyt.Name && lysq == m_currLyt.LogicalPath)))
 			  {
 				 String layoutNameCreatedByOtherUser = (string) Application.Current.FindResource ("MsgDuplicateLayoutNameError");
 				 String layoutNameCreatedByOtherUserTitle = (string) Application.Current.FindResource ("MsgProductName");
