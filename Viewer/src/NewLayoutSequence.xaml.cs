@@ -238,7 +238,12 @@ namespace Viewer {
                 this.PopulateLayoutSequenceList();
                 this.ListViewLayoutSequenceInNewLayoutSequence.SelectedIndex = 0;
             }
-            catch {
+            catch (Exception ex) {
+                // A sequence that failed to load is not shown for editing: the error is reported
+                // and the dialog closes as soon as it is shown, which its callers read as a cancel.
+                VLM.VLM_LogMngr.GetInstance().Log(VLM.VLM_LogLevel.VLM_LL_TRACE, "Loading layout sequence failed: " + ex.Message);
+                MessageDisplayer.ErrorMessageWithOkButton(ViewerUIUtilities.GetCurMainWindow(), string.Format(Application.Current.FindResource("MsgErrLoadingLayoutSequence").ToString(), lytSeqName));
+                this.Loaded += delegate { this.Close(); };
             }
         }
 
