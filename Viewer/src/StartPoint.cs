@@ -113,7 +113,7 @@ namespace Viewer
 
         /// <summary>
         /// Only the first unhandled exception shows a message; later ones are logged. Every path
-        /// ends by killing all processes with this name.
+        /// ends by killing this process.
         /// </summary>
         public static void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
@@ -134,7 +134,6 @@ namespace Viewer
             catch
             {
             }
-            // Also kills other copies with the same process name, not only this one.
             KillRMMVRProcess();
         }
 
@@ -157,7 +156,10 @@ namespace Viewer
             Process[] processes = Process.GetProcessesByName(currentProcess.ProcessName);
             foreach (Process process in processes)
             {
-                process.Kill();
+                if (process.Id == currentProcess.Id)
+                {
+                    process.Kill();
+                }
             }
         }
 
