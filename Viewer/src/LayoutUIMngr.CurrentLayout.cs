@@ -392,8 +392,8 @@ namespace Viewer
 			}
 			SetMainTitle(strLayoutName);
 
-			// When no tab is current, nIndex stays 0, so the first entry is renamed. The entry is
-			// copied from the existing one, so its other fields are kept.
+			// When no tab is current, nIndex stays 0, so the first entry is renamed. The existing
+			// entry is renamed in place, so its other fields are kept.
 			if (nIndex >= 0)
 			{
 				ActiveLayout tempItem = m_activeLytList[nIndex];
